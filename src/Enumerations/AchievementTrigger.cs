@@ -1,0 +1,16 @@
+namespace Brimerel.Enumerations
+{
+	/// <summary>
+	/// Unity stores enum fields by number; add new triggers at the end.
+	/// </summary>
+	public enum AchievementTrigger
+	{
+		UnlockLevel,
+		CollectAllCrystalsFromWorld,
+		CompleteTutorial,
+		KillUnitsWithAbility,
+		InfluenceUnitsWithAbility,
+		MaxOwnUnitsOnField,
+		FinishAllOthers,
+	}
+}

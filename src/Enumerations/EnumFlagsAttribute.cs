@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Brimerel.Enumerations
+{
+    public class EnumFlagsAttribute : PropertyAttribute
+    {
+        public EnumFlagsAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Brimerel.Enumerations
+{
+    public class LanguageKey : PropertyAttribute
+    {
+
+    }
+}

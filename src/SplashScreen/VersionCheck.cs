@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+
+namespace Brimerel.SplashScreen
+{
+    public class VersionCheck : MonoBehaviour
+    {
+        public Button VersionButton;
+        public Text VersionCheckText;
+
+        private const string versionUrl = "http://203.0.113.10/download/Version.txt";
+        private const string openUrl = "http://203.0.113.10/"; 
+        // Use this for initialization
+        void Start()
+        {
+            StartCoroutine(versionCheckFunction());
+        }
+
+        /// <summary>
+        /// Local Resources "Version" text and remote text are split on dots with empty parts
+        /// dropped, e.g. "1.2.3" becomes ["1", "2", "3"]. Only the first three parts are compared.
+        /// </summary>
+        private IEnumerator versionCheckFunction()
+        {
+            TextAsset file = Resources.Load<TextAsset>("Version");
+            string _VersionString = file.text;
+            string[] splitedVersion = _VersionString.Split(new string[] { "."},System.StringSplitOptions.RemoveEmptyEntries);
+            WWW hs_post = new WWW(versionUrl);
+
+            // Wait for download to complete
+            yield return hs_post;
+
+            Debug.Log(hs_post.text);
+            string[] splitedWWW = hs_post.text.Split(new string[] { "." }, System.StringSplitOptions.RemoveEmptyEntries);
+            // The update button shows when any of the three remote parts is larger than the local
+            // part at the same position.
+            if(int.Parse(splitedVersion[0]) < int.Parse(splitedWWW[0]) || int.Parse(splitedVersion[1]) < int.Parse(splitedWWW[1]) || int.Parse(splitedVersion[2]) < int.Parse(splitedWWW[2]) )
+            {
+                VersionButton.enabled = true;
+                VersionCheckText.enabled = true;
+            }
+        }
+
+        public void openDownloadUrl()
+        {
+            Debug.Log("Open");
+            Application.OpenURL(openUrl);
+
+        }
+    }
+}
