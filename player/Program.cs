@@ -1,14 +1,214 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Player
 {
-    // The start program: plays the Unity player's part (see README.md).
+    // The start program: plays the Unity player's part. It sets the data and resources folders and
+    // the screen, registers the scene builders, loads the first scene, runs frames and reads typed
+    // commands from a script file or standard input (see README.md).
     public static class Program
     {
+        public const string FirstScene = "MainMenu";
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
         public static int Main(string[] args)
         {
-            Console.WriteLine("Brimerel player: the engine stand-in is not in the build yet.");
+            string script = null;
+            string data = Environment.GetEnvironmentVariable("BRIMEREL_DATA") ?? "data";
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else script = args[i];
+            }
+            Start(data);
+            TextReader input = script == null ? Console.In : new StreamReader(script);
+            string line;
+            while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                try
+                {
+                    Run(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("command failed: " + e);
+                }
+            }
+            if (!Engine.QuitRequested)
+                Application.Quit();
+            Engine.Step();
             return 0;
+        }
+
+        // Sets the folders and the screen, registers the scenes and loads the first one.
+        public static void Start(string dataFolder)
+        {
+            Directory.CreateDirectory(dataFolder);
+            Application.persistentDataPath = Path.GetFullPath(dataFolder);
+            Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+            Screen.SetResolution(1920, 1080, true);
+            Scenes.Register();
+            SceneManager.LoadScene(FirstScene);
+            Engine.Step();
+        }
+
+        public static void Run(string line)
+        {
+            string[] a = line.Split(new[] { ' ' }, 2);
+            string rest = a.Length > 1 ? a[1].Trim() : "";
+            string[] p = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            switch (a[0])
+            {
+                case "frames": Frames(int.Parse(p[0])); break;
+                case "seconds": Frames((int)Math.Ceiling(float.Parse(p[0], Inv) / Engine.FrameTime)); break;
+                case "tap": Press(Point(p)); Frames(1); Release(); Frames(1); break;
+                case "press": Press(Point(p)); Frames(1); break;
+                case "drag": Input.SetMousePosition(Point(p)); Frames(1); break;
+                case "release": if (p.Length > 0) Input.SetMousePosition(Point(p)); Release(); Frames(1); break;
+                case "click": Click(Find(rest)); break;
+                case "type":
+                    {
+                        int cut = rest.IndexOf(' ');
+                        var field = Find(rest.Substring(0, cut)).GetComponent<InputField>();
+                        field.text = rest.Substring(cut + 1);
+                        field.onEndEdit.Invoke(field.text);
+                        Frames(1);
+                        break;
+                    }
+                case "slider": Find(p[0]).GetComponent<Slider>().value = float.Parse(p[1], Inv); Frames(1); break;
+                case "toggle": Find(p[0]).GetComponent<Toggle>().isOn = p[1] == "on" || p[1] == "true"; Frames(1); break;
+                case "dropdown": Find(p[0]).GetComponent<Dropdown>().value = int.Parse(p[1]); Frames(1); break;
+                case "key":
+                    {
+                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), p[0], true);
+                        Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
+                        break;
+                    }
+                case "dump": Console.Write(Dump()); break;
+                case "quit": Application.Quit(); Engine.Step(); break;
+                default: Console.WriteLine("unknown command: " + a[0]); break;
+            }
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n && !Engine.QuitRequested; i++)
+                Engine.Step();
+        }
+
+        // A screen point "x y", or "field n m": the screen point of that field of the running level.
+        static Vector3 Point(string[] p)
+        {
+            if (p[0] == "field")
+            {
+                var field = Brimerel.GenerationScripts.FieldGeneration.main.GetFields()[int.Parse(p[1]), int.Parse(p[2])];
+                return Camera.main.WorldToScreenPoint(field.transform.position);
+            }
+            return new Vector3(float.Parse(p[0], Inv), float.Parse(p[1], Inv), 0);
+        }
+
+        static void Press(Vector3 at)
+        {
+            Input.SetMousePosition(at);
+            Input.SetMouseButton(0, true);
+        }
+
+        static void Release()
+        {
+            Input.SetMouseButton(0, false);
+        }
+
+        // What the event system does for a tap on a UI element: pointer down, up and click.
+        static void Click(GameObject target)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            EventSystem.SetPointerOver(target);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+            Frames(1);
+            EventSystem.SetPointerOver(null);
+        }
+
+        static IEnumerable<GameObject> Roots()
+        {
+            return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null);
+        }
+
+        // Finds an object by its path of names from a root, e.g. "Canvas/PauseMenu/Resume".
+        public static GameObject Find(string path)
+        {
+            string[] names = path.Trim('/').Split('/');
+            foreach (var root in Roots().Where(g => g.name == names[0]))
+            {
+                Transform t = root.transform;
+                for (int i = 1; t != null && i < names.Length; i++)
+                {
+                    Transform next = null;
+                    foreach (Transform child in t)
+                        if (child.name == names[i] && (next == null || child.gameObject.activeInHierarchy))
+                            next = child;
+                    t = next;
+                }
+                if (t != null)
+                    return t.gameObject;
+            }
+            throw new ArgumentException("no object at " + path);
+        }
+
+        // The screen: the active objects, with the texts and values of their components.
+        public static string Dump()
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv));
+            foreach (var root in Roots().Where(g => g.activeSelf))
+                Dump(root.transform, 0, sb);
+            return sb.ToString();
+        }
+
+        static void Dump(Transform t, int depth, StringBuilder sb)
+        {
+            sb.Append(' ', depth * 2).Append(t.name);
+            foreach (var c in t.GetComponents<Component>())
+            {
+                string value = Value(c);
+                if (value != null)
+                    sb.Append(" [").Append(c.GetType().Name).Append(value.Length > 0 ? ": " + value : "").Append(']');
+            }
+            sb.AppendLine();
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf)
+                    Dump(child, depth + 1, sb);
+        }
+
+        static string Value(Component c)
+        {
+            switch (c)
+            {
+                case Text x: return "\"" + x.text + "\"";
+                case InputField x: return "\"" + x.text + "\"";
+                case Slider x: return x.value.ToString(Inv);
+                case Toggle x: return x.isOn ? "on" : "off";
+                case Dropdown x: return x.value.ToString(Inv);
+                case Button x: return x.interactable ? "" : "off";
+                case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
+                case TextMesh x: return "\"" + x.text + "\"";
+                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing" : " stopped");
+                case Transform _: return null;
+                case Behaviour b: return c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("Brimerel") ? (b.enabled ? "" : "off") : null;
+                default: return null;
+            }
         }
     }
 }
