@@ -54,8 +54,15 @@ namespace UnityEngine
             t.localPosition = st.localPosition;
             t.localRotation = st.localRotation;
             t.localScale = st.localScale;
+            List<Component> made = new List<Component>();
             foreach (Component c in src.components.ToArray())
-                if (!c.destroyed && !(c is Transform)) map[c] = go.AddComponent(c.GetType());
+            {
+                if (c.destroyed || c is Transform) continue;
+                // A component that a RequireComponent already added stands for the source's own.
+                Component m = go.components.Find(x => x.GetType() == c.GetType() && !made.Contains(x)) ?? go.AddComponent(c.GetType());
+                made.Add(m);
+                map[c] = m;
+            }
             foreach (Transform child in st.children.ToArray())
             {
                 GameObject cc = CloneTree(child.gameObject, map);

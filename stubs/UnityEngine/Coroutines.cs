@@ -109,7 +109,14 @@ namespace UnityEngine
                 if (!moved)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) { Finish(c); return; }
+                    if (c.stack.Count == 0)
+                    {
+                        Finish(c);
+                        // A coroutine that waits for this one goes on in the same frame.
+                        foreach (Coroutine w in running.ToArray())
+                            if (w.wait == (object)c && !w.done) Advance(w);
+                        return;
+                    }
                     continue;
                 }
                 object y = top.Current;

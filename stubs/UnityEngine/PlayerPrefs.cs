@@ -55,7 +55,7 @@ namespace UnityEngine
                 sb.Append(t).Append('\t').Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(Uri.EscapeDataString(v)).Append('\n');
             }
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(loadedFrom, sb.ToString(), Encoding.UTF8);
+            File.WriteAllText(loadedFrom, sb.ToString());
         }
     }
 }
