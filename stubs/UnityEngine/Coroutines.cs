@@ -113,8 +113,8 @@ namespace UnityEngine
                     {
                         Finish(c);
                         // A coroutine that waits for this one goes on in the same frame.
-                        foreach (Coroutine w in running.ToArray())
-                            if (w.wait == (object)c && !w.done) Advance(w);
+                        foreach (Coroutine other in running.ToArray())
+                            if (other.wait == (object)c && !other.done) Advance(other);
                         return;
                     }
                     continue;
