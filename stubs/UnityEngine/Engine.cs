@@ -108,6 +108,8 @@ namespace UnityEngine
                 foreach (Object o in list) DestroyNow(o);
             }
             if (pendingScene != null) LoadPending();
+            all.RemoveAll(g => g.destroyed);
+            behaviours.RemoveAll(b => b.destroyed);
             Input.EndFrame();
         }
 
@@ -243,7 +245,7 @@ namespace UnityEngine
 
         internal static void ActivityChanged(GameObject go, bool active)
         {
-            if (Deferring || RootHandle(go) == 0) return;
+            if (RootHandle(go) == 0 || Deferring && !go.woken) return;
             foreach (GameObject g in Subtree(go))
             {
                 if (active)
@@ -269,7 +271,7 @@ namespace UnityEngine
         internal static void EnabledChanged(Behaviour b, bool enabled)
         {
             MonoBehaviour mb = b as MonoBehaviour;
-            if (mb == null || !mb.awoken || Deferring) return;
+            if (mb == null || !mb.awoken) return;
             if (enabled) WakeComponent(mb);
             else if (mb.onEnabled)
             {
@@ -319,11 +321,7 @@ namespace UnityEngine
                 foreach (GameObject g in tree)
                     foreach (Component c in g.components.ToArray()) FinalDestroy(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
-                foreach (GameObject g in tree)
-                {
-                    g.destroyed = true;
-                    all.Remove(g);
-                }
+                foreach (GameObject g in tree) g.destroyed = true;
                 return;
             }
             Component comp = obj as Component;
@@ -356,7 +354,6 @@ namespace UnityEngine
                 Coroutines.Stop(mb, x => true);
                 timed.RemoveAll(t => t.owner == mb);
                 if (mb.awoken) Messages.Lifecycle(mb, "OnDestroy");
-                behaviours.Remove(mb);
             }
             c.destroyed = true;
         }
