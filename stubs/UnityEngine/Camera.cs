@@ -16,7 +16,7 @@ namespace UnityEngine
             get
             {
                 foreach (Object o in Engine.FindLive(typeof(Camera), false))
-                    if (((Camera)o).enabled && ((Camera)o).CompareTag("MainCamera")) return (Camera)o;
+                    if (((Camera)o).enabled && ((Camera)o).gameObject.tag == "MainCamera") return (Camera)o;
                 return null;
             }
         }

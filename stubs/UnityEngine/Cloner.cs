@@ -11,14 +11,16 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3 pos, Quaternion rot, bool setPose)
+        internal static Object Clone(Object original, bool setPose, Vector3 pos, Quaternion rot)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (src == null)
             {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+                Type type = original.GetType();
+                Object copy = (Object)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
                 copy.name = original.name + "(Clone)";
                 map[original] = copy;
                 CopyFields(original, copy, map);
@@ -32,9 +34,8 @@ namespace UnityEngine
                 foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
                     if (kv.Key is Component c) CopyFields(c, kv.Value, map);
                 Transform t = root.transform;
-                if (parent != null) t.SetParent(parent, worldStays && !setPose);
-                else if (!setPose) { pos = src.transform.position; rot = src.transform.rotation; setPose = true; }
-                if (setPose) { t.position = pos; t.rotation = rot; }
+                t.position = setPose ? pos : src.transform.position;
+                t.rotation = setPose ? rot : src.transform.rotation;
             });
             return (Object)map[original];
         }

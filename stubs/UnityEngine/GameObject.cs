@@ -47,7 +47,6 @@ namespace UnityEngine
             bool now = activeInHierarchy;
             if (was != now) Engine.ActivityChanged(this, now);
         }
-        public bool CompareTag(string t) { return goTag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -61,7 +60,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
@@ -72,22 +71,17 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { return Engine.Cast<T>(Collect(typeof(T), false, 0)); }
-        public Component[] GetComponents(Type type) { return (Component[])Engine.ToArray(Collect(type, false, 0), typeof(Component)); }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            List<Component> l = Collect(typeof(T), includeInactive, 1);
+            List<Component> l = Collect(typeof(T), false, 1);
             return l.Count > 0 ? (T)(object)l[0] : default(T);
         }
-        public Component GetComponentInChildren(Type type) { List<Component> l = Collect(type, false, 1); return l.Count > 0 ? l[0] : null; }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Engine.Cast<T>(Collect(typeof(T), includeInactive, 1)); }
+        public T[] GetComponentsInChildren<T>() { return Engine.Cast<T>(Collect(typeof(T), false, 1)); }
         public T GetComponentInParent<T>()
         {
             List<Component> l = Collect(typeof(T), false, -1);
             return l.Count > 0 ? (T)(object)l[0] : default(T);
         }
-        public T[] GetComponentsInParent<T>() { return Engine.Cast<T>(Collect(typeof(T), false, -1)); }
 
         // dir 0: this object only; 1: this and the children, depth first; -1: this and the parents.
         internal List<Component> Collect(Type type, bool includeInactive, int dir)
@@ -106,7 +100,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Messages.SendTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -125,7 +118,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in Engine.SceneObjects()) if (go.goTag == tag && go.activeInHierarchy) return go;

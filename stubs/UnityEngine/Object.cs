@@ -7,14 +7,14 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        readonly int instanceId = ++nextId;
+        int instanceId;
         internal bool destroyed;
-        string objectName = "";
+        string objectName;
 
-        public virtual string name { get { return objectName; } set { objectName = value; } }
+        public virtual string name { get { return objectName ?? ""; } set { objectName = value; } }
 
-        public int GetInstanceID() { return instanceId; }
-        public override int GetHashCode() { return instanceId; }
+        public int GetInstanceID() { if (instanceId == 0) instanceId = ++nextId; return instanceId; }
+        public override int GetHashCode() { return GetInstanceID(); }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && !Alive(this); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -38,11 +38,8 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) { if (Alive(obj)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { Engine.DontDestroy(target); }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, Vector3.zero, Quaternion.identity, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Cloner.Clone(original, parent, instantiateInWorldSpace, Vector3.zero, Quaternion.identity, false); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, true, position, rotation, true); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, true, position, rotation, true); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, false, Vector3.zero, Quaternion.identity); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, true, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type)
@@ -50,7 +47,6 @@ namespace UnityEngine
             foreach (Object o in Engine.FindLive(type, false)) return o;
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
         public static Object[] FindObjectsOfType(Type type) { return (Object[])Engine.ToArray(Engine.FindLive(type, false), type); }
     }
 }
