@@ -73,8 +73,8 @@ namespace UnityEngine
             return go;
         }
 
-        // Stand-in engine types keep all their state in fields; the game's scripts only what Unity
-        // serializes: public or [SerializeField] fields, not [NonSerialized], of serializable types.
+        // Stand-in engine types copy every field but the [NonSerialized] (runtime-only) ones; the game's
+        // scripts only what Unity serializes: public or [SerializeField] fields of serializable types.
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             if (from is Behaviour b) ((Behaviour)to).enabledFlag = b.enabledFlag;
@@ -83,7 +83,7 @@ namespace UnityEngine
                 if (t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(Transform)) continue;
                 bool all = Engineside(t);
                 foreach (FieldInfo f in t.GetFields(Fields))
-                    if (!f.IsLiteral && (all || Serialized(f)))
+                    if (!f.IsLiteral && (all ? !f.IsDefined(typeof(NonSerializedAttribute), false) : Serialized(f)))
                         f.SetValue(to, Copy(f.GetValue(from), map));
             }
         }
@@ -114,7 +114,11 @@ namespace UnityEngine
             object m;
             if (v is Object o) return map.TryGetValue(o, out m) ? m : o;
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || t.IsValueType && Engineside(t)) return v;
+            if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType && Engineside(t)) return v;
+            // A listener wired to a method of an Object inside the hierarchy calls the clone's.
+            if (v is Delegate d)
+                return d.GetInvocationList().Length == 1 && d.Target is Object target && map.TryGetValue(target, out m)
+                    ? Delegate.CreateDelegate(t, m, d.Method) : v;
             if (!t.IsValueType && map.TryGetValue(v, out m)) return m;
             if (v is Array a)
             {
@@ -139,7 +143,7 @@ namespace UnityEngine
             {
                 bool all = Engineside(bt);
                 foreach (FieldInfo f in bt.GetFields(Fields))
-                    if (!f.IsLiteral && (all || Serialized(f)))
+                    if (!f.IsLiteral && (all ? !f.IsDefined(typeof(NonSerializedAttribute), false) : Serialized(f)))
                         f.SetValue(copy, Copy(f.GetValue(v), map));
             }
             return copy;
