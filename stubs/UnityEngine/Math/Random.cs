@@ -11,7 +11,8 @@ namespace UnityEngine
             public uint s0, s1, s2, s3;
         }
 
-        static State s_State = Seeded(Environment.TickCount);
+        // A fixed start seed, so that runs repeat; the start program may call InitState.
+        static State s_State = Seeded(0);
 
         static State Seeded(int seed)
         {
@@ -63,7 +64,7 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
+        static Vector3 onUnitSphere
         {
             get
             {

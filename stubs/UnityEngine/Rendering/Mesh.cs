@@ -160,7 +160,7 @@ namespace UnityEngine
                 Mesh m = ci.mesh;
                 if (m == null) continue;
                 int baseIndex = v.Count, count = m.m_Vertices.Length;
-                Matrix4x4 normalMatrix = useMatrices ? ci.transform.inverse : Matrix4x4.identity;
+                Matrix4x4 normalMatrix = useMatrices ? ci.transform.inverse : default;
                 for (int i = 0; i < count; i++)
                 {
                     v.Add(useMatrices ? ci.transform.MultiplyPoint3x4(m.m_Vertices[i]) : m.m_Vertices[i]);
