@@ -76,7 +76,7 @@ namespace UnityEngine
             List<Component> l = Collect(typeof(T), false, 1);
             return l.Count > 0 ? (T)(object)l[0] : default(T);
         }
-        public T[] GetComponentsInChildren<T>() { return Engine.Cast<T>(Collect(typeof(T), false, 1)); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Engine.Cast<T>(Collect(typeof(T), includeInactive, 1)); }
         public T GetComponentInParent<T>()
         {
             List<Component> l = Collect(typeof(T), false, -1);
