@@ -54,8 +54,15 @@ namespace UnityEngine
             t.localPosition = st.localPosition;
             t.localRotation = st.localRotation;
             t.localScale = st.localScale;
+            List<Component> made = new List<Component>();
             foreach (Component c in src.components.ToArray())
-                if (!c.destroyed && !(c is Transform)) map[c] = go.AddComponent(c.GetType());
+            {
+                if (c.destroyed || c is Transform) continue;
+                // A component that a RequireComponent already added stands for the source's own.
+                Component m = go.components.Find(x => x.GetType() == c.GetType() && !made.Contains(x)) ?? go.AddComponent(c.GetType());
+                made.Add(m);
+                map[c] = m;
+            }
             foreach (Transform child in st.children.ToArray())
             {
                 GameObject cc = CloneTree(child.gameObject, map);
@@ -84,7 +91,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) return false;
             return SerializableType(f.FieldType);
         }
@@ -95,7 +102,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && ElementOk(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return ElementOk(t.GetGenericArguments()[0]);
             if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || typeof(YieldInstruction).IsAssignableFrom(t)) return false;
-            return Engineside(t) || t.IsSerializable && t.Assembly != typeof(object).Assembly && !typeof(IEnumerable).IsAssignableFrom(t);
+            return Engineside(t) || t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(IEnumerable).IsAssignableFrom(t);
         }
 
         static bool ElementOk(Type t) { return !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && SerializableType(t); }

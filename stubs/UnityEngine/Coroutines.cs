@@ -109,7 +109,14 @@ namespace UnityEngine
                 if (!moved)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) { Finish(c); return; }
+                    if (c.stack.Count == 0)
+                    {
+                        Finish(c);
+                        // A coroutine that waits for this one goes on in the same frame.
+                        foreach (Coroutine other in running.ToArray())
+                            if (other.wait == (object)c && !other.done) Advance(other);
+                        return;
+                    }
                     continue;
                 }
                 object y = top.Current;
