@@ -84,13 +84,21 @@ namespace UnityEngine.Networking
             return sent;
         }
 
-        internal static void SendBytesToReady(byte[] bytes)
+        // Every ready client observes every object here, so contextObj narrows nothing.
+        public static bool SendToReady(GameObject contextObj, short msgType, MessageBase msg)
         {
+            return SendBytesToReady(NetworkWriter.Message(msgType, msg));
+        }
+
+        internal static bool SendBytesToReady(byte[] bytes)
+        {
+            bool sent = false;
             foreach (var conn in s_Connections.ToArray())
             {
                 if (conn.isReady)
-                    conn.SendBytes(bytes);
+                    sent |= conn.SendBytes(bytes);
             }
+            return sent;
         }
 
         public static void Spawn(GameObject obj)
@@ -180,11 +188,12 @@ namespace UnityEngine.Networking
             }
         }
 
+        // Every NetworkIdentity of the active scene, inactive ones too, in the order the scene made them.
         static void SpawnSceneObjects()
         {
-            foreach (var identity in Object.FindObjectsOfType<NetworkIdentity>())
+            foreach (NetworkIdentity identity in Engine.FindLive(typeof(NetworkIdentity), true))
             {
-                if (identity.spawned)
+                if (identity.spawned || Engine.RootHandle(identity.gameObject) != Engine.CurrentSceneHandle)
                     continue;
                 Spawn(identity.gameObject);
                 s_SceneObjects.Add(identity.m_NetId);
