@@ -4,7 +4,7 @@ using Brimerel.UnitScripts;
 using UnityEngine;
 using UnityEngine.Networking;
 using Random = System.Random;
-using static Brimerel.Enumerations;
+using Brimerel.Enumerations;
 
 namespace Brimerel {
 	/// <summary>

@@ -1,5 +1,4 @@
 using Brimerel.GenerationScripts;
-using Brimerel.Singleplayer.Sound;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -164,7 +164,7 @@ namespace Brimerel
                 {
 
                     FieldType t = fieldGeneration.Fields[i, j].GetFieldType();
-                    if (t == FieldType.FIELD ||
+                    if (t == FieldType.EMPTY ||
                         t == FieldType.GREEN ||
                         t == FieldType.RED ||
                         t == FieldType.BLUE ||

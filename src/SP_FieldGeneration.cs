@@ -93,7 +93,7 @@ namespace Brimerel
             // The background takes the player base's rotation, so ownPlayerBase must already be
             // set by SP_spawnBases.
             var rot = ownPlayerBase.transform.rotation;
-            Camera.main.backgroundColor = GetSkin().BackgroundColor;
+            UnityEngine.Camera.main.backgroundColor = GetSkin().BackgroundColor;
 
             Instantiate(GetSkin().Background, Vector3.zero, rot);
         }
@@ -114,12 +114,12 @@ namespace Brimerel
         }
 
         /// <summary>
-        /// Every type except STAR is treated as generated later; STAR fields get the extra true
-        /// flag.
+        /// Every type except MOUNTAIN is built at once; mountains only get their type here and
+        /// the true flag, because generateNewMontains builds them later.
         /// </summary>
         private bool IsLaterGeneratedFields(int type)
         {
-            return (FieldType) type != FieldType.STAR;
+            return (FieldType) type != FieldType.MOUNTAIN;
         }
 
 

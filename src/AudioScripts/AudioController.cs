@@ -1,6 +1,5 @@
 using System.Linq;
 using Brimerel.GenerationScripts;
-using Brimerel.Helper;
 using Brimerel.UnitScripts;
 using UnityEngine;
 

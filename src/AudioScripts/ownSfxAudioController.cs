@@ -1,5 +1,4 @@
 using com.rfilkov.visualizer;
-using Brimerel.Cam;
 using UnityEngine;
 
 namespace Brimerel.AudioScripts

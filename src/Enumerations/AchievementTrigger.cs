@@ -5,7 +5,7 @@ namespace Brimerel.Enumerations
 	/// </summary>
 	public enum AchievementTrigger
 	{
-		UnlockLevel,
+		FinishLevel,
 		CollectAllCrystalsFromWorld,
 		CompleteTutorial,
 		KillUnitsWithAbility,

@@ -90,7 +90,7 @@ namespace Brimerel.Singleplayer
                 {
                     foreach (Unit u in Unit.UnitList)
                     {
-                        if (u.Player == GenerationScripts.FieldGeneration.main.player && u.Type != Unit.UnitType.Knight)
+                        if (u.Player == GenerationScripts.FieldGeneration.main.player && u.Type != Unit.UnitType.None)
                         {
                             // Each non-Knight own unit cuts its element's cooldown by a tenth of a
                             // second per second; the cast assumes unit types match element values.
@@ -113,7 +113,7 @@ namespace Brimerel.Singleplayer
         {
             // None acts as a wildcard that cuts every registered cooldown by a fixed five,
             // ignoring value.
-            if (manaType != SkillElementType.None)
+            if (manaType != SkillElementType.NONE)
             {
                 if (buttons.ContainsKey(manaType))
                 {

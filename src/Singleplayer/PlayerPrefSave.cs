@@ -1,6 +1,6 @@
 using Brimerel.Enumerations;
 using Brimerel.GooglePlay;
-using Brimerel.GooglePlay.TrophySystem;
+using static Brimerel.GooglePlay.TrophySystem;
 using Brimerel.LevelScripts;
 using Brimerel.Utility;
 using System;

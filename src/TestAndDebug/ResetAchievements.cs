@@ -1,7 +1,7 @@
 using UnityEngine;
 using Brimerel.Singleplayer;
 using Brimerel.GooglePlay;
-using Brimerel.GooglePlay.AchievementCollection;
+using static Brimerel.GooglePlay.AchievementCollection;
 
 namespace Brimerel.TestAndDebug {
     public class ResetAchievements  : MonoBehaviour{

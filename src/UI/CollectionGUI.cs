@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Brimerel.MapGeneration.MapHandling;
 
 namespace Brimerel.UI {
     public class CollectionGUI : MonoBehaviour {

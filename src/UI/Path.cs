@@ -259,6 +259,15 @@ namespace Brimerel.UI
         }
 
         /// <summary>
+        /// A destroyed base leaves an empty field, so the arrow that led out of it is removed and
+        /// the paths are redrawn.
+        /// </summary>
+        public void RemoveBase(Base destroyedBase)
+        {
+            RemoveAllArrowsOfField(destroyedBase.BaseField);
+        }
+
+        /// <summary>
         /// Sets the arrow that points from field toward nextField. n is treated as the horizontal
         /// axis (greater n means right) and m as the vertical axis (greater m means up). Only one
         /// axis is tested, so a diagonal step is read as horizontal. Equal fields fall through to

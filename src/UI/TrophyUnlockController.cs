@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Brimerel.Enumerations;
 using Brimerel.GooglePlay;
 using Brimerel.Singleplayer;
-using Brimerel.Singleplayer.SaveModel;
+using static Brimerel.Singleplayer.SaveModel;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Brimerel.Networking.Demo;
 using UnityEngine;
 using UnityEngine.UI;
 

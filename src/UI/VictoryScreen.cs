@@ -1,6 +1,5 @@
 using System;
 using Brimerel.GenerationScripts;
-using Brimerel.RocketScripts;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -135,7 +135,67 @@ namespace Brimerel.UnitScripts
             return null;
         }
 
+        protected static void InvokeRpcRpcSendAddBuff(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSendAddBuff called on server.");
+                return;
+            }
+            ((BuffManager)obj).RpcSendAddBuff((BuffTypes)reader.ReadInt32());
+        }
 
+        protected static void InvokeRpcRpcSendStopBuff(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSendStopBuff called on server.");
+                return;
+            }
+            ((BuffManager)obj).RpcSendStopBuff((BuffTypes)reader.ReadInt32());
+        }
+
+        private static int kRpcRpcSendAddBuff = 1485220841;
+        private static int kRpcRpcSendStopBuff = -2059318273;
+
+        static BuffManager()
+        {
+            RegisterRpcDelegate(typeof(BuffManager), kRpcRpcSendAddBuff, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcSendAddBuff));
+            RegisterRpcDelegate(typeof(BuffManager), kRpcRpcSendStopBuff, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcSendStopBuff));
+            NetworkCRC.RegisterBehaviour("BuffManager", 0);
+        }
+
+        public void CallRpcSendAddBuff(BuffTypes BuffTyp)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSendAddBuff called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSendAddBuff);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write((int)BuffTyp);
+            SendRPCInternal(networkWriter, 0, "RpcSendAddBuff");
+        }
+
+        public void CallRpcSendStopBuff(BuffTypes buffTyp)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSendStopBuff called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSendStopBuff);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write((int)buffTyp);
+            SendRPCInternal(networkWriter, 0, "RpcSendStopBuff");
+        }
 }
 
 }

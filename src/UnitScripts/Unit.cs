@@ -742,7 +742,7 @@ namespace Brimerel.UnitScripts
             // Only element fields change the type. Their FieldType value is cast straight to
             // UnitType, so those enum values must line up with Red, Green and Blue. The value is
             // only written when it differs, so the hook does not run again for the same element.
-            if (type != FieldType.NORMAL && type != FieldType.BASE && type != FieldType.WALL && type != FieldType.WATER && type != FieldType.MOUNTAIN 
+            if (type != FieldType.EMPTY && type != FieldType.BASE && type != FieldType.WALL && type != FieldType.WATER && type != FieldType.MOUNTAIN 
                 && type != FieldType.HOLE && (int)Type != (int)type)
             {
                 NetworkType = (UnitType)type;

@@ -1,7 +1,6 @@
 using System;
 using Brimerel;
 using Brimerel.Enumerations;
-using Brimerel.Helpers;
 using Brimerel.Log;
 using Brimerel.Skills;
 using System.Text;

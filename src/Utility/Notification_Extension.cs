@@ -4,7 +4,6 @@ using System.Linq;
 using Brimerel;
 using Brimerel.Enumerations;
 
-public delegate void NotificationDelegate(Notification notification, object payload);
 
 namespace Brimerel.Utility
 {

@@ -3,7 +3,6 @@ using Brimerel.AudioScripts;
 using Brimerel.BaseScripts;
 using Brimerel.GenerationScripts;
 using Brimerel.LevelScripts;
-using Brimerel.Singleplayer.MapObjects;
 using Brimerel.UI;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using Brimerel.Enumerations;
 using Brimerel.UI;
 using System;
 using System.Collections.Generic;
-using Brimerel.Singleplayer.MapObjects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -260,10 +259,10 @@ namespace Brimerel.Singleplayer.NewTutorial
                         // changed. The music restarts only when fading in.
                         Audio.cutsceneVolumeTarget = action.Flag;
                         Audio.cutsceneVolumeTime = action.AudioFadeVolumeTime;
-                        FindObjectOfType<Brimerel.Singleplayer.NewTutorial.Audio>().cutsceneMusic.clip = action.AudioClip;
-                        FindObjectOfType<Brimerel.Singleplayer.NewTutorial.Audio>().cutsceneMusic.volume = action.AudioClipVolume;
+                        FindObjectOfType<Brimerel.Audio>().cutsceneMusic.clip = action.AudioClip;
+                        FindObjectOfType<Brimerel.Audio>().cutsceneMusic.volume = action.AudioClipVolume;
                         if (action.Flag) {
-                            FindObjectOfType<Brimerel.Singleplayer.NewTutorial.Audio>().RestartCutsceneMusic();
+                            FindObjectOfType<Brimerel.Audio>().RestartCutsceneMusic();
                         }
 
                     }
@@ -272,7 +271,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                         Audio.musicVolumeTarget = action.Flag;
                         Audio.musicVolumeTime = action.AudioFadeVolumeTime;
                         if (action.Flag) {
-                            FindObjectOfType<Brimerel.Singleplayer.NewTutorial.Audio>().RestartIngameMusic();
+                            FindObjectOfType<Brimerel.Audio>().RestartIngameMusic();
                         }
                     }
                     break;

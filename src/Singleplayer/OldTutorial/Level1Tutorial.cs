@@ -4,14 +4,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Brimerel.GenerationScripts;
 using Brimerel.AudioScripts;
-using Brimerel.BuildingScripts;
-using Brimerel.MenuScripts;
-using Brimerel.PlayerScripts.Humans;
-using Brimerel.ScriptingUtilities.StatusScripts;
-using Brimerel.ShopScripts;
 using Brimerel.UI;
 using Brimerel.UnitScripts;
-using Brimerel.ScriptingUtilities.StatusScripts.Multiplayer_Singleplayer_Shared;
 using Brimerel.Enumerations;
 
 namespace Brimerel.Singleplayer.OldTutorial

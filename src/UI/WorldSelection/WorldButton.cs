@@ -3,7 +3,7 @@ using Brimerel.Enumerations;
 using Brimerel.GooglePlay;
 using Brimerel.LevelScripts;
 using Brimerel.Singleplayer;
-using Brimerel.Singleplayer.SaveModel;
+using static Brimerel.Singleplayer.SaveModel;
 using UnityEngine;
 using UnityEngine.UI;
 
