@@ -25,6 +25,16 @@ namespace Brimerel.AiScripts
 
         public StrategyVariables StrategyVars;
 
+        public enum AIState
+        {
+            None,
+            BaseAttack,
+            Defense,
+            IsHelpingOther,
+            Attacking = BaseAttack,
+            Defending = Defense
+        }
+
         protected AIState CurrentAiState;
         protected AIState PreviousAiState;
 
@@ -48,8 +58,7 @@ namespace Brimerel.AiScripts
 
             StrategyVars = new StrategyVariables(this, Player, Team);
 
-            // Hard builds its strategy without StrategyVars; unknown difficulties fall back to the
-            // easy strategy.
+            // Hard uses the advanced strategy; unknown difficulties fall back to the easy strategy.
             switch (Difficulty)
             {
                 case AIDifficulty.Easy:
@@ -61,7 +70,7 @@ namespace Brimerel.AiScripts
                     break;
 
                 case AIDifficulty.Hard:
-                    Strategy = new HardcoreStrategy(OwnBase);
+                    Strategy = new AdvancedStrategy(StrategyVars, OwnBase);
                     break;
 
                 default:
@@ -95,7 +104,7 @@ namespace Brimerel.AiScripts
                         break;
 
                     case AIDifficulty.Hard:
-                        Strategy = new HardcoreStrategy(OwnBase);
+                        Strategy = new AdvancedStrategy(StrategyVars, OwnBase);
                         break;
 
                     default:

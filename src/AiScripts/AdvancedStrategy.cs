@@ -60,9 +60,9 @@ namespace Brimerel.AiScripts
                     if (sf != null)
                     {
                         List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() { sf.Field }, StartField);
-                        // Only fields whose type ranks below BulletField are kept, so the index of
+                        // Only fields whose type ranks below BASE are kept, so the index of
                         // the special field is looked up among standard fields only.
-                        List<Field> newStandardPath = newPath.Where(x => x.GetFieldType() < Field.FieldType.BulletField).ToList();
+                        List<Field> newStandardPath = newPath.Where(x => x.GetFieldType() < Enumerations.FieldType.BASE).ToList();
                         int spIndex = newStandardPath.IndexOf(sf.Field);
                         List<Field> additionalPaths = new List<Field>();
                         // If the special field is not among the standard fields, IndexOf gives -1
@@ -122,7 +122,7 @@ namespace Brimerel.AiScripts
                         if (sf != null)
                         {
                             List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() {sf.Field}, StartField);
-                            List<Field> newStandardPath = newPath.Where(x => x.GetFieldType() < Field.FieldType.BulletField).ToList();
+                            List<Field> newStandardPath = newPath.Where(x => x.GetFieldType() < Enumerations.FieldType.BASE).ToList();
                             int spIndex = newStandardPath.IndexOf(sf.Field);
                             List<Field> additionalPaths = new List<Field>();
                             for (int i = spIndex + 1; i < newStandardPath.Count; i++)

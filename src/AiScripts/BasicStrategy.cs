@@ -52,9 +52,9 @@ namespace Brimerel.AiScripts
                     if (sf != null)
                     {
                         List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() { sf.Field }, StartField);
-                        // Only fields below BulletField count, so the special field index is
+                        // Only fields below BASE count, so the special field index is
                         // looked up among standard fields.
-                        List<Field> newStandardPath = newPath.Where(x => x.GetFieldType() < Field.FieldType.BulletField).ToList();
+                        List<Field> newStandardPath = newPath.Where(x => x.GetFieldType() < Enumerations.FieldType.BASE).ToList();
                         int spIndex = newStandardPath.IndexOf(sf.Field);
                         List<Field> additionalPaths = new List<Field>();
                         // If the special field is missing, IndexOf gives -1 and every standard

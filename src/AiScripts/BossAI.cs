@@ -39,8 +39,8 @@ namespace Brimerel.AiScripts
                 for (int j = 0; j < _mMax; j++)
                 {
                     Field field = _fields[i, j];
-                    // Only fields typed above DefaultField and below BulletField are collected.
-                    if (field.GetFieldType() >= Field.FieldType.BulletField || field.GetFieldType() == Field.FieldType.DefaultField) continue;
+                    // Only fields typed above EMPTY and below BASE are collected.
+                    if (field.GetFieldType() >= Enumerations.FieldType.BASE || field.GetFieldType() == Enumerations.FieldType.EMPTY) continue;
                     SpecialFieldList.Add(field);
                 }
             }
@@ -125,7 +125,7 @@ namespace Brimerel.AiScripts
         float WeightField(Field field)
         {
             float weight = 1;
-            if (field.GetFieldType() != Field.FieldType.DefaultField)
+            if (field.GetFieldType() != Enumerations.FieldType.EMPTY)
             {
                 weight -= 2;
             }
@@ -155,7 +155,7 @@ namespace Brimerel.AiScripts
             {
                 Field currentField = path.Last();
                 nextField.Clear();
-                foreach (Field neighbor in currentField.GetNeighbors(FieldGeneration.main))
+                foreach (Field neighbor in currentField.GetNeighbors())
                 {
                     // Fields already on the path or found to be dead ends are never retried, so
                     // the walk never loops.
