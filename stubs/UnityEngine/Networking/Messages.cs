@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
 
     public class NetworkMessage
     {
-        internal short msgType;
+        public short msgType;
         internal NetworkConnection conn;
         internal NetworkReader reader;
 
