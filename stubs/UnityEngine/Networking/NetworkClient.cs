@@ -83,6 +83,11 @@ namespace UnityEngine.Networking
         internal static void OnNotReady(NetworkMessage netMsg)
         {
             ready = false;
+            foreach (var id in new List<uint>(s_Objects.Keys))
+            {
+                if (s_Objects[id] == null)
+                    s_Objects.Remove(id);
+            }
         }
 
         // After connecting or loading a scene: tell the server the client is ready, and ask for its player once.

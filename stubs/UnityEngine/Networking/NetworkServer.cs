@@ -179,12 +179,24 @@ namespace UnityEngine.Networking
         // sync state has no other reader and the dirty bits are simply done with.
         internal static void Update()
         {
+            Prune();
             foreach (var identity in s_Objects.Values)
             {
-                if (identity == null)
-                    continue;
                 foreach (var behaviour in identity.GetComponents<NetworkBehaviour>())
                     behaviour.ClearSyncVarDirtyBits();
+            }
+        }
+
+        // Objects destroyed without NetworkServer.Destroy (a scene change, a plain Destroy) leave the registry.
+        static void Prune()
+        {
+            foreach (var id in new List<uint>(s_Objects.Keys))
+            {
+                if (Lookup(id) == null)
+                {
+                    s_Objects.Remove(id);
+                    s_SceneObjects.Remove(id);
+                }
             }
         }
 
@@ -202,14 +214,7 @@ namespace UnityEngine.Networking
 
         static void OnSceneLoaded(string sceneName)
         {
-            foreach (var id in new List<uint>(s_Objects.Keys))
-            {
-                if (Lookup(id) == null)
-                {
-                    s_Objects.Remove(id);
-                    s_SceneObjects.Remove(id);
-                }
-            }
+            Prune();
             SpawnSceneObjects();
             NetworkManager.singleton.ServerSceneLoaded(sceneName);
         }
