@@ -9,8 +9,8 @@ namespace Brimerel.SplashScreen
         public Button VersionButton;
         public Text VersionCheckText;
 
-        private const string versionUrl = "http://203.0.113.10/download/Version.txt";
-        private const string openUrl = "http://203.0.113.10/"; 
+        public static string versionUrl = "http://203.0.113.10/download/Version.txt";
+        public static string openUrl = "http://203.0.113.10/"; 
         // Use this for initialization
         void Start()
         {
