@@ -133,12 +133,12 @@ namespace Player
         static void Click(GameObject target)
         {
             var data = new PointerEventData(EventSystem.current);
-            EventSystem.SetPointerOver(target);
+            EventSystem.PointerOverUI = true;
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
             Frames(1);
-            EventSystem.SetPointerOver(null);
+            EventSystem.PointerOverUI = false;
         }
 
         static IEnumerable<GameObject> Roots()
