@@ -39,7 +39,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         AudioClip m_Clip;
-        public float volume = 1f;
+        float m_Volume = 1f;
         public float pitch = 1f;
         public bool loop;
         public AudioMixerGroup outputAudioMixerGroup;
@@ -53,6 +53,9 @@ namespace UnityEngine
         int m_StateOf;
 
         static double Now => AudioSettings.dspTime;
+
+        // Kept between 0 and 1, as Unity does.
+        public float volume { get => m_Volume; set => m_Volume = Math.Min(Math.Max(value, 0f), 1f); }
 
         public AudioClip clip { get => m_Clip; set { if (value != m_Clip) { Stop(); m_Clip = value; } } }
 
