@@ -27,13 +27,22 @@ namespace UnityEngine.Networking
         internal static void Dispatch(byte[] bytes, NetworkConnection conn, Dictionary<short, NetworkMessageDelegate> handlers)
         {
             var reader = new NetworkReader(bytes);
-            reader.ReadUInt16();
+            int length = reader.ReadUInt16();
             short msgType = reader.ReadInt16();
+            if (length != bytes.Length - 4)
+            {
+                Debug.LogError("Malformed message of type " + msgType + ": length " + length + ", " + (bytes.Length - 4) + " bytes");
+                return;
+            }
             NetworkMessageDelegate handler;
-            if (handlers.TryGetValue(msgType, out handler))
-                handler(new NetworkMessage { msgType = msgType, conn = conn, reader = reader });
-            else
+            if (!handlers.TryGetValue(msgType, out handler))
+            {
                 Debug.LogError("Unknown message ID " + msgType + " connId:" + conn.connectionId);
+                return;
+            }
+            // A receiver's fault stays on the receiving side, as it would on another machine.
+            try { handler(new NetworkMessage { msgType = msgType, conn = conn, reader = reader }); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 

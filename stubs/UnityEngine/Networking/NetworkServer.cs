@@ -216,7 +216,8 @@ namespace UnityEngine.Networking
         {
             Prune();
             SpawnSceneObjects();
-            NetworkManager.singleton.ServerSceneLoaded(sceneName);
+            if (NetworkManager.singleton != null)
+                NetworkManager.singleton.ServerSceneLoaded(sceneName);
         }
     }
 }
