@@ -11,14 +11,16 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3 pos, Quaternion rot, bool setPose)
+        internal static Object Clone(Object original, bool setPose, Vector3 pos, Quaternion rot)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (src == null)
             {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+                Type type = original.GetType();
+                Object copy = (Object)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
                 copy.name = original.name + "(Clone)";
                 map[original] = copy;
                 CopyFields(original, copy, map);
@@ -32,9 +34,8 @@ namespace UnityEngine
                 foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
                     if (kv.Key is Component c) CopyFields(c, kv.Value, map);
                 Transform t = root.transform;
-                if (parent != null) t.SetParent(parent, worldStays && !setPose);
-                else if (!setPose) { pos = src.transform.position; rot = src.transform.rotation; setPose = true; }
-                if (setPose) { t.position = pos; t.rotation = rot; }
+                t.position = setPose ? pos : src.transform.position;
+                t.rotation = setPose ? rot : src.transform.rotation;
             });
             return (Object)map[original];
         }
@@ -72,8 +73,8 @@ namespace UnityEngine
             return go;
         }
 
-        // Stand-in engine types keep all their state in fields; the game's scripts only what Unity
-        // serializes: public or [SerializeField] fields, not [NonSerialized], of serializable types.
+        // Stand-in engine types copy every field but the [NonSerialized] (runtime-only) ones; the game's
+        // scripts only what Unity serializes: public or [SerializeField] fields of serializable types.
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             if (from is Behaviour b) ((Behaviour)to).enabledFlag = b.enabledFlag;
@@ -82,7 +83,7 @@ namespace UnityEngine
                 if (t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(Transform)) continue;
                 bool all = Engineside(t);
                 foreach (FieldInfo f in t.GetFields(Fields))
-                    if (!f.IsLiteral && (all || Serialized(f)))
+                    if (!f.IsLiteral && (all ? !f.IsDefined(typeof(NonSerializedAttribute), false) : Serialized(f)))
                         f.SetValue(to, Copy(f.GetValue(from), map));
             }
         }
@@ -113,7 +114,11 @@ namespace UnityEngine
             object m;
             if (v is Object o) return map.TryGetValue(o, out m) ? m : o;
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || t.IsValueType && Engineside(t)) return v;
+            if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType && Engineside(t)) return v;
+            // A listener wired to a method of an Object inside the hierarchy calls the clone's.
+            if (v is Delegate d)
+                return d.GetInvocationList().Length == 1 && d.Target is Object target && map.TryGetValue(target, out m)
+                    ? Delegate.CreateDelegate(t, m, d.Method) : v;
             if (!t.IsValueType && map.TryGetValue(v, out m)) return m;
             if (v is Array a)
             {
@@ -138,7 +143,7 @@ namespace UnityEngine
             {
                 bool all = Engineside(bt);
                 foreach (FieldInfo f in bt.GetFields(Fields))
-                    if (!f.IsLiteral && (all || Serialized(f)))
+                    if (!f.IsLiteral && (all ? !f.IsDefined(typeof(NonSerializedAttribute), false) : Serialized(f)))
                         f.SetValue(copy, Copy(f.GetValue(v), map));
             }
             return copy;
