@@ -19,7 +19,10 @@ public static class VersionServer
             while (true)
             {
                 using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    client.ReceiveTimeout = 5000;
                     Answer(client.GetStream(), root);
+                }
             }
         }) { IsBackground = true }.Start();
         return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
@@ -40,6 +43,6 @@ public static class VersionServer
             stream.Write(head, 0, head.Length);
             stream.Write(body, 0, body.Length);
         }
-        catch (IOException) { }
+        catch (Exception) { }
     }
 }
