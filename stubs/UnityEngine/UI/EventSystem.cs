@@ -129,5 +129,14 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
+
+        // Sends the event to the target or its nearest parent that handles it, as a tap does; returns
+        // the object that handled it.
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (Transform t = root == null ? null : root.transform; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+            return null;
+        }
     }
 }
