@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Animator (parameters and state are kept; clips are not played).
 // Animation events come from a table that the start program fills with AddEvent.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -87,8 +86,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { SetFloat(name, value); }
 
         public bool GetBool(string name) => Read(name, out _) != 0f || m_Triggers.Contains(name);
-        public float GetFloat(string name) => Read(name, out _);
-        public int GetInteger(string name) => (int)Read(name, out _);
 
         float Read(string name, out bool known)
         {

@@ -24,7 +24,7 @@ namespace UnityEngine
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; else m_Materials = (Material[])m_Materials.Clone(); m_Materials[0] = value; }
         }
 
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+        public Material[] sharedMaterials => (Material[])m_Materials.Clone();
 
         // As in Unity, reading material(s) gives this renderer its own copy of each shared material.
         public Material material
@@ -45,7 +45,6 @@ namespace UnityEngine
                 for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i] != null) Own(i);
                 return (Material[])m_Materials.Clone();
             }
-            set => sharedMaterials = value;
         }
 
         void Own(int i)
@@ -91,7 +90,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -99,18 +97,12 @@ namespace UnityEngine
     {
         List<Vector3> m_Positions = new List<Vector3>();
 
-        public int positionCount
+        public void SetVertexCount(int count)
         {
-            get => m_Positions.Count;
-            set
-            {
-                while (m_Positions.Count < value) m_Positions.Add(Vector3.zero);
-                if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value);
-            }
+            while (m_Positions.Count < count) m_Positions.Add(Vector3.zero);
+            if (m_Positions.Count > count) m_Positions.RemoveRange(count, m_Positions.Count - count);
         }
 
-        public void SetVertexCount(int count) { positionCount = count; }
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) => m_Positions[index];
     }
 }
