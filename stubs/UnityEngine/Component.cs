@@ -15,8 +15,8 @@ namespace UnityEngine
             owner.components.Add(this);
         }
 
-        public GameObject gameObject { get { return go; } }
-        public Transform transform { get { return go.transform; } }
+        public GameObject gameObject { get { ThrowIfDestroyed(); return go; } }
+        public Transform transform { get { ThrowIfDestroyed(); return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }

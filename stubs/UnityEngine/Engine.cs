@@ -319,9 +319,13 @@ namespace UnityEngine
                 foreach (GameObject g in tree)
                     foreach (Component c in g.components.ToArray()) Disable(c);
                 foreach (GameObject g in tree)
-                    foreach (Component c in g.components.ToArray()) FinalDestroy(c);
+                    foreach (Component c in g.components.ToArray()) SendDestroy(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
-                foreach (GameObject g in tree) g.destroyed = true;
+                foreach (GameObject g in tree)
+                {
+                    foreach (Component c in g.components) c.destroyed = true;
+                    g.destroyed = true;
+                }
                 return;
             }
             Component comp = obj as Component;
@@ -329,8 +333,9 @@ namespace UnityEngine
             {
                 if (comp is Transform) return;
                 Disable(comp);
-                FinalDestroy(comp);
-                comp.gameObject.components.Remove(comp);
+                SendDestroy(comp);
+                comp.destroyed = true;
+                comp.go.components.Remove(comp);
                 return;
             }
             obj.destroyed = true;
@@ -345,17 +350,13 @@ namespace UnityEngine
             Messages.Lifecycle(mb, "OnDisable");
         }
 
-        static void FinalDestroy(Component c)
+        static void SendDestroy(Component c)
         {
-            if (c.destroyed) return;
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb != null)
-            {
-                Coroutines.Stop(mb, x => true);
-                timed.RemoveAll(t => t.owner == mb);
-                if (mb.awoken) Messages.Lifecycle(mb, "OnDestroy");
-            }
-            c.destroyed = true;
+            if (mb == null || mb.destroyed) return;
+            Coroutines.Stop(mb, x => true);
+            timed.RemoveAll(t => t.owner == mb);
+            if (mb.awoken) Messages.Lifecycle(mb, "OnDestroy");
         }
 
         // ---- scenes ----

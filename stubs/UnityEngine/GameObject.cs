@@ -27,7 +27,7 @@ namespace UnityEngine
             if (!Engine.Deferring) Engine.Wake(this);
         }
 
-        public Transform transform { get { return (Transform)components[0]; } }
+        public Transform transform { get { ThrowIfDestroyed(); return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy

@@ -66,6 +66,14 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyDown(string name) { foreach (KeyCode k in down) if (KeyName(k) == name) return true; return false; }
+
+        // Unity's key names: "a", "space", "escape", "[4]" for the keypad.
+        static string KeyName(KeyCode k)
+        {
+            string n = k.ToString();
+            return n.StartsWith("Keypad") ? "[" + n.Substring(6) + "]" : n.ToLowerInvariant();
+        }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool anyKeyDown { get { return down.Count > 0 || buttonsDown[0] || buttonsDown[1] || buttonsDown[2]; } }
 

@@ -19,6 +19,10 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         internal static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
+        internal void ThrowIfDestroyed()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+        }
         public static implicit operator bool(Object o) { return Alive(o); }
         public static bool operator ==(Object a, Object b)
         {
@@ -48,5 +52,10 @@ namespace UnityEngine
             return null;
         }
         public static Object[] FindObjectsOfType(Type type) { return (Object[])Engine.ToArray(Engine.FindLive(type, false), type); }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }

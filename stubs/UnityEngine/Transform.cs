@@ -71,7 +71,22 @@ namespace UnityEngine
 
         public Vector3 InverseTransformPoint(Vector3 position) { return PointToLocal(position); }
 
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Vector3 o = PointToWorld(Vector3.zero), x = PointToWorld(Vector3.right) - o, y = PointToWorld(Vector3.up) - o, z = PointToWorld(Vector3.forward) - o;
+                Matrix4x4 m = new Matrix4x4();
+                m.m00 = x.x; m.m10 = x.y; m.m20 = x.z;
+                m.m01 = y.x; m.m11 = y.y; m.m21 = y.z;
+                m.m02 = z.x; m.m12 = z.y; m.m22 = z.z;
+                m.m03 = o.x; m.m13 = o.y; m.m23 = o.z; m.m33 = 1f;
+                return m;
+            }
+        }
+
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+        public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             Quaternion q = Quaternion.Euler(eulers);
