@@ -19,6 +19,7 @@ namespace UnityEngine
     public static class Graphics
     {
         // Copies an image on the graphics card with a shader; nothing is drawn here.
+        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 }
