@@ -76,10 +76,12 @@ namespace UnityEngine
             return m_Offset + (now - m_Start) * Math.Abs(pitch) >= Length;
         }
 
-        // A source whose clip has run out stops, as Unity's does.
+        // A source whose clip has run out, or whose component or GameObject was switched off,
+        // stops, as Unity's does.
         void Settle(double now)
         {
-            if (m_StateOf != GetInstanceID())
+            bool off = !isActiveAndEnabled && (m_Playing || m_OneShotEnd > 0);
+            if (m_StateOf != GetInstanceID() || off)
             {
                 m_StateOf = GetInstanceID();
                 m_Playing = false;
@@ -130,6 +132,11 @@ namespace UnityEngine
         void PlayAt(double start)
         {
             if (m_Clip == null) return;
+            if (!isActiveAndEnabled)
+            {
+                Debug.LogWarning("Can not play a disabled audio source");
+                return;
+            }
             Settle(Now);
             if (m_Playing) m_Offset = 0f;
             m_Playing = true;
@@ -142,7 +149,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            if (clip == null) return;
+            if (clip == null || !isActiveAndEnabled) return;
             Settle(Now);
             m_OneShotEnd = Math.Max(m_OneShotEnd, Now + clip.length / Math.Max(Math.Abs(pitch), 1e-6f));
         }
