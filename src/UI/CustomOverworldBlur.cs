@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Brimerel.UI
 {
     /// <summary>
-    /// On the overworld camera: each frame is shown unchanged and also drawn through the blur
-    /// material into renderTexture, which BluredImage shows behind the menus.
+    /// On a second overworld camera that only feeds the menus' background: each frame it renders
+    /// goes through the blur material into renderTexture, which BluredImage shows.
     /// </summary>
     public class CustomOverworldBlur : MonoBehaviour
     {
@@ -14,7 +14,6 @@ namespace Brimerel.UI
         void OnRenderImage(RenderTexture source, RenderTexture destination)
         {
             Graphics.Blit(source, renderTexture, blurMaterial);
-            Graphics.Blit(source, destination);
         }
     }
 }

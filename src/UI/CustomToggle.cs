@@ -32,7 +32,8 @@ namespace Brimerel.UI
 
         void Update()
         {
-            knobPosition = Mathf.MoveTowards(knobPosition, IsActive ? 1 : 0, Time.unscaledDeltaTime / switchTime);
+            float step = Time.unscaledDeltaTime / switchTime;
+            knobPosition = Mathf.Clamp01(knobPosition + (IsActive ? step : -step));
             knob.localPosition = Vector3.Lerp(offPosition, onPosition, knobPosition);
         }
     }

@@ -151,7 +151,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                 case TutorialActionType.MoveCameraToField: {
                         // action.Field is a vector cast to integer grid indices x and y. Fractions
                         // are truncated, for example (3.7, 2.2) becomes [3, 2].
-                        tutorial.StartAutomaticCameraMovement(FieldGeneration.main.GetFields()[(int)action.Field.x, (int)action.Field.y].transform.position, action.Time);
+                        tutorial.StartAutomaticCameraMovement(GenerationScripts.FieldGeneration.main.GetFields()[(int)action.Field.x, (int)action.Field.y].transform.position, action.Time);
                     }
                     break;
                 case TutorialActionType.ZoomCamera: {
