@@ -29,6 +29,7 @@ namespace Brimerel.Database
             b.UserID = User;
             b.Password = Password;
             b.Database = Database;
+            b.ConnectionTimeout = 5;
             MySqlConnection connection = new MySqlConnection(b.ConnectionString);
             connection.Open();
             return connection;

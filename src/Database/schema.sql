@@ -1,6 +1,7 @@
 -- Tables of Brimerel.Database.MySql (MariaDB). Load into an empty database.
 
--- status: 0 offline, 1 online, 2 in a game. unlocked_avatars: avatar ids (1, 2, 3) joined by commas.
+-- avatar: index of the avatar (0..2). status: 0 offline, 1 online, 2 in a game.
+-- unlocked_avatars: the unlocked avatars as ids (index + 1) joined by commas; a new user has the first.
 CREATE TABLE users (
     id INT AUTO_INCREMENT PRIMARY KEY,
     name VARCHAR(64) NOT NULL,
