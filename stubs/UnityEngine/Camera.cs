@@ -1,4 +1,6 @@
 // Stand-in for the Unity engine: Camera with real orthographic and perspective projections.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -11,12 +13,21 @@ namespace UnityEngine
         public Color backgroundColor { get; set; }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
+        static readonly List<Camera> live = new List<Camera>();
+
+        internal override void Attach(GameObject owner)
+        {
+            base.Attach(owner);
+            live.Add(this);
+        }
+
         public static Camera main
         {
             get
             {
-                foreach (Object o in Engine.FindLive(typeof(Camera), false))
-                    if (((Camera)o).enabled && ((Camera)o).gameObject.tag == "MainCamera") return (Camera)o;
+                live.RemoveAll(c => c.destroyed);
+                foreach (Camera c in live)
+                    if (c.enabled && c.go.tag == "MainCamera" && c.go.activeInHierarchy && Engine.RootHandle(c.go) != 0) return c;
                 return null;
             }
         }

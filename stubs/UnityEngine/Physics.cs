@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: colliders, layers and Physics.Raycast against the active colliders.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -27,6 +28,14 @@ namespace UnityEngine
 
     public abstract class Collider : Component
     {
+        internal static readonly List<Collider> live = new List<Collider>();
+
+        internal override void Attach(GameObject owner)
+        {
+            base.Attach(owner);
+            live.Add(this);
+        }
+
         public bool enabled { get; set; } = true;
         public abstract Bounds bounds { get; }
         // Distance along the normalized world ray to the first surface in front of its origin.
@@ -111,11 +120,12 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             float best = maxDistance;
             bool any = false;
-            foreach (Object o in Engine.FindLive(typeof(Collider), false))
+            Collider.live.RemoveAll(x => x.destroyed);
+            foreach (Collider c in Collider.live.ToArray())
             {
-                Collider c = (Collider)o;
                 float d;
-                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.Hit(ray, out d) || d > best) continue;
+                if (!c.enabled || (layerMask & (1 << c.go.layer)) == 0 || !c.go.activeInHierarchy || Engine.RootHandle(c.go) == 0) continue;
+                if (!c.Hit(ray, out d) || d > best) continue;
                 best = d;
                 any = true;
                 hitInfo = new RaycastHit { hitCollider = c, distance = d, point = ray.origin + ray.direction * d };
