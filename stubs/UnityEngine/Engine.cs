@@ -188,12 +188,24 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> FindLive(Type type, bool everything)
         {
-            foreach (GameObject go in all.ToArray())
+            bool gameObjects = type.IsAssignableFrom(typeof(GameObject));
+            for (int i = 0; i < all.Count; i++)
             {
-                if (go.destroyed || (!everything && (RootHandle(go) == 0 || !go.activeInHierarchy))) continue;
-                if (type.IsInstanceOfType(go)) yield return go;
-                foreach (Component c in go.components.ToArray())
-                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+                GameObject go = all[i];
+                if (go.destroyed) continue;
+                int state = 0;
+                if (gameObjects)
+                {
+                    state = everything || RootHandle(go) != 0 && go.activeInHierarchy ? 1 : 2;
+                    if (state == 1) yield return go;
+                }
+                for (int j = 0; j < go.components.Count && state != 2; j++)
+                {
+                    Component c = go.components[j];
+                    if (c.destroyed || !type.IsInstanceOfType(c)) continue;
+                    if (state == 0) state = everything || RootHandle(go) != 0 && go.activeInHierarchy ? 1 : 2;
+                    if (state == 1) yield return c;
+                }
             }
             foreach (Object o in assets.ToArray())
                 if (!o.destroyed && type.IsInstanceOfType(o)) yield return o;
