@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAFloat = 20 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
     public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
@@ -15,7 +15,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        readonly TextureFormat m_Format;
         Color[] m_Pixels;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -24,7 +23,6 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            m_Format = format;
             m_Pixels = new Color[width * height];
             // A new texture starts out opaque white.
             for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Color.white;
@@ -35,16 +33,11 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y) => m_Pixels[Coord(y, height) * width + Coord(x, width)];
 
-        // Eight-bit formats keep each channel as a byte, so the stored value is rounded.
+        // Both formats keep each channel as a byte, so the stored value is rounded.
         public void SetPixel(int x, int y, Color c)
         {
             if (x < 0 || y < 0 || x >= width || y >= height) return;
-            if (m_Format != TextureFormat.RGBAFloat)
-            {
-                c = (Color32)c;
-                if (m_Format == TextureFormat.RGB24) c.a = 1f;
-            }
-            m_Pixels[y * width + x] = c;
+            m_Pixels[y * width + x] = (Color32)c;
         }
 
         // Uploading to a graphics card is not needed: pixels are read from memory.
