@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Animator (parameters and state are kept; clips are not played).
 // Animation events come from a table that the start program fills with AddEvent.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,9 +22,8 @@ namespace UnityEngine
 
         List<Link> m_Links = new List<Link>();
         // Parameter values are runtime state: a copy made by Instantiate starts without them.
-        List<Param> m_Params = new List<Param>();
-        List<string> m_Triggers = new List<string>();
-        int m_StateOf;
+        [NonSerialized] List<Param> m_Params = new List<Param>();
+        [NonSerialized] List<string> m_Triggers = new List<string>();
         public float speed = 1f;
 
         // Stand-in only: the state the animator is in (set by Play or by a transition of the table);
@@ -49,17 +49,8 @@ namespace UnityEngine
 
         public void Play(string stateName) { EnterState(stateName); }
 
-        void Fresh()
-        {
-            if (m_StateOf == GetInstanceID()) return;
-            m_StateOf = GetInstanceID();
-            m_Params = new List<Param>();
-            m_Triggers = new List<string>();
-        }
-
         public void SetTrigger(string name)
         {
-            Fresh();
             if (!m_Triggers.Contains(name)) m_Triggers.Add(name);
             // A trigger that the table knows is taken at once; others wait, as with no transition.
             if (m_Links.Exists(l => l.key == name))
@@ -89,7 +80,6 @@ namespace UnityEngine
 
         float Read(string name, out bool known)
         {
-            Fresh();
             foreach (Param p in m_Params) if (p.name == name) { known = true; return p.value; }
             known = false;
             return 0f;

@@ -47,10 +47,9 @@ namespace UnityEngine
         // Playback: started at clock m_Start (may be in the future when scheduled) from clip
         // position m_Offset; m_End stops it at a clock time; one-shots last until m_OneShotEnd.
         // It is runtime state: a copy made by Instantiate starts stopped.
-        bool m_Playing;
-        double m_Start, m_End = double.PositiveInfinity, m_OneShotEnd;
-        float m_Offset;
-        int m_StateOf;
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] double m_Start, m_End = double.PositiveInfinity, m_OneShotEnd;
+        [NonSerialized] float m_Offset;
 
         static double Now => AudioSettings.dspTime;
 
@@ -80,10 +79,8 @@ namespace UnityEngine
         // stops, as Unity's does.
         void Settle(double now)
         {
-            bool off = !isActiveAndEnabled && (m_Playing || m_OneShotEnd > 0);
-            if (m_StateOf != GetInstanceID() || off)
+            if (!isActiveAndEnabled && (m_Playing || m_OneShotEnd > 0))
             {
-                m_StateOf = GetInstanceID();
                 m_Playing = false;
                 m_Offset = 0f;
                 m_End = double.PositiveInfinity;
@@ -156,7 +153,6 @@ namespace UnityEngine
 
         public void Stop()
         {
-            m_StateOf = GetInstanceID();
             m_Playing = false;
             m_Offset = 0f;
             m_End = double.PositiveInfinity;

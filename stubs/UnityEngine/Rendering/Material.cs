@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: Material and Shader (property values are kept, nothing is drawn).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,7 +25,7 @@ namespace UnityEngine
         // material or of its renderer's owner gets its own list.
         internal struct Prop { public string name; public object value; }
         internal List<Prop> props = new List<Prop>();
-        internal Renderer owner;
+        [NonSerialized] internal Renderer owner;
         public Shader shader;
 
         Material() { }

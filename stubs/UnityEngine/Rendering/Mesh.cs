@@ -23,7 +23,7 @@ namespace UnityEngine
         List<int[]> m_Indices = new List<int[]> { new int[0] };
         List<MeshTopology> m_Topology = new List<MeshTopology> { MeshTopology.Triangles };
         Bounds m_Bounds;
-        internal MeshFilter owner;
+        [NonSerialized] internal MeshFilter owner;
 
         public Mesh() { name = ""; }
 

@@ -35,7 +35,11 @@ namespace UnityEngine
                 Own(0);
                 return m_Materials[0];
             }
-            set => sharedMaterial = value;
+            set
+            {
+                sharedMaterial = value;
+                if (value != null && value.owner == null) value.owner = this;
+            }
         }
 
         public Material[] materials
@@ -64,7 +68,7 @@ namespace UnityEngine
                 Mesh mesh = LocalMesh();
                 if (mesh == null) return new Bounds(transform.position, Vector3.zero);
                 Bounds local = mesh.bounds;
-                Matrix4x4 m = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+                Matrix4x4 m = transform.localToWorldMatrix;
                 Vector3 c = local.center, e = local.extents;
                 Bounds b = new Bounds(m.MultiplyPoint3x4(c), Vector3.zero);
                 for (int i = 0; i < 8; i++)
