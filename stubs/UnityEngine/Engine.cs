@@ -188,12 +188,24 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> FindLive(Type type, bool everything)
         {
-            foreach (GameObject go in all.ToArray())
+            bool gameObjects = type.IsAssignableFrom(typeof(GameObject));
+            for (int i = 0; i < all.Count; i++)
             {
-                if (go.destroyed || (!everything && (RootHandle(go) == 0 || !go.activeInHierarchy))) continue;
-                if (type.IsInstanceOfType(go)) yield return go;
-                foreach (Component c in go.components.ToArray())
-                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+                GameObject go = all[i];
+                if (go.destroyed) continue;
+                int state = 0;
+                if (gameObjects)
+                {
+                    state = everything || RootHandle(go) != 0 && go.activeInHierarchy ? 1 : 2;
+                    if (state == 1) yield return go;
+                }
+                for (int j = 0; j < go.components.Count && state != 2; j++)
+                {
+                    Component c = go.components[j];
+                    if (c.destroyed || !type.IsInstanceOfType(c)) continue;
+                    if (state == 0) state = everything || RootHandle(go) != 0 && go.activeInHierarchy ? 1 : 2;
+                    if (state == 1) yield return c;
+                }
             }
             foreach (Object o in assets.ToArray())
                 if (!o.destroyed && type.IsInstanceOfType(o)) yield return o;
@@ -319,9 +331,13 @@ namespace UnityEngine
                 foreach (GameObject g in tree)
                     foreach (Component c in g.components.ToArray()) Disable(c);
                 foreach (GameObject g in tree)
-                    foreach (Component c in g.components.ToArray()) FinalDestroy(c);
+                    foreach (Component c in g.components.ToArray()) SendDestroy(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
-                foreach (GameObject g in tree) g.destroyed = true;
+                foreach (GameObject g in tree)
+                {
+                    foreach (Component c in g.components) c.destroyed = true;
+                    g.destroyed = true;
+                }
                 return;
             }
             Component comp = obj as Component;
@@ -329,8 +345,9 @@ namespace UnityEngine
             {
                 if (comp is Transform) return;
                 Disable(comp);
-                FinalDestroy(comp);
-                comp.gameObject.components.Remove(comp);
+                SendDestroy(comp);
+                comp.destroyed = true;
+                comp.go.components.Remove(comp);
                 return;
             }
             obj.destroyed = true;
@@ -345,17 +362,13 @@ namespace UnityEngine
             Messages.Lifecycle(mb, "OnDisable");
         }
 
-        static void FinalDestroy(Component c)
+        static void SendDestroy(Component c)
         {
-            if (c.destroyed) return;
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb != null)
-            {
-                Coroutines.Stop(mb, x => true);
-                timed.RemoveAll(t => t.owner == mb);
-                if (mb.awoken) Messages.Lifecycle(mb, "OnDestroy");
-            }
-            c.destroyed = true;
+            if (mb == null || mb.destroyed) return;
+            Coroutines.Stop(mb, x => true);
+            timed.RemoveAll(t => t.owner == mb);
+            if (mb.awoken) Messages.Lifecycle(mb, "OnDestroy");
         }
 
         // ---- scenes ----

@@ -22,9 +22,8 @@ namespace UnityEngine
 
         List<Link> m_Links = new List<Link>();
         // Parameter values are runtime state: a copy made by Instantiate starts without them.
-        List<Param> m_Params = new List<Param>();
-        List<string> m_Triggers = new List<string>();
-        int m_StateOf;
+        [NonSerialized] List<Param> m_Params = new List<Param>();
+        [NonSerialized] List<string> m_Triggers = new List<string>();
         public float speed = 1f;
 
         // Stand-in only: the state the animator is in (set by Play or by a transition of the table);
@@ -50,17 +49,8 @@ namespace UnityEngine
 
         public void Play(string stateName) { EnterState(stateName); }
 
-        void Fresh()
-        {
-            if (m_StateOf == GetInstanceID()) return;
-            m_StateOf = GetInstanceID();
-            m_Params = new List<Param>();
-            m_Triggers = new List<string>();
-        }
-
         public void SetTrigger(string name)
         {
-            Fresh();
             if (!m_Triggers.Contains(name)) m_Triggers.Add(name);
             // A trigger that the table knows is taken at once; others wait, as with no transition.
             if (m_Links.Exists(l => l.key == name))
@@ -87,12 +77,9 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { SetFloat(name, value); }
 
         public bool GetBool(string name) => Read(name, out _) != 0f || m_Triggers.Contains(name);
-        public float GetFloat(string name) => Read(name, out _);
-        public int GetInteger(string name) => (int)Read(name, out _);
 
         float Read(string name, out bool known)
         {
-            Fresh();
             foreach (Param p in m_Params) if (p.name == name) { known = true; return p.value; }
             known = false;
             return 0f;
