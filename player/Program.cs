@@ -129,14 +129,12 @@ namespace Player
             Input.SetMouseButton(0, false);
         }
 
-        // What the event system does for a tap on a UI element: pointer down, up and click.
+        // What the event system does for a tap on a UI element: the click goes to its handler.
         static void Click(GameObject target)
         {
             var data = new PointerEventData(EventSystem.current);
             EventSystem.PointerOverUI = true;
-            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
             Frames(1);
             EventSystem.PointerOverUI = false;
         }
