@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool woken;
         string goTag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
         public GameObject(string name, params Type[] components)
         {
@@ -52,7 +51,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+                if (!r.required.IsAbstract && GetComponent(r.required) == null) AddComponent(r.required);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             if (!Engine.Deferring && woken) Engine.WakeComponent(c);

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Escape = 27, Space = 32, A = 97, C = 99, D = 100, F = 102, G = 103, S = 115, T = 116, U = 117, W = 119, Z = 122,
+        Escape = 27, Space = 32, A = 97, C = 99, D = 100, F = 102, G = 103, S = 115, T = 116, U = 117, W = 119, Z = 122,
         Keypad4 = 260, Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265
     }
 

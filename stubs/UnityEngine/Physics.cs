@@ -21,8 +21,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Collider hitCollider;
-        internal Vector3 point;
-        internal float distance;
         public Collider collider { get { return hitCollider; } }
     }
 
@@ -128,7 +126,7 @@ namespace UnityEngine
                 if (!c.Hit(ray, out d) || d > best) continue;
                 best = d;
                 any = true;
-                hitInfo = new RaycastHit { hitCollider = c, distance = d, point = ray.origin + ray.direction * d };
+                hitInfo = new RaycastHit { hitCollider = c };
             }
             return any;
         }
