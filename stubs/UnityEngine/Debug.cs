@@ -20,7 +20,12 @@ namespace UnityEngine
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
         public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
-        internal static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace); }
+        // The stack trace goes to standard error, so standard output stays what the game logs.
+        internal static void LogException(Exception e)
+        {
+            Console.Error.WriteLine(e);
+            Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace);
+        }
 
         // Lines are drawn only in the editor's scene view.
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }

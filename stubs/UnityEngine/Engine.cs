@@ -100,6 +100,7 @@ namespace UnityEngine
             Coroutines.Tick(Coroutines.Phase.Update);
             RunTimed();
             CallAll("LateUpdate");
+            CallAll("OnGUI");
             Coroutines.Tick(Coroutines.Phase.EndOfFrame);
             while (pendingDestroy.Count > 0)
             {
