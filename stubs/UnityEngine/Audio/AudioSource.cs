@@ -39,7 +39,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         AudioClip m_Clip;
-        public float volume = 1f;
+        float m_Volume = 1f;
         public float pitch = 1f;
         public bool loop;
         public AudioMixerGroup outputAudioMixerGroup;
@@ -47,12 +47,14 @@ namespace UnityEngine
         // Playback: started at clock m_Start (may be in the future when scheduled) from clip
         // position m_Offset; m_End stops it at a clock time; one-shots last until m_OneShotEnd.
         // It is runtime state: a copy made by Instantiate starts stopped.
-        bool m_Playing;
-        double m_Start, m_End = double.PositiveInfinity, m_OneShotEnd;
-        float m_Offset;
-        int m_StateOf;
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] double m_Start, m_End = double.PositiveInfinity, m_OneShotEnd;
+        [NonSerialized] float m_Offset;
 
         static double Now => AudioSettings.dspTime;
+
+        // Kept between 0 and 1, as Unity does.
+        public float volume { get => m_Volume; set => m_Volume = Math.Min(Math.Max(value, 0f), 1f); }
 
         public AudioClip clip { get => m_Clip; set { if (value != m_Clip) { Stop(); m_Clip = value; } } }
 
@@ -73,12 +75,12 @@ namespace UnityEngine
             return m_Offset + (now - m_Start) * Math.Abs(pitch) >= Length;
         }
 
-        // A source whose clip has run out stops, as Unity's does.
+        // A source whose clip has run out, or whose component or GameObject was switched off,
+        // stops, as Unity's does.
         void Settle(double now)
         {
-            if (m_StateOf != GetInstanceID())
+            if (!isActiveAndEnabled && (m_Playing || m_OneShotEnd > 0))
             {
-                m_StateOf = GetInstanceID();
                 m_Playing = false;
                 m_Offset = 0f;
                 m_End = double.PositiveInfinity;
@@ -127,6 +129,11 @@ namespace UnityEngine
         void PlayAt(double start)
         {
             if (m_Clip == null) return;
+            if (!isActiveAndEnabled)
+            {
+                Debug.LogWarning("Can not play a disabled audio source");
+                return;
+            }
             Settle(Now);
             if (m_Playing) m_Offset = 0f;
             m_Playing = true;
@@ -139,14 +146,13 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            if (clip == null) return;
+            if (clip == null || !isActiveAndEnabled) return;
             Settle(Now);
             m_OneShotEnd = Math.Max(m_OneShotEnd, Now + clip.length / Math.Max(Math.Abs(pitch), 1e-6f));
         }
 
         public void Stop()
         {
-            m_StateOf = GetInstanceID();
             m_Playing = false;
             m_Offset = 0f;
             m_End = double.PositiveInfinity;

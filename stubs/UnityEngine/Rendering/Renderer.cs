@@ -24,7 +24,7 @@ namespace UnityEngine
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; else m_Materials = (Material[])m_Materials.Clone(); m_Materials[0] = value; }
         }
 
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+        public Material[] sharedMaterials => (Material[])m_Materials.Clone();
 
         // As in Unity, reading material(s) gives this renderer its own copy of each shared material.
         public Material material
@@ -35,7 +35,11 @@ namespace UnityEngine
                 Own(0);
                 return m_Materials[0];
             }
-            set => sharedMaterial = value;
+            set
+            {
+                sharedMaterial = value;
+                if (value != null && value.owner == null) value.owner = this;
+            }
         }
 
         public Material[] materials
@@ -45,7 +49,6 @@ namespace UnityEngine
                 for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i] != null) Own(i);
                 return (Material[])m_Materials.Clone();
             }
-            set => sharedMaterials = value;
         }
 
         void Own(int i)
@@ -65,7 +68,7 @@ namespace UnityEngine
                 Mesh mesh = LocalMesh();
                 if (mesh == null) return new Bounds(transform.position, Vector3.zero);
                 Bounds local = mesh.bounds;
-                Matrix4x4 m = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+                Matrix4x4 m = transform.localToWorldMatrix;
                 Vector3 c = local.center, e = local.extents;
                 Bounds b = new Bounds(m.MultiplyPoint3x4(c), Vector3.zero);
                 for (int i = 0; i < 8; i++)
@@ -91,7 +94,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -99,18 +101,12 @@ namespace UnityEngine
     {
         List<Vector3> m_Positions = new List<Vector3>();
 
-        public int positionCount
+        public void SetVertexCount(int count)
         {
-            get => m_Positions.Count;
-            set
-            {
-                while (m_Positions.Count < value) m_Positions.Add(Vector3.zero);
-                if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value);
-            }
+            while (m_Positions.Count < count) m_Positions.Add(Vector3.zero);
+            if (m_Positions.Count > count) m_Positions.RemoveRange(count, m_Positions.Count - count);
         }
 
-        public void SetVertexCount(int count) { positionCount = count; }
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) => m_Positions[index];
     }
 }
