@@ -63,10 +63,11 @@ namespace Game.Tests
             Assert.Single(path, f[2, 2]);
             Assert.Equal(9, path.Count);
 
-            path = AIHelpers.FindNewPath(f[0, 0], new List<Field> { f[4, 0] }, new List<Field> { f[4, 2] }, f[0, 2]);
-            AssertWalk(path, f[0, 2], f[0, 0]);
-            Assert.True(path.IndexOf(f[4, 0]) < path.IndexOf(f[4, 2]));
-            Assert.Equal(6 + 2 + 6 + 1, path.Count);
+            path = AIHelpers.FindNewPath(f[0, 2], new List<Field> { f[0, 0] }, new List<Field> { f[4, 2] }, f[2, 1]);
+            AssertWalk(path, f[2, 1], f[0, 2]);
+            Assert.Equal(3, path.IndexOf(f[0, 0]));
+            Assert.Equal(9, path.IndexOf(f[4, 2]));
+            Assert.Equal(14, path.Count);
         }
 
         [Fact]
