@@ -65,7 +65,7 @@ namespace Brimerel.AiScripts
         /// </summary>
         private static List<Field> FindPath(Field start, Field target)
         {
-            Dictionary<Field, Field> cameFrom = new Dictionary<Field, Field> { { start, null } };
+            Dictionary<Field, Field> cameFrom = new Dictionary<Field, Field>(new FieldComparer()) { { start, null } };
             Queue<Field> open = new Queue<Field>();
             open.Enqueue(start);
             while (open.Count > 0)
