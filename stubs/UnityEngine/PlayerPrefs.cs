@@ -39,7 +39,7 @@ namespace UnityEngine
         {
             if (values == null) return;
             Directory.CreateDirectory(Path.GetDirectoryName(loadedFrom));
-            File.WriteAllText(loadedFrom, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(loadedFrom, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
         }
     }
 }
