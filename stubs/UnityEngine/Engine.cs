@@ -409,7 +409,8 @@ namespace UnityEngine
             Time.levelLoadTime = Time.time;
             Build(build);
             SceneLoaded?.Invoke(name);
-            SendToAll("OnLevelWasLoaded", scenes[handle].buildIndex);
+            // As in a player build, the first scene of the run gets no OnLevelWasLoaded.
+            if (handle > 2) SendToAll("OnLevelWasLoaded", scenes[handle].buildIndex);
             op.Finish();
         }
 
