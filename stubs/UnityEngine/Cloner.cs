@@ -88,6 +88,24 @@ namespace UnityEngine
             }
         }
 
+        // Unity's serializer leaves no serialized field of a script null: strings are "", arrays and
+        // lists empty, serializable classes (UnityEvent too) new instances, as a scene file gives them.
+        internal static void FillDefaults(object o, int depth)
+        {
+            for (Type t = o.GetType(); t != null && !Engineside(t) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields))
+                {
+                    Type ft = f.FieldType;
+                    if (f.IsLiteral || !Serialized(f) || typeof(Object).IsAssignableFrom(ft) || f.GetValue(o) != null) continue;
+                    object v = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+                        : depth < 7 && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(ft, true) : null;
+                    if (v == null) continue;
+                    if (!(v is string) && !(v is IEnumerable)) FillDefaults(v, depth + 1);
+                    f.SetValue(o, v);
+                }
+        }
+
         static bool Engineside(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
         static bool Serialized(FieldInfo f)

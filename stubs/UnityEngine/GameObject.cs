@@ -53,6 +53,7 @@ namespace UnityEngine
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (!r.required.IsAbstract && GetComponent(r.required) == null) AddComponent(r.required);
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillDefaults(c, 0);
             c.Attach(this);
             if (!Engine.Deferring && woken) Engine.WakeComponent(c);
             return c;
