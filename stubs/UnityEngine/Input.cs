@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Escape = 27, Space = 32, A = 97, C = 99, D = 100, F = 102, G = 103, S = 115, T = 116, U = 117, W = 119, Z = 122,
+        Escape = 27, Space = 32, A = 97, C = 99, D = 100, F = 102, G = 103, S = 115, T = 116, U = 117, W = 119, Z = 122,
         Keypad4 = 260, Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265
     }
 
@@ -66,6 +66,14 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyDown(string name) { foreach (KeyCode k in down) if (KeyName(k) == name) return true; return false; }
+
+        // Unity's key names: "a", "space", "escape", "[4]" for the keypad.
+        static string KeyName(KeyCode k)
+        {
+            string n = k.ToString();
+            return n.StartsWith("Keypad") ? "[" + n.Substring(6) + "]" : n.ToLowerInvariant();
+        }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool anyKeyDown { get { return down.Count > 0 || buttonsDown[0] || buttonsDown[1] || buttonsDown[2]; } }
 
