@@ -15,6 +15,8 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("MainMenu", MainMenu);
+            Engine.RegisterScene(LoadingSceneName, Loading);
+            Engine.RegisterScene(PlaySceneName, Play);
         }
 
         static void MainMenu()

@@ -29,7 +29,7 @@ namespace Brimerel.BaseScripts
 		float _Timer = 0;
 
 		// Use this for initialization
-		void Start () {
+		void Awake () {
 			ownLineRenderer = GetComponent<LineRenderer>();
 			_NormalAlpha = ownLineRenderer.material.color.a;
 		}

@@ -1,0 +1,306 @@
+using System;
+using Brimerel;
+using Brimerel.AudioScripts;
+using Brimerel.CameraScripts;
+using Brimerel.Database;
+using Brimerel.Skills;
+using Brimerel.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    // The single-player play scene ("Singelplayer_PlayScene"): SP_FieldGeneration builds the level
+    // that SinglePlayerNetworkManager holds. One method per part, so other builders can add to them.
+    public static partial class Scenes
+    {
+        static void Play()
+        {
+            RenderSettings.skybox = Material("Skybox", "BrimeRel/Skybox");
+            Make("Directional Light", null, typeof(Light));
+            var settings = SettingsObject();
+            var fields = Make("Fields");
+            var units = Make("Units");
+            TimeOfDayObject();
+            EventSystem();
+            var ui = UIObject();
+            var canvas = Canvas("Canvas");
+            canvas.gameObject.layer = UILayer;
+            var gui = HudGUI(canvas.transform);
+            var controls = HudControls(canvas.transform, ui);
+            var pause = PauseMenu(canvas.transform);
+            var win = WinScreenObject(canvas.transform);
+            var loading = LoadingScreenObject(canvas.transform);
+            var tutorial = Make("Tutorial", canvas.transform);
+            tutorial.SetActive(false);
+            var collection = canvas.gameObject.AddComponent<CanvasCollection>();
+            collection.collectionGUI = gui;
+            collection.collectionUI = controls;
+            collection.pauseMenu = pause;
+            collection.victoryScreen = win.victoryScreen;
+            collection.defeatScreen = win.defeatScreen;
+            collection.optionsScreen = Make("Options", canvas.transform);
+            collection.optionsScreen.SetActive(false);
+            collection.tutorial = tutorial;
+            CloudFade(canvas.transform);
+            var generation = GameController(fields, units, win, loading);
+            win.FeldScript = generation;
+            win.disableObjects = new[] { gui.gameObject, controls.gameObject };
+        }
+
+        // The object that holds the player's input, the field generation and the path display; the
+        // main camera is its child, so it moves the view.
+        static SP_FieldGeneration GameController(GameObject fields, GameObject units, WinScreen win, LoadingScreen loading)
+        {
+            var go = Make("GameController", null, typeof(PlayerController), typeof(SP_FieldGeneration),
+                typeof(Brimerel.UI.Path), typeof(ShakeCameraScript));
+            var generation = go.GetComponent<SP_FieldGeneration>();
+            generation.Gamefield = new Brimerel.GenerationScripts.FieldGeneration.GameField
+            {
+                Prefab_Field = FieldPrefab(),
+                Prefab_Spawn = SpawnPrefab(),
+                Prefab_ARROW = ArrowPrefab(),
+                Prefab_KI_ARROW = ArrowPrefab(),
+            };
+            generation.FieldParent = fields;
+            generation.UnitParent = units;
+            generation.WinScreenObject = win.gameObject;
+            generation.LoadingScreen = loading;
+            generation.audioControllerPref = AudioControllerPrefab();
+            generation.bossAudioControllerPref = BossAudioControllerPrefab();
+            var path = go.GetComponent<Brimerel.UI.Path>();
+            path.FieldGeneration = generation;
+            path.pathStraight = PathPiece("PathStraight");
+            path.pathCurve = PathPiece("PathCurve");
+            path.pathTCross = PathPiece("PathTCross");
+            path.pathCross = PathPiece("PathCross");
+            path.pathShort = PathPiece("PathShort");
+            path.PathPreviewMaterial = Material("PathPreview");
+            path.PathRemoveMaterial = Material("PathRemove");
+            var camera = MainCamera();
+            camera.transform.SetParent(go.transform, false);
+            camera.transform.localPosition = new Vector3(0, 0, -150);
+            camera.orthographic = true;
+            camera.orthographicSize = 30;
+            camera.farClipPlane = 1000;
+            camera.gameObject.AddComponent<AudioListener>();
+            var blur = camera.gameObject.AddComponent<CustomBlur>();
+            blur.blurMaterial = Material("Blur");
+            blur.enabled = false;
+            win.pause = blur;
+            return generation;
+        }
+
+        // A piece of the drawn path, faded in and out.
+        static GameObject PathPiece(string name)
+        {
+            var go = Prefab(name, typeof(MeshRenderer), typeof(FadeInOut));
+            go.GetComponent<MeshRenderer>().sharedMaterial = Material(name);
+            go.GetComponent<FadeInOut>().MeshRenderer = go.GetComponent<MeshRenderer>();
+            return go;
+        }
+
+        static TimeOfDay TimeOfDayObject()
+        {
+            var time = Add<TimeOfDay>("TimeOfDay");
+            time.gradient = new Gradient();
+            time.sun = Add<Light>("Sun", time.transform);
+            return time;
+        }
+
+        // The "UI" object: the database log, the skill buttons' activation and the mana.
+        static GameObject UIObject()
+        {
+            var go = Make("UI");
+            var db = go.AddComponent<MySql>();
+            db.Host = Environment.GetEnvironmentVariable("BRIMEREL_DB_HOST") ?? db.Host;
+            db.Port = int.Parse(Environment.GetEnvironmentVariable("BRIMEREL_DB_PORT") ?? db.Port.ToString());
+            db.User = Environment.GetEnvironmentVariable("BRIMEREL_DB_USER") ?? db.User;
+            db.Password = Environment.GetEnvironmentVariable("BRIMEREL_DB_PASSWORD") ?? db.Password;
+            db.Database = Environment.GetEnvironmentVariable("BRIMEREL_DB_NAME") ?? db.Database;
+            return go;
+        }
+
+        // The HUD: health bars, path preview, damage flash and the level name.
+        static CollectionGUI HudGUI(Transform canvas)
+        {
+            var gui = Add<CollectionGUI>("GUI", canvas);
+            gui.lifebarPlayer = Make("LifebarPlayer", gui.transform, typeof(RectTransform));
+            gui.lifebarEnemy = Make("LifebarEnemy", gui.transform, typeof(RectTransform));
+            gui.lifebarBoss = Make("LifebarBoss", gui.transform, typeof(RectTransform));
+            var showPath = Make("ShowPath", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(ShowPath));
+            showPath.GetComponent<MeshRenderer>().sharedMaterial = Material("ShowPath");
+            gui.showPath = showPath.GetComponent<ShowPath>();
+            gui.onDamage = Make("DamageIndicator", gui.transform, typeof(Image), typeof(Animator), typeof(DamageIndicator)).GetComponent<DamageIndicator>();
+            var levelName = Make("LevelName", gui.transform, typeof(Animator));
+            gui.LevelName = levelName.GetComponent<Animator>();
+            gui.LevelNameText = Text("Text", levelName.transform);
+            levelName.SetActive(false);
+            return gui;
+        }
+
+        // The controls: speed and menu buttons and one ability button per skill (off until the
+        // level offers the skill), with their skill objects and SkillActivation on "UI".
+        static CollectionUI HudControls(Transform canvas, GameObject ui)
+        {
+            var controls = Add<CollectionUI>("Controls", canvas);
+            var speed = Make("SpeedButton", controls.transform, typeof(Image), typeof(Button), typeof(Animator), typeof(SpeedButton));
+            var speedButton = speed.GetComponent<SpeedButton>();
+            Set(speedButton, "speedFast", Sound(speed, "SpeedFast"));
+            Set(speedButton, "speedNormal", Sound(speed, "SpeedNormal"));
+            speed.GetComponent<Button>().onClick.AddPersistentListener(speedButton.ToggleSpeed);
+            controls.speedButton = speedButton;
+            controls.MenuButton = Button("MenuButton", controls.transform, null, "Menu").gameObject;
+            var activation = ui.AddComponent<SkillActivation>();
+            activation.magic = Sound(ui, "SpellMagic");
+            activation.nature = Sound(ui, "SpellNature");
+            activation.fire = Sound(ui, "SpellFire");
+            activation.water = Sound(ui, "SpellWater");
+            var skills = Make("Skills");
+            var thorn = AbilityButton(controls.transform, skills.AddComponent<ThornSkill>(), "Thorn", AbilityScript.SkillElementType.NATURE);
+            var meteor = AbilityButton(controls.transform, Make("Meteor", skills.transform, typeof(MeteorAbility)).GetComponent<MeteorAbility>(), "Meteor", AbilityScript.SkillElementType.FIRE);
+            var blizzard = AbilityButton(controls.transform, Make("Blizzard", skills.transform, typeof(BlizzardSkill)).GetComponent<BlizzardSkill>(), "Blizzard", AbilityScript.SkillElementType.WATER);
+            controls.AbilityButtons = new[] { thorn, meteor, blizzard };
+            SkillLinks(activation, thorn, meteor, blizzard);
+            return controls;
+        }
+
+        static void SkillLinks(SkillActivation activation, params AbilityButton[] buttons)
+        {
+            var info = typeof(SkillActivation).GetField("SkillToButtonLink", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Type entry = info.FieldType.GetElementType();
+            Array links = Array.CreateInstance(entry, buttons.Length);
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                object link = Activator.CreateInstance(entry);
+                entry.GetField("Skill").SetValue(link, (SkillActivation.SkillTypes)i);
+                entry.GetField("Button").SetValue(link, buttons[i].gameObject);
+                links.SetValue(link, i);
+            }
+            info.SetValue(activation, links);
+        }
+
+        static AbilityButton AbilityButton(Transform parent, AbilityScript skill, string name, AbilityScript.SkillElementType element)
+        {
+            skill.Type = element;
+            var go = Make(name + "Button", parent, typeof(Image), typeof(Button), typeof(Animator), typeof(AbilityButton));
+            var button = go.GetComponent<AbilityButton>();
+            button.functionObject = skill.gameObject;
+            button.functionName = "aktivateSkill";
+            button.abilityName = name;
+            button.bg = Add<DiamondImage>("Background", go.transform);
+            button.clock = Add<DiamondImage>("Clock", go.transform);
+            button.bgIcon = Add<Image>("BackgroundIcon", go.transform);
+            button.icon = Add<Image>("Icon", go.transform);
+            button.colorObjects = new Graphic[0];
+            button.smallActivationAnimation = button.icon;
+            go.GetComponent<Button>().onClick.AddPersistentListener(button.Pressed);
+            skill.button = button;
+            return button;
+        }
+
+        static PauseMenu PauseMenu(Transform canvas)
+        {
+            var menu = Add<PauseMenu>("PauseMenu", canvas);
+            Button("Resume", menu.transform, menu.ClosePauseMenu, "Resume");
+            menu.gameObject.SetActive(false);
+            return menu;
+        }
+
+        // The end screens: victory (stars, time, next/restart/back) and defeat (restart/back/skip).
+        static WinScreen WinScreenObject(Transform canvas)
+        {
+            var win = Add<WinScreen>("WinScreen", canvas);
+            win.LevelRatingObject = Make("LevelRating", win.transform);
+            var victory = Make("VictoryScreen", win.transform, typeof(Animator), typeof(VictoryScreen));
+            var screen = victory.GetComponent<VictoryScreen>();
+            screen.timeText = Text("Time", victory.transform);
+            // The clip counts the shown time up to the level's time; here it stands at its end.
+            screen.timeCounter = 1f;
+            victory.GetComponent<Animator>().AddEvent("Skip", 0f, "TriggerStar", 3);
+            win.victoryScreen = victory;
+            win.star1 = Model("Star1", victory.transform, Material("Star"));
+            win.star1shine = Model("Star1Shine", victory.transform, Material("StarShine"));
+            win.star2 = Model("Star2", victory.transform, Material("Star"));
+            win.star2shine = Model("Star2Shine", victory.transform, Material("StarShine"));
+            win.star3 = Model("Star3", victory.transform, Material("Star"));
+            win.star3shine = Model("Star3Shine", victory.transform, Material("StarShine"));
+            win.audioStar1 = Sound(Make("AudioStar1", victory.transform), "Star1");
+            win.audioStar2 = Sound(Make("AudioStar2", victory.transform), "Star2");
+            win.audioStar3 = Sound(Make("AudioStar3", victory.transform), "Star3");
+            var buttons = Make("Buttons", victory.transform, typeof(RectTransform));
+            Button("Next", buttons.transform, win.LevelNext, "Next");
+            Button("Restart", buttons.transform, win.LevelRestart, "Restart");
+            Button("Back", buttons.transform, win.LevelMenu, "Back");
+            Button("Leaderboard", buttons.transform, win.OpenLeaderboard, "Leaderboard");
+            victory.SetActive(false);
+            var defeat = Make("DefeatScreen", win.transform);
+            Text("Title", defeat.transform, "Defeat");
+            var defeatButtons = Make("Buttons", defeat.transform, typeof(RectTransform));
+            Button("Restart", defeatButtons.transform, win.LevelRestart, "Restart");
+            Button("Back", defeatButtons.transform, win.LevelMenu, "Back");
+            win.skipButton = Button("Skip", defeatButtons.transform, win.SkipLevel, "Skip").gameObject;
+            win.skipButton.SetActive(false);
+            defeat.SetActive(false);
+            win.defeatScreen = defeat;
+            return win;
+        }
+
+        // The loading panel over the field while it is built, and the tap-to-start object.
+        static LoadingScreen LoadingScreenObject(Transform canvas)
+        {
+            var loading = Add<LoadingScreen>("LoadingScreen", canvas);
+            loading.LoadingScreenPanel = Make("Panel", loading.transform, typeof(RectTransform));
+            loading.LoadingBar = Make("LoadingBar", loading.LoadingScreenPanel.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+            loading.LoadingBarContent = Make("Content", loading.LoadingBar, typeof(RectTransform)).GetComponent<RectTransform>();
+            loading.StartGameObject = StartGamePrefab();
+            return loading;
+        }
+
+        // Highlights the player's castle after the intro; a tap on its trigger (layer "Start")
+        // starts the match.
+        public static GameObject StartGamePrefab()
+        {
+            var go = Prefab("StartGame", typeof(StartGameScript));
+            var start = go.GetComponent<StartGameScript>();
+            start.MaterialToReplace = castleMaterial;
+            start.HighlightingMaterial = Material("CastleHighlight", "BrimeRel/VertexColor");
+            start.ArrowPanelRect = Prefab("ArrowPanel", typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>();
+            var trigger = Make("ClickTrigger", go.transform);
+            trigger.layer = StartLayer;
+            Box(trigger, new Vector3(10, 10, 10));
+            start.ClickTriggerGameObject = trigger;
+            return go;
+        }
+
+        // The level music (intro loop, variants, assault, victory and defeat songs).
+        public static GameObject AudioControllerPrefab()
+        {
+            var go = Prefab("AudioController", typeof(AudioController));
+            var audio = go.GetComponent<AudioController>();
+            audio.musicVariants = new[] { Music(go, "Variant0"), Music(go, "Variant1"), Music(go, "Variant2") };
+            audio.introLoop = Music(go, "IntroLoop");
+            audio.fanfare = Sound(go, "Fanfare");
+            audio.enemyAssaultIntro = Sound(go, "EnemyAssaultIntro");
+            audio.enemyAssaultLoop = Music(go, "EnemyAssaultLoop");
+            audio.enemyPushIntro = Sound(go, "EnemyPushIntro");
+            audio.enemyPushLoop = Music(go, "EnemyPushLoop");
+            audio.defeatSong = Sound(go, "Defeat");
+            audio.victorySong = Sound(go, "Victory");
+            return go;
+        }
+
+        public static GameObject BossAudioControllerPrefab()
+        {
+            return Prefab("BossAudioController", typeof(BossAudioController));
+        }
+
+        static AudioSource Music(GameObject go, string clip)
+        {
+            var source = Sound(go, clip);
+            source.loop = true;
+            source.outputAudioMixerGroup = GameMixer().AddGroup("Music");
+            return source;
+        }
+    }
+}
