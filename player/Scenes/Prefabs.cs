@@ -249,7 +249,6 @@ namespace Player
             unit.DieSound = new[] { Clip("Die") };
             var animator = go.GetComponent<Animator>();
             animator.AddEvent("Death", unit.dieAnimationTime, "DestroyUnit");
-            animator.AddEvent("Attack", unit.AttackAnimationhitTime, "AttackAnimationEventHandler");
             return go;
         }
 

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Brimerel;
+using Brimerel.BaseScripts;
+using Brimerel.GenerationScripts;
+using Brimerel.Singleplayer;
+using Brimerel.UnitScripts;
+using Brimerel.Utility;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Program = Player.Program;
+using PlayerController = Brimerel.PlayerController;
+
+namespace Game.Tests
+{
+    // Playing a level from the start program: LevelManager -> loading scene -> host -> play scene,
+    // castle click, paths, fights and the end of the level (jobs 6 and 8), and the rules beneath.
+    [Collection("Engine")]
+    public class PlayTests : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (NetworkServer.active)
+                NetworkManager.singleton.StopHost();
+            if (LevelManager.main)
+                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
+            if (SinglePlayerNetworkManager.main)
+                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
+            Program.Frames(1);
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+
+        // Starts level 1-1 through the game's flow and waits for the intro to end.
+        static Field[,] StartLevel(string data)
+        {
+            Program.Start(data);
+            Program.Run("level Levels/World1/1-1");
+            Program.Run("seconds 9");
+            Assert.Equal(Player.Scenes.PlaySceneName, SceneManager.GetActiveScene().name);
+            return FieldGeneration.main.GetFields();
+        }
+
+        static List<Unit> Knights(int player)
+        {
+            return Unit.UnitList.Where(u => u.Player == player).ToList();
+        }
+
+        [Fact]
+        public void LevelStartsAndKnightsWalkTheDrawnPath()
+        {
+            Field[,] fields = StartLevel(data);
+            Assert.Equal(3 * 6, fields.Length);
+            Assert.Single(fields.Cast<Field>(), f => f.GetFieldType() == Brimerel.Enumerations.FieldType.MOUNTAIN);
+            Assert.Equal(1, GameObject.Find("Fields").GetComponentsInChildren<Transform>().Count(t => t.name == "Mountain(Clone)"));
+            Assert.Equal(2, Base.BaseList.Count);
+            Program.Run("seconds 2");
+            Assert.Empty(Unit.UnitList);
+
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 0.4");
+            Assert.Empty(Knights(0));
+            Program.Run("seconds 0.2");
+            Assert.Single(Knights(0));
+            Program.Run("seconds 2");
+            Assert.Equal(2, Knights(0).Count);
+
+            foreach (string step in new[] { "press field 1 4", "drag field 1 3", "drag field 0 3", "drag field 0 2", "release field 0 2" })
+                Program.Run(step);
+            Assert.Same(fields[1, 3], fields[1, 4].getNextField(0));
+            Assert.Same(fields[0, 3], fields[1, 3].getNextField(0));
+            Assert.Equal(1, fields[1, 4].GetComponentsInChildren<Transform>().Count(t => t.name == "Arrow(Clone)"));
+
+            Program.Run("seconds 6");
+            Assert.Contains(Knights(0), u => u.Type == Unit.UnitType.Red);
+        }
+
+        [Fact]
+        public void VictorySavesStarsAndTime()
+        {
+            StartLevel(data);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 1");
+            Base enemy = Base.BaseList.Single(b => b.Player == 1);
+            enemy.GiveDamage(enemy.MaxHealth, 0);
+            Program.Run("seconds 8");
+
+            LevelSave save = PlayerPrefSave.GetFinishedLevels()["1-1"];
+            Assert.Equal(2, save.Stars);
+            Assert.True(save.VictoryStar && save.InvincibleStar && !save.HiddenStar);
+            Assert.InRange(save.TotalTimeSeconds, 1, 20);
+            Assert.True(PlayerPrefSave.GetLevelMeta("1-1").levelBeaten);
+            Assert.Contains("VictoryScreen [VictoryScreen]", Program.Dump());
+            string time = TimeSpan.FromSeconds(save.TotalTimeSeconds).ToString(@"mm\:ss");
+            Assert.Contains("Time [Text: \"" + time + "\"]", Program.Dump());
+        }
+
+        // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
+        [Theory]
+        [InlineData(Unit.UnitType.Blue, Unit.UnitType.Red, 20)]
+        [InlineData(Unit.UnitType.Green, Unit.UnitType.Red, 5)]
+        [InlineData(Unit.UnitType.Red, Unit.UnitType.Red, 10)]
+        [InlineData(Unit.UnitType.Red, Unit.UnitType.None, 15)]
+        [InlineData(Unit.UnitType.None, Unit.UnitType.Green, 10)]
+        public void ElementDecidesDamage(Unit.UnitType attacker, Unit.UnitType target, int damage)
+        {
+            var unit = new GameObject("Attacker").AddComponent<Unit>();
+            unit.Type = attacker;
+            unit.Damage = 10;
+            var calculate = typeof(Unit).GetMethod("calculateDamage", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal(damage, calculate.Invoke(unit, new object[] { target }));
+            UnityEngine.Object.DestroyImmediate(unit.gameObject);
+        }
+
+        // A drawn path gets arrows where it starts and where it turns; a straight run needs none.
+        [Fact]
+        public void PathArrowsStandAtStartAndTurns()
+        {
+            var generation = new GameObject("Generation").AddComponent<FieldGeneration>();
+            generation.enabled = false;
+            generation.Gamefield.Prefab_Field = Engine.Prefab(new GameObject("Field", typeof(Field)));
+            generation.FieldParent = new GameObject("Fields");
+            generation.n = generation.m = 4;
+            generation.generateFields(4, 4);
+            Field[,] f = generation.GetFields();
+            Program.Frames(1);
+
+            var straight = PlayerController.PathList2ListOfArrowFields(new List<Field> { f[0, 3], f[0, 2], f[0, 1], f[0, 0] }, 0);
+            Assert.Equal(new[] { f[0, 3], f[0, 2] }, straight);
+            var turn = PlayerController.PathList2ListOfArrowFields(new List<Field> { f[0, 3], f[0, 2], f[1, 2], f[2, 2] }, 0);
+            Assert.Equal(new[] { f[0, 3], f[0, 2], f[0, 2], f[1, 2] }, turn);
+            Assert.Empty(PlayerController.PathList2ListOfArrowFields(new List<Field> { f[0, 0] }, 0));
+            UnityEngine.Object.Destroy(generation.gameObject);
+            UnityEngine.Object.Destroy(generation.FieldParent);
+            Program.Frames(1);
+        }
+
+        // One star for the win, one for an unhurt own castle, one for the hidden star; none on a loss.
+        [Fact]
+        public void StarsFollowTheLevelRules()
+        {
+            var castle = new GameObject("Castle").AddComponent<Base>();
+            castle.Health = castle.MaxHealth = 100;
+            var stats = new Statistics(2);
+
+            Assert.Equal(0, new LevelSave(stats, 0, "L", false).Stars);
+            Assert.Equal(2, new LevelSave(stats, 0, "L", true).Stars);
+            stats.hiddenStar = true;
+            Assert.Equal(3, new LevelSave(stats, 0, "L", true).Stars);
+            castle.Health = 60;
+            LevelSave hurt = new LevelSave(stats, 0, "L", true);
+            Assert.Equal(2, hurt.Stars);
+            Assert.False(hurt.InvincibleStar);
+            UnityEngine.Object.DestroyImmediate(castle.gameObject);
+        }
+    }
+}
