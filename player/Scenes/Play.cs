@@ -28,6 +28,7 @@ namespace Player
             canvas.gameObject.layer = UILayer;
             var gui = HudGUI(canvas.transform);
             var controls = HudControls(canvas.transform, ui);
+            ManaVisualsObject(canvas.transform);
             var pause = PauseMenu(canvas.transform);
             var win = WinScreenObject(canvas.transform);
             var loading = LoadingScreenObject(canvas.transform);
@@ -197,6 +198,20 @@ namespace Player
             go.GetComponent<Button>().onClick.AddPersistentListener(button.Pressed);
             skill.button = button;
             return button;
+        }
+
+        // Where mana orbs appear; a tap on one frees its orbs (cooldowns shrink).
+        static ManaVisuals ManaVisualsObject(Transform canvas)
+        {
+            var visuals = Add<ManaVisuals>("ManaVisuals", canvas);
+            var prefab = Prefab("ManaElement", typeof(RectTransform), typeof(CanvasGroup), typeof(Animator), typeof(Image), typeof(Button), typeof(ManaElement));
+            var element = prefab.GetComponent<ManaElement>();
+            element.manaElement = prefab.GetComponent<Image>();
+            element.material = Material("Mana");
+            element.materialW3 = Material("ManaWorld3");
+            prefab.GetComponent<Button>().onClick.AddPersistentListener(element.FreeOrbs);
+            visuals.ManaElementPrefab = element;
+            return visuals;
         }
 
         static PauseMenu PauseMenu(Transform canvas)

@@ -202,7 +202,7 @@ namespace Player
         public static GameObject ArrowPrefab()
         {
             var go = Prefab("Arrow");
-            var waypoint = Make("Waypoint", go.transform, typeof(Animator), typeof(DestroyPartentObject));
+            var waypoint = Make("Waypoint", go.transform, typeof(Animator), typeof(WaypointController));
             Model("ArrowModel", waypoint.transform, Material("Arrow"));
             waypoint.GetComponent<Animator>().AddEvent("WaypointDeactivate", 0.5f, "Destroy");
             return go;
@@ -408,6 +408,7 @@ namespace Player
             // None, Red, Green, Blue (indexed by Unit.UnitType).
             settings.ElementColor = new Color32[] { new Color32(200, 200, 200, 255), new Color32(230, 40, 30, 255), new Color32(40, 200, 40, 255), new Color32(40, 90, 230, 255) };
             settings.CollectAbleStarPrefab = StarPrefab();
+            settings.ManaPrefab = Prefab("Mana", typeof(RectTransform), typeof(Image));
             settings.VertexColorMaterial = Material("VertexColor", "BrimeRel/VertexColor");
             settings.VertexColorBackgroundMaterial = Material("VertexColorBackground", "BrimeRel/VertexColor");
             var units = new Dictionary<Settings.UnitType, GameObject> { { Settings.UnitType.Knight, KnightPrefab() } };
