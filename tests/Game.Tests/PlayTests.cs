@@ -86,6 +86,9 @@ namespace Game.Tests
         public void VictorySavesStarsAndTime()
         {
             StartLevel(data);
+            // Signed in, as the start-up scene does.
+            GooglePlayGames.PlayGamesPlatform.Activate();
+            Social.localUser.Authenticate(ok => Assert.True(ok));
             Program.Run("tap field 1 5");
             Program.Run("seconds 1");
             Base enemy = Base.BaseList.Single(b => b.Player == 1);
@@ -100,6 +103,8 @@ namespace Game.Tests
             Assert.Contains("VictoryScreen [VictoryScreen]", Program.Dump());
             string time = TimeSpan.FromSeconds(save.TotalTimeSeconds).ToString(@"mm\:ss");
             Assert.Contains("Time [Text: \"" + time + "\"]", Program.Dump());
+            string board = File.ReadAllText(Path.Combine(data, "PlayGames", "scores_lb_1-1.txt"));
+            Assert.EndsWith("\t" + (long)(save.TotalTimeSeconds * 1000), board.Trim());
         }
 
         // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
