@@ -58,24 +58,24 @@ namespace Player
             var generation = go.GetComponent<SP_FieldGeneration>();
             generation.Gamefield = new Brimerel.GenerationScripts.FieldGeneration.GameField
             {
-                Prefab_Field = FieldPrefab(),
-                Prefab_Spawn = SpawnPrefab(),
-                Prefab_ARROW = ArrowPrefab(),
-                Prefab_KI_ARROW = ArrowPrefab(),
+                Prefab_Field = Asset("Field", FieldPrefab),
+                Prefab_Spawn = Asset("SpawnPoint", SpawnPrefab),
+                Prefab_ARROW = Asset("Arrow", ArrowPrefab),
+                Prefab_KI_ARROW = Asset("Arrow", ArrowPrefab),
             };
             generation.FieldParent = fields;
             generation.UnitParent = units;
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            generation.audioControllerPref = AudioControllerPrefab();
-            generation.bossAudioControllerPref = BossAudioControllerPrefab();
+            generation.audioControllerPref = Asset("AudioController", AudioControllerPrefab);
+            generation.bossAudioControllerPref = Asset("BossAudioController", BossAudioControllerPrefab);
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
-            path.pathStraight = PathPiece("PathStraight");
-            path.pathCurve = PathPiece("PathCurve");
-            path.pathTCross = PathPiece("PathTCross");
-            path.pathCross = PathPiece("PathCross");
-            path.pathShort = PathPiece("PathShort");
+            path.pathStraight = Asset("PathStraight", () => PathPiece("PathStraight"));
+            path.pathCurve = Asset("PathCurve", () => PathPiece("PathCurve"));
+            path.pathTCross = Asset("PathTCross", () => PathPiece("PathTCross"));
+            path.pathCross = Asset("PathCross", () => PathPiece("PathCross"));
+            path.pathShort = Asset("PathShort", () => PathPiece("PathShort"));
             path.PathPreviewMaterial = Material("PathPreview");
             path.PathRemoveMaterial = Material("PathRemove");
             var camera = MainCamera();
@@ -204,14 +204,19 @@ namespace Player
         static ManaVisuals ManaVisualsObject(Transform canvas)
         {
             var visuals = Add<ManaVisuals>("ManaVisuals", canvas);
+            visuals.ManaElementPrefab = Asset("ManaElement", ManaElementPrefab);
+            return visuals;
+        }
+
+        public static ManaElement ManaElementPrefab()
+        {
             var prefab = Prefab("ManaElement", typeof(RectTransform), typeof(CanvasGroup), typeof(Animator), typeof(Image), typeof(Button), typeof(ManaElement));
             var element = prefab.GetComponent<ManaElement>();
             element.manaElement = prefab.GetComponent<Image>();
             element.material = Material("Mana");
             element.materialW3 = Material("ManaWorld3");
             prefab.GetComponent<Button>().onClick.AddPersistentListener(element.FreeOrbs);
-            visuals.ManaElementPrefab = element;
-            return visuals;
+            return element;
         }
 
         static PauseMenu PauseMenu(Transform canvas)
@@ -268,7 +273,7 @@ namespace Player
             loading.LoadingScreenPanel = Make("Panel", loading.transform, typeof(RectTransform));
             loading.LoadingBar = Make("LoadingBar", loading.LoadingScreenPanel.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             loading.LoadingBarContent = Make("Content", loading.LoadingBar, typeof(RectTransform)).GetComponent<RectTransform>();
-            loading.StartGameObject = StartGamePrefab();
+            loading.StartGameObject = Asset("StartGame", StartGamePrefab);
             return loading;
         }
 

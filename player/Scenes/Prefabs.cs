@@ -34,6 +34,18 @@ namespace Player
 
         // ------ asset helpers ------
 
+        static readonly Dictionary<string, UnityEngine.Object> assets = new Dictionary<string, UnityEngine.Object>();
+
+        // An asset is made once a run, as the project's asset files load once: scenes built again
+        // (restart, next level) share it.
+        public static T Asset<T>(string key, Func<T> build) where T : UnityEngine.Object
+        {
+            UnityEngine.Object asset;
+            if (!assets.TryGetValue(key, out asset) || asset == null)
+                assets[key] = asset = build();
+            return (T)asset;
+        }
+
         // A prefab asset: made outside every scene and never woken.
         public static GameObject Prefab(string name, params Type[] components)
         {
@@ -126,7 +138,7 @@ namespace Player
         public static void StartLevels(params string[] paths)
         {
             if (LevelManager.main == null)
-                UnityEngine.Object.Instantiate(LevelManagerPrefab());
+                UnityEngine.Object.Instantiate(Asset("LevelManager", LevelManagerPrefab));
             var levels = Array.ConvertAll(paths, p => Resources.Load<Level>(p) ?? throw new ArgumentException("no level " + p));
             if (levels.Length == 1)
                 LevelManager.main.startLevel(levels[0]);
@@ -140,7 +152,7 @@ namespace Player
             var go = Prefab("LevelManager", typeof(LevelManager));
             var manager = go.GetComponent<LevelManager>();
             manager.LoadingSceneName = LoadingSceneName;
-            manager.NetworkManagerPrefab = NetworkManagerPrefab();
+            manager.NetworkManagerPrefab = Asset("NetworkManager", NetworkManagerPrefab);
             return go;
         }
 
@@ -399,7 +411,7 @@ namespace Player
         public static Settings SettingsObject(Transform parent = null)
         {
             var settings = Add<Settings>("Settings", parent);
-            settings.DefaultSkin = DefaultSkin();
+            settings.DefaultSkin = Asset("DefaultSkin", DefaultSkin);
             Set(settings, "PlayerColor", new Color[] { Color.blue, Color.red, Color.green, Color.yellow, new Color(0f, 1f, 1f), new Color(1f, 0f, 1f) });
             Set(settings, "PlayerTeamColor", new Color[] { new Color(0.2f, 0.4f, 1f), new Color(0.2f, 0.8f, 1f), new Color(0.4f, 0.2f, 1f) });
             Set(settings, "PlayerEnemyColor", new Color[] { new Color(1f, 0.2f, 0.2f), new Color(1f, 0.6f, 0.1f), new Color(0.8f, 0.1f, 0.5f) });
@@ -407,12 +419,12 @@ namespace Player
             settings.ElementReplacmentColor = ElementPlaceholder;
             // None, Red, Green, Blue (indexed by Unit.UnitType).
             settings.ElementColor = new Color32[] { new Color32(200, 200, 200, 255), new Color32(230, 40, 30, 255), new Color32(40, 200, 40, 255), new Color32(40, 90, 230, 255) };
-            settings.CollectAbleStarPrefab = StarPrefab();
-            settings.ManaPrefab = Prefab("Mana", typeof(RectTransform), typeof(Image));
+            settings.CollectAbleStarPrefab = Asset("Star", StarPrefab);
+            settings.ManaPrefab = Asset("Mana", () => Prefab("Mana", typeof(RectTransform), typeof(Image)));
             settings.VertexColorMaterial = Material("VertexColor", "BrimeRel/VertexColor");
             settings.VertexColorBackgroundMaterial = Material("VertexColorBackground", "BrimeRel/VertexColor");
-            var units = new Dictionary<Settings.UnitType, GameObject> { { Settings.UnitType.Knight, KnightPrefab() } };
-            var bases = new Dictionary<Settings.BaseType, GameObject> { { Settings.BaseType.KnightBase, CastlePrefab() } };
+            var units = new Dictionary<Settings.UnitType, GameObject> { { Settings.UnitType.Knight, Asset("Knight", KnightPrefab) } };
+            var bases = new Dictionary<Settings.BaseType, GameObject> { { Settings.BaseType.KnightBase, Asset("KnightBase", CastlePrefab) } };
             var bosses = new Dictionary<Settings.BossType, GameObject>();
             Links(settings, "UnitPrefabLinks", units);
             Links(settings, "BasePrefabLinks", bases);
