@@ -23,12 +23,14 @@ namespace Player
         {
             string script = null;
             string data = Environment.GetEnvironmentVariable("BRIMEREL_DATA") ?? "data";
+            string versions = Environment.GetEnvironmentVariable("BRIMEREL_VERSIONS");
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--versions" && i + 1 < args.Length) versions = args[++i];
                 else script = args[i];
             }
-            Start(data);
+            Start(data, versions);
             TextReader input = script == null ? Console.In : new StreamReader(script);
             string line;
             while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
@@ -51,12 +53,23 @@ namespace Player
             return 0;
         }
 
-        // Sets the folders and the screen, registers the scenes and loads the first one.
-        public static void Start(string dataFolder)
+        // Sets the folders and the screen, starts the version server on the folder that holds
+        // download/Version.txt (by default one with the shipped Version), registers the scenes and
+        // loads the first one.
+        public static void Start(string dataFolder, string versionFolder = null)
         {
             Directory.CreateDirectory(dataFolder);
             Application.persistentDataPath = Path.GetFullPath(dataFolder);
             Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+            if (versionFolder == null)
+            {
+                versionFolder = Path.Combine(Path.GetTempPath(), "brimerel-version-" + Environment.ProcessId);
+                Directory.CreateDirectory(Path.Combine(versionFolder, "download"));
+                File.Copy(Path.Combine(Engine.ResourcesFolder, "Version.txt"), Path.Combine(versionFolder, "download", "Version.txt"), true);
+            }
+            string server = VersionServer.Start(versionFolder);
+            Brimerel.SplashScreen.VersionCheck.versionUrl = server + "download/Version.txt";
+            Brimerel.SplashScreen.VersionCheck.openUrl = server;
             Screen.SetResolution(1920, 1080, true);
             Scenes.Register();
             SceneManager.LoadScene(FirstScene);
@@ -107,9 +120,12 @@ namespace Player
                 Engine.Step();
         }
 
-        // A screen point "x y", or "field n m": the screen point of that field of the running level.
+        // A screen point "x y", "field n m": the screen point of that field of the running level, or
+        // "object PATH": the screen point of that object.
         static Vector3 Point(string[] p)
         {
+            if (p[0] == "object")
+                return Camera.main.WorldToScreenPoint(Find(p[1]).transform.position);
             if (p[0] == "field")
             {
                 var field = Brimerel.GenerationScripts.FieldGeneration.main.GetFields()[int.Parse(p[1]), int.Parse(p[2])];
@@ -141,7 +157,7 @@ namespace Player
 
         static IEnumerable<GameObject> Roots()
         {
-            return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null);
+            return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null && g.scene.name != null);
         }
 
         // Finds an object by its path of names from a root, e.g. "Canvas/PauseMenu/Resume".
@@ -170,6 +186,10 @@ namespace Player
         {
             var sb = new StringBuilder();
             sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv));
+            var mixer = Brimerel.Audio.Mixer;
+            float music, sound;
+            if (mixer != null && mixer.GetFloat("Music", out music) && mixer.GetFloat("Sound", out sound))
+                sb.AppendLine("mixer Music=" + music.ToString("0.0", Inv) + "dB Sound=" + sound.ToString("0.0", Inv) + "dB, quality " + QualitySettings.names[QualitySettings.GetQualityLevel()]);
             foreach (var root in Roots().Where(g => g.activeSelf))
                 Dump(root.transform, 0, sb);
             return sb.ToString();
@@ -181,6 +201,8 @@ namespace Player
             foreach (var c in t.GetComponents<Component>())
             {
                 string value = Value(c);
+                if (value != null && c is Behaviour b && !b.enabled && value != "off")
+                    value += value.Length > 0 ? " off" : "off";
                 if (value != null)
                     sb.Append(" [").Append(c.GetType().Name).Append(value.Length > 0 ? ": " + value : "").Append(']');
             }

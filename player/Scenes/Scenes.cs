@@ -15,12 +15,9 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("MainMenu", MainMenu);
-        }
-
-        static void MainMenu()
-        {
-            MainCamera();
-            EventSystem();
+            Engine.RegisterScene("World1", () => World(1));
+            Engine.RegisterScene("World2", () => World(2));
+            Engine.RegisterScene("World3", () => World(3));
         }
 
         // ------ shared helpers ------
