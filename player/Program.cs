@@ -170,6 +170,7 @@ namespace Player
         {
             var sb = new StringBuilder();
             sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv));
+            sb.Append(Scenes.DumpMixer());
             foreach (var root in Roots().Where(g => g.activeSelf))
                 Dump(root.transform, 0, sb);
             return sb.ToString();
