@@ -29,6 +29,7 @@ namespace Brimerel.UI
         public void OpenPauseMenu()
         {
             Audio.PauseSnapshot = true;
+            Time.timeScale = 0;
 
             if (AudioScripts.ownSfxAudioController.main != null)
             {
@@ -66,6 +67,7 @@ namespace Brimerel.UI
         public void ClosePauseMenu()
         {
             Audio.PauseSnapshot = false;
+            Time.timeScale = CollectionUI.main.speedButton.CurrentSpeed;
 
             if (AudioScripts.ownSfxAudioController.main != null)
             {

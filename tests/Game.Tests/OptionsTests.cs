@@ -1,0 +1,125 @@
+using System;
+using Brimerel;
+using Brimerel.Singleplayer;
+using Brimerel.UI;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The pause menu, the options screen and the language texts (issue 16).
+    [Collection("Engine")]
+    public class OptionsTests
+    {
+        static string data;
+
+        // Starts the program once, then builds a scene of the given objects and runs a frame.
+        internal static void Load(string name, Action build)
+        {
+            if (data == null)
+            {
+                data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "options-" + Guid.NewGuid().ToString("N"));
+                Program.Start(data);
+            }
+            Engine.RegisterScene(name, build);
+            SceneManager.LoadScene(name);
+            Program.Frames(2);
+        }
+
+        static float Param(string name)
+        {
+            float v;
+            Scenes.Mixer().GetFloat(name, out v);
+            return v;
+        }
+
+        static CanvasCollection Hud()
+        {
+            Scenes.MainCamera();
+            Scenes.EventSystem();
+            var canvas = Scenes.Canvas("Canvas");
+            var cc = canvas.gameObject.AddComponent<CanvasCollection>();
+            cc.collectionGUI = Scenes.Add<CollectionGUI>("GUI", canvas.transform);
+            cc.collectionUI = Scenes.Add<CollectionUI>("HUD", canvas.transform);
+            cc.collectionUI.speedButton = Scenes.Add<SpeedButton>("Speed", cc.collectionUI.transform);
+            cc.collectionUI.MenuButton = Scenes.Button("MenuButton", cc.collectionUI.transform).gameObject;
+            cc.tutorial = Scenes.Make("Tutorial", canvas.transform);
+            Scenes.PauseMenu(cc, canvas.transform);
+            Scenes.MenuAudio();
+            return cc;
+        }
+
+        [Fact]
+        public void PauseStopsTheGameAndSetsThePauseSnapshot()
+        {
+            Load("PauseTest", () => Hud());
+            Program.Run("click Canvas/HUD/MenuButton");
+            Assert.Equal(0, Time.timeScale);
+            Assert.Equal("Pause", Scenes.Mixer().currentSnapshot.name);
+            Assert.False(CollectionUI.main.gameObject.activeSelf);
+            Assert.True(CanvasCollection.main.pauseMenu.PauseMenuIsOpened);
+            Assert.Contains("Text [Text: \"Resume\"] [LanguageText]", Program.Dump());
+
+            Program.Run("click Canvas/PauseMenu/Resume");
+            Assert.Equal(1, Time.timeScale);
+            Assert.Equal("Default", Scenes.Mixer().currentSnapshot.name);
+            Assert.True(CollectionUI.main.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void OptionsSlidersSetTheMixerApplyStoresRevertRestores()
+        {
+            Load("OptionsTest", () => Hud());
+            Program.Run("click Canvas/HUD/MenuButton");
+            Program.Run("click Canvas/PauseMenu/Options");
+            Program.Run("slider Canvas/OptionsMenu/Music 0.5");
+            Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
+            Program.Run("slider Canvas/OptionsMenu/Sound 0.25");
+            Program.Run("click Canvas/OptionsMenu/Apply");
+            Assert.Equal(0.5f, PlayerPrefSave.GetMusic());
+            Assert.Equal(0.25f, PlayerPrefSave.GetSfx());
+
+            Program.Run("key Escape");
+            Assert.False(Program.Find("Canvas/OptionsMenu").activeSelf);
+            Program.Run("click Canvas/PauseMenu/Options");
+            Program.Run("slider Canvas/OptionsMenu/Music 0.1");
+            Assert.Equal(Audio.PowToDb(0.1f), Param("Music"), 3);
+            Program.Run("click Canvas/OptionsMenu/Revert");
+            Assert.Equal(0.5f, Program.Find("Canvas/OptionsMenu/Music").GetComponent<Slider>().value);
+            Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
+        }
+
+        [Fact]
+        public void LanguageTextsTakeStoredThenSystemThenEnglish()
+        {
+            var system = Application.systemLanguage;
+            try
+            {
+                Application.systemLanguage = SystemLanguage.German;
+                PlayerPrefSave.SetLanguage(int.MinValue);
+                LanguageSystem.Language = -1;
+                Load("LanguageTest", () => Scenes.LanguageText("Title", Scenes.Canvas("Canvas").transform, "Resume"));
+                Assert.Equal("Weiter", Program.Find("Canvas/Title").GetComponent<Text>().text);
+                Assert.Equal((int)SystemLanguage.German, PlayerPrefSave.GetLanguage());
+
+                PlayerPrefSave.SetLanguage((int)SystemLanguage.English);
+                LanguageSystem.Language = -1;
+                Assert.Equal("Resume", LanguageSystem.GetString("Resume"));
+
+                Application.systemLanguage = SystemLanguage.French;
+                PlayerPrefSave.SetLanguage(int.MinValue);
+                LanguageSystem.Language = -1;
+                Assert.Equal("Resume", LanguageSystem.GetString("Resume"));
+                Assert.Equal("", LanguageSystem.GetString("NoSuchKey"));
+            }
+            finally
+            {
+                Application.systemLanguage = system;
+                LanguageSystem.Language = -1;
+            }
+        }
+    }
+}
