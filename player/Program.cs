@@ -186,10 +186,8 @@ namespace Player
         {
             var sb = new StringBuilder();
             sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv));
-            var mixer = Brimerel.Audio.Mixer;
-            float music, sound;
-            if (mixer != null && mixer.GetFloat("Music", out music) && mixer.GetFloat("Sound", out sound))
-                sb.AppendLine("mixer Music=" + music.ToString("0.0", Inv) + "dB Sound=" + sound.ToString("0.0", Inv) + "dB, quality " + QualitySettings.names[QualitySettings.GetQualityLevel()]);
+            sb.Append(Scenes.DumpMixer());
+            sb.AppendLine("quality " + QualitySettings.names[QualitySettings.GetQualityLevel()]);
             foreach (var root in Roots().Where(g => g.activeSelf))
                 Dump(root.transform, 0, sb);
             return sb.ToString();

@@ -21,31 +21,6 @@ namespace Player
     // friend-list and search panels on the "UI" canvas (with the MySql component).
     public static partial class Scenes
     {
-        static AudioMixer menuMixer;
-
-        // The game's one mixer asset: snapshots and exposed parameters the code sets.
-        public static AudioMixer MenuMixer()
-        {
-            if (menuMixer != null)
-                return menuMixer;
-            menuMixer = new AudioMixer("Mixer");
-            foreach (string s in new[] { "Default", "Gameplay", "Pause" })
-                menuMixer.AddSnapshot(s);
-            foreach (string p in new[] { "Master", "MasterFade", "Music", "Sound" })
-                menuMixer.AddParameter(p, 0f);
-            return menuMixer;
-        }
-
-        // A silent source on the mixer's group `group`.
-        public static AudioSource MenuSound(string name, Transform parent, string group = "Sound", bool loop = false)
-        {
-            var source = Add<AudioSource>(name, parent);
-            source.clip = AudioClip.Create(name, 4410, 1, 44100, false);
-            source.outputAudioMixerGroup = MenuMixer().AddGroup(group);
-            source.loop = loop;
-            return source;
-        }
-
         // A world's look: sky colours and a background prefab with a "clouds" child.
         public static LevelSkin MenuSkin(int world)
         {
@@ -73,19 +48,9 @@ namespace Player
             clouds.cloudLeft = Add<Image>("CloudLeft", canvas.transform);
             clouds.cloudRight = Add<Image>("CloudRight", canvas.transform);
             clouds.cloudMaterial = new Material(Shader.Find("UI/Clouds"));
-            clouds.fadein = MenuSound("FadeIn", canvas.transform);
-            clouds.fadeout = MenuSound("FadeOut", canvas.transform);
+            clouds.fadein = Source("FadeIn", canvas.transform, 1, false);
+            clouds.fadeout = Source("FadeOut", canvas.transform, 1, false);
             return clouds;
-        }
-
-        // The UI click sounds (the code plays one of each kind).
-        public static ownSfxAudioController MenuSfx(Transform parent = null)
-        {
-            var sfx = Add<ownSfxAudioController>("SfxAudioController", parent);
-            foreach (string field in new[] { "buttonClickSounds", "sliderSounds", "wrongSounds", "createPathSounds", "removePathSounds", "cooldownFinishSounds" })
-                Set(sfx, field, new[] { MenuSound(field, sfx.transform) });
-            sfx.castleAnimationSound = MenuSound("castleAnimation", sfx.transform);
-            return sfx;
         }
 
         // The LevelManager prefab: the loading and play scenes come from the level scenes' builders.
@@ -99,7 +64,7 @@ namespace Player
 
         static void MainMenu()
         {
-            var mixer = MenuMixer();
+            var mixer = Mixer();
             RenderSettings.skybox = new Material(Shader.Find("Skybox/Gradient"));
             var cam = MainCamera();
             cam.orthographic = true;
@@ -135,9 +100,8 @@ namespace Player
             var utility = Make("Utility");
             var startUp = utility.AddComponent<StartUp>();
             startUp.mixer = mixer;
-            startUp.splashScreenGeneratedGameObjects = new[] { MenuAds(), MenuNotifications() };
-            utility.AddComponent<Audio>().audioMixer = mixer;
-            MenuSfx();
+            startUp.splashScreenGeneratedGameObjects = new[] { SfxAudioPrefab(), MenuAds(), MenuNotifications() };
+            MenuAudio();
 
             // The splash background: the skin of the last unlocked world, put beside the skin object.
             var splash3d = Make("Splash");
@@ -210,6 +174,9 @@ namespace Player
             }
             var buttons = Make("Buttons", main.transform, typeof(RectTransform));
             worlds.ButtonsPanel = buttons;
+            var options = OptionsMenu(menu.transform, null);
+            options.OnBack.AddPersistentListener(() => { options.gameObject.SetActive(false); main.SetActive(true); });
+            Button("Options", buttons.transform, () => { options.gameObject.SetActive(true); main.SetActive(false); }, "Options");
             var twitter = buttons.AddComponent<TwitterShare>();
             Button("Tweet", buttons.transform, () => twitter.ShareToTwitter("I am playing Brimerel! #brimerel"), "Tweet");
 

@@ -50,13 +50,7 @@ namespace Player
             cam.transform.localPosition = cam.transform.localRotation * new Vector3(0, 0, -200);
             cam.gameObject.AddComponent<AudioListener>();
 
-            var audio = Add<OverworldAudioController>("OverworldAudio");
-            audio.musicVariants = new AudioSource[3];
-            for (int i = 0; i < 3; i++)
-            {
-                audio.musicVariants[i] = MenuSound("World" + w + "Music" + i, audio.transform, "Music", true);
-                audio.musicVariants[i].Play();
-            }
+            var audio = OverworldAudio();
 
             var ui = Canvas("UI");
             var panelObject = Make("LevelPanel", ui.transform, typeof(RectTransform), typeof(Animator));
@@ -77,10 +71,10 @@ namespace Player
             map.levelPanel = panel;
             map.sidePanel = panelObject.GetComponent<Animator>();
             map.audioController = audio;
-            map.SfxAudioControllerPrefab = Engine.Prefab(MenuSfx().gameObject);
+            map.SfxAudioControllerPrefab = SfxAudioPrefab();
             map.vertexColor = new Material(Shader.Find("VertexColor")) { name = "VertexColor" };
             map.vertexColorHighlighting = new Material(Shader.Find("VertexColor")) { name = "VertexColorHighlighting" };
-            map.castleBuildSound = MenuSound("CastleBuild", rig.transform);
+            map.castleBuildSound = Source("CastleBuild", rig.transform, 2, false);
             map.uiCanvasScaler = ui.gameObject.AddComponent<CanvasScaler>();
             map.overviewOffsetFactor = 0.5f;
             map.minX = -30;
