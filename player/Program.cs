@@ -85,6 +85,7 @@ namespace Player
             {
                 case "frames": Frames(int.Parse(p[0])); break;
                 case "seconds": Frames((int)Math.Ceiling(float.Parse(p[0], Inv) / Engine.FrameTime)); break;
+                case "realtime": RealTime(float.Parse(p[0], Inv)); break;
                 case "tap": Press(Point(p)); Frames(1); Release(); Frames(1); break;
                 case "press": Press(Point(p)); Frames(1); break;
                 case "drag": Input.SetMousePosition(Point(p)); Frames(1); break;
@@ -120,12 +121,27 @@ namespace Player
                 Engine.Step();
         }
 
+        // Runs frames paced to the wall clock, for work that takes real time (a web request).
+        static void RealTime(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 1; clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested; i++)
+            {
+                Engine.Step();
+                int ahead = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
+        }
+
         // A screen point "x y", "field n m": the screen point of that field of the running level, or
         // "object PATH": the screen point of that object.
         static Vector3 Point(string[] p)
         {
             if (p[0] == "object")
-                return Camera.main.WorldToScreenPoint(Find(p[1]).transform.position);
+            {
+                Vector3 at = Camera.main.WorldToScreenPoint(Find(p[1]).transform.position);
+                return new Vector3(at.x, at.y, 0);
+            }
             if (p[0] == "field")
             {
                 var field = Brimerel.GenerationScripts.FieldGeneration.main.GetFields()[int.Parse(p[1]), int.Parse(p[2])];
