@@ -17,12 +17,9 @@ namespace Player
             Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene(LoadingSceneName, Loading);
             Engine.RegisterScene(PlaySceneName, Play);
-        }
-
-        static void MainMenu()
-        {
-            MainCamera();
-            EventSystem();
+            Engine.RegisterScene("World1", () => World(1));
+            Engine.RegisterScene("World2", () => World(2));
+            Engine.RegisterScene("World3", () => World(3));
         }
 
         // ------ shared helpers ------
