@@ -203,7 +203,7 @@ namespace Player
                 case Button x: return x.interactable ? "" : "off";
                 case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
                 case TextMesh x: return "\"" + x.text + "\"";
-                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing" : " stopped");
+                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing " : " stopped ") + x.volume.ToString("0.00", Inv);
                 case Transform _: return null;
                 case Behaviour b: return c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("Brimerel") ? (b.enabled ? "" : "off") : null;
                 default: return null;

@@ -13,6 +13,7 @@ namespace Player
     {
         static AudioMixer mixer;
         static AudioMixerGroup musicGroup, soundGroup;
+        static GameObject levelAudio, bossAudio, sfxAudio;
 
         // The mixer asset: groups Music and Sound under Master; exposed Master, Music, Sound and
         // MasterFade (dB, 0 = full); snapshots Default, Gameplay and Pause. One asset per run.
@@ -80,6 +81,8 @@ namespace Player
         // four variants, assault and push stems, ending songs) and the intensity events.
         public static GameObject LevelAudioPrefab()
         {
+            if (levelAudio != null)
+                return levelAudio;
             var go = Make("AudioController");
             var c = go.AddComponent<AudioController>();
             go.AddComponent<AudioEventController>();
@@ -94,13 +97,16 @@ namespace Player
             c.enemyPushLoop = Source("EnemyPushLoop", t, 16, true, true);
             c.victorySong = Source("VictorySong", t, 12, true);
             c.defeatSong = Source("DefeatSong", t, 12, true);
-            return Engine.Prefab(go);
+            c.cutsceneMusic = Source("CutsceneMusic", t, 20, true, true, 0);
+            return levelAudio = Engine.Prefab(go);
         }
 
         // Prefab for SP_FieldGeneration.bossAudioControllerPref: pre-game loop, intro, two variants,
         // the interlude at half health and the ending songs.
         public static GameObject BossAudioPrefab()
         {
+            if (bossAudio != null)
+                return bossAudio;
             var go = Make("BossAudioController");
             var c = go.AddComponent<BossAudioController>();
             var t = go.transform;
@@ -113,7 +119,8 @@ namespace Player
             c.interlude = Source("Interlude", t, 12, true);
             c.victorySong = Source("VictorySong", t, 12, true);
             c.defeatSong = Source("DefeatSong", t, 12, true);
-            return Engine.Prefab(go);
+            c.cutsceneMusic = Source("CutsceneMusic", t, 20, true, true, 0);
+            return bossAudio = Engine.Prefab(go);
         }
 
         // The map's music: three variants that follow the camera (OverworldController.audioController).
@@ -140,6 +147,8 @@ namespace Player
         // sound effects, kept over scene loads.
         public static GameObject SfxAudioPrefab()
         {
+            if (sfxAudio != null)
+                return sfxAudio;
             var c = Add<ownSfxAudioController>("SfxAudioController");
             var t = c.transform;
             Set(c, "buttonClickSounds", Sources("ButtonClick", t, 2, 0.3f, false));
@@ -149,7 +158,7 @@ namespace Player
             Set(c, "removePathSounds", Sources("RemovePath", t, 1, 0.4f, false));
             Set(c, "cooldownFinishSounds", Sources("CooldownFinished", t, 1, 0.5f, false));
             c.castleAnimationSound = Source("CastleAnimation", t, 2, false);
-            return Engine.Prefab(c.gameObject);
+            return sfxAudio = Engine.Prefab(c.gameObject);
         }
 
         // A button's or slider's click sound (PlaySfxSoundScript wired as the inspector would).

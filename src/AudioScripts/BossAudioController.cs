@@ -149,18 +149,12 @@ namespace Brimerel.AudioScripts
                     outro = true;
                 }
 
-                // Both loops lower every variant, so the ending fade runs twice as fast as
-                // endingFadeoutTime on its own suggests. The early return skips the crossfade
-                // below.
+                // The early return skips the crossfade below.
                 if (victory || defeat)
                 {
                     foreach (AudioSource source in musicVariants)
                     {
                         source.volume -= Time.unscaledDeltaTime / endingFadeoutTime * musicVolume;
-                    }
-                    for (int i = 0; i < musicVariants.Length; i++)
-                    {
-                        musicVariants[i].volume -= Time.unscaledDeltaTime / endingFadeoutTime * musicVolume;
                     }
 
                     return;

@@ -24,6 +24,7 @@ namespace Game.Tests
                 data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "options-" + Guid.NewGuid().ToString("N"));
                 Program.Start(data);
             }
+            Time.timeScale = 1;
             Engine.RegisterScene(name, build);
             SceneManager.LoadScene(name);
             Program.Frames(2);

@@ -1,0 +1,114 @@
+using Brimerel.AudioScripts;
+using Brimerel.GenerationScripts;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Music and sound follow the game (issue 20).
+    [Collection("Engine")]
+    public class AudioTests
+    {
+        static T Spawn<T>(GameObject prefab) where T : Component
+        {
+            return ((GameObject)Object.Instantiate(prefab)).GetComponent<T>();
+        }
+
+        static FieldGeneration Fields()
+        {
+            var generation = new GameObject("Generation").AddComponent<FieldGeneration>();
+            generation.enabled = false;
+            generation.Gamefield.Prefab_Field = Engine.Prefab(new GameObject("Field", typeof(Field)));
+            generation.FieldParent = new GameObject("Fields");
+            generation.generateFields(3, 3);
+            return generation;
+        }
+
+        [Fact]
+        public void LevelMusicPlaysIntroFanfareVariantsAssaultAndVictory()
+        {
+            FieldGeneration generation = null;
+            GameObject prefab = null;
+            OptionsTests.Load("LevelAudioTest", () => { generation = Fields(); prefab = Scenes.LevelAudioPrefab(); });
+            var music = Spawn<AudioController>(prefab);
+            Program.Run("seconds 1");
+            Assert.True(music.introLoop.isPlaying);
+            Assert.False(music.musicVariants[0].isPlaying);
+
+            music.StartGame();
+            Program.Frames(1);
+            Assert.True(music.fanfare.isPlaying);
+            Program.Run("seconds 10");
+            Assert.Equal(0, music.introLoop.volume);
+            Assert.True(music.musicVariants[1].isPlaying);
+            Assert.Equal(1, music.currentVariant);
+
+            for (int i = 0; i < 20; i++)
+                generation.GetFields()[1, 1].UnitsOnField.Add(null);
+            Program.Run("seconds 1");
+            Assert.Equal(2, music.currentVariant);
+
+            music.SetEnemyAssault();
+            Program.Frames(1);
+            Assert.True(music.enemyAssaultIntro.isPlaying);
+
+            music.underAttack = 0;
+            music.victory = true;
+            Program.Frames(1);
+            Assert.True(music.victorySong.isPlaying);
+            Program.Run("seconds 1.1");
+            Assert.All(music.musicVariants, v => Assert.Equal(0, v.volume));
+        }
+
+        [Fact]
+        public void BossMusicPlaysIntroInterludeAndFadesOverTheEndingTime()
+        {
+            GameObject prefab = null;
+            OptionsTests.Load("BossAudioTest", () => prefab = Scenes.BossAudioPrefab());
+            var music = Spawn<BossAudioController>(prefab);
+            Program.Run("seconds 1");
+            Assert.True(music.preGame.isPlaying);
+
+            music.StartGame();
+            Program.Run("seconds 10.5");
+            Assert.Equal(0, music.currentVariant);
+            Assert.Equal(1, music.musicVariants[0].volume);
+            Program.Run("seconds 4");
+            Assert.False(music.intro.isPlaying);
+
+            music.StartInterlude();
+            Program.Run("seconds 9");
+            Assert.Equal(1, music.currentVariant);
+            Assert.True(music.musicVariants[1].isPlaying);
+            Program.Run("seconds 3.5");
+            Assert.Equal(1, music.musicVariants[1].volume);
+
+            music.victory = true;
+            Program.Run("seconds 0.5");
+            Assert.True(music.victorySong.isPlaying);
+            Assert.InRange(music.musicVariants[1].volume, 0.4f, 0.6f);
+        }
+
+        [Fact]
+        public void ButtonSoundPlaysOncePerDebounce()
+        {
+            Button button = null;
+            GameObject prefab = null;
+            OptionsTests.Load("SfxTest", () =>
+            {
+                prefab = Scenes.SfxAudioPrefab();
+                Scenes.EventSystem();
+                button = Scenes.Button("Button", Scenes.Canvas("Canvas").transform);
+                Scenes.ButtonSound(button);
+            });
+            var sfx = Spawn<ownSfxAudioController>(prefab);
+            Program.Frames(1);
+            var clicks = sfx.GetComponentsInChildren<AudioSource>();
+            Program.Run("click Canvas/Button");
+            Program.Run("click Canvas/Button");
+            Assert.Equal(1, System.Array.FindAll(clicks, s => s.isPlaying).Length);
+        }
+    }
+}
