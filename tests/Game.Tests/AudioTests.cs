@@ -103,9 +103,9 @@ namespace Game.Tests
                 button = Scenes.Button("Button", Scenes.Canvas("Canvas").transform);
                 Scenes.ButtonSound(button);
             });
-            var sfx = Spawn<ownSfxAudioController>(prefab);
+            Spawn<ownSfxAudioController>(prefab);
             Program.Frames(1);
-            var clicks = sfx.GetComponentsInChildren<AudioSource>();
+            var clicks = ownSfxAudioController.main.GetComponentsInChildren<AudioSource>();
             Program.Run("click Canvas/Button");
             Program.Run("click Canvas/Button");
             Assert.Equal(1, System.Array.FindAll(clicks, s => s.isPlaying).Length);

@@ -2,6 +2,8 @@ using System;
 using Brimerel;
 using Brimerel.Singleplayer;
 using Brimerel.UI;
+using Brimerel.Utility;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -71,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OptionsSlidersSetTheMixerApplyStoresRevertRestores()
+        public void OptionsSlidersSetTheMixerApplyStoresForTheNextStartRevertRestores()
         {
             Load("OptionsTest", () => Hud());
             Program.Run("click Canvas/HUD/MenuButton");
@@ -79,9 +81,10 @@ namespace Game.Tests
             Program.Run("slider Canvas/OptionsMenu/Music 0.5");
             Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
             Program.Run("slider Canvas/OptionsMenu/Sound 0.25");
+            Program.Run("click Canvas/OptionsMenu/Graphics");
+            Program.Run("click Canvas/OptionsMenu/CloudSync");
             Program.Run("click Canvas/OptionsMenu/Apply");
-            Assert.Equal(0.5f, PlayerPrefSave.GetMusic());
-            Assert.Equal(0.25f, PlayerPrefSave.GetSfx());
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
 
             Program.Run("key Escape");
             Assert.False(Program.Find("Canvas/OptionsMenu").activeSelf);
@@ -91,6 +94,20 @@ namespace Game.Tests
             Program.Run("click Canvas/OptionsMenu/Revert");
             Assert.Equal(0.5f, Program.Find("Canvas/OptionsMenu/Music").GetComponent<Slider>().value);
             Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
+
+            // The app goes to the background (AutoSave), then starts anew: a fresh mixer and settings.
+            Engine.SetFocus(false);
+            typeof(PlayerPrefSave).GetField("LocalSave", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(StartUp).GetField("firstRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            Scenes.Mixer().SetFloat("Music", 0);
+            Scenes.Mixer().SetFloat("Sound", 0);
+            QualitySettings.SetQualityLevel(0);
+            SceneManager.LoadScene(Program.FirstScene);
+            Program.Frames(2);
+            Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
+            Assert.Equal(Audio.PowToDb(0.25f), Param("Sound"), 3);
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            Assert.True(PlayerPrefSave.GetIsCloudSaved());
         }
 
         [Fact]
