@@ -18,6 +18,8 @@ namespace Player
             Engine.RegisterScene("World1", () => World(1));
             Engine.RegisterScene("World2", () => World(2));
             Engine.RegisterScene("World3", () => World(3));
+            Engine.RegisterScene(LoadingSceneName, Loading);
+            Engine.RegisterScene(PlaySceneName, Play);
         }
 
         // ------ shared helpers ------
