@@ -197,6 +197,9 @@ namespace Player
             buy.SetActive(false);
 
             MenuProfile(menu.transform, buttons.transform, db);
+            SavesTrophyMenu(menu.transform, main, buttons.transform);
+            SavesCrystalCount(main.transform);
+            SavesConflictPanel(ui.transform);
             menu.SetActive(false);
         }
 

@@ -18,6 +18,7 @@ namespace Player
             Engine.RegisterScene("World1", () => World(1));
             Engine.RegisterScene("World2", () => World(2));
             Engine.RegisterScene("World3", () => World(3));
+            Engine.RegisterScene("LeaderboardTest", SavesLeaderboardTest);
         }
 
         // ------ shared helpers ------

@@ -83,6 +83,8 @@ namespace Player
             Button("Play", panel.unlockedPanel.transform, map.LoadSelectedLevel, "Play");
             panel.LeaderBoardButton = Button("Leaderboard", panel.unlockedPanel.transform, map.OpenLeaderboardOfSelectedLevel, "Leaderboard").gameObject;
             Button("Back", ui.transform, map.BackToMainMenu, "Back");
+            SavesCrystalCount(ui.transform);
+            SavesConflictPanel(ui.transform);
         }
 
         // The LevelManager as a scene object (the splash's prefab is this object made a prefab).
