@@ -120,5 +120,51 @@ namespace Game.Tests
             string[] lines = Program.Find("Canvas/Scores").GetComponent<Text>().text.Split('\n');
             Assert.Equal(new[] { " Bob    50000", " Alice    70000" }, lines.Skip(2));
         }
+
+        // Spawn counts, units reached once per ability use, deaths by an ability only, and the
+        // uses of a session added up; the last trophy left comes with the others.
+        [Fact]
+        public void TriggersUnlockWhenTheirValuesAreReached()
+        {
+            SaveTests.Restart(SaveTests.NewFolder());
+            var trophies = TrophySystem.Main;
+            var units = Enumerable.Range(0, 3).Select(i => new GameObject("Unit" + i).AddComponent<Unit>()).ToArray();
+            Func<string, bool> unlocked = PlayerPrefSave.AchievmentAlreadyUnlocked;
+
+            trophies.NotifyUnitSpawn(9);
+            Assert.False(unlocked("trophy_army"));
+            trophies.NotifyUnitSpawn(10);
+            Assert.True(unlocked("trophy_army"));
+
+            trophies.NotifyAbilityUsed(1, SkillType.Meteor);
+            foreach (var u in units.Concat(units))
+                trophies.NotifyAbilityInfluencedUnit(1, u);
+            units[0].DieNotification(units[0], DamageType.Ability);
+            units[1].DieNotification(units[1], DamageType.Melee);
+            units[2].DieNotification(units[2], DamageType.Ability);
+            Assert.False(unlocked("trophy_meteorstrike"));
+            units[1].DieNotification(units[1], DamageType.Ability);
+            Assert.True(unlocked("trophy_meteorstrike"));
+
+            for (int use = 2; use <= 3; use++)
+            {
+                trophies.NotifyAbilityUsed(use, SkillType.Blizzard);
+                foreach (var u in units.Concat(units))
+                    trophies.NotifyAbilityInfluencedUnit(use, u);
+                Assert.False(unlocked("trophy_deepfreeze"));
+                trophies.NotifyUsedAbilityFinished(use);
+            }
+            Assert.True(unlocked("trophy_deepfreeze"));
+
+            PlayerPrefSave.SetTutorialFinished(true);
+            PlayerPrefSave.AddFinishedLevels("1-1", Won("1-1"));
+            Assert.False(unlocked("trophy_master"));
+            var world = Resources.Load<WorldAsset>("Worlds/World1");
+            foreach (var level in world.Levels)
+                PlayerPrefSave.AddFinishedLevels(level.Name, new LevelSave { Name = level.Name, Stars = 3, TotalTimeSeconds = 60, Time = "00:01:00" });
+            trophies.checkCrystals(world);
+            Assert.True(unlocked("trophy_crystalcollector"));
+            Assert.True(unlocked("trophy_master"));
+        }
     }
 }
