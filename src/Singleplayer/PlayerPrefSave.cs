@@ -209,16 +209,14 @@ namespace Brimerel.Singleplayer
         public static bool GetTutorialFinished()
         {
             CheckForSaveGame();
-            // Throws KeyNotFoundException until the tutorial key has been set on this slot.
-            return currentSaveGame.CustomTutorialVaraibles["TutorialFinished"] == "1";
+            // A slot that never stored the key has not finished the tutorial.
+            return currentSaveGame.CustomTutorialVaraibles.ContainsKey("TutorialFinished") && currentSaveGame.CustomTutorialVaraibles["TutorialFinished"] == "1";
         }
 
         public static void SetTutorialFinished(bool finished)
         {
             CheckForSaveGame();
-            // Stores "1" whatever the argument, so passing false still marks the tutorial
-            // finished; only the notification depends on it.
-            currentSaveGame.CustomTutorialVaraibles["TutorialFinished"] = "1";
+            currentSaveGame.CustomTutorialVaraibles["TutorialFinished"] = finished ? "1" : "0";
             if (finished)
             {
                 Main.NotifyTutorialFinished();
