@@ -262,6 +262,7 @@ namespace Player
             var go = Prefab("KnightBase", typeof(Base), typeof(AI));
             go.tag = "Base";
             go.GetComponent<AI>().enabled = false;
+            AiPrefab(go.GetComponent<AI>());
             Box(go, new Vector3(8, 6, 8));
             var b = go.GetComponent<Base>();
             b.Health = b.MaxHealth = 100;

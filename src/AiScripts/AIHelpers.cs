@@ -135,7 +135,8 @@ namespace Brimerel.AiScripts
 
         /// <summary>
         /// The enemy base an ally AI already attacks, so the team's units meet there; otherwise the
-        /// enemy base with the shortest way from the own base. Null when no enemy base is reachable.
+        /// enemy base with the shortest way from the field in front of the own base (the castle blocks its own
+        /// field). Null when no enemy base is reachable.
         /// </summary>
         public static Base FindNextBase(Base ownBase, int team, AI ai)
         {
@@ -146,7 +147,7 @@ namespace Brimerel.AiScripts
                 {
                     continue;
                 }
-                List<Field> path = FindNewPath(enemyBase.BaseField, ownBase.BaseField);
+                List<Field> path = FindNewPath(enemyBase.BaseField, ownBase.SpawnPoint.GetComponent<SpawnScript>().ForwardField);
                 if (path != null)
                 {
                     distances.Add(enemyBase, path.Count);
