@@ -15,6 +15,7 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("MainMenu", MainMenu);
+            Engine.RegisterScene(LobbySceneName, Lobby);
         }
 
         static void MainMenu()

@@ -1,0 +1,89 @@
+using System.Linq;
+using Brimerel.NetworkScripts;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+namespace Player
+{
+    // The multiplayer lobby scene: the lobby manager (OwnLobbyManager with its LobbyMessages), a
+    // Host button, the list of four PlayerSlots each holding a Player entry, and a line with the
+    // game settings the host's client received.
+    public static partial class Scenes
+    {
+        public const string LobbySceneName = "Lobby";
+        public const string MultiplayerPlaySceneName = "Multiplayer_PlayScene";
+
+        static void Lobby()
+        {
+            MainCamera();
+            EventSystem();
+
+            var managerObject = Make("LobbyManager", null, typeof(LobbyMessages));
+            var manager = managerObject.AddComponent<OwnLobbyManager>();
+            Set(manager, "messageSystem", managerObject.GetComponent<LobbyMessages>());
+            manager.lobbyScene = LobbySceneName;
+            manager.playScene = MultiplayerPlaySceneName;
+            manager.maxPlayers = 4;
+            manager.PlayerColor = new[] { Color.blue, Color.red, Color.green, Color.yellow };
+
+            var lobbyPlayer = Make("LobbyPlayer", null, typeof(NetworkIdentity), typeof(NetworkLobbyPlayer));
+            manager.lobbyPlayerPrefab = Engine.Prefab(lobbyPlayer).GetComponent<NetworkLobbyPlayer>();
+            var gamePlayer = Make("GamePlayer", null, typeof(NetworkIdentity), typeof(PlayerObject));
+            gamePlayer.tag = "NetworkPlayer";
+            manager.gamePlayerPrefab = Engine.Prefab(gamePlayer);
+
+            var canvas = Canvas("Lobby").transform;
+            Button("Host", canvas, () => manager.StartHost(), "Host");
+            Text("Settings", canvas);
+            var slots = Make("Slots", canvas).transform;
+            for (int i = 0; i < manager.maxPlayers; i++)
+            {
+                var slot = Make("Slot" + i, slots, typeof(Image), typeof(PlayerSlot));
+                slot.GetComponent<Image>().color = manager.PlayerColor[i];
+                var entry = Make("PlayerListItem", slot.transform, typeof(Brimerel.NetworkScripts.Player));
+                Text("PlayerName", entry.transform, "open");
+                Make("PlayerAvatar", entry.transform, typeof(Image));
+                var ready = Make("PlayerReady", entry.transform, typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+                ready.onValueChanged.AddPersistentListener(on => { if (on) LocalLobbyPlayer()?.SendReadyToBeginMessage(); });
+                Button("MoveUp", entry.transform, null, "Up");
+                Button("MoveDown", entry.transform, null, "Down");
+                Button("Kick", entry.transform, slot.GetComponent<PlayerSlot>().kick, "Kick");
+                entry.GetComponent<Brimerel.NetworkScripts.Player>().clear();
+            }
+            Add<LobbyView>("LobbyView", canvas);
+        }
+
+        static NetworkLobbyPlayer LocalLobbyPlayer()
+        {
+            return OwnLobbyManager.main.lobbySlots.FirstOrDefault(p => p != null && p.isLocalPlayer);
+        }
+    }
+
+    // The lobby list as UNet's lobby GUI would show it: each lobby slot's entry is filled when a
+    // lobby player takes the slot and cleared when it leaves; the settings line shows what the
+    // host's client holds.
+    public class LobbyView : MonoBehaviour
+    {
+        void Update()
+        {
+            var manager = OwnLobbyManager.main;
+            if (manager == null)
+                return;
+            var slots = transform.parent.Find("Slots");
+            for (int i = 0; i < slots.childCount; i++)
+            {
+                var entry = slots.GetChild(i).GetComponent<PlayerSlot>().getPlayer();
+                var lobbyPlayer = i < manager.lobbySlots.Length ? manager.lobbySlots[i] : null;
+                string name = "Player " + (i + 1);
+                if (lobbyPlayer != null && entry.getName() != name)
+                    entry.init(name, null, lobbyPlayer.isLocalPlayer);
+                else if (lobbyPlayer == null && !entry.isOpen())
+                    entry.clear();
+            }
+            transform.parent.Find("Settings").GetComponent<Text>().text = manager.PlayerInTeam == null ? "" :
+                "FieldSize " + manager.FieldSize + " Teams " + manager.Teams + " PlayerInTeam " + string.Join(",", manager.PlayerInTeam)
+                + " Colours " + (manager.PlayerColor == null ? 0 : manager.PlayerColor.Length) + " Seed " + manager.Seed;
+        }
+    }
+}
