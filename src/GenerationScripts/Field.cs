@@ -298,7 +298,7 @@ namespace Brimerel.GenerationScripts
 
                 LevelSkin.FieldObjectModel[] weightedList = new LevelSkin.FieldObjectModel[0];
 
-                LevelSkin skin = ((SP_FieldGeneration)FieldGeneration.main).GetSkin();
+                LevelSkin skin = FieldGeneration.main.GetSkin();
 
                 switch (_type)
                 {
