@@ -95,7 +95,7 @@ namespace Player
                         Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
                         break;
                     }
-                case "scene": SceneManager.LoadScene(rest); Frames(1); break;
+                case "scene": SceneManager.LoadScene(rest); Frames(2); break;
                 case "dump": Console.Write(Dump()); break;
                 case "quit": Application.Quit(); Engine.Step(); break;
                 default: Console.WriteLine("unknown command: " + a[0]); break;

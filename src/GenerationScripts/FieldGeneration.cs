@@ -101,7 +101,7 @@ namespace Brimerel.GenerationScripts
 			NetworkServer.RegisterHandler((short)51, OnFieldUpdated);
 			NetworkServer.RegisterHandler((short)50, OnFieldUpdated);
 			//client das field einfriert
-			SinglePlayerNetworkManager.main.client.RegisterHandler((short)52, OnFreezeUpdated);
+			manager.client.RegisterHandler((short)52, OnFreezeUpdated);
 			LoadingScreen.SendFinishBuilding(1);
 		}
 
