@@ -763,10 +763,6 @@ namespace Brimerel.GenerationScripts
 			if (!isKI)
 			{
 				CallRpcSendBaseToClient(p);
-				if (isServer)
-				{
-					configureAfterBaseSpawn(p);
-				}
 			}
 			else
 			{
