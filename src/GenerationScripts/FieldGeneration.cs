@@ -89,6 +89,7 @@ namespace Brimerel.GenerationScripts
 			player_count = manager.numPlayers;
 			this.n = n;
 			this.m = m;
+			Settings.main.GeneratePlayerMeshArray(player_count);
 			generateFields(n, m);
 			generateSpecialFields();
 			generateMountains();
@@ -722,6 +723,7 @@ namespace Brimerel.GenerationScripts
 			GameObject baseObject = Instantiate(Gamefield.Prefab_Base, new Vector3
 				(field.transform.position.x, 0, field.transform.position.z), rotation) as GameObject;
 			NetworkServer.Spawn(baseObject);
+			Settings.main.GenerateUnitMeshesForPlayer(p, t, Knight.GetComponent<Unit>().ownMeshRenderer.sharedMesh);
 			baseObject.GetComponent<Base>().ChangePlayerAndTeam(p, t);
 			baseObject.GetComponent<Base>().Prefab_Knight = Knight;
 			baseObject.GetComponent<Base>().GiveField(field.n, field.m);
