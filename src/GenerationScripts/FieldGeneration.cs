@@ -796,6 +796,8 @@ namespace Brimerel.GenerationScripts
 				}
 
 				GetComponent<PlayerController>().Player = p;
+				GetComponent<PlayerController>().BaseField = ownPlayerBase;
+				GetComponent<PlayerController>().fieldGeneration = null;
 
 				foreach (GameObject sP in GameObject.FindGameObjectsWithTag("SpawnPoint"))
 				{

@@ -88,7 +88,7 @@ namespace Brimerel.UI
             if (usePlayerColors && !isColorAssigned)
             {
                 var script = PlayerController.main.GetComponent<FieldGeneration>();
-                this.tint = Settings.main.GetColor(script.playerControllerId, script.team) * 1.5f + new Color(0.25f,0.25f,0.25f);
+                this.tint = Settings.main.GetColor(script.player, script.team) * 1.5f + new Color(0.25f,0.25f,0.25f);
                 isColorAssigned = true;
             }
 
