@@ -96,6 +96,7 @@ namespace Player
                         break;
                     }
                 case "scene": SceneManager.LoadScene(rest); Frames(2); break;
+                case "level": Scenes.StartLevels(p); Frames(1); break;
                 case "dump": Console.Write(Dump()); break;
                 case "quit": Application.Quit(); Engine.Step(); break;
                 default: Console.WriteLine("unknown command: " + a[0]); break;

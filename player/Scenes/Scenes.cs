@@ -16,6 +16,8 @@ namespace Player
         {
             Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene(LobbySceneName, Lobby);
+            Engine.RegisterScene(LoadingSceneName, Loading);
+            Engine.RegisterScene(PlaySceneName, Play);
         }
 
         static void MainMenu()
