@@ -1,5 +1,11 @@
 using System.Linq;
+using Brimerel;
+using Brimerel.BaseScripts;
+using Brimerel.Enumerations;
+using Brimerel.GenerationScripts;
+using Brimerel.LevelScripts;
 using Brimerel.NetworkScripts;
+using Brimerel.UI;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -52,6 +58,63 @@ namespace Player
                 entry.GetComponent<Brimerel.NetworkScripts.Player>().clear();
             }
             Add<LobbyView>("LobbyView", canvas);
+        }
+
+        // The multiplayer play scene: the play scene's parts (Play.cs) around a game controller that
+        // holds the multiplayer FieldGeneration, which builds the map once the game player exists.
+        static void MultiplayerPlayScene()
+        {
+            RenderSettings.skybox = Material("Skybox", "BrimeRel/Skybox");
+            Make("Directional Light", null, typeof(Light));
+            SettingsObject();
+            EventSystem();
+            var ui = UIObject();
+            var canvas = Canvas("Canvas");
+            canvas.gameObject.layer = UILayer;
+            var gui = HudGUI(canvas.transform);
+            var controls = HudControls(canvas.transform, ui);
+            var collection = canvas.gameObject.AddComponent<CanvasCollection>();
+            collection.collectionGUI = gui;
+            collection.collectionUI = controls;
+            collection.pauseMenu = PauseMenu(canvas.transform);
+            var win = WinScreenObject(canvas.transform);
+            collection.victoryScreen = win.victoryScreen;
+            collection.defeatScreen = win.defeatScreen;
+            var loading = LoadingScreenObject(canvas.transform);
+            loading.LoadingBar.sizeDelta = new Vector2(400, 20);
+
+            var go = Make("GameController", null, typeof(Brimerel.PlayerController), typeof(FieldGeneration), typeof(Brimerel.UI.Path));
+            var generation = go.GetComponent<FieldGeneration>();
+            generation.Level = new Level { Name = "Multiplayer" };
+            generation.Gamefield = new FieldGeneration.GameField
+            {
+                Prefab_Field = FieldPrefab(),
+                Prefab_Base = CastlePrefab(),
+                Prefab_Spawn = SpawnPrefab(),
+                Prefab_ARROW = ArrowPrefab(),
+            };
+            generation.Gamefield.Prefab_Spawn.GetComponent<SpawnScript>().max_enemy = 30;
+            generation.Knight = KnightPrefab();
+            generation.FieldParent = Make("Fields");
+            generation.UnitParent = Make("Units");
+            generation.WinScreenObject = win.gameObject;
+            generation.LoadingScreen = loading;
+            var path = go.GetComponent<Brimerel.UI.Path>();
+            path.FieldGeneration = generation;
+            path.pathStraight = PathPiece("PathStraight");
+            path.pathCurve = PathPiece("PathCurve");
+            path.pathTCross = PathPiece("PathTCross");
+            path.pathCross = PathPiece("PathCross");
+            path.pathShort = PathPiece("PathShort");
+            path.PathPreviewMaterial = Material("PathPreview");
+            path.PathRemoveMaterial = Material("PathRemove");
+            var camera = MainCamera();
+            camera.transform.SetParent(go.transform, false);
+            camera.transform.localPosition = new Vector3(0, 0, -150);
+            camera.orthographic = true;
+            camera.orthographicSize = 30;
+            win.FeldScript = generation;
+            win.disableObjects = new[] { gui.gameObject, controls.gameObject };
         }
 
         static NetworkLobbyPlayer LocalLobbyPlayer()

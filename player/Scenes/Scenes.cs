@@ -16,6 +16,7 @@ namespace Player
         {
             Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene(LobbySceneName, Lobby);
+            Engine.RegisterScene(MultiplayerPlaySceneName, MultiplayerPlayScene);
             Engine.RegisterScene(LoadingSceneName, Loading);
             Engine.RegisterScene(PlaySceneName, Play);
         }

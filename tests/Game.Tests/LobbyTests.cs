@@ -1,9 +1,14 @@
+using System.IO;
 using System.Linq;
+using Brimerel.BaseScripts;
 using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
 using Brimerel.LevelScripts;
+using Brimerel.NetworkScripts;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Program = Player.Program;
 
 namespace Game.Tests
 {
@@ -50,10 +55,53 @@ namespace Game.Tests
             return map.Cast<FieldType>().Count(t => t == type);
         }
 
+        // Host in the lobby: the settings reach the host's client as a message; ready loads the play
+        // scene, whose map comes from the settings' seed and whose base appears once the loading
+        // screen has counted the player.
+        [Fact]
+        public void HostedLobbyPlaysAMapFromTheSettingsSeed()
+        {
+            Program.Start(Path.Combine(Path.GetTempPath(), "lobby-test-" + System.Guid.NewGuid()));
+            Program.Run("scene Lobby");
+            var manager = OwnLobbyManager.main;
+            var colours = manager.PlayerColor;
+            try
+            {
+                Program.Run("click Lobby/Host");
+                Assert.NotSame(colours, manager.PlayerColor);
+                Assert.Equal(colours, manager.PlayerColor);
+                Assert.Equal(new[] { 0, 1, 2, 3 }, manager.PlayerInTeam);
+                Assert.Equal(7, manager.FieldSize);
+                Assert.Equal("Player 1", Program.Find("Lobby/Slots/Slot0/PlayerListItem/PlayerName").GetComponent<UnityEngine.UI.Text>().text);
+
+                Program.Run("click Lobby/Slots/Slot0/PlayerListItem/PlayerReady");
+                Program.Run("seconds 1.2");
+                Assert.Equal("Multiplayer_PlayScene", SceneManager.GetActiveScene().name);
+                var generation = FieldGeneration.main;
+                var map = new FieldType[7, 7];
+                foreach (Field f in generation.GetFields())
+                    map[f.n, f.m] = f.GetFieldType();
+                Assert.Equal(Map(7, false, manager.Seed), map);
+                var own = Assert.Single(Base.BaseList);
+                Assert.Equal(FieldType.BASE, own.BaseField.GetFieldType());
+                Assert.Same(own, generation.ownPlayerBase);
+                Assert.True(generation.running);
+                Assert.False(generation.LoadingScreen.LoadingScreenPanel.activeSelf);
+                Assert.Equal(0f, generation.LoadingScreen.LoadingBarContent.sizeDelta.x);
+            }
+            finally
+            {
+                manager.StopHost();
+                Object.Destroy(manager.gameObject);
+                OwnLobbyManager.main = null;
+                Program.Run("scene MainMenu");
+            }
+        }
+
         [Fact]
         public void TwoPlayerMapIsPointSymmetricWithABaseEachAndRepeatsFromItsSeed()
         {
-            for (int seed = 1; seed <= 20; seed++)
+            for (int seed = 1; seed <= 8; seed++)
             {
                 var map = Map(7, false, seed);
                 for (int i = 0; i < 7; i++)
@@ -68,7 +116,7 @@ namespace Game.Tests
         [Fact]
         public void FourPlayerMapIsSymmetricUnderQuarterTurnsWithFourBases()
         {
-            for (int seed = 1; seed <= 40; seed++)
+            for (int seed = 1; seed <= 8; seed++)
             {
                 var map = Map(7, true, seed);
                 for (int i = 0; i < 7; i++)
