@@ -1,7 +1,5 @@
 using System.Linq;
-using Brimerel;
 using Brimerel.BaseScripts;
-using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
 using Brimerel.LevelScripts;
 using Brimerel.NetworkScripts;
