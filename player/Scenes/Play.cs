@@ -299,7 +299,8 @@ namespace Player
         {
             var source = Sound(go, clip);
             source.loop = true;
-            source.outputAudioMixerGroup = GameMixer().AddGroup("Music");
+            Mixer();
+            source.outputAudioMixerGroup = musicGroup;
             return source;
         }
     }

@@ -57,22 +57,6 @@ namespace Player
             return mesh;
         }
 
-        static AudioMixer mixer;
-
-        // The game's one audio mixer asset: Master, MasterFade, Music and Sound volumes, the
-        // Default, Gameplay and Pause snapshots, and the Music and Sound groups.
-        public static AudioMixer GameMixer()
-        {
-            if (mixer != null)
-                return mixer;
-            mixer = new AudioMixer("Mixer");
-            foreach (string p in new[] { "Master", "MasterFade", "Music", "Sound" })
-                mixer.AddParameter(p, 0f);
-            foreach (string s in new[] { "Default", "Gameplay", "Pause" })
-                mixer.AddSnapshot(s);
-            return mixer;
-        }
-
         public static AudioClip Clip(string name)
         {
             return AudioClip.Create(name, 4410, 1, 44100, false);
