@@ -15,6 +15,8 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("MainMenu", MainMenu);
+            Engine.RegisterScene(LobbySceneName, Lobby);
+            Engine.RegisterScene(MultiplayerPlaySceneName, MultiplayerPlayScene);
             Engine.RegisterScene(LoadingSceneName, Loading);
             Engine.RegisterScene(PlaySceneName, Play);
             Engine.RegisterScene("World1", () => World(1));
