@@ -58,6 +58,7 @@ namespace Player
         // loads the first one.
         public static void Start(string dataFolder, string versionFolder = null)
         {
+            Engine.Reset();
             Directory.CreateDirectory(dataFolder);
             Application.persistentDataPath = Path.GetFullPath(dataFolder);
             Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");

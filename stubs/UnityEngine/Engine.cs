@@ -74,6 +74,27 @@ namespace UnityEngine
 
         public static void SetFocus(bool focus) { SendToAll("OnApplicationFocus", focus); }
 
+        // A new run of the player in this process: the last run's objects are destroyed (as at
+        // quitting), its host, timers and pending load dropped, and the clock and quit flag reset.
+        public static void Reset()
+        {
+            foreach (Networking.NetworkClient c in Networking.NetworkClient.allClients.ToArray()) c.Disconnect();
+            if (Networking.NetworkServer.active) Networking.NetworkServer.Shutdown();
+            foreach (GameObject g in all.ToArray())
+                if (!g.destroyed && g.transform.parentT == null) DestroyNow(g);
+            all.Clear();
+            behaviours.Clear();
+            pendingDestroy.Clear();
+            timed.Clear();
+            pendingScene = null;
+            pendingOp = null;
+            fixedAccumulator = 0f;
+            QuitRequested = false;
+            Time.timeScale = 1f;
+            Time.time = Time.unscaledTime = Time.fixedTime = Time.levelLoadTime = 0f;
+            Time.frameCount = 0;
+        }
+
         public static void Step()
         {
             float unscaled = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameTime;
