@@ -159,7 +159,12 @@ namespace Player
             worlds.worldNameText = Text("WorldName", selection.transform);
             var locked = Make("Locked", selection.transform, typeof(RectTransform));
             worlds.lockedAnimator = locked.AddComponent<Animator>();
+            worlds.lockedAnimator.currentState = "default";
+            worlds.lockedAnimator.AddTransition("Unlock", "unlock");
+            worlds.lockedAnimator.AddTransition("Reset", "default");
+            worlds.lockedAnimator.AddEvent("unlock", 0f, "PlayUnlock");
             worlds.UiLockLink = locked.AddComponent<UiLockPropertyLinker>();
+            locked.AddComponent<WorldUnlockClip>();
 
             var main = Make("MainScreen", menu.transform, typeof(RectTransform));
             worlds.MainScreen = main;
@@ -296,6 +301,30 @@ namespace Player
                 else Text(c, row.transform);
             }
             return Engine.Prefab(row);
+        }
+    }
+
+    // Stand-in for the world unlock clip, whose curves drive the values UiLockPropertyLinker shows
+    // the world selection: the world fades in over two seconds, then the clip has finished.
+    public class WorldUnlockClip : MonoBehaviour
+    {
+        void PlayUnlock()
+        {
+            StartCoroutine(Unlock());
+        }
+
+        System.Collections.IEnumerator Unlock()
+        {
+            var link = GetComponent<UiLockPropertyLinker>();
+            link.finished = link.finishedWithWait = false;
+            link.AnimCameraSpeed = 2f;
+            for (float t = 0; t < 2f; t += Time.unscaledDeltaTime)
+            {
+                link.AnimWorldFadeIn = t / 2f;
+                yield return null;
+            }
+            link.AnimWorldFadeIn = 1f;
+            link.finished = link.finishedWithWait = true;
         }
     }
 }

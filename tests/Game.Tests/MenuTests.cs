@@ -184,6 +184,8 @@ namespace Game.Tests
             Assert.True(panel.star1.GetBool("Active"));
             Assert.False(panel.star2.GetBool("Active"));
             Assert.True(panel.star3.GetBool("Active"));
+            // The beaten level's transition ran on the map and spawned the next level unlocked.
+            Assert.True(Find("Levels/1-2").GetComponent<OverworldLevelButton>().Meta.levelUnlocked);
 
             Program.Run("tap object Levels/1-1");
             Assert.Equal("1-1", LevelManager.main.currentLevelFile.Name);
@@ -212,6 +214,26 @@ namespace Game.Tests
             Program.Run("click UI/Back");
             Program.Run("seconds 1.1");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        // Beating the boss level unlocks the next world: the map returns to the menu, which plays the unlock.
+        [Fact]
+        public void BeatingTheBossUnlocksTheNextWorldOnTheMenu()
+        {
+            Start(NewApp(splash: false), () =>
+            {
+                foreach (string level in new[] { "1-1", "1-2", "1-3", "1-4", "1-5", "1-Boss" })
+                    SaveFinished(level, 3, "00:00:30");
+            });
+            SceneManager.LoadScene("World1");
+            Program.Run("seconds 1.2");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            var worlds = WorldController.main.worlds;
+            Assert.False(worlds[1].unlocked);
+            Program.Run("seconds 5");
+            Assert.True(worlds[1].unlocked);
+            Assert.True(PlayerPrefSave.GetWorldMeta("World2").worldAlreadyUnlocked);
+            Assert.True(Find("UI/MainMenu/MainScreen/Buttons").activeSelf);
         }
 
         // The interstitial shows and the game goes on when it closes; within the cool-down it goes on without one.
