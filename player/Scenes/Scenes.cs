@@ -15,6 +15,8 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("MainMenu", MainMenu);
+            Engine.RegisterScene(LoadingSceneName, Loading);
+            Engine.RegisterScene(PlaySceneName, Play);
             Engine.RegisterScene("World1", () => World(1));
             Engine.RegisterScene("World2", () => World(2));
             Engine.RegisterScene("World3", () => World(3));
