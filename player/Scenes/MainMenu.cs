@@ -39,29 +39,6 @@ namespace Player
             return Resources.Load<WorldAsset>("Worlds/World" + world);
         }
 
-        // The cloud transition every scene holds (LevelManager fades it out before a scene change).
-        public static LoadingScreenAnimator MenuClouds()
-        {
-            var canvas = Canvas("LoadingScreen");
-            var clouds = canvas.gameObject.AddComponent<LoadingScreenAnimator>();
-            canvas.gameObject.AddComponent<Animator>();
-            clouds.cloudLeft = Add<Image>("CloudLeft", canvas.transform);
-            clouds.cloudRight = Add<Image>("CloudRight", canvas.transform);
-            clouds.cloudMaterial = new Material(Shader.Find("UI/Clouds"));
-            clouds.fadein = Source("FadeIn", canvas.transform, 1, false);
-            clouds.fadeout = Source("FadeOut", canvas.transform, 1, false);
-            return clouds;
-        }
-
-        // The LevelManager prefab: the loading and play scenes come from the level scenes' builders.
-        public static GameObject MenuLevelManager()
-        {
-            return Engine.Prefab(MenuLevelManagerObject().gameObject);
-        }
-
-        // Implemented by the level scenes' builder: the loading scene name and the network manager prefab.
-        static partial void PlayLevelManager(LevelManager manager);
-
         static void MainMenu()
         {
             var mixer = Mixer();
@@ -112,10 +89,9 @@ namespace Player
                 splashSkins[i] = new SplashScreenSkin.WorldSplashSkin { World = (Worlds)i, Skin = skins[i], Object = Make("Castle" + (i + 1), skinObject.transform) };
             skinObject.Skins = splashSkins;
 
-            MenuClouds();
-
             // The "UI" canvas with the database component.
             var ui = Canvas("UI");
+            CloudFade(ui.transform);
             var db = ui.gameObject.AddComponent<MySql>();
             MenuDatabaseSettings(db);
 
@@ -133,7 +109,7 @@ namespace Player
             });
             controller.beta.SetActive(false);
             controller.World1 = MenuWorld(1);
-            controller.LevelManagerObject = MenuLevelManager();
+            controller.LevelManagerObject = LevelManagerPrefab();
             foreach (string n in new[] { "Start-1", "Start-2", "Start-3" })
                 controller.StartLevelList.Add(Resources.Load<Level>("Levels/Start/" + n));
             // The splash animation's end unlocks the tap.

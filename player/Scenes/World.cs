@@ -22,8 +22,7 @@ namespace Player
             EventSystem();
             Add<TimeOfDay>("TimeOfDay");
             // A LevelManager as the scene holds one; it stays only when none came from the splash.
-            MenuLevelManagerObject();
-            MenuClouds();
+            UnityEngine.Object.Instantiate(LevelManagerPrefab()).name = "LevelManager";
 
             // The level markers start before the map controller, which reads their Meta and animator.
             var root = Make("Levels");
@@ -53,6 +52,7 @@ namespace Player
             var audio = OverworldAudio();
 
             var ui = Canvas("UI");
+            CloudFade(ui.transform);
             var panelObject = Make("LevelPanel", ui.transform, typeof(RectTransform), typeof(Animator));
             var panel = panelObject.AddComponent<LevelPanel>();
             panel.levelNameText = Text("LevelName", panelObject.transform);
@@ -83,16 +83,6 @@ namespace Player
             Button("Play", panel.unlockedPanel.transform, map.LoadSelectedLevel, "Play");
             panel.LeaderBoardButton = Button("Leaderboard", panel.unlockedPanel.transform, map.OpenLeaderboardOfSelectedLevel, "Leaderboard").gameObject;
             Button("Back", ui.transform, map.BackToMainMenu, "Back");
-        }
-
-        // The LevelManager as a scene object (the splash's prefab is this object made a prefab).
-        static LevelManager MenuLevelManagerObject()
-        {
-            var manager = Add<LevelManager>("LevelManager");
-            manager.Worlds = new[] { MenuWorld(1), MenuWorld(2), MenuWorld(3) };
-            manager.LoadingSceneName = "LoadingScene";
-            PlayLevelManager(manager);
-            return manager;
         }
 
         // A level marker: the level's name, three crystals for its stars and a lock; its animation

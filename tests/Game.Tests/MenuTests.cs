@@ -35,9 +35,9 @@ namespace Game.Tests
         }
 
         // A new data folder and the state of a new app process (what statics the game keeps).
-        static string NewApp(bool splash = true, string prefs = null)
+        static string NewApp(bool splash = true, string prefs = null, string data = null)
         {
-            string data = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
+            data = data ?? Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             if (prefs != null)
                 File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs);
@@ -101,7 +101,9 @@ namespace Game.Tests
             Program.Run("seconds 1.1");
             Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
 
-            Program.Start(NewApp(prefs: File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"))));
+            // The app quits (the prefs are written) and starts again on the same data.
+            PlayerPrefs.Save();
+            Program.Start(NewApp(data: data));
             Program.Run("seconds 1.2");
             Assert.False(Find("UI/SplashScreen/Beta").activeSelf);
             Program.Run("tap 960 540");
