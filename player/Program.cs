@@ -109,6 +109,7 @@ namespace Player
                         Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
                         break;
                     }
+                case "scene": SceneManager.LoadScene(rest); Frames(2); break;
                 case "level": Scenes.StartLevels(p); Frames(1); break;
                 case "dump": Console.Write(Dump()); break;
                 case "quit": Application.Quit(); Engine.Step(); break;
@@ -239,7 +240,8 @@ namespace Player
                 case Button x: return x.interactable ? "" : "off";
                 case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
                 case TextMesh x: return "\"" + x.text + "\"";
-                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing" : " stopped");
+                case Brimerel.GenerationScripts.Field x: return x.n + "," + x.m + string.Concat(x.nextFields.Select((to, p) => to == null ? "" : string.Concat(to.Cast<Brimerel.GenerationScripts.Field>().Select(f => " p" + p + ">" + f.n + "," + f.m)))) + string.Concat(x.UnitsOnField.Where(u => u).Select(u => " u" + u.Player));
+                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing " : " stopped ") + x.volume.ToString("0.00", Inv);
                 case Transform _: return null;
                 case Behaviour b: return c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("Brimerel") ? (b.enabled ? "" : "off") : null;
                 default: return null;

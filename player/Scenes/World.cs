@@ -83,6 +83,8 @@ namespace Player
             Button("Play", panel.unlockedPanel.transform, map.LoadSelectedLevel, "Play");
             panel.LeaderBoardButton = Button("Leaderboard", panel.unlockedPanel.transform, map.OpenLeaderboardOfSelectedLevel, "Leaderboard").gameObject;
             Button("Back", ui.transform, map.BackToMainMenu, "Back");
+            SavesCrystalCount(ui.transform);
+            SavesConflictPanel(ui.transform);
         }
 
         // A level marker: the level's name, three crystals for its stars and a lock; its animation
