@@ -2,6 +2,7 @@ using Brimerel.AudioScripts;
 using Brimerel.GenerationScripts;
 using Player;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -24,6 +25,34 @@ namespace Game.Tests
             generation.FieldParent = new GameObject("Fields");
             generation.generateFields(3, 3);
             return generation;
+        }
+
+        [Fact]
+        public void CastleClickPlaysTheFanfareAndCrossfadesIntoTheVariants()
+        {
+            OptionsTests.PlayLevel();
+            var music = AudioController.main;
+            Assert.True(music.introLoop.isPlaying);
+            Program.Run("tap object StartGame(Clone)/ClickTrigger(Clone)");
+            Program.Run("seconds 3");
+            Assert.Contains("Fanfare [AudioSource: Fanfare playing 1.00]", Program.Dump());
+            Assert.Equal(0, music.introLoop.volume);
+            Assert.True(music.musicVariants[0].isPlaying);
+            Assert.InRange(music.musicVariants[0].volume, 0.05f, 0.2f);
+        }
+
+        [Fact]
+        public void MapMusicFollowsTheCamera()
+        {
+            OptionsTests.Load("Empty", () => { });
+            SceneManager.LoadScene("World1");
+            Program.Run("seconds 1");
+            var music = OverworldAudioController.main;
+            Assert.Equal(1, music.musicVariants[0].volume);
+            Object.FindObjectOfType<OverworldController>().transform.position = new Vector3(300, 0, 0);
+            Program.Run("seconds 6");
+            Assert.Equal(2, music.currentVariant);
+            Assert.Equal(new[] { 0f, 0f, 1f }, System.Array.ConvertAll(music.musicVariants, v => v.volume));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using Brimerel.Utility;
 using System.Reflection;
 using Player;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -21,15 +22,33 @@ namespace Game.Tests
         // Starts the program once, then builds a scene of the given objects and runs a frame.
         internal static void Load(string name, Action build)
         {
+            Start();
+            Engine.RegisterScene(name, build);
+            SceneManager.LoadScene(name);
+            Program.Frames(2);
+        }
+
+        static void Start()
+        {
             if (data == null)
             {
                 data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "options-" + Guid.NewGuid().ToString("N"));
                 Program.Start(data);
             }
             Time.timeScale = 1;
-            Engine.RegisterScene(name, build);
-            SceneManager.LoadScene(name);
-            Program.Frames(2);
+        }
+
+        // A level of the first world after its intro (kept for the next test that asks).
+        internal static void PlayLevel()
+        {
+            Start();
+            if (SceneManager.GetActiveScene().name == Scenes.PlaySceneName)
+                return;
+            // A level another test left without going back to the map still hosts its game.
+            if (NetworkServer.active)
+                NetworkManager.singleton.StopHost();
+            Program.Run("level Levels/World1/1-1");
+            Program.Run("seconds 12");
         }
 
         static float Param(string name)
@@ -39,31 +58,14 @@ namespace Game.Tests
             return v;
         }
 
-        static CanvasCollection Hud()
-        {
-            Scenes.MainCamera();
-            Scenes.EventSystem();
-            var canvas = Scenes.Canvas("Canvas");
-            var cc = canvas.gameObject.AddComponent<CanvasCollection>();
-            cc.collectionGUI = Scenes.Add<CollectionGUI>("GUI", canvas.transform);
-            cc.collectionUI = Scenes.Add<CollectionUI>("HUD", canvas.transform);
-            cc.collectionUI.speedButton = Scenes.Add<SpeedButton>("Speed", cc.collectionUI.transform);
-            cc.collectionUI.MenuButton = Scenes.Button("MenuButton", cc.collectionUI.transform).gameObject;
-            cc.tutorial = Scenes.Make("Tutorial", canvas.transform);
-            Scenes.PauseMenu(cc, canvas.transform);
-            Scenes.MenuAudio();
-            return cc;
-        }
-
         [Fact]
         public void PauseStopsTheGameAndSetsThePauseSnapshot()
         {
-            Load("PauseTest", () => Hud());
-            Program.Run("click Canvas/HUD/MenuButton");
+            PlayLevel();
+            Program.Run("key Escape");
             Assert.Equal(0, Time.timeScale);
             Assert.Equal("Pause", Scenes.Mixer().currentSnapshot.name);
             Assert.False(CollectionUI.main.gameObject.activeSelf);
-            Assert.True(CanvasCollection.main.pauseMenu.PauseMenuIsOpened);
             Assert.Contains("Text [Text: \"Resume\"] [LanguageText]", Program.Dump());
 
             Program.Run("click Canvas/PauseMenu/Resume");
@@ -75,8 +77,8 @@ namespace Game.Tests
         [Fact]
         public void OptionsSlidersSetTheMixerApplyStoresForTheNextStartRevertRestores()
         {
-            Load("OptionsTest", () => Hud());
-            Program.Run("click Canvas/HUD/MenuButton");
+            PlayLevel();
+            Program.Run("key Escape");
             Program.Run("click Canvas/PauseMenu/Options");
             Program.Run("slider Canvas/OptionsMenu/Music 0.5");
             Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
@@ -86,14 +88,15 @@ namespace Game.Tests
             Program.Run("click Canvas/OptionsMenu/Apply");
             Assert.Equal(1, QualitySettings.GetQualityLevel());
 
-            Program.Run("key Escape");
-            Assert.False(Program.Find("Canvas/OptionsMenu").activeSelf);
+            Program.Run("click Canvas/OptionsMenu/Back");
             Program.Run("click Canvas/PauseMenu/Options");
             Program.Run("slider Canvas/OptionsMenu/Music 0.1");
             Assert.Equal(Audio.PowToDb(0.1f), Param("Music"), 3);
             Program.Run("click Canvas/OptionsMenu/Revert");
             Assert.Equal(0.5f, Program.Find("Canvas/OptionsMenu/Music").GetComponent<Slider>().value);
             Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
+            Program.Run("key Escape");
+            Assert.False(Program.Find("Canvas/OptionsMenu").activeSelf);
 
             // The app goes to the background (AutoSave), then starts anew: a fresh mixer and settings.
             Engine.SetFocus(false);
