@@ -85,6 +85,7 @@ namespace Player
             {
                 case "frames": Frames(int.Parse(p[0])); break;
                 case "seconds": Frames((int)Math.Ceiling(float.Parse(p[0], Inv) / Engine.FrameTime)); break;
+                case "realtime": RealTime(float.Parse(p[0], Inv)); break;
                 case "tap": Press(Point(p)); Frames(1); Release(); Frames(1); break;
                 case "press": Press(Point(p)); Frames(1); break;
                 case "drag": Input.SetMousePosition(Point(p)); Frames(1); break;
@@ -108,6 +109,7 @@ namespace Player
                         Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
                         break;
                     }
+                case "scene": SceneManager.LoadScene(rest); Frames(2); break;
                 case "level": Scenes.StartLevels(p); Frames(1); break;
                 case "dump": Console.Write(Dump()); break;
                 case "quit": Application.Quit(); Engine.Step(); break;
@@ -121,12 +123,27 @@ namespace Player
                 Engine.Step();
         }
 
+        // Runs frames paced to the wall clock, for work that takes real time (a web request).
+        static void RealTime(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 1; clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested; i++)
+            {
+                Engine.Step();
+                int ahead = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
+        }
+
         // A screen point "x y", "field n m": the screen point of that field of the running level, or
         // "object PATH": the screen point of that object.
         static Vector3 Point(string[] p)
         {
             if (p[0] == "object")
-                return Camera.main.WorldToScreenPoint(Find(p[1]).transform.position);
+            {
+                Vector3 at = Camera.main.WorldToScreenPoint(Find(p[1]).transform.position);
+                return new Vector3(at.x, at.y, 0);
+            }
             if (p[0] == "field")
             {
                 var field = Brimerel.GenerationScripts.FieldGeneration.main.GetFields()[int.Parse(p[1]), int.Parse(p[2])];
@@ -223,6 +240,7 @@ namespace Player
                 case Button x: return x.interactable ? "" : "off";
                 case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
                 case TextMesh x: return "\"" + x.text + "\"";
+                case Brimerel.GenerationScripts.Field x: return x.n + "," + x.m + string.Concat(x.nextFields.Select((to, p) => to == null ? "" : string.Concat(to.Cast<Brimerel.GenerationScripts.Field>().Select(f => " p" + p + ">" + f.n + "," + f.m)))) + string.Concat(x.UnitsOnField.Where(u => u).Select(u => " u" + u.Player));
                 case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing " : " stopped ") + x.volume.ToString("0.00", Inv);
                 case Transform _: return null;
                 case Behaviour b: return c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("Brimerel") ? (b.enabled ? "" : "off") : null;

@@ -296,7 +296,8 @@ namespace Player
         {
             var source = Sound(go, clip);
             source.loop = true;
-            source.outputAudioMixerGroup = GameMixer().AddGroup("Music");
+            Mixer();
+            source.outputAudioMixerGroup = musicGroup;
             return source;
         }
     }
