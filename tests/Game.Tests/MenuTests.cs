@@ -35,9 +35,9 @@ namespace Game.Tests
         }
 
         // A new data folder and the state of a new app process (what statics the game keeps).
-        static string NewApp(bool splash = true, string prefs = null)
+        static string NewApp(bool splash = true, string prefs = null, string data = null)
         {
-            string data = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
+            data = data ?? Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             if (prefs != null)
                 File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs);
@@ -101,7 +101,9 @@ namespace Game.Tests
             Program.Run("seconds 1.1");
             Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
 
-            Program.Start(NewApp(prefs: File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"))));
+            // The app quits (the prefs are written) and starts again on the same data.
+            PlayerPrefs.Save();
+            Program.Start(NewApp(data: data));
             Program.Run("seconds 1.2");
             Assert.False(Find("UI/SplashScreen/Beta").activeSelf);
             Program.Run("tap 960 540");
@@ -184,6 +186,8 @@ namespace Game.Tests
             Assert.True(panel.star1.GetBool("Active"));
             Assert.False(panel.star2.GetBool("Active"));
             Assert.True(panel.star3.GetBool("Active"));
+            // The beaten level's transition ran on the map and spawned the next level unlocked.
+            Assert.True(Find("Levels/1-2").GetComponent<OverworldLevelButton>().Meta.levelUnlocked);
 
             Program.Run("tap object Levels/1-1");
             Assert.Equal("1-1", LevelManager.main.currentLevelFile.Name);
@@ -212,6 +216,26 @@ namespace Game.Tests
             Program.Run("click UI/Back");
             Program.Run("seconds 1.1");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        // Beating the boss level unlocks the next world: the map returns to the menu, which plays the unlock.
+        [Fact]
+        public void BeatingTheBossUnlocksTheNextWorldOnTheMenu()
+        {
+            Start(NewApp(splash: false), () =>
+            {
+                foreach (string level in new[] { "1-1", "1-2", "1-3", "1-4", "1-5", "1-Boss" })
+                    SaveFinished(level, 3, "00:00:30");
+            });
+            SceneManager.LoadScene("World1");
+            Program.Run("seconds 1.2");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            var worlds = WorldController.main.worlds;
+            Assert.False(worlds[1].unlocked);
+            Program.Run("seconds 5");
+            Assert.True(worlds[1].unlocked);
+            Assert.True(PlayerPrefSave.GetWorldMeta("World2").worldAlreadyUnlocked);
+            Assert.True(Find("UI/MainMenu/MainScreen/Buttons").activeSelf);
         }
 
         // The interstitial shows and the game goes on when it closes; within the cool-down it goes on without one.
