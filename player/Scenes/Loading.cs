@@ -18,6 +18,7 @@ namespace Player
             Text("Logo", canvas.transform, "Brimerel");
             Text("Loading", canvas.transform, "Loading...");
             CloudFade(canvas.transform);
+            SavesTrophyUnlock(canvas.transform, canvas.transform.Find("Loading").gameObject, canvas.transform.Find("Logo").gameObject);
             Make("AdvertisementManager", null, typeof(AdvertisementManager));
         }
     }

@@ -59,6 +59,12 @@ namespace Game.Tests
             PlayerPrefSave.AddFinishedLevels("1-1", Won("1-1", 2, 90));
             Engine.SetFocus(false);
             Restart(data);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("World1");
+            Program.Run("seconds 2.5");
+            Program.Run("tap object Levels/1-1");
+            var panel = Program.Find("UI/LevelPanel").GetComponent<LevelPanel>();
+            Assert.Equal("01:30", panel.besttimeText.text);
+            Assert.True(panel.star2.GetBool("Active"));
             PlayerPrefSave.AddFinishedLevels("1-1", Won("1-1", 1, 70));
             var save = PlayerPrefSave.GetFinishedLevels()["1-1"];
             Assert.Equal(2, save.Stars);
