@@ -174,8 +174,13 @@ namespace Brimerel.Singleplayer.NewTutorial
             if (currentTrigger.checkTrigger()) {
                 currentStep = currentTrigger.GetNextStep();
                 if (currentStep == null) {
-                    // The trigger stays current when its step is missing, so this error is logged
+                    // An ExitTrigger gives no step on purpose: the tutorial ends. For any other
+                    // trigger the step is missing; it stays current and this error is logged
                     // again every frame it fires.
+                    if (currentTrigger is ExitTrigger) {
+                        DeactivateTutorial();
+                        return;
+                    }
                     Debug.LogError("Es fehlt ein Step beim letzten Trigger.");
                 } else {
                     currentStep.Initialize(this);
