@@ -102,7 +102,7 @@ namespace Brimerel.Singleplayer.OldTutorial
                 this.startScript = FindObjectOfType<StartGameScript>();
                 // The start notification moves the tutorial on from step 2 to step 3.
                 this.startScript.StartNotification += this.OnTouchStepZero;
-                // The game start stays locked until SkipTutorial releases it.
+                // The game start stays locked until step 1 or SkipTutorial releases it.
                 this.startScript.isLocked = true;
 
                 //Init: Tutorial
@@ -208,6 +208,7 @@ namespace Brimerel.Singleplayer.OldTutorial
                 this.playerController.ZoomCameraFromTo(StartZoom, EndZoom, (this.nextTime - Timer) / nextTime);
                 if (this.Timer <= 0)
                 {
+                    this.startScript.isLocked = false;
                     this.startScript.SetCanBeStarted(true);
                     this.Step++;
                     Tutorial.main.Trigger(true);
