@@ -29,7 +29,6 @@ namespace Player
             var gui = HudGUI(canvas.transform);
             var controls = HudControls(canvas.transform, ui);
             ManaVisualsObject(canvas.transform);
-            var pause = PauseMenu(canvas.transform);
             var win = WinScreenObject(canvas.transform);
             var loading = LoadingScreenObject(canvas.transform);
             var tutorial = Make("Tutorial", canvas.transform);
@@ -37,12 +36,10 @@ namespace Player
             var collection = canvas.gameObject.AddComponent<CanvasCollection>();
             collection.collectionGUI = gui;
             collection.collectionUI = controls;
-            collection.pauseMenu = pause;
             collection.victoryScreen = win.victoryScreen;
             collection.defeatScreen = win.defeatScreen;
-            collection.optionsScreen = Make("Options", canvas.transform);
-            collection.optionsScreen.SetActive(false);
             collection.tutorial = tutorial;
+            PauseMenu(collection, canvas.transform);
             CloudFade(canvas.transform);
             var generation = GameController(fields, units, win, loading);
             win.FeldScript = generation;
@@ -67,8 +64,8 @@ namespace Player
             generation.UnitParent = units;
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            generation.audioControllerPref = Asset("AudioController", AudioControllerPrefab);
-            generation.bossAudioControllerPref = Asset("BossAudioController", BossAudioControllerPrefab);
+            generation.audioControllerPref = Asset("LevelAudio", LevelAudioPrefab);
+            generation.bossAudioControllerPref = Asset("BossAudio", BossAudioPrefab);
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
             path.pathStraight = Asset("PathStraight", () => PathPiece("PathStraight"));
@@ -291,36 +288,6 @@ namespace Player
             Box(trigger, new Vector3(10, 10, 10));
             start.ClickTriggerGameObject = trigger;
             return go;
-        }
-
-        // The level music (intro loop, variants, assault, victory and defeat songs).
-        public static GameObject AudioControllerPrefab()
-        {
-            var go = Prefab("AudioController", typeof(AudioController));
-            var audio = go.GetComponent<AudioController>();
-            audio.musicVariants = new[] { Music(go, "Variant0"), Music(go, "Variant1"), Music(go, "Variant2") };
-            audio.introLoop = Music(go, "IntroLoop");
-            audio.fanfare = Sound(go, "Fanfare");
-            audio.enemyAssaultIntro = Sound(go, "EnemyAssaultIntro");
-            audio.enemyAssaultLoop = Music(go, "EnemyAssaultLoop");
-            audio.enemyPushIntro = Sound(go, "EnemyPushIntro");
-            audio.enemyPushLoop = Music(go, "EnemyPushLoop");
-            audio.defeatSong = Sound(go, "Defeat");
-            audio.victorySong = Sound(go, "Victory");
-            return go;
-        }
-
-        public static GameObject BossAudioControllerPrefab()
-        {
-            return Prefab("BossAudioController", typeof(BossAudioController));
-        }
-
-        static AudioSource Music(GameObject go, string clip)
-        {
-            var source = Sound(go, clip);
-            source.loop = true;
-            source.outputAudioMixerGroup = GameMixer().AddGroup("Music");
-            return source;
         }
     }
 }

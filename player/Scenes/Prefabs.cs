@@ -41,7 +41,8 @@ namespace Player
         public static T Asset<T>(string key, Func<T> build) where T : UnityEngine.Object
         {
             UnityEngine.Object asset;
-            if (!assets.TryGetValue(key, out asset) || asset == null)
+            // A skin outlives an engine reset, its prefabs do not.
+            if (!assets.TryGetValue(key, out asset) || asset == null || asset is LevelSkin skin && skin.Background == null)
                 assets[key] = asset = build();
             return (T)asset;
         }
@@ -67,22 +68,6 @@ namespace Player
             mesh.vertices = vertices;
             mesh.colors32 = colours;
             return mesh;
-        }
-
-        static AudioMixer mixer;
-
-        // The game's one audio mixer asset: Master, MasterFade, Music and Sound volumes, the
-        // Default, Gameplay and Pause snapshots, and the Music and Sound groups.
-        public static AudioMixer GameMixer()
-        {
-            if (mixer != null)
-                return mixer;
-            mixer = new AudioMixer("Mixer");
-            foreach (string p in new[] { "Master", "MasterFade", "Music", "Sound" })
-                mixer.AddParameter(p, 0f);
-            foreach (string s in new[] { "Default", "Gameplay", "Pause" })
-                mixer.AddSnapshot(s);
-            return mixer;
         }
 
         public static AudioClip Clip(string name)
@@ -273,6 +258,7 @@ namespace Player
             var go = Prefab("KnightBase", typeof(Base), typeof(AI));
             go.tag = "Base";
             go.GetComponent<AI>().enabled = false;
+            AiPrefab(go.GetComponent<AI>());
             Box(go, new Vector3(8, 6, 8));
             var b = go.GetComponent<Base>();
             b.Health = b.MaxHealth = 100;

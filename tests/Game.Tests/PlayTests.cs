@@ -34,14 +34,12 @@ namespace Game.Tests
             if (SinglePlayerNetworkManager.main)
                 UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
             Program.Frames(1);
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
         }
 
-        // Starts level 1-1 through the game's flow and waits for the intro to end.
+        // Starts level 1-1 through the game's flow (in a fresh start) and waits for the intro to end.
         static Field[,] StartLevel(string data)
         {
-            Program.Start(data);
+            SaveTests.Restart(data);
             Program.Run("level Levels/World1/1-1");
             Program.Run("seconds 9");
             Assert.Equal(Player.Scenes.PlaySceneName, SceneManager.GetActiveScene().name);
