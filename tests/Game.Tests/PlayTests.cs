@@ -105,6 +105,25 @@ namespace Game.Tests
             Assert.EndsWith("\t" + (long)(save.TotalTimeSeconds * 1000), board.Trim());
         }
 
+        // A lost level counts a try; after more than three tries the defeat screen offers the skip.
+        [Fact]
+        public void DefeatCountsTriesAndOffersTheSkip()
+        {
+            StartLevel(data);
+            Program.Run("tap field 1 5");
+            PlayerPrefSave.GetLevelMeta("1-1").Tries = 3;
+            Base own = Base.BaseList.Single(b => b.Player == 0);
+            own.GiveDamage(own.MaxHealth, 1);
+            Program.Run("seconds 6");
+
+            Assert.Equal(4, PlayerPrefSave.GetLevelMeta("1-1").Tries);
+            Assert.False(PlayerPrefSave.GetFinishedLevels().ContainsKey("1-1"));
+            string screen = Program.Dump();
+            Assert.Contains("DefeatScreen", screen);
+            Assert.Contains("Skip [Button]", screen);
+            Assert.DoesNotContain("VictoryScreen", screen);
+        }
+
         // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
         [Theory]
         [InlineData(Unit.UnitType.Blue, Unit.UnitType.Red, 20)]
