@@ -1,6 +1,5 @@
 using System;
 using Brimerel;
-using Brimerel.AudioScripts;
 using Brimerel.CameraScripts;
 using Brimerel.Database;
 using Brimerel.Skills;

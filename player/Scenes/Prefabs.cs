@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Brimerel;
 using Brimerel.AiScripts;
-using Brimerel.AudioScripts;
 using Brimerel.BaseScripts;
 using Brimerel.GenerationScripts;
 using Brimerel.LevelScripts;
@@ -10,7 +9,6 @@ using Brimerel.Singleplayer;
 using Brimerel.UI;
 using Brimerel.UnitScripts;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 
