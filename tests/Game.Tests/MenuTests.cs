@@ -189,6 +189,7 @@ namespace Game.Tests
             // The beaten level's transition ran on the map and spawned the next level unlocked.
             Assert.True(Find("Levels/1-2").GetComponent<OverworldLevelButton>().Meta.levelUnlocked);
 
+            Program.Run("seconds 1");
             Program.Run("tap object Levels/1-1");
             Assert.Equal("1-1", LevelManager.main.currentLevelFile.Name);
             Program.Run("seconds 1.1");
@@ -238,23 +239,37 @@ namespace Game.Tests
             Assert.True(Find("UI/MainMenu/MainScreen/Buttons").activeSelf);
         }
 
-        // The interstitial shows and the game goes on when it closes; within the cool-down it goes on without one.
+        // After a won level the banner shows; Back shows an interstitial and goes on to the map when
+        // it closes; a second level end within the cool-down goes on without one.
         [Fact]
-        public void InterstitialShowsOnceWithinItsCooldown()
+        public void InterstitialAfterALevelThenNoneWithinTheCooldown()
         {
             Program.Start(NewApp(splash: false));
             Program.Frames(1);
-            var ads = AdvertisementManager.Main;
-            typeof(AdvertisementManager).GetField("LastVideoTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ads, -300f);
-            var closed = new List<bool>();
-            ads.OpenVideoAd(played => closed.Add(played));
-            Assert.Empty(closed);
-            Program.Frames(2);
-            Assert.Equal(new[] { true }, closed);
-            Assert.Contains(log, m => m.StartsWith("[Ads] interstitial") && m.EndsWith("shown"));
+            typeof(AdvertisementManager).GetField("LastVideoTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(AdvertisementManager.Main, -300f);
+            SceneManager.LoadScene("World1");
+            Program.Run("seconds 2.5");
+            Program.Run("tap object Levels/1-1");
+            Program.Run("seconds 1");
+            Program.Run("tap object Levels/1-1");
+            Program.Run("seconds 9");
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 1");
+            Brimerel.BaseScripts.Base enemy = Brimerel.BaseScripts.Base.BaseList.Find(b => b.Player == 1);
+            enemy.GiveDamage(enemy.MaxHealth, 0);
+            Program.Run("seconds 8");
+            Assert.Contains(log, m => m.StartsWith("[Ads] banner") && m.EndsWith("shown"));
 
-            closed.Clear();
-            ads.OpenVideoAd(played => closed.Add(played));
+            Program.Run("click Canvas/WinScreen/VictoryScreen/Buttons/Back");
+            Assert.Contains(log, m => m.StartsWith("[Ads] interstitial") && m.EndsWith("shown"));
+            Assert.True(LevelManager.main.BackToMap);
+            Program.Run("seconds 5");
+            Program.Run("tap 960 540");
+            Program.Run("seconds 5");
+            Assert.Equal("World1", SceneManager.GetActiveScene().name);
+
+            var closed = new List<bool>();
+            AdvertisementManager.Main.OpenVideoAd(played => closed.Add(played));
             Assert.False(closed[closed.Count - 1]);
             Assert.Contains("Show Video Failed (Time)", log);
         }
