@@ -26,7 +26,18 @@ namespace Game.Tests
         readonly List<string> log = new List<string>();
 
         public MenuTests() { Application.logMessageReceived += Log; }
-        public void Dispose() { Application.logMessageReceived -= Log; }
+        // Leaves no level, host, save or map state for the next test.
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+            if (UnityEngine.Networking.NetworkServer.active)
+                UnityEngine.Networking.NetworkManager.singleton.StopHost();
+            if (SinglePlayerNetworkManager.main)
+                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
+            NewApp(data: Application.persistentDataPath);
+            SetStatic(typeof(OverworldController), "cameraPosition", Vector3.zero);
+            Program.Frames(1);
+        }
         void Log(string message, string stack, LogType type) { log.Add(message); }
 
         static void SetStatic(Type type, string field, object value)
