@@ -11,7 +11,6 @@ using Brimerel.UI;
 using Brimerel.UI.WorldSelection;
 using Brimerel.Utility;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 
 namespace Player
@@ -73,7 +72,7 @@ namespace Player
             var tod = Add<TimeOfDay>("TimeOfDay");
             tod.sun = Add<Light>("Sun", tod.transform);
 
-            // Utility: the app start (mixer, objects made once per run) and the mixer's fades.
+            // Utility: the app start (mixer, persistent objects made once per run); the menu music.
             var utility = Make("Utility");
             var startUp = utility.AddComponent<StartUp>();
             startUp.mixer = mixer;
