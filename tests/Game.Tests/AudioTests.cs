@@ -10,7 +10,7 @@ namespace Game.Tests
 {
     // Music and sound follow the game (issue 20).
     [Collection("Engine")]
-    public class AudioTests
+    public class AudioTests : GameRun
     {
         static T Spawn<T>(GameObject prefab) where T : Component
         {
@@ -30,7 +30,7 @@ namespace Game.Tests
         [Fact]
         public void CastleClickPlaysTheFanfareAndCrossfadesIntoTheVariants()
         {
-            OptionsTests.PlayLevel();
+            PlayLevel();
             var music = AudioController.main;
             Assert.True(music.introLoop.isPlaying);
             Program.Run("tap object StartGame(Clone)/ClickTrigger(Clone)");
@@ -44,12 +44,15 @@ namespace Game.Tests
         [Fact]
         public void MapMusicFollowsTheCamera()
         {
-            OptionsTests.Load("Empty", () => { });
+            Load("Empty", () => { });
             SceneManager.LoadScene("World1");
             Program.Run("seconds 1");
             var music = OverworldAudioController.main;
-            Assert.Equal(1, music.musicVariants[0].volume);
-            Object.FindObjectOfType<OverworldController>().transform.position = new Vector3(300, 0, 0);
+            var map = Object.FindObjectOfType<OverworldController>().transform;
+            map.position = new Vector3(-30, 0, 0);
+            Program.Run("seconds 6");
+            Assert.Equal(new[] { 1f, 0f, 0f }, System.Array.ConvertAll(music.musicVariants, v => v.volume));
+            map.position = new Vector3(300, 0, 0);
             Program.Run("seconds 6");
             Assert.Equal(2, music.currentVariant);
             Assert.Equal(new[] { 0f, 0f, 1f }, System.Array.ConvertAll(music.musicVariants, v => v.volume));
@@ -60,7 +63,7 @@ namespace Game.Tests
         {
             FieldGeneration generation = null;
             GameObject prefab = null;
-            OptionsTests.Load("LevelAudioTest", () => { generation = Fields(); prefab = Scenes.LevelAudioPrefab(); });
+            Load("LevelAudioTest", () => { generation = Fields(); prefab = Scenes.LevelAudioPrefab(); });
             var music = Spawn<AudioController>(prefab);
             Program.Run("seconds 1");
             Assert.True(music.introLoop.isPlaying);
@@ -95,7 +98,7 @@ namespace Game.Tests
         public void BossMusicPlaysIntroInterludeAndFadesOverTheEndingTime()
         {
             GameObject prefab = null;
-            OptionsTests.Load("BossAudioTest", () => prefab = Scenes.BossAudioPrefab());
+            Load("BossAudioTest", () => prefab = Scenes.BossAudioPrefab());
             var music = Spawn<BossAudioController>(prefab);
             Program.Run("seconds 1");
             Assert.True(music.preGame.isPlaying);
@@ -125,7 +128,7 @@ namespace Game.Tests
         {
             Button button = null;
             GameObject prefab = null;
-            OptionsTests.Load("SfxTest", () =>
+            Load("SfxTest", () =>
             {
                 prefab = Scenes.SfxAudioPrefab();
                 Scenes.EventSystem();

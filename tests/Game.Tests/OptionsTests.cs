@@ -13,51 +13,57 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The pause menu, the options screen and the language texts (issue 16).
-    [Collection("Engine")]
-    public class OptionsTests
+    // A new app on its own data folder for each test; a level it starts is left as the game leaves it.
+    public abstract class GameRun : IDisposable
     {
-        static string data;
+        protected readonly string data = SaveTests.NewFolder();
 
-        // Starts the program once, then builds a scene of the given objects and runs a frame.
-        internal static void Load(string name, Action build)
+        protected GameRun()
         {
-            Start();
+            Dispose();
+            SaveTests.Restart(data);
+        }
+
+        // Ends a level's host and its lasting objects, left by this test or an earlier one.
+        public void Dispose()
+        {
+            if (NetworkServer.active)
+                NetworkManager.singleton.StopHost();
+            if (LevelManager.main)
+                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
+            if (SinglePlayerNetworkManager.main)
+                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
+            Program.Frames(1);
+            Time.timeScale = 1;
+        }
+
+        // Builds a scene of the given objects and runs a frame.
+        protected static void Load(string name, Action build)
+        {
             Engine.RegisterScene(name, build);
             SceneManager.LoadScene(name);
             Program.Frames(2);
         }
 
-        static void Start()
+        // Level 1-1 through the game's flow, after its intro.
+        protected static void PlayLevel()
         {
-            if (data == null)
-            {
-                data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "options-" + Guid.NewGuid().ToString("N"));
-                Program.Start(data);
-            }
-            Time.timeScale = 1;
-        }
-
-        // A level of the first world after its intro (kept for the next test that asks).
-        internal static void PlayLevel()
-        {
-            Start();
-            if (SceneManager.GetActiveScene().name == Scenes.PlaySceneName)
-                return;
-            // A level another test left without going back to the map still hosts its game.
-            if (NetworkServer.active)
-                NetworkManager.singleton.StopHost();
             Program.Run("level Levels/World1/1-1");
             Program.Run("seconds 12");
         }
 
-        static float Param(string name)
+        protected static float Param(string name)
         {
             float v;
             Scenes.Mixer().GetFloat(name, out v);
             return v;
         }
+    }
 
+    // The pause menu, the options screen and the language texts (issue 16).
+    [Collection("Engine")]
+    public class OptionsTests : GameRun
+    {
         [Fact]
         public void PauseStopsTheGameAndSetsThePauseSnapshot()
         {
@@ -98,15 +104,14 @@ namespace Game.Tests
             Program.Run("key Escape");
             Assert.False(Program.Find("Canvas/OptionsMenu").activeSelf);
 
-            // The app goes to the background (AutoSave), then starts anew: a fresh mixer and settings.
+            // The app goes to the background (AutoSave) and starts anew, with a fresh mixer.
             Engine.SetFocus(false);
-            typeof(PlayerPrefSave).GetField("LocalSave", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Dispose();
             typeof(StartUp).GetField("firstRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
             Scenes.Mixer().SetFloat("Music", 0);
             Scenes.Mixer().SetFloat("Sound", 0);
             QualitySettings.SetQualityLevel(0);
-            SceneManager.LoadScene(Program.FirstScene);
-            Program.Frames(2);
+            SaveTests.Restart(data);
             Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
             Assert.Equal(Audio.PowToDb(0.25f), Param("Sound"), 3);
             Assert.Equal(1, QualitySettings.GetQualityLevel());
