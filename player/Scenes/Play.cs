@@ -28,6 +28,7 @@ namespace Player
             canvas.gameObject.layer = UILayer;
             var gui = HudGUI(canvas.transform);
             var controls = HudControls(canvas.transform, ui);
+            ManaVisualsObject(canvas.transform);
             var win = WinScreenObject(canvas.transform);
             var loading = LoadingScreenObject(canvas.transform);
             var tutorial = Make("Tutorial", canvas.transform);
@@ -54,10 +55,10 @@ namespace Player
             var generation = go.GetComponent<SP_FieldGeneration>();
             generation.Gamefield = new Brimerel.GenerationScripts.FieldGeneration.GameField
             {
-                Prefab_Field = FieldPrefab(),
-                Prefab_Spawn = SpawnPrefab(),
-                Prefab_ARROW = ArrowPrefab(),
-                Prefab_KI_ARROW = ArrowPrefab(),
+                Prefab_Field = Asset("Field", FieldPrefab),
+                Prefab_Spawn = Asset("SpawnPoint", SpawnPrefab),
+                Prefab_ARROW = Asset("Arrow", ArrowPrefab),
+                Prefab_KI_ARROW = Asset("Arrow", ArrowPrefab),
             };
             generation.FieldParent = fields;
             generation.UnitParent = units;
@@ -67,11 +68,11 @@ namespace Player
             generation.bossAudioControllerPref = BossAudioPrefab();
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
-            path.pathStraight = PathPiece("PathStraight");
-            path.pathCurve = PathPiece("PathCurve");
-            path.pathTCross = PathPiece("PathTCross");
-            path.pathCross = PathPiece("PathCross");
-            path.pathShort = PathPiece("PathShort");
+            path.pathStraight = Asset("PathStraight", () => PathPiece("PathStraight"));
+            path.pathCurve = Asset("PathCurve", () => PathPiece("PathCurve"));
+            path.pathTCross = Asset("PathTCross", () => PathPiece("PathTCross"));
+            path.pathCross = Asset("PathCross", () => PathPiece("PathCross"));
+            path.pathShort = Asset("PathShort", () => PathPiece("PathShort"));
             path.PathPreviewMaterial = Material("PathPreview");
             path.PathRemoveMaterial = Material("PathRemove");
             var camera = MainCamera();
@@ -196,6 +197,25 @@ namespace Player
             return button;
         }
 
+        // Where mana orbs appear; a tap on one frees its orbs (cooldowns shrink).
+        static ManaVisuals ManaVisualsObject(Transform canvas)
+        {
+            var visuals = Add<ManaVisuals>("ManaVisuals", canvas);
+            visuals.ManaElementPrefab = Asset("ManaElement", ManaElementPrefab);
+            return visuals;
+        }
+
+        public static ManaElement ManaElementPrefab()
+        {
+            var prefab = Prefab("ManaElement", typeof(RectTransform), typeof(CanvasGroup), typeof(Animator), typeof(Image), typeof(Button), typeof(ManaElement));
+            var element = prefab.GetComponent<ManaElement>();
+            element.manaElement = prefab.GetComponent<Image>();
+            element.material = Material("Mana");
+            element.materialW3 = Material("ManaWorld3");
+            prefab.GetComponent<Button>().onClick.AddPersistentListener(element.FreeOrbs);
+            return element;
+        }
+
         static PauseMenu PauseMenu(Transform canvas)
         {
             var menu = Add<PauseMenu>("PauseMenu", canvas);
@@ -250,7 +270,7 @@ namespace Player
             loading.LoadingScreenPanel = Make("Panel", loading.transform, typeof(RectTransform));
             loading.LoadingBar = Make("LoadingBar", loading.LoadingScreenPanel.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             loading.LoadingBarContent = Make("Content", loading.LoadingBar, typeof(RectTransform)).GetComponent<RectTransform>();
-            loading.StartGameObject = StartGamePrefab();
+            loading.StartGameObject = Asset("StartGame", StartGamePrefab);
             return loading;
         }
 
