@@ -1,6 +1,5 @@
 using System;
 using Brimerel;
-using Brimerel.AudioScripts;
 using Brimerel.CameraScripts;
 using Brimerel.Database;
 using Brimerel.Skills;
@@ -64,8 +63,8 @@ namespace Player
             generation.UnitParent = units;
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            generation.audioControllerPref = LevelAudioPrefab();
-            generation.bossAudioControllerPref = BossAudioPrefab();
+            generation.audioControllerPref = Asset("LevelAudio", LevelAudioPrefab);
+            generation.bossAudioControllerPref = Asset("BossAudio", BossAudioPrefab);
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
             path.pathStraight = Asset("PathStraight", () => PathPiece("PathStraight"));
@@ -288,37 +287,6 @@ namespace Player
             Box(trigger, new Vector3(10, 10, 10));
             start.ClickTriggerGameObject = trigger;
             return go;
-        }
-
-        // The level music (intro loop, variants, assault, victory and defeat songs).
-        public static GameObject AudioControllerPrefab()
-        {
-            var go = Prefab("AudioController", typeof(AudioController));
-            var audio = go.GetComponent<AudioController>();
-            audio.musicVariants = new[] { Music(go, "Variant0"), Music(go, "Variant1"), Music(go, "Variant2") };
-            audio.introLoop = Music(go, "IntroLoop");
-            audio.fanfare = Sound(go, "Fanfare");
-            audio.enemyAssaultIntro = Sound(go, "EnemyAssaultIntro");
-            audio.enemyAssaultLoop = Music(go, "EnemyAssaultLoop");
-            audio.enemyPushIntro = Sound(go, "EnemyPushIntro");
-            audio.enemyPushLoop = Music(go, "EnemyPushLoop");
-            audio.defeatSong = Sound(go, "Defeat");
-            audio.victorySong = Sound(go, "Victory");
-            return go;
-        }
-
-        public static GameObject BossAudioControllerPrefab()
-        {
-            return Prefab("BossAudioController", typeof(BossAudioController));
-        }
-
-        static AudioSource Music(GameObject go, string clip)
-        {
-            var source = Sound(go, clip);
-            source.loop = true;
-            Mixer();
-            source.outputAudioMixerGroup = musicGroup;
-            return source;
         }
     }
 }

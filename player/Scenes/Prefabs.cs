@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Brimerel;
 using Brimerel.AiScripts;
-using Brimerel.AudioScripts;
 using Brimerel.BaseScripts;
 using Brimerel.GenerationScripts;
 using Brimerel.LevelScripts;
@@ -10,7 +9,6 @@ using Brimerel.Singleplayer;
 using Brimerel.UI;
 using Brimerel.UnitScripts;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 
@@ -41,7 +39,8 @@ namespace Player
         public static T Asset<T>(string key, Func<T> build) where T : UnityEngine.Object
         {
             UnityEngine.Object asset;
-            if (!assets.TryGetValue(key, out asset) || asset == null)
+            // A skin outlives an engine reset, its prefabs do not.
+            if (!assets.TryGetValue(key, out asset) || asset == null || asset is LevelSkin skin && skin.Background == null)
                 assets[key] = asset = build();
             return (T)asset;
         }

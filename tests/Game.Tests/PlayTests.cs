@@ -34,14 +34,12 @@ namespace Game.Tests
             if (SinglePlayerNetworkManager.main)
                 UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
             Program.Frames(1);
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
         }
 
-        // Starts level 1-1 through the game's flow and waits for the intro to end.
+        // Starts level 1-1 through the game's flow (in a fresh start) and waits for the intro to end.
         static Field[,] StartLevel(string data)
         {
-            Program.Start(data);
+            SaveTests.Restart(data);
             Program.Run("level Levels/World1/1-1");
             Program.Run("seconds 9");
             Assert.Equal(Player.Scenes.PlaySceneName, SceneManager.GetActiveScene().name);
@@ -105,6 +103,25 @@ namespace Game.Tests
             Assert.Contains("Time [Text: \"" + time + "\"]", Program.Dump());
             string board = File.ReadAllText(Path.Combine(data, "PlayGames", "scores_lb_1-1.txt"));
             Assert.EndsWith("\t" + (long)(save.TotalTimeSeconds * 1000), board.Trim());
+        }
+
+        // A lost level counts a try; after more than three tries the defeat screen offers the skip.
+        [Fact]
+        public void DefeatCountsTriesAndOffersTheSkip()
+        {
+            StartLevel(data);
+            Program.Run("tap field 1 5");
+            PlayerPrefSave.GetLevelMeta("1-1").Tries = 3;
+            Base own = Base.BaseList.Single(b => b.Player == 0);
+            own.GiveDamage(own.MaxHealth, 1);
+            Program.Run("seconds 6");
+
+            Assert.Equal(4, PlayerPrefSave.GetLevelMeta("1-1").Tries);
+            Assert.False(PlayerPrefSave.GetFinishedLevels().ContainsKey("1-1"));
+            string screen = Program.Dump();
+            Assert.Contains("DefeatScreen", screen);
+            Assert.Contains("Skip [Button]", screen);
+            Assert.DoesNotContain("VictoryScreen", screen);
         }
 
         // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
