@@ -136,7 +136,7 @@ namespace Game.Tests
                 Scenes.ButtonSound(button);
             });
             Spawn<ownSfxAudioController>(prefab);
-            Program.Frames(1);
+            Program.Run("seconds 0.3");
             var clicks = ownSfxAudioController.main.GetComponentsInChildren<AudioSource>();
             Program.Run("click Canvas/Button");
             Program.Run("click Canvas/Button");
