@@ -13,14 +13,18 @@ namespace Player
     {
         static AudioMixer mainMixer;
         static AudioMixerGroup musicGroup, soundGroup;
-        static GameObject levelAudio, bossAudio, sfxAudio;
+        static GameObject mixerRun, levelAudio, bossAudio, sfxAudio;
 
         // The mixer asset: groups Music and Sound under Master; exposed Master, Music, Sound and
-        // MasterFade (dB, 0 = full); snapshots Default, Gameplay and Pause. One asset per run.
+        // MasterFade (dB, 0 = full); snapshots Default, Gameplay and Pause. One asset per run: a new
+        // run (the engine reset ends mixerRun) gets a fresh one and the old one is gone.
         public static AudioMixer Mixer()
         {
-            if (mainMixer == null)
+            if (mainMixer == null || mixerRun == null)
             {
+                if (mainMixer != null)
+                    UnityEngine.Object.DestroyImmediate(mainMixer);
+                mixerRun = Engine.Prefab(new GameObject("MixerRun"));
                 mainMixer = new AudioMixer("MainMixer");
                 mainMixer.AddSnapshot("Default");
                 mainMixer.AddSnapshot("Gameplay");

@@ -108,8 +108,6 @@ namespace Game.Tests
             Engine.SetFocus(false);
             Dispose();
             typeof(StartUp).GetField("firstRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-            Scenes.Mixer().SetFloat("Music", 0);
-            Scenes.Mixer().SetFloat("Sound", 0);
             QualitySettings.SetQualityLevel(0);
             SaveTests.Restart(data);
             Assert.Equal(Audio.PowToDb(0.5f), Param("Music"), 3);
