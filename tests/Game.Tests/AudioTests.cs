@@ -140,7 +140,7 @@ namespace Game.Tests
             var clicks = ownSfxAudioController.main.GetComponentsInChildren<AudioSource>();
             Program.Run("click Canvas/Button");
             Program.Run("click Canvas/Button");
-            Assert.Equal(1, System.Array.FindAll(clicks, s => s.isPlaying).Length);
+            Assert.Single(clicks, s => s.isPlaying);
         }
     }
 }
