@@ -233,6 +233,7 @@ namespace Player
             Button("Restart", buttons.transform, win.LevelRestart, "Restart");
             Button("Back", buttons.transform, win.LevelMenu, "Back");
             Button("Leaderboard", buttons.transform, win.OpenLeaderboard, "Leaderboard");
+            SavesLeaderboardList(victory.transform);
             victory.SetActive(false);
             var defeat = Make("DefeatScreen", win.transform);
             Text("Title", defeat.transform, "Defeat");

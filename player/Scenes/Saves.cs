@@ -94,6 +94,17 @@ namespace Player
             return display;
         }
 
+        // The level's leaderboard list: one row per score, sorted best first.
+        public static LeaderboardController SavesLeaderboardList(Transform parent)
+        {
+            var list = Add<LeaderboardController>("LeaderboardList", parent);
+            list.container = Make("Rows", list.transform, typeof(RectTransform));
+            var row = Make("Row", null, typeof(RectTransform), typeof(Image)).AddComponent<LeaderboardListItem>();
+            row.bgImage = row.GetComponent<Image>();
+            list.listItemPrefab = Engine.Prefab(row.gameObject).GetComponent<LeaderboardListItem>();
+            return list;
+        }
+
         // The leaderboard test scene: sign-in, then the first level's scores in a text.
         static void SavesLeaderboardTest()
         {

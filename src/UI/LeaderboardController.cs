@@ -16,10 +16,11 @@ namespace Brimerel.UI
         // Use this for initialization
         void Start()
         {
-            Leaderboard leaderboard = null;
-            
-            
-            
+            Leaderboards.Leaderboards.GetLeaderboardByLevel(GenerationScripts.FieldGeneration.main.Level, Fill);
+        }
+
+        void Fill(Leaderboard leaderboard)
+        {
             if (leaderboard != null)
             {
                 print("lb not null");
@@ -39,6 +40,9 @@ namespace Brimerel.UI
                         if (leaderboard.List[i] != null)
                         {
                             print("Item " + i + ": " + leaderboard.List[i].Name);
+                            var item = Instantiate(listItemPrefab);
+                            item.transform.SetParent(container.transform, false);
+                            item.leaderboardElement = leaderboard.List[i];
                         }
                     }
                 }

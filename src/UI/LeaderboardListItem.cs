@@ -24,7 +24,8 @@ namespace Brimerel.UI
             icon = leaderboardElement.Image;
             name = leaderboardElement.Name;
             time = (long)leaderboardElement.Value;
-            bgImage.sprite = Sprite.Create(icon, new Rect(0, 0, icon.width, icon.height), Vector2.one * 0.5f);
+            if (icon != null)
+                bgImage.sprite = Sprite.Create(icon, new Rect(0, 0, icon.width, icon.height), Vector2.one * 0.5f);
         }
         
         

@@ -112,13 +112,21 @@ namespace Game.Tests
                 Brimerel.Leaderboards.Leaderboards.SendLevelScore(level, 90000);
                 SceneManager.LoadScene("LeaderboardTest");
                 Program.Frames(2);
+                string[] lines = Program.Find("Canvas/Scores").GetComponent<Text>().text.Split('\n');
+                Assert.Equal(new[] { " Bob    50000", " Alice    70000" }, lines.Skip(2));
+
+                Program.Run("level Levels/World1/1-1");
+                Program.Run("seconds 6");
+                Program.Find("Canvas/WinScreen/VictoryScreen").SetActive(true);
+                Program.Frames(2);
+                var rows = Program.Find("Canvas/WinScreen/VictoryScreen/LeaderboardList/Rows").GetComponentsInChildren<LeaderboardListItem>();
+                Assert.Equal(new[] { "Bob", "Alice" }, rows.Select(r => r.name));
+                Assert.Equal(new[] { 50000f, 70000f }, rows.Select(r => r.time));
             }
             finally
             {
                 SignIn(id, name);
             }
-            string[] lines = Program.Find("Canvas/Scores").GetComponent<Text>().text.Split('\n');
-            Assert.Equal(new[] { " Bob    50000", " Alice    70000" }, lines.Skip(2));
         }
 
         // Spawn counts, units reached once per ability use, deaths by an ability only, and the
