@@ -29,7 +29,6 @@ namespace Player
             var gui = HudGUI(canvas.transform);
             var controls = HudControls(canvas.transform, ui);
             ManaVisualsObject(canvas.transform);
-            var pause = PauseMenu(canvas.transform);
             var win = WinScreenObject(canvas.transform);
             var loading = LoadingScreenObject(canvas.transform);
             var tutorial = Make("Tutorial", canvas.transform);
@@ -37,12 +36,10 @@ namespace Player
             var collection = canvas.gameObject.AddComponent<CanvasCollection>();
             collection.collectionGUI = gui;
             collection.collectionUI = controls;
-            collection.pauseMenu = pause;
             collection.victoryScreen = win.victoryScreen;
             collection.defeatScreen = win.defeatScreen;
-            collection.optionsScreen = Make("Options", canvas.transform);
-            collection.optionsScreen.SetActive(false);
             collection.tutorial = tutorial;
+            PauseMenu(collection, canvas.transform);
             CloudFade(canvas.transform);
             var generation = GameController(fields, units, win, loading);
             win.FeldScript = generation;
@@ -67,8 +64,8 @@ namespace Player
             generation.UnitParent = units;
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            generation.audioControllerPref = AudioControllerPrefab();
-            generation.bossAudioControllerPref = BossAudioControllerPrefab();
+            generation.audioControllerPref = LevelAudioPrefab();
+            generation.bossAudioControllerPref = BossAudioPrefab();
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
             path.pathStraight = PathPiece("PathStraight");
