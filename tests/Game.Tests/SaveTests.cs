@@ -16,7 +16,7 @@ namespace Game.Tests
 {
     // Saving, autosave, reset and the cloud save with its conflict panel (issue 17).
     [Collection("Engine")]
-    public class SaveTests
+    public class SaveTests : IDisposable
     {
         internal static string NewFolder()
         {
@@ -26,14 +26,22 @@ namespace Game.Tests
         // A new process on a data folder: the save's statics and its persistent objects are gone.
         internal static void Restart(string data)
         {
+            Forget();
+            Program.Start(data);
+            Program.Frames(2);
+        }
+
+        // What a process keeps of the save: other tests start with none.
+        internal static void Forget()
+        {
             foreach (var f in typeof(PlayerPrefSave).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => !f.IsLiteral))
                 f.SetValue(null, f.FieldType == typeof(float) ? (object)0f : null);
             typeof(PlayerPrefs).GetField("values", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             foreach (var go in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.name == "AutoSaveGameObject" || g.name == "TrophySystem"))
                 UnityEngine.Object.DestroyImmediate(go);
-            Program.Start(data);
-            Program.Frames(2);
         }
+
+        public void Dispose() { Forget(); }
 
         // Another device: a new data folder holding only the same Play Games store.
         internal static string OtherDevice(string data)

@@ -18,8 +18,10 @@ namespace Game.Tests
 {
     // Achievements, the trophy pop-up and menu, and the leaderboards (issue 18).
     [Collection("Engine")]
-    public class TrophyTests
+    public class TrophyTests : IDisposable
     {
+        public void Dispose() { SaveTests.Forget(); }
+
         static void Load(string name, Action build)
         {
             Engine.RegisterScene(name, build);
