@@ -179,7 +179,6 @@ namespace Player
 
             MenuProfile(menu.transform, buttons.transform, db);
             SavesTrophyMenu(menu.transform, main, buttons.transform);
-            SavesCrystalCount(main.transform);
             SavesConflictPanel(ui.transform);
             menu.SetActive(false);
         }
