@@ -3,8 +3,6 @@ using System.IO;
 using Path = System.IO.Path;
 using System.Linq;
 using System.Reflection;
-using Brimerel;
-using Brimerel.GooglePlay;
 using Brimerel.Singleplayer;
 using Brimerel.UI;
 using Player;
@@ -47,7 +45,6 @@ namespace Game.Tests
         internal static string OtherDevice(string data)
         {
             string other = NewFolder();
-            Directory.CreateDirectory(other);
             Directory.CreateDirectory(Path.Combine(other, "PlayGames"));
             foreach (var f in Directory.GetFiles(Path.Combine(data, "PlayGames")))
                 File.Copy(f, Path.Combine(other, "PlayGames", Path.GetFileName(f)));
