@@ -14,8 +14,10 @@ namespace Player
     // and, per level, its dialog steps and the LevelNTutorial prefab; texts are language keys.
     public static partial class Scenes
     {
-        static void Tutorials(GameObject tutorial)
+        static void Tutorials(GameObject tutorial, Brimerel.Settings settings)
         {
+            // Level 1's dialog runs again after it was finished only if the scene asks for it.
+            settings.AlwaysTutorial = false;
             Make("TutorialController", null, typeof(AudioSource), typeof(TutorialController));
             var panel = Make("TutorialPanel", tutorial.transform, typeof(Image), typeof(TutorialUI));
             panel.tag = "TutorialPanel";

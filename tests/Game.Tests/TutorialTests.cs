@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Brimerel;
+using Brimerel.GenerationScripts;
+using Brimerel.Singleplayer;
+using Brimerel.Singleplayer.NewTutorial;
+using Brimerel.Singleplayer.OldTutorial;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+using Program = Player.Program;
+using PlayerController = Brimerel.PlayerController;
+
+namespace Game.Tests
+{
+    // The tutorials (job 11): the data-driven one of the start levels and the dialogs of level 1-1
+    // on, each played from the start program on a new save.
+    [Collection("Engine")]
+    public class TutorialTests : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "tutorial-tests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (NetworkServer.active)
+                NetworkManager.singleton.StopHost();
+            if (LevelManager.main)
+                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
+            if (SinglePlayerNetworkManager.main)
+                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
+            Program.Frames(1);
+            Time.timeScale = 1;
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+
+        // Starts the program on a new save (PlayerPrefSave keeps the loaded save in statics).
+        void Start()
+        {
+            foreach (string f in new[] { "LocalSave", "currentSaveGame", "allSaveGames" })
+                typeof(PlayerPrefSave).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Program.Start(data);
+        }
+
+        static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+                Program.Run(line);
+        }
+
+        static string PanelText()
+        {
+            var ui = UnityEngine.Object.FindObjectOfType<TutorialUI>();
+            return ui == null ? null : ui.Texts[0].text;
+        }
+
+        static string DialogText()
+        {
+            var panel = Tutorial.main.currentTutorialTextPanel;
+            return panel != null && panel.activeSelf ? panel.transform.Find("DialogText").GetComponent<Text>().text : null;
+        }
+
+        // The field the player's knights take from field (n, m), or null without an arrow there.
+        static Field Next(int n, int m)
+        {
+            return FieldGeneration.main.GetFields()[n, m].getNextField(0);
+        }
+
+        static Field At(int n, int m)
+        {
+            return FieldGeneration.main.GetFields()[n, m];
+        }
+
+        [Fact]
+        public void StartLevelStepsAdvanceOnTheirTriggersAndEscapeSkips()
+        {
+            Start();
+            Run("level Levels/Start/Start-1", "seconds 5");
+            Assert.Equal(LanguageSystem.GetString("Tut_S1_Welcome"), PanelText());
+            Run("seconds 5");
+            Assert.Equal(LanguageSystem.GetString("Tut_Castle"), PanelText());
+            Assert.False(PlayerController.main.enabled);
+
+            Run("tap field 1 4", "seconds 1");
+            Assert.Equal(LanguageSystem.GetString("Tut_S1_Path"), PanelText());
+            Run("press field 0 3", "drag field 0 2", "release field 0 2", "frames 2");
+            Assert.Equal(LanguageSystem.GetString("Tut_S1_Path"), PanelText());
+            Assert.Null(Next(0, 3));
+            Run("press field 1 4", "drag field 1 3", "drag field 1 2", "release field 1 2", "frames 2");
+            Assert.Equal(LanguageSystem.GetString("Tut_S1_Walk"), PanelText());
+            Assert.Same(At(1, 3), Next(1, 4));
+
+            Run("key Escape", "frames 1");
+            Assert.Null(PanelText());
+            Assert.False(UnityEngine.Object.FindObjectOfType<TutorialController>().enabled);
+            Assert.True(PlayerController.main.enabled);
+            Assert.Equal("1", PlayerPrefSave.GetValueForCustomTutorialVariable("Tutorial_Start-1"));
+        }
+
+        // The exit trigger of a tutorial already done ends it at once: no panel, no errors, the
+        // player's controller keeps the input.
+        [Fact]
+        public void StoredTutorialVariableEndsTheStartTutorial()
+        {
+            Start();
+            PlayerPrefSave.SetValueForCustomTutorialVariable("Tutorial_Start-2", "1");
+            string errors = null;
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Error) errors += text; };
+            Application.logMessageReceived += log;
+            try
+            {
+                Run("level Levels/Start/Start-2", "seconds 10");
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Null(PanelText());
+            Assert.False(UnityEngine.Object.FindObjectOfType<TutorialController>().enabled);
+            Assert.True(PlayerController.main.enabled);
+            Assert.Null(errors);
+        }
+
+        [Fact]
+        public void Level1DialogStopsTimeAdvancesOnClicksAndStoresTheFlag()
+        {
+            Start();
+            Run("level Levels/World1/1-1", "seconds 6");
+            Assert.False(PlayerPrefSave.GetTutorialFinished());
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_Welcome"), DialogText());
+            Assert.Equal(0f, Time.timeScale);
+
+            Run("click Canvas/Tutorial/StartTutorialPanel/PlayTutorialButton");
+            Assert.Null(DialogText());
+            Assert.False(PlayerPrefSave.GetTutorialFinished());
+            Assert.Equal("0", PlayerPrefSave.GetValueForCustomTutorialVariable("TutorialFinished"));
+            Run("seconds 7");
+            Assert.Equal(LanguageSystem.GetString("Tut_Castle"), DialogText());
+            Run("tap field 1 5", "seconds 4");
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_Path"), DialogText());
+            Assert.Equal(0f, Time.timeScale);
+
+            Run("press field 0 4", "drag field 0 3", "release field 0 3", "frames 2");
+            Assert.Null(Next(0, 4));
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_Path"), DialogText());
+            Run("press field 1 4", "drag field 1 3", "drag field 1 2", "drag field 1 1", "release field 1 1", "frames 2");
+            Assert.Same(At(1, 3), Next(1, 4));
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_PathDone"), DialogText());
+            Assert.Equal(1f, Time.timeScale);
+
+            Run("seconds 6");
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_Fight"), DialogText());
+            Run("tap 10 10");
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_Tap"), DialogText());
+            Run("tap 10 10");
+            Assert.Null(DialogText());
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        // Skip stores the tutorial as finished and frees the castle; a finished tutorial does not
+        // run again in the next level.
+        [Fact]
+        public void SkippedTutorialIsFinishedAndDoesNotRunAgain()
+        {
+            Start();
+            Run("level Levels/World1/1-1", "seconds 6", "click Canvas/Tutorial/StartTutorialPanel/SkipTutorialButton", "frames 1");
+            Assert.True(PlayerPrefSave.GetTutorialFinished());
+            Assert.Null(DialogText());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(UnityEngine.Object.FindObjectOfType<StartGameScript>().isLocked);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Level1Tutorial>());
+
+            LevelManager.main.LoadSpecialLevel(Resources.Load<Brimerel.LevelScripts.Level>("Levels/World1/1-2"));
+            Run("seconds 12");
+            Assert.Equal("1-2", FieldGeneration.main.Level.Name);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Level2Tutorial>());
+            Assert.Null(DialogText());
+        }
+    }
+}
