@@ -11,7 +11,7 @@ namespace Player
     // blank placeholder clips of set lengths, the UI sound effects. Hooks called from the scene builders.
     public static partial class Scenes
     {
-        static AudioMixer mixer;
+        static AudioMixer mainMixer;
         static AudioMixerGroup musicGroup, soundGroup;
         static GameObject levelAudio, bossAudio, sfxAudio;
 
@@ -19,34 +19,34 @@ namespace Player
         // MasterFade (dB, 0 = full); snapshots Default, Gameplay and Pause. One asset per run.
         public static AudioMixer Mixer()
         {
-            if (mixer == null)
+            if (mainMixer == null)
             {
-                mixer = new AudioMixer("MainMixer");
-                mixer.AddSnapshot("Default");
-                mixer.AddSnapshot("Gameplay");
-                mixer.AddSnapshot("Pause");
+                mainMixer = new AudioMixer("MainMixer");
+                mainMixer.AddSnapshot("Default");
+                mainMixer.AddSnapshot("Gameplay");
+                mainMixer.AddSnapshot("Pause");
                 foreach (string p in new[] { "Master", "Music", "Sound", "MasterFade" })
-                    mixer.AddParameter(p, 0f);
-                mixer.AddGroup("Master");
-                musicGroup = mixer.AddGroup("Music");
-                soundGroup = mixer.AddGroup("Sound");
+                    mainMixer.AddParameter(p, 0f);
+                mainMixer.AddGroup("Master");
+                musicGroup = mainMixer.AddGroup("Music");
+                soundGroup = mainMixer.AddGroup("Sound");
             }
-            return mixer;
+            return mainMixer;
         }
 
         // The mixer's state for Program.Dump.
         public static string DumpMixer()
         {
-            if (mixer == null)
+            if (mainMixer == null)
                 return "";
             var s = "mixer";
             foreach (string p in new[] { "Master", "Music", "Sound", "MasterFade" })
             {
                 float v;
-                mixer.GetFloat(p, out v);
+                mainMixer.GetFloat(p, out v);
                 s += " " + p + "=" + v.ToString("0.0", CultureInfo.InvariantCulture);
             }
-            return s + " snapshot=" + (mixer.currentSnapshot != null ? mixer.currentSnapshot.name : "-") + "\n";
+            return s + " snapshot=" + (mainMixer.currentSnapshot != null ? mainMixer.currentSnapshot.name : "-") + "\n";
         }
 
         // A blank clip of the given length (1 kHz mono keeps it small).

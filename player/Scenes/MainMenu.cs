@@ -39,29 +39,6 @@ namespace Player
             return Resources.Load<WorldAsset>("Worlds/World" + world);
         }
 
-        // The cloud transition every scene holds (LevelManager fades it out before a scene change).
-        public static LoadingScreenAnimator MenuClouds()
-        {
-            var canvas = Canvas("LoadingScreen");
-            var clouds = canvas.gameObject.AddComponent<LoadingScreenAnimator>();
-            canvas.gameObject.AddComponent<Animator>();
-            clouds.cloudLeft = Add<Image>("CloudLeft", canvas.transform);
-            clouds.cloudRight = Add<Image>("CloudRight", canvas.transform);
-            clouds.cloudMaterial = new Material(Shader.Find("UI/Clouds"));
-            clouds.fadein = Source("FadeIn", canvas.transform, 1, false);
-            clouds.fadeout = Source("FadeOut", canvas.transform, 1, false);
-            return clouds;
-        }
-
-        // The LevelManager prefab: the loading and play scenes come from the level scenes' builders.
-        public static GameObject MenuLevelManager()
-        {
-            return Engine.Prefab(MenuLevelManagerObject().gameObject);
-        }
-
-        // Implemented by the level scenes' builder: the loading scene name and the network manager prefab.
-        static partial void PlayLevelManager(LevelManager manager);
-
         static void MainMenu()
         {
             var mixer = Mixer();
@@ -112,10 +89,9 @@ namespace Player
                 splashSkins[i] = new SplashScreenSkin.WorldSplashSkin { World = (Worlds)i, Skin = skins[i], Object = Make("Castle" + (i + 1), skinObject.transform) };
             skinObject.Skins = splashSkins;
 
-            MenuClouds();
-
             // The "UI" canvas with the database component.
             var ui = Canvas("UI");
+            CloudFade(ui.transform);
             var db = ui.gameObject.AddComponent<MySql>();
             MenuDatabaseSettings(db);
 
@@ -133,7 +109,7 @@ namespace Player
             });
             controller.beta.SetActive(false);
             controller.World1 = MenuWorld(1);
-            controller.LevelManagerObject = MenuLevelManager();
+            controller.LevelManagerObject = LevelManagerPrefab();
             foreach (string n in new[] { "Start-1", "Start-2", "Start-3" })
                 controller.StartLevelList.Add(Resources.Load<Level>("Levels/Start/" + n));
             // The splash animation's end unlocks the tap.
@@ -159,7 +135,12 @@ namespace Player
             worlds.worldNameText = Text("WorldName", selection.transform);
             var locked = Make("Locked", selection.transform, typeof(RectTransform));
             worlds.lockedAnimator = locked.AddComponent<Animator>();
+            worlds.lockedAnimator.currentState = "default";
+            worlds.lockedAnimator.AddTransition("Unlock", "unlock");
+            worlds.lockedAnimator.AddTransition("Reset", "default");
+            worlds.lockedAnimator.AddEvent("unlock", 0f, "PlayUnlock");
             worlds.UiLockLink = locked.AddComponent<UiLockPropertyLinker>();
+            locked.AddComponent<WorldUnlockClip>();
 
             var main = Make("MainScreen", menu.transform, typeof(RectTransform));
             worlds.MainScreen = main;
@@ -197,6 +178,9 @@ namespace Player
             buy.SetActive(false);
 
             MenuProfile(menu.transform, buttons.transform, db);
+            SavesTrophyMenu(menu.transform, main, buttons.transform);
+            SavesCrystalCount(main.transform);
+            SavesConflictPanel(ui.transform);
             menu.SetActive(false);
         }
 
@@ -296,6 +280,30 @@ namespace Player
                 else Text(c, row.transform);
             }
             return Engine.Prefab(row);
+        }
+    }
+
+    // Stand-in for the world unlock clip, whose curves drive the values UiLockPropertyLinker shows
+    // the world selection: the world fades in over two seconds, then the clip has finished.
+    public class WorldUnlockClip : MonoBehaviour
+    {
+        void PlayUnlock()
+        {
+            StartCoroutine(Unlock());
+        }
+
+        System.Collections.IEnumerator Unlock()
+        {
+            var link = GetComponent<UiLockPropertyLinker>();
+            link.finished = link.finishedWithWait = false;
+            link.AnimCameraSpeed = 2f;
+            for (float t = 0; t < 2f; t += Time.unscaledDeltaTime)
+            {
+                link.AnimWorldFadeIn = t / 2f;
+                yield return null;
+            }
+            link.AnimWorldFadeIn = 1f;
+            link.finished = link.finishedWithWait = true;
         }
     }
 }

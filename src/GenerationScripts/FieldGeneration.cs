@@ -89,6 +89,7 @@ namespace Brimerel.GenerationScripts
 			player_count = manager.numPlayers;
 			this.n = n;
 			this.m = m;
+			Settings.main.GeneratePlayerMeshArray(player_count);
 			generateFields(n, m);
 			generateSpecialFields();
 			generateMountains();
@@ -101,7 +102,7 @@ namespace Brimerel.GenerationScripts
 			NetworkServer.RegisterHandler((short)51, OnFieldUpdated);
 			NetworkServer.RegisterHandler((short)50, OnFieldUpdated);
 			//client das field einfriert
-			SinglePlayerNetworkManager.main.client.RegisterHandler((short)52, OnFreezeUpdated);
+			manager.client.RegisterHandler((short)52, OnFreezeUpdated);
 			LoadingScreen.SendFinishBuilding(1);
 		}
 
@@ -722,6 +723,7 @@ namespace Brimerel.GenerationScripts
 			GameObject baseObject = Instantiate(Gamefield.Prefab_Base, new Vector3
 				(field.transform.position.x, 0, field.transform.position.z), rotation) as GameObject;
 			NetworkServer.Spawn(baseObject);
+			Settings.main.GenerateUnitMeshesForPlayer(p, t, Knight.GetComponent<Unit>().ownMeshRenderer.sharedMesh);
 			baseObject.GetComponent<Base>().ChangePlayerAndTeam(p, t);
 			baseObject.GetComponent<Base>().Prefab_Knight = Knight;
 			baseObject.GetComponent<Base>().GiveField(field.n, field.m);
@@ -763,10 +765,6 @@ namespace Brimerel.GenerationScripts
 			if (!isKI)
 			{
 				CallRpcSendBaseToClient(p);
-				if (isServer)
-				{
-					configureAfterBaseSpawn(p);
-				}
 			}
 			else
 			{
@@ -798,6 +796,8 @@ namespace Brimerel.GenerationScripts
 				}
 
 				GetComponent<PlayerController>().Player = p;
+				GetComponent<PlayerController>().BaseField = ownPlayerBase;
+				GetComponent<PlayerController>().fieldGeneration = null;
 
 				foreach (GameObject sP in GameObject.FindGameObjectsWithTag("SpawnPoint"))
 				{
