@@ -38,6 +38,7 @@ namespace Player
             collection.victoryScreen = win.victoryScreen;
             collection.defeatScreen = win.defeatScreen;
             collection.tutorial = tutorial;
+            Tutorials(tutorial, settings);
             PauseMenu(collection, canvas.transform);
             CloudFade(canvas.transform);
             var generation = GameController(fields, units, win, loading);

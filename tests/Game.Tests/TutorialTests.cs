@@ -159,10 +159,9 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // Skip stores the tutorial as finished and frees the castle; a finished tutorial does not
-        // run again in the next level.
+        // Skip stores the tutorial as finished, frees the castle and gives the game its time back.
         [Fact]
-        public void SkippedTutorialIsFinishedAndDoesNotRunAgain()
+        public void SkipStoresTheTutorialAsFinished()
         {
             Start();
             Run("level Levels/World1/1-1", "seconds 6", "click Canvas/Tutorial/StartTutorialPanel/SkipTutorialButton", "frames 1");
@@ -171,9 +170,14 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.False(UnityEngine.Object.FindObjectOfType<StartGameScript>().isLocked);
             Assert.Null(UnityEngine.Object.FindObjectOfType<Level1Tutorial>());
+        }
 
-            LevelManager.main.LoadSpecialLevel(Resources.Load<Brimerel.LevelScripts.Level>("Levels/World1/1-2"));
-            Run("seconds 12");
+        [Fact]
+        public void FinishedTutorialDoesNotRunInLevel2()
+        {
+            Start();
+            PlayerPrefSave.SetValueForCustomTutorialVariable("TutorialFinished", "1");
+            Run("level Levels/World1/1-2", "seconds 8");
             Assert.Equal("1-2", FieldGeneration.main.Level.Name);
             Assert.Null(UnityEngine.Object.FindObjectOfType<Level2Tutorial>());
             Assert.Null(DialogText());
