@@ -23,12 +23,14 @@ namespace Player
         {
             string script = null;
             string data = Environment.GetEnvironmentVariable("BRIMEREL_DATA") ?? "data";
+            string versions = Environment.GetEnvironmentVariable("BRIMEREL_VERSIONS");
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--versions" && i + 1 < args.Length) versions = args[++i];
                 else script = args[i];
             }
-            Start(data);
+            Start(data, versions);
             TextReader input = script == null ? Console.In : new StreamReader(script);
             string line;
             while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
@@ -51,12 +53,24 @@ namespace Player
             return 0;
         }
 
-        // Sets the folders and the screen, registers the scenes and loads the first one.
-        public static void Start(string dataFolder)
+        // Sets the folders and the screen, starts the version server on the folder that holds
+        // download/Version.txt (by default one with the shipped Version), registers the scenes and
+        // loads the first one.
+        public static void Start(string dataFolder, string versionFolder = null)
         {
+            Engine.Reset();
             Directory.CreateDirectory(dataFolder);
             Application.persistentDataPath = Path.GetFullPath(dataFolder);
             Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+            if (versionFolder == null)
+            {
+                versionFolder = Path.Combine(Path.GetTempPath(), "brimerel-version-" + Environment.ProcessId);
+                Directory.CreateDirectory(Path.Combine(versionFolder, "download"));
+                File.Copy(Path.Combine(Engine.ResourcesFolder, "Version.txt"), Path.Combine(versionFolder, "download", "Version.txt"), true);
+            }
+            string server = VersionServer.Start(versionFolder);
+            Brimerel.SplashScreen.VersionCheck.versionUrl = server + "download/Version.txt";
+            Brimerel.SplashScreen.VersionCheck.openUrl = server;
             Screen.SetResolution(1920, 1080, true);
             Scenes.Register();
             SceneManager.LoadScene(FirstScene);
@@ -72,6 +86,7 @@ namespace Player
             {
                 case "frames": Frames(int.Parse(p[0])); break;
                 case "seconds": Frames((int)Math.Ceiling(float.Parse(p[0], Inv) / Engine.FrameTime)); break;
+                case "realtime": RealTime(float.Parse(p[0], Inv)); break;
                 case "tap": Press(Point(p)); Frames(1); Release(); Frames(1); break;
                 case "press": Press(Point(p)); Frames(1); break;
                 case "drag": Input.SetMousePosition(Point(p)); Frames(1); break;
@@ -95,6 +110,7 @@ namespace Player
                         Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
                         break;
                     }
+                case "scene": SceneManager.LoadScene(rest); Frames(2); break;
                 case "level": Scenes.StartLevels(p); Frames(1); break;
                 case "dump": Console.Write(Dump()); break;
                 case "quit": Application.Quit(); Engine.Step(); break;
@@ -108,9 +124,27 @@ namespace Player
                 Engine.Step();
         }
 
-        // A screen point "x y", or "field n m": the screen point of that field of the running level.
+        // Runs frames paced to the wall clock, for work that takes real time (a web request).
+        static void RealTime(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 1; clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested; i++)
+            {
+                Engine.Step();
+                int ahead = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
+        }
+
+        // A screen point "x y", "field n m": the screen point of that field of the running level, or
+        // "object PATH": the screen point of that object.
         static Vector3 Point(string[] p)
         {
+            if (p[0] == "object")
+            {
+                Vector3 at = Camera.main.WorldToScreenPoint(Find(p[1]).transform.position);
+                return new Vector3(at.x, at.y, 0);
+            }
             if (p[0] == "field")
             {
                 var field = Brimerel.GenerationScripts.FieldGeneration.main.GetFields()[int.Parse(p[1]), int.Parse(p[2])];
@@ -142,7 +176,7 @@ namespace Player
 
         static IEnumerable<GameObject> Roots()
         {
-            return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null);
+            return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null && g.scene.name != null);
         }
 
         // Finds an object by its path of names from a root, e.g. "Canvas/PauseMenu/Resume".
@@ -171,6 +205,8 @@ namespace Player
         {
             var sb = new StringBuilder();
             sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv));
+            sb.Append(Scenes.DumpMixer());
+            sb.AppendLine("quality " + QualitySettings.names[QualitySettings.GetQualityLevel()]);
             foreach (var root in Roots().Where(g => g.activeSelf))
                 Dump(root.transform, 0, sb);
             return sb.ToString();
@@ -182,6 +218,8 @@ namespace Player
             foreach (var c in t.GetComponents<Component>())
             {
                 string value = Value(c);
+                if (value != null && c is Behaviour b && !b.enabled && value != "off")
+                    value += value.Length > 0 ? " off" : "off";
                 if (value != null)
                     sb.Append(" [").Append(c.GetType().Name).Append(value.Length > 0 ? ": " + value : "").Append(']');
             }
@@ -203,7 +241,8 @@ namespace Player
                 case Button x: return x.interactable ? "" : "off";
                 case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
                 case TextMesh x: return "\"" + x.text + "\"";
-                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing" : " stopped");
+                case Brimerel.GenerationScripts.Field x: return x.n + "," + x.m + string.Concat(x.nextFields.Select((to, p) => to == null ? "" : string.Concat(to.Cast<Brimerel.GenerationScripts.Field>().Select(f => " p" + p + ">" + f.n + "," + f.m)))) + string.Concat(x.UnitsOnField.Where(u => u).Select(u => " u" + u.Player));
+                case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing " : " stopped ") + x.volume.ToString("0.00", Inv);
                 case Transform _: return null;
                 case Behaviour b: return c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("Brimerel") ? (b.enabled ? "" : "off") : null;
                 default: return null;

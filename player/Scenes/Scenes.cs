@@ -15,14 +15,14 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("MainMenu", MainMenu);
+            Engine.RegisterScene(LobbySceneName, Lobby);
+            Engine.RegisterScene(MultiplayerPlaySceneName, MultiplayerPlayScene);
             Engine.RegisterScene(LoadingSceneName, Loading);
             Engine.RegisterScene(PlaySceneName, Play);
-        }
-
-        static void MainMenu()
-        {
-            MainCamera();
-            EventSystem();
+            Engine.RegisterScene("World1", () => World(1));
+            Engine.RegisterScene("World2", () => World(2));
+            Engine.RegisterScene("World3", () => World(3));
+            Engine.RegisterScene("LeaderboardTest", SavesLeaderboardTest);
         }
 
         // ------ shared helpers ------
