@@ -204,7 +204,7 @@ namespace Player
         public static string Dump()
         {
             var sb = new StringBuilder();
-            sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv));
+            sb.AppendLine("scene " + SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", Inv) + " timeScale=" + Time.timeScale.ToString(Inv));
             sb.Append(Scenes.DumpMixer());
             sb.AppendLine("quality " + QualitySettings.names[QualitySettings.GetQualityLevel()]);
             foreach (var root in Roots().Where(g => g.activeSelf))

@@ -44,6 +44,7 @@ namespace Player
             var generation = GameController(fields, units, win, loading);
             win.FeldScript = generation;
             win.disableObjects = new[] { gui.gameObject, controls.gameObject };
+            PlaySkills(controls);
         }
 
         // The object that holds the player's input, the field generation and the path display; the

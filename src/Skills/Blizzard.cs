@@ -166,10 +166,10 @@ namespace Brimerel.Skills
 								}
 							}
 						}
-						if (field.IsFreezeAbleField ()&& !field.IsFrozen) {
-							field.UpdateFreezeField (true, _FreezeDuration, this.isServer);
-						}
 					}
+				}
+				if (field.IsFreezeAbleField ()&& !field.IsFrozen) {
+					field.UpdateFreezeField (true, _FreezeDuration, this.isServer);
 				}
 			}
 
