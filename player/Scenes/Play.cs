@@ -56,24 +56,24 @@ namespace Player
             var generation = go.GetComponent<SP_FieldGeneration>();
             generation.Gamefield = new Brimerel.GenerationScripts.FieldGeneration.GameField
             {
-                Prefab_Field = FieldPrefab(),
-                Prefab_Spawn = SpawnPrefab(),
-                Prefab_ARROW = ArrowPrefab(),
-                Prefab_KI_ARROW = ArrowPrefab(),
+                Prefab_Field = Asset("Field", FieldPrefab),
+                Prefab_Spawn = Asset("SpawnPoint", SpawnPrefab),
+                Prefab_ARROW = Asset("Arrow", ArrowPrefab),
+                Prefab_KI_ARROW = Asset("Arrow", ArrowPrefab),
             };
             generation.FieldParent = fields;
             generation.UnitParent = units;
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            generation.audioControllerPref = LevelAudioPrefab();
-            generation.bossAudioControllerPref = BossAudioPrefab();
+            generation.audioControllerPref = Asset("LevelAudio", LevelAudioPrefab);
+            generation.bossAudioControllerPref = Asset("BossAudio", BossAudioPrefab);
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
-            path.pathStraight = PathPiece("PathStraight");
-            path.pathCurve = PathPiece("PathCurve");
-            path.pathTCross = PathPiece("PathTCross");
-            path.pathCross = PathPiece("PathCross");
-            path.pathShort = PathPiece("PathShort");
+            path.pathStraight = Asset("PathStraight", () => PathPiece("PathStraight"));
+            path.pathCurve = Asset("PathCurve", () => PathPiece("PathCurve"));
+            path.pathTCross = Asset("PathTCross", () => PathPiece("PathTCross"));
+            path.pathCross = Asset("PathCross", () => PathPiece("PathCross"));
+            path.pathShort = Asset("PathShort", () => PathPiece("PathShort"));
             path.PathPreviewMaterial = Material("PathPreview");
             path.PathRemoveMaterial = Material("PathRemove");
             var camera = MainCamera();
@@ -202,14 +202,19 @@ namespace Player
         static ManaVisuals ManaVisualsObject(Transform canvas)
         {
             var visuals = Add<ManaVisuals>("ManaVisuals", canvas);
+            visuals.ManaElementPrefab = Asset("ManaElement", ManaElementPrefab);
+            return visuals;
+        }
+
+        public static ManaElement ManaElementPrefab()
+        {
             var prefab = Prefab("ManaElement", typeof(RectTransform), typeof(CanvasGroup), typeof(Animator), typeof(Image), typeof(Button), typeof(ManaElement));
             var element = prefab.GetComponent<ManaElement>();
             element.manaElement = prefab.GetComponent<Image>();
             element.material = Material("Mana");
             element.materialW3 = Material("ManaWorld3");
             prefab.GetComponent<Button>().onClick.AddPersistentListener(element.FreeOrbs);
-            visuals.ManaElementPrefab = element;
-            return visuals;
+            return element;
         }
 
         static PauseMenu PauseMenu(Transform canvas)
@@ -266,7 +271,7 @@ namespace Player
             loading.LoadingScreenPanel = Make("Panel", loading.transform, typeof(RectTransform));
             loading.LoadingBar = Make("LoadingBar", loading.LoadingScreenPanel.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             loading.LoadingBarContent = Make("Content", loading.LoadingBar, typeof(RectTransform)).GetComponent<RectTransform>();
-            loading.StartGameObject = StartGamePrefab();
+            loading.StartGameObject = Asset("StartGame", StartGamePrefab);
             return loading;
         }
 
@@ -284,37 +289,6 @@ namespace Player
             Box(trigger, new Vector3(10, 10, 10));
             start.ClickTriggerGameObject = trigger;
             return go;
-        }
-
-        // The level music (intro loop, variants, assault, victory and defeat songs).
-        public static GameObject AudioControllerPrefab()
-        {
-            var go = Prefab("AudioController", typeof(AudioController));
-            var audio = go.GetComponent<AudioController>();
-            audio.musicVariants = new[] { Music(go, "Variant0"), Music(go, "Variant1"), Music(go, "Variant2") };
-            audio.introLoop = Music(go, "IntroLoop");
-            audio.fanfare = Sound(go, "Fanfare");
-            audio.enemyAssaultIntro = Sound(go, "EnemyAssaultIntro");
-            audio.enemyAssaultLoop = Music(go, "EnemyAssaultLoop");
-            audio.enemyPushIntro = Sound(go, "EnemyPushIntro");
-            audio.enemyPushLoop = Music(go, "EnemyPushLoop");
-            audio.defeatSong = Sound(go, "Defeat");
-            audio.victorySong = Sound(go, "Victory");
-            return go;
-        }
-
-        public static GameObject BossAudioControllerPrefab()
-        {
-            return Prefab("BossAudioController", typeof(BossAudioController));
-        }
-
-        static AudioSource Music(GameObject go, string clip)
-        {
-            var source = Sound(go, clip);
-            source.loop = true;
-            Mixer();
-            source.outputAudioMixerGroup = musicGroup;
-            return source;
         }
     }
 }
