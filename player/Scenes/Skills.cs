@@ -22,18 +22,18 @@ namespace Player
                 switch (skill)
                 {
                     case MeteorAbility meteor:
-                        meteor.MeteorPrefab = NetworkPrefab("MeteorRock", meteor.TimeToHit + 1f);
-                        meteor.FieldFirePrefab = NetworkPrefab("FieldFire", 0f);
+                        meteor.MeteorPrefab = Asset("MeteorRock", () => NetworkPrefab("MeteorRock", meteor.TimeToHit + 1f));
+                        meteor.FieldFirePrefab = Asset("FieldFire", () => NetworkPrefab("FieldFire", 0f));
                         meteor.Position = new Vector3(0, 40, 0);
                         CompleteButton(button, "MeteorButton", 30f, new Color(0.9f, 0.3f, 0.1f));
                         break;
                     case ThornSkill thorns:
-                        thorns.ThornPrefab = NetworkPrefab("ThornPatch", 0f, typeof(ThornScript), typeof(BoxCollider));
+                        thorns.ThornPrefab = Asset("ThornPatch", () => NetworkPrefab("ThornPatch", 0f, typeof(ThornScript), typeof(BoxCollider)));
                         thorns.ThornPrefab.GetComponent<BoxCollider>().size = new Vector3(10, 2, 10);
                         CompleteButton(button, "ThornsButton", 20f, new Color(0.3f, 0.8f, 0.2f));
                         break;
                     case BlizzardSkill blizzard:
-                        Set(blizzard, "_BlizzardPrefab", NetworkPrefab("BlizzardStorm", 0f, typeof(Blizzard)));
+                        Set(blizzard, "_BlizzardPrefab", Asset("BlizzardStorm", () => NetworkPrefab("BlizzardStorm", 0f, typeof(Blizzard))));
                         CompleteButton(button, "BlizzardButton", 25f, new Color(0.3f, 0.6f, 1f));
                         break;
                 }
@@ -77,9 +77,12 @@ namespace Player
             b.cooldown = cooldown;
             b.color = color;
             b.colorObjects = new Graphic[] { b.bg, b.clock };
-            var flash = Prefab(tag + "Flash", typeof(RectTransform), typeof(Image), typeof(Despawn));
-            flash.GetComponent<Despawn>().TimeToDespawn = 0.5f;
-            b.smallActivationAnimation = flash.GetComponent<Image>();
+            b.smallActivationAnimation = Asset(tag + "Flash", () =>
+            {
+                var flash = Prefab(tag + "Flash", typeof(RectTransform), typeof(Image), typeof(Despawn));
+                flash.GetComponent<Despawn>().TimeToDespawn = 0.5f;
+                return flash.GetComponent<Image>();
+            });
         }
     }
 }
