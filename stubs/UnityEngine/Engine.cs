@@ -354,6 +354,8 @@ namespace UnityEngine
                     foreach (Component c in g.components.ToArray()) Disable(c);
                 foreach (GameObject g in tree)
                     foreach (Component c in g.components.ToArray()) SendDestroy(c);
+                // What OnDestroy moved out of the hierarchy stays.
+                tree = Subtree(go);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
                 foreach (GameObject g in tree)
                 {
