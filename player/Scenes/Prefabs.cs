@@ -410,6 +410,7 @@ namespace Player
             var units = new Dictionary<Settings.UnitType, GameObject> { { Settings.UnitType.Knight, Asset("Knight", KnightPrefab) } };
             var bases = new Dictionary<Settings.BaseType, GameObject> { { Settings.BaseType.KnightBase, Asset("KnightBase", CastlePrefab) } };
             var bosses = new Dictionary<Settings.BossType, GameObject>();
+            AddBosses(bosses);
             Links(settings, "UnitPrefabLinks", units);
             Links(settings, "BasePrefabLinks", bases);
             Links(settings, "BossPrefabLinks", bosses);
