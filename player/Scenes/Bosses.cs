@@ -2,9 +2,12 @@ using System.Collections.Generic;
 using Brimerel;
 using Brimerel.AiScripts;
 using Brimerel.Bosses.World1;
+using Brimerel.Bosses.World2;
+using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
 using Brimerel.UnitScripts;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Player
 {
@@ -15,6 +18,7 @@ namespace Player
         public static void AddBosses(Dictionary<Settings.BossType, GameObject> bosses)
         {
             bosses[Settings.BossType.World1] = Asset("BossWorld1", Boss1Prefab);
+            bosses[Settings.BossType.World2] = Asset("BossWorld2", Boss2Prefab);
         }
 
         static ParticleSystem Particles(string name, Transform parent)
@@ -83,6 +87,85 @@ namespace Player
             a.AddEvent("Death", 1.5f, "DespawnBossMesh");
             a.AddEvent("Death", 3f, "DeathFinished");
             return go;
+        }
+
+        // World 2: a snake (World2Boss) whose head (BossMovement, BossDamagePart) jumps between the
+        // holes; each phase spawns knights around the hole it left (BossSpawnPart) and ends by
+        // damage, time or spawned units. Its death flight ends in Boss2DeathAnimation, whose clip
+        // shakes the body and calls Win.
+        public static GameObject Boss2Prefab()
+        {
+            var go = Prefab("BossWorld2", typeof(World2Boss), typeof(BossSpawnPart), typeof(Snake));
+            var t = go.transform;
+            var head = Make("Head", t, typeof(NetworkIdentity), typeof(SpawnedPart), typeof(BossMovement), typeof(BossDamagePart));
+            Box(head, new Vector3(12, 6, 12));
+            Model("HeadModel", head.transform, Material("Snake"));
+            var segments = new Transform[4];
+            for (int i = 0; i < segments.Length; i++)
+            {
+                segments[i] = Model("Segment" + i, t, Material("Snake")).transform;
+                segments[i].localPosition = new Vector3(0, 0, -3 * (i + 1));
+            }
+            var snake = go.GetComponent<Snake>();
+            snake.Head = head.transform;
+            snake.Segments = segments;
+            snake.SegmentSpacing = 3;
+            var damage = head.GetComponent<BossDamagePart>();
+            damage.Health = damage.MaxHealth = 150;
+            damage.AttackableObject = head;
+            damage.SnakeScript = snake;
+            head.GetComponent<BossMovement>().Speed = 30;
+            var boss = go.GetComponent<World2Boss>();
+            boss.Head = head;
+            boss.healthbarUnit = HealthBarPrefab("HealthBarBoss");
+            boss.TravelTime = 2;
+            boss.MinHoleJumps = 1;
+            boss.MaxHoleJumps = 3;
+            boss.Phases = new[]
+            {
+                new World2Boss.Phase { Type = World2BossPhases.Health | World2BossPhases.Time, EndHealth = 60, EndTime = 12, MaxUnits = 6, UnitsPerIntervall = 2, Intervall = 2 },
+                new World2Boss.Phase { Type = World2BossPhases.Health | World2BossPhases.Units, EndHealth = 60, MaxUnits = 8, UnitsPerIntervall = 2, Intervall = 1.5f },
+            };
+            boss.StartAnimationPath.Add(new World2Boss.AnimationPoint { TravelSpeed = -1, Point = new Vector3(0, 30, -150) });
+            boss.SpawnHoleAnimation = EffectPrefab("SpawnHole", 30f);
+            Set(boss, "BeforeDeathAnimationPosition", new Vector3(0, 40, -100));
+            Set(boss, "DeathAnimationPosition", new Vector3(0, 40, -100));
+            Set(boss, "DeathAnimationRotation", Quaternion.identity);
+            var death = Prefab("Boss2DeathAnimation", typeof(Animator), typeof(Boss2DeathAnimation), typeof(EntryClip));
+            var body = new Transform[3];
+            for (int i = 0; i < body.Length; i++)
+                body[i] = Model("Segment" + i, death.transform, Material("Snake")).transform;
+            death.GetComponent<Boss2DeathAnimation>().Segments = body;
+            death.GetComponent<Boss2DeathAnimation>().particleSystems = new[] { Particles("Dust", death.transform) };
+            death.GetComponent<EntryClip>().state = "Death";
+            var a = death.GetComponent<Animator>();
+            a.AddEvent("Death", 0.5f, "ActivateShake");
+            a.AddEvent("Death", 3f, "Win");
+            Set(boss, "DeathAnimationPrefab", death);
+            return go;
+        }
+    }
+
+    // The snake head is a networked object of its own (turret shots find their target by its
+    // network id): it is spawned on the server as it starts.
+    public class SpawnedPart : MonoBehaviour
+    {
+        void Start()
+        {
+            if (NetworkServer.active)
+                NetworkServer.Spawn(gameObject);
+        }
+    }
+
+    // Stand-in for an Animator's default state: its clip (and the clip's events) plays when the
+    // object starts.
+    public class EntryClip : MonoBehaviour
+    {
+        public string state;
+
+        void Start()
+        {
+            GetComponent<Animator>().Play(state);
         }
     }
 }

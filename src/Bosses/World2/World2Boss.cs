@@ -270,7 +270,7 @@ namespace Brimerel.Bosses.World2
             Unit.UnitList.ForEach(u => u.isRooted = true);
             // All units that do not belong to player 0 are removed, after every unit is rooted in
             // place.
-            Unit.UnitList.ForEach(u => { if (u.Player != 0) u.die(); });
+            new List<Unit>(Unit.UnitList).ForEach(u => { if (u.Player != 0) u.die(); });
             CollectionGUI.main.gameObject.SetActive(false);
             CollectionUI.main.gameObject.SetActive(false);
             damagePart.Deactivate();
