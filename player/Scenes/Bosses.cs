@@ -3,6 +3,7 @@ using Brimerel;
 using Brimerel.AiScripts;
 using Brimerel.Bosses.World1;
 using Brimerel.Bosses.World2;
+using Brimerel.Bosses.World3;
 using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
 using Brimerel.UnitScripts;
@@ -19,6 +20,7 @@ namespace Player
         {
             bosses[Settings.BossType.World1] = Asset("BossWorld1", Boss1Prefab);
             bosses[Settings.BossType.World2] = Asset("BossWorld2", Boss2Prefab);
+            bosses[Settings.BossType.World3] = Asset("BossWorld3", Boss3Prefab);
         }
 
         static ParticleSystem Particles(string name, Transform parent)
@@ -144,10 +146,109 @@ namespace Player
             Set(boss, "DeathAnimationPrefab", death);
             return go;
         }
+
+        // A thrown object of World 3 with its explosion (Despawn) and a box to click or hit.
+        static GameObject Throwable(string name, params System.Type[] components)
+        {
+            var go = Prefab(name, components);
+            go.AddComponent<NetworkIdentity>();
+            go.AddComponent<SpawnedPart>();
+            Box(go, new Vector3(3, 3, 3));
+            Model(name + "Model", go.transform, Material(name));
+            return go;
+        }
+
+        static GameObject Fog(string name, ElementType type)
+        {
+            var go = Prefab(name, typeof(ElementFog), typeof(Despawn));
+            go.GetComponent<ElementFog>().Collider = Box(go, new Vector3(10, 2, 10));
+            go.GetComponent<ElementFog>().Type = type;
+            go.GetComponent<Despawn>().TimeToDespawn = 6f;
+            go.GetComponent<Despawn>().enabled = false;
+            return go;
+        }
+
+        static GameObject ElementBomb(string name, ElementType type)
+        {
+            var go = Throwable(name, typeof(ElementalBomb));
+            var bomb = go.GetComponent<ElementalBomb>();
+            bomb.Type = type;
+            bomb.TimeToDetonation = 5f;
+            bomb.Radius = 1;
+            bomb.FireExplosionGameObject = EffectPrefab("FireExplosion", 2f);
+            bomb.WaterExplosionGameObject = EffectPrefab("WaterExplosion", 2f);
+            bomb.NatureExplosionGameObject = EffectPrefab("NatureExplosion", 2f);
+            bomb.FireFogGameObject = Fog("FireFog", ElementType.Fire);
+            bomb.WaterFogGameObject = Fog("WaterFog", ElementType.Water);
+            bomb.NatureFogGameObject = Fog("NatureFog", ElementType.Nature);
+            return go;
+        }
+
+        // World 3: an alchemist (BossWorld3) first on its castle throwing bombs and elemental
+        // bombs, then on the ground teleporting, summoning and striking, then a giant behind
+        // crystals whose health is its own. Its model's clip events go through Boss3AnimationEvents.
+        public static GameObject Boss3Prefab()
+        {
+            var go = Prefab("BossWorld3", typeof(SkinnedMeshRenderer), typeof(BossWorld3), typeof(BossWorld3Spawn));
+            var t = go.transform;
+            var renderer = go.GetComponent<SkinnedMeshRenderer>();
+            renderer.sharedMesh = ColouredMesh("Boss3Castle", PlayerPlaceholder, new Color32(90, 90, 90, 255));
+            renderer.sharedMaterial = castleMaterial ?? Material("Castle", "BrimeRel/VertexColor");
+            var boss = go.GetComponent<BossWorld3>();
+            boss.Player = 1;
+            boss.Team = 1;
+            Box(go, new Vector3(8, 6, 8));
+            boss.CollisionColliders = new List<BoxCollider> { Box(Make("Collision", t), new Vector3(8, 6, 8)) };
+            boss.healthbarUnit = HealthBarPrefab("HealthBarBoss");
+            boss.MaxHealthStage1 = 120;
+            boss.MaxHealthStage2 = 120;
+            boss.MaxHealthStage3 = 60;
+            boss.MaxUnitsStage1 = 6;
+            boss.MaxUnitsStage2 = 6;
+            boss.Stage1AttackColliderSize = new Vector3(10, 6, 10);
+            boss.Stage2AttackColliderSize = new Vector3(6, 6, 6);
+            boss.Stage1Explosion = EffectPrefab("CastleExplosion", 3f);
+            boss.TeleportSmoke = EffectPrefab("TeleportSmoke", 2f);
+            boss.SummonEffect = EffectPrefab("SummonEffect", 30f);
+            boss.AttackMagicGameObject = EffectPrefab("AttackMagic", 2f);
+            boss.Stage3FloatingCloud = Prefab("FloatingCloud", typeof(ParticleSystem));
+            boss.Stage3AlchemistPosition = new Vector3(0, 0, 60);
+            var model = Make("Alchemist", t, typeof(Animator), typeof(Boss3AnimationEvents));
+            Model("AlchemistModel", model.transform, Material("Alchemist"));
+            model.GetComponent<Boss3AnimationEvents>().BossScript = boss;
+            boss.Boss3GameObject = model;
+            boss.Boss3ArmGameObject = Make("Arm", model.transform);
+            boss.Boss3ArmGameObject.transform.localPosition = new Vector3(1, 4, 0);
+            var a = boss.Animator = model.GetComponent<Animator>();
+            a.AddEvent("Spellcast", 1f, "OnSpellcastAnimationEvent");
+            a.AddEvent("Teleport", 1f, "OnTeleportAnimationEvent");
+            a.AddEvent("Attack", 0.6f, "AttackAnimationEventHandler");
+            boss.Spawn = go.GetComponent<BossWorld3Spawn>();
+            boss.Spawn.UnitPrefab = Asset("Knight", KnightPrefab);
+            var bomb = Throwable("Bomb", typeof(Bomb));
+            bomb.GetComponent<Bomb>().TimeToDetonation = 5f;
+            bomb.GetComponent<Bomb>().Radius = 1;
+            bomb.GetComponent<Bomb>().BombExplosionGameObject = EffectPrefab("BombExplosion", 2f);
+            boss.BombGameObject = bomb;
+            boss.FireBombGameObject = ElementBomb("FireBomb", ElementType.Fire);
+            boss.WaterBombGameObject = ElementBomb("WaterBomb", ElementType.Water);
+            boss.NatureBombGameObject = ElementBomb("NatureBomb", ElementType.Nature);
+            var rock = Throwable("Rock", typeof(Rock));
+            rock.GetComponent<Rock>().Radius = 1;
+            rock.GetComponent<Rock>().RockExplosionGameObject = EffectPrefab("RockExplosion", 2f);
+            boss.RockGameObject = rock;
+            var crystal = Prefab("Crystal", typeof(NetworkIdentity), typeof(SpawnedPart), typeof(BossWorld3Crystal));
+            Box(crystal, new Vector3(6, 6, 6));
+            Model("CrystalModel", crystal.transform, Material("Crystal"));
+            crystal.GetComponent<BossWorld3Crystal>().CrystalExplosionGameObject = EffectPrefab("CrystalExplosion", 2f);
+            crystal.GetComponent<BossWorld3Crystal>().HealthbarCrystalGameObject = HealthBarPrefab("HealthBarCrystal");
+            boss.CrystalGameObject = crystal;
+            return go;
+        }
     }
 
-    // The snake head is a networked object of its own (turret shots find their target by its
-    // network id): it is spawned on the server as it starts.
+    // A networked part the code does not spawn itself (the snake head, World 3's bombs and
+    // crystals; turret shots find their target by its network id): spawned on the server as it starts.
     public class SpawnedPart : MonoBehaviour
     {
         void Start()

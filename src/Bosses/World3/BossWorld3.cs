@@ -127,6 +127,7 @@ namespace Brimerel.Bosses.World3
                 case Boss3Stage.Giant:
                     CurrentStage = Boss3Stage.Dead;
                     Defeated = true;
+                    FindObjectOfType<WinScreen>().CastleIsDestroyed(Player);
                     break;
                 default:
                     // Dead and any other stage do nothing.
