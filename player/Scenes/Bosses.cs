@@ -200,8 +200,8 @@ namespace Player
             Box(go, new Vector3(8, 6, 8));
             boss.CollisionColliders = new List<BoxCollider> { Box(Make("Collision", t), new Vector3(8, 6, 8)) };
             boss.healthbarUnit = HealthBarPrefab("HealthBarBoss");
-            boss.MaxHealthStage1 = 120;
-            boss.MaxHealthStage2 = 120;
+            boss.MaxHealthStage1 = 60;
+            boss.MaxHealthStage2 = 60;
             boss.MaxHealthStage3 = 60;
             boss.MaxUnitsStage1 = 6;
             boss.MaxUnitsStage2 = 6;

@@ -21,8 +21,6 @@ namespace Brimerel.Bosses.World3
         {
             base.Start();
 
-            // Health is set after base.Start so this fixed 500 overrides any base value.
-            Health = 500;
             _healthbarCrystal = Instantiate(HealthbarCrystalGameObject);
             _healthbarCrystal.attackable = this;
             _healthbarCrystal.transform.SetParent(CollectionGUI.main.lifebarEnemy.transform, false);

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using Brimerel;
+using Brimerel.AudioScripts;
+using Brimerel.Bosses.World1;
+using Brimerel.Bosses.World2;
+using Brimerel.Bosses.World3;
+using Brimerel.Singleplayer;
+using Brimerel.UnitScripts;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+    // The three boss levels played from the start program to the victory screen (job 10).
+    [Collection("Engine")]
+    public class BossTests : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "boss-tests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (NetworkServer.active)
+                NetworkManager.singleton.StopHost();
+            if (LevelManager.main)
+                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
+            if (SinglePlayerNetworkManager.main)
+                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
+            Program.Frames(1);
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+
+        // Starts a boss level in a fresh start and clicks the castle once the intro is over.
+        void Start(string level)
+        {
+            SaveTests.Restart(data);
+            Program.Run("level " + level);
+            Program.Run("frames 600");
+            Program.Run("tap field 3 6");
+        }
+
+        // Runs until the victory screen shows (or about a minute of game time has passed).
+        static bool Victory(Action eachSecond = null)
+        {
+            for (int i = 0; i < 60 && !Program.Dump().Contains("VictoryScreen [VictoryScreen]"); i++)
+            {
+                eachSecond?.Invoke();
+                Program.Run("frames 60");
+            }
+            return Program.Dump().Contains("VictoryScreen [VictoryScreen]");
+        }
+
+        [Fact]
+        public void World1BossWalksItsPathsAndFallsToKnights()
+        {
+            Start("Levels/World1/1-Boss");
+            Program.Run("frames 300");
+            BossUnit boss = UnityEngine.Object.FindObjectOfType<BossUnit>();
+            Assert.False(boss.isRooted);
+            Assert.NotEmpty(boss.GetComponent<Brimerel.AiScripts.BossAI>().CurrentPath);
+            Assert.Contains(Unit.UnitList, u => u.Player == 0);
+            boss.GiveDamage(boss.Health - boss.MaxHealth / 3, 0, Brimerel.Enumerations.DamageType.Melee);
+            Program.Run("frames 2");
+            // The interlude has begun (BossAI asks for it too once its path is short).
+            Assert.True(BossAudioController.main.interlude.isPlaying || BossAudioController.main.musicVariants[1].isPlaying);
+            Assert.True(Victory());
+            Assert.True(PlayerPrefSave.GetFinishedLevels()["1-Boss"].VictoryStar);
+        }
+
+        [Fact]
+        public void World2SnakeJumpsSpawnsKnightsAndDiesWithItsHud()
+        {
+            Start("Levels/World2/2-Boss");
+            BossDamagePart head = UnityEngine.Object.FindObjectOfType<BossDamagePart>();
+            for (int i = 0; i < 40 && !Unit.UnitList.Any(u => u.Player == 1); i++)
+                Program.Run("frames 60");
+            Assert.Contains(Unit.UnitList, u => u.Player == 1);
+            Assert.True(Victory(() => head.GiveDamage(40, null)));
+            Assert.False(Brimerel.UI.CollectionGUI.main.gameObject.activeSelf);
+            Assert.DoesNotContain(Unit.UnitList, u => u.Player == 1);
+            Assert.True(PlayerPrefSave.GetFinishedLevels()["2-Boss"].VictoryStar);
+        }
+
+        [Fact]
+        public void World3BossEndsWhenItsCrystalsBreak()
+        {
+            Start("Levels/World3/3-Boss");
+            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            while (boss.CurrentStage != Boss3Stage.Giant && Time.time < 200)
+            {
+                boss.GiveDamage(30, null);
+                Program.Run("frames 60");
+            }
+            var crystals = UnityEngine.Object.FindObjectsOfType(typeof(BossWorld3Crystal)).Cast<BossWorld3Crystal>().ToArray();
+            Assert.Equal(boss.NumberOfCrystals, crystals.Length);
+            Assert.All(crystals, c => Assert.Equal(boss.MaxHealthStage3, c.Health));
+            Assert.True(Victory(() => Array.ForEach(crystals, c => c.GiveDamage(30, null))));
+            Assert.True(boss.Defeated);
+            Assert.True(PlayerPrefSave.GetFinishedLevels()["3-Boss"].VictoryStar);
+        }
+    }
+}
