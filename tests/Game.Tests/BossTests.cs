@@ -102,5 +102,18 @@ namespace Game.Tests
             Assert.True(boss.Defeated);
             Assert.True(PlayerPrefSave.GetFinishedLevels()["3-Boss"].VictoryStar);
         }
+
+        [Fact]
+        public void TheCastleFallingOnABossLevelIsADefeat()
+        {
+            Start("Levels/World1/1-Boss");
+            Brimerel.BaseScripts.Base own = Brimerel.BaseScripts.Base.BaseList.Single(b => b.Player == 0);
+            own.GiveDamage(own.MaxHealth, 1);
+            Program.Run("frames 400");
+            string screen = Program.Dump();
+            Assert.Contains("DefeatScreen", screen);
+            Assert.DoesNotContain("VictoryScreen", screen);
+            Assert.False(PlayerPrefSave.GetFinishedLevels().ContainsKey("1-Boss"));
+        }
     }
 }
