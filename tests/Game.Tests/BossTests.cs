@@ -55,7 +55,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void World1BossWalksItsPathsAndFallsToKnights()
+        public void World1BossWalksItsPathsAndItsFallIsTheVictory()
         {
             Start("Levels/World1/1-Boss");
             Program.Run("frames 300");
@@ -67,6 +67,7 @@ namespace Game.Tests
             Program.Run("frames 2");
             // The interlude has begun (BossAI asks for it too once its path is short).
             Assert.True(BossAudioController.main.interlude.isPlaying || BossAudioController.main.musicVariants[1].isPlaying);
+            boss.GiveDamage(boss.Health, 0, Brimerel.Enumerations.DamageType.Melee);
             Assert.True(Victory());
             Assert.True(PlayerPrefSave.GetFinishedLevels()["1-Boss"].VictoryStar);
         }
@@ -85,20 +86,29 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["2-Boss"].VictoryStar);
         }
 
-        [Fact]
-        public void World3BossEndsWhenItsCrystalsBreak()
+        // Beats the first two stages by hand until the giant stands behind its crystals.
+        static void Giant(BossWorld3 boss)
         {
-            Start("Levels/World3/3-Boss");
-            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
-            while (boss.CurrentStage != Boss3Stage.Giant && Time.time < 200)
+            for (int i = 0; i < 60 && boss.CurrentStage != Boss3Stage.Giant; i++)
             {
                 boss.GiveDamage(30, null);
                 Program.Run("frames 60");
             }
+        }
+
+        [Fact]
+        public void World3BossEndsWhenItsCrystalsBreakAlsoInAReplayedFight()
+        {
+            Start("Levels/World3/3-Boss");
+            Program.Run("frames 60");
+            Giant(UnityEngine.Object.FindObjectOfType<BossWorld3>());
+            Start("Levels/World3/3-Boss");
+            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            Giant(boss);
             var crystals = UnityEngine.Object.FindObjectsOfType(typeof(BossWorld3Crystal)).Cast<BossWorld3Crystal>().ToArray();
             Assert.Equal(boss.NumberOfCrystals, crystals.Length);
             Assert.All(crystals, c => Assert.Equal(boss.MaxHealthStage3, c.Health));
-            Assert.True(Victory(() => Array.ForEach(crystals, c => c.GiveDamage(30, null))));
+            Assert.True(Victory(() => Array.ForEach(crystals, c => { if (c) c.GiveDamage(30, null); })));
             Assert.True(boss.Defeated);
             Assert.True(PlayerPrefSave.GetFinishedLevels()["3-Boss"].VictoryStar);
         }

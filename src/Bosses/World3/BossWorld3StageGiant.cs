@@ -24,8 +24,8 @@ namespace Brimerel.Bosses.World3
         private BossWorld3 ParentScript;
         private readonly List<Field> _crystaFieldsWithNeighbors = new List<Field>();
         /// <summary>
-        /// Static, so the list is shared across instances and outlives this stage; crystals from an
-        /// earlier fight stay in the sum unless removed elsewhere.
+        /// Static, so the list is shared across instances and outlives this stage; each fight's
+        /// giant stage starts it anew.
         /// </summary>
         public static List<BossWorld3Crystal> Crystals = new List<BossWorld3Crystal>();
         public BossWorld3StageGiant(int player,
@@ -79,6 +79,7 @@ namespace Brimerel.Bosses.World3
 
         private void DeployCrystals()
         {
+            Crystals.Clear();
             for (int i = 0; i < NumberOfCrystals; i++)
             {
                 Field randomField = null;
