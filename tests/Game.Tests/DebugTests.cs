@@ -1,0 +1,44 @@
+using System.IO;
+using Brimerel.Utility;
+using UnityEngine;
+using Xunit;
+using Path = System.IO.Path;
+
+namespace Game.Tests
+{
+    // Debug menu, camera debug keys, level CSV and scene effects (issue 22).
+    [Collection("Engine")]
+    public class DebugTests
+    {
+        // 3x2 grid, world 2, two skills, a star, two bases (one with a unit cap), a mountain, boss World2.
+        const string Level = "3;\r\n2;\r\n1;\r\n\"0|5,3\";\r\n0,1;\"4,1,0,0,1,2\";2;\r\n\"4,3,1,1,0,0,5\";0;1;\r\n1;\r\n2;\r\n";
+
+        [Fact]
+        public void LevelCsvReadsAndWritesBackTheSameText()
+        {
+            string old = Engine.ResourcesFolder;
+            Engine.ResourcesFolder = Path.Combine(Path.GetTempPath(), "levelcsv" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Engine.ResourcesFolder, "LevelData"));
+            File.WriteAllText(Path.Combine(Engine.ResourcesFolder, "LevelData", "Example.csv"), Level);
+            try
+            {
+                var level = new LevelCsv("Example");
+                Assert.Equal(Level, level.ToString());
+                Assert.Equal(3, level.N);
+                Assert.Equal(Brimerel.Enumerations.Worlds.World2, level.World);
+                Assert.Equal(2, level.Skills.Length);
+                Assert.Equal(5f, level.Skills[0].Duration);
+                Assert.True(level.Field[2, 1].HasCollectAbleStar);
+                Assert.Equal(4, level.Field[1, 1].Type);
+                Assert.Equal(Brimerel.Settings.BaseType.Tent, level.Field[1, 1].BaseType);
+                Assert.Equal(5, level.Field[2, 0].MaxUnitCount);
+                Assert.True(level.isBossLevel);
+                Assert.Equal(Brimerel.Settings.BossType.World2, level.BossType);
+            }
+            finally
+            {
+                Engine.ResourcesFolder = old;
+            }
+        }
+    }
+}
