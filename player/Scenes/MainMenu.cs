@@ -178,6 +178,7 @@ namespace Player
 
             MenuProfile(menu.transform, buttons.transform, db);
             SavesTrophyMenu(menu.transform, main, buttons.transform);
+            DebugMenu(menu.transform, main, buttons.transform);
             SavesConflictPanel(ui.transform);
             menu.SetActive(false);
         }

@@ -1,5 +1,10 @@
 using System.IO;
+using System.Linq;
+using Brimerel.GooglePlay;
+using Brimerel.Singleplayer;
+using Brimerel.SplashScreen;
 using Brimerel.Utility;
+using Player;
 using UnityEngine;
 using Xunit;
 using Path = System.IO.Path;
@@ -8,8 +13,42 @@ namespace Game.Tests
 {
     // Debug menu, camera debug keys, level CSV and scene effects (issue 22).
     [Collection("Engine")]
-    public class DebugTests
+    public class DebugTests : System.IDisposable
     {
+        public void Dispose() { SaveTests.Forget(); SplashScreenController.alreadyStarted = false; }
+
+        static void Menu()
+        {
+            SaveTests.Forget();
+            string data = Path.Combine(Path.GetTempPath(), "debug-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"FirstStart\": 1}");
+            SplashScreenController.alreadyStarted = true;
+            Program.Start(data);
+            Program.Run("frames 2");
+        }
+
+        [Fact]
+        public void DebugMenuSetsQualityAddsAllLevelsAndResetsToAFirstStart()
+        {
+            Menu();
+            Program.Run("click UI/MainMenu/MainScreen/Buttons/Debug");
+            Program.Run("dropdown UI/MainMenu/DebugMenu/Quality 1");
+            Assert.Equal("High", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+            Assert.Contains("Label [Text: \"High\"]", Program.Dump());
+            Program.Run("click UI/MainMenu/DebugMenu/AddAllLevels");
+            Program.Run("click UI/MainMenu/DebugMenu/AddAllAchievements");
+            int levels = Enumerable.Range(1, 3).Sum(w => Resources.Load<WorldAsset>("Worlds/World" + w).Levels.Count);
+            Assert.Equal(levels, PlayerPrefSave.GetFinishedLevels().Count);
+            Assert.All(TrophySystem.Main.Collection.Achievements, a => Assert.True(PlayerPrefSave.AchievmentAlreadyUnlocked(a.Trophy.achievmentID)));
+
+            Program.Run("click UI/MainMenu/DebugMenu/ResetAchievements");
+            Program.Run("click UI/MainMenu/DebugMenu/ResetAll");
+            Assert.Equal(0, PlayerPrefs.GetInt(SplashScreenController.FirstStartKey));
+            Assert.Empty(PlayerPrefSave.GetFinishedLevels());
+            Assert.DoesNotContain(TrophySystem.Main.Collection.Achievements, a => PlayerPrefSave.AchievmentAlreadyUnlocked(a.Trophy.achievmentID));
+        }
+
         // 3x2 grid, world 2, two skills, a star, two bases (one with a unit cap), a mountain, boss World2.
         const string Level = "3;\r\n2;\r\n1;\r\n\"0|5,3\";\r\n0,1;\"4,1,0,0,1,2\";2;\r\n\"4,3,1,1,0,0,5\";0;1;\r\n1;\r\n2;\r\n";
 

@@ -1,0 +1,29 @@
+using Brimerel.TestAndDebug;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    // The main menu's debug panel (quality, Reset All, Add All Levels) with the achievement debug buttons.
+    public static partial class Scenes
+    {
+        static void DebugMenu(Transform menu, GameObject main, Transform buttons)
+        {
+            var panel = Make("DebugMenu", menu, typeof(RectTransform));
+            var debug = panel.AddComponent<DebugMenu>();
+            debug.QualityDropdown = Make("Quality", panel.transform, typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
+            debug.QualityDropdown.captionText = Text("Label", debug.QualityDropdown.transform);
+            debug.QualityDropdown.onValueChanged.AddPersistentListener(debug.ChangeQuality);
+            for (int i = 1; i <= 3; i++)
+                debug.Worlds.Add(MenuWorld(i));
+            Button("ResetAll", panel.transform, debug.ResetAll, "Reset All");
+            Button("AddAllLevels", panel.transform, debug.AddAllLevel, "Add All Levels");
+            var achievements = panel.AddComponent<ResetAchievements>();
+            Button("ResetAchievements", panel.transform, achievements.ResetAllAchievements, "Reset Achievements");
+            Button("AddAllAchievements", panel.transform, achievements.AddAllAchievements, "Add All Achievements");
+            Button("Close", panel.transform, () => { panel.SetActive(false); main.SetActive(true); }, "Close");
+            panel.SetActive(false);
+            Button("Debug", buttons, () => { panel.SetActive(true); main.SetActive(false); }, "Debug");
+        }
+    }
+}
