@@ -1,3 +1,5 @@
+using System;
+using Brimerel.CameraScripts;
 using Brimerel.TestAndDebug;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,6 +26,19 @@ namespace Player
             Button("Close", panel.transform, () => { panel.SetActive(false); main.SetActive(true); }, "Close");
             panel.SetActive(false);
             Button("Debug", buttons, () => { panel.SetActive(true); main.SetActive(false); }, "Debug");
+        }
+
+        // The play scene's debug camera rig on the player's object, with its follow camera, and the
+        // frame recorder on the main camera (on only when BRIMEREL_RENDER_FOLDER names a folder).
+        static void DebugCamera(GameObject player, Camera main)
+        {
+            var follow = Prefab("FollowCamera", typeof(Camera), typeof(AudioListener));
+            follow.GetComponent<Camera>().enabled = false;
+            follow.GetComponent<AudioListener>().enabled = false;
+            Set(player.AddComponent<CameraController>(), "followCamera", follow);
+            var render = main.gameObject.AddComponent<RenderCamera>();
+            render.folder = Environment.GetEnvironmentVariable("BRIMEREL_RENDER_FOLDER") ?? render.folder;
+            render.enabled = Environment.GetEnvironmentVariable("BRIMEREL_RENDER_FOLDER") != null;
         }
     }
 }

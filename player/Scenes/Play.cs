@@ -87,6 +87,7 @@ namespace Player
             blur.blurMaterial = Material("Blur");
             blur.enabled = false;
             win.pause = blur;
+            DebugCamera(go, camera);
             return generation;
         }
 

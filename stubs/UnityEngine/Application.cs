@@ -16,7 +16,7 @@ namespace UnityEngine
 
         public static void Quit() { Engine.Quit(); }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-        public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("CaptureScreenshot: " + filename + " (nothing is rendered)"); }
+        public static void CaptureScreenshot(string filename, int superSize) { System.IO.File.WriteAllBytes(filename, new byte[0]); }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
