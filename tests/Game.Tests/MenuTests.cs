@@ -257,6 +257,7 @@ namespace Game.Tests
         {
             Program.Start(NewApp(splash: false));
             Program.Frames(1);
+            PlayerPrefSave.SetValueForCustomTutorialVariable("TutorialFinished", "1");
             typeof(AdvertisementManager).GetField("LastVideoTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(AdvertisementManager.Main, -300f);
             SceneManager.LoadScene("World1");
             Program.Run("seconds 2.5");

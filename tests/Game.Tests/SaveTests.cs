@@ -27,6 +27,8 @@ namespace Game.Tests
             Forget();
             Program.Start(data);
             Program.Frames(2);
+            // A player past the level 1-5 dialog tutorials (the tutorial tests start without this).
+            PlayerPrefSave.SetValueForCustomTutorialVariable("TutorialFinished", "1");
         }
 
         // What a process keeps of the save: other tests start with none.
