@@ -111,12 +111,7 @@ namespace Player
         static GameObject UIObject()
         {
             var go = Make("UI");
-            var db = go.AddComponent<MySql>();
-            db.Host = Environment.GetEnvironmentVariable("BRIMEREL_DB_HOST") ?? db.Host;
-            db.Port = int.Parse(Environment.GetEnvironmentVariable("BRIMEREL_DB_PORT") ?? db.Port.ToString());
-            db.User = Environment.GetEnvironmentVariable("BRIMEREL_DB_USER") ?? db.User;
-            db.Password = Environment.GetEnvironmentVariable("BRIMEREL_DB_PASSWORD") ?? db.Password;
-            db.Database = Environment.GetEnvironmentVariable("BRIMEREL_DB_NAME") ?? db.Database;
+            MenuDatabaseSettings(go.AddComponent<MySql>());
             return go;
         }
 
