@@ -26,7 +26,7 @@ namespace GoogleMobileAds.Api
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { }
+        public void LoadAd(AdRequest request) { Debug.Log("[Ads] banner " + adUnitId + " loaded"); }
         public void Show() { Debug.Log("[Ads] banner " + adUnitId + " shown"); }
         public void Hide() { Debug.Log("[Ads] banner " + adUnitId + " hidden"); }
     }
@@ -40,7 +40,7 @@ namespace GoogleMobileAds.Api
 
         public event EventHandler<EventArgs> OnAdClosed;
 
-        public void LoadAd(AdRequest request) { loaded = true; }
+        public void LoadAd(AdRequest request) { loaded = true; Debug.Log("[Ads] interstitial " + adUnitId + " loaded"); }
         public bool IsLoaded() => loaded;
 
         public void Show()
