@@ -111,6 +111,7 @@ namespace Player
                         Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
                         break;
                     }
+                case "axis": Input.SetAxis(p[0], float.Parse(p[1], Inv)); Frames(1); break;
                 case "scene": SceneManager.LoadScene(rest); Frames(2); break;
                 case "level": Scenes.StartLevels(p); Frames(1); break;
                 case "dump": Console.Write(Dump()); break;
