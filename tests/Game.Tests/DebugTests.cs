@@ -1,6 +1,10 @@
 using System.IO;
 using System.Linq;
+using Brimerel;
+using Brimerel.CameraScripts;
 using Brimerel.GooglePlay;
+using Brimerel.UI;
+using Brimerel.UnitScripts;
 using Brimerel.Singleplayer;
 using Brimerel.SplashScreen;
 using Brimerel.Utility;
@@ -51,6 +55,41 @@ namespace Game.Tests
 
         // 3x2 grid, world 2, two skills, a star, two bases (one with a unit cap), a mountain, boss World2.
         const string Level = "3;\r\n2;\r\n1;\r\n\"0|5,3\";\r\n0,1;\"4,1,0,0,1,2\";2;\r\n\"4,3,1,1,0,0,5\";0;1;\r\n1;\r\n2;\r\n";
+
+        [Fact]
+        public void CameraKeysActOnARunningLevelAndTheRecorderWritesAFilePerFrame()
+        {
+            SaveTests.Restart(Path.Combine(Path.GetTempPath(), "debug-" + System.Guid.NewGuid().ToString("N")));
+            Program.Run("level Levels/World1/1-1");
+            Program.Run("seconds 9");
+            Assert.Equal(Scenes.PlaySceneName, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 2");
+            Assert.NotEmpty(Unit.UnitList);
+            foreach (string key in new[] { "U", "G", "Z", "D", "F" })
+                Program.Run("key " + key);
+            Assert.False(CollectionUI.main.gameObject.activeSelf);
+            Assert.False(CollectionGUI.main.gameObject.activeSelf);
+            Assert.Equal(100, PlayerController.main.maxZoom);
+            Vector3 view = Camera.main.transform.position;
+            Program.Run("seconds 1");
+            Assert.NotEqual(view, Camera.main.transform.position);
+
+            Camera main = Camera.main;
+            Program.Run("key C");
+            var follow = GameObject.Find("FollowCamera(Clone)").GetComponent<Camera>();
+            Assert.True(follow.enabled && follow.GetComponent<AudioListener>().enabled);
+            Assert.False(main.GetComponent<AudioListener>().enabled);
+            // 10 ahead and 5 above the followed unit.
+            Assert.Contains(Unit.UnitList, u => Mathf.Abs((follow.transform.position - u.transform.position).magnitude - Mathf.Sqrt(125)) < 0.5f);
+
+            var render = main.GetComponent<RenderCamera>();
+            render.folder = Path.Combine(Path.GetTempPath(), "shots-" + System.Guid.NewGuid().ToString("N"));
+            render.enabled = true;
+            Program.Run("frames 3");
+            Time.captureFramerate = 0;
+            Assert.Equal(3, Directory.GetFiles(render.folder, "screenshot_*.png").Length);
+        }
 
         [Fact]
         public void LevelCsvReadsAndWritesBackTheSameText()
