@@ -1,5 +1,8 @@
 using System;
+using Brimerel;
 using Brimerel.CameraScripts;
+using Brimerel.EffectScripts;
+using Brimerel.ParticleScripts;
 using Brimerel.TestAndDebug;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,6 +42,32 @@ namespace Player
             var render = main.gameObject.AddComponent<RenderCamera>();
             render.folder = Environment.GetEnvironmentVariable("BRIMEREL_RENDER_FOLDER") ?? render.folder;
             render.enabled = Environment.GetEnvironmentVariable("BRIMEREL_RENDER_FOLDER") != null;
+            Effects(main);
+        }
+
+        // The play scene's background effects: a rock, a turning ring, billboards, the cloud layer on
+        // the level's height map, a pulsing glow, a randomised light and particles on unscaled time.
+        static void Effects(Camera main)
+        {
+            var background = Make("Background");
+            background.transform.position = new Vector3(0, -20, 40);
+            Add<BackgroundRock>("Rock", background.transform);
+            Add<Rotate>("Ring", background.transform).speed = new Vector3(0, 30, 0);
+            Make("Sign", background.transform).AddComponent<BillBoard>();
+            var flag = Add<CustomBillboard>("Flag", background.transform);
+            flag.continuousUpdate = true;
+            flag.lockY = true;
+            var clouds = Make("Clouds", background.transform, typeof(MeshRenderer));
+            clouds.GetComponent<MeshRenderer>().sharedMaterial = Material("Clouds");
+            clouds.AddComponent<SetCloudHightmap>();
+            var glow = Make("Glow", background.transform, typeof(MeshRenderer));
+            glow.GetComponent<MeshRenderer>().sharedMaterial = Material("Glow");
+            glow.AddComponent<AnimateAlphaValue>();
+            var light = Add<Light>("EffectLight", background.transform);
+            var randomizer = light.gameObject.AddComponent<LightColorRandomizer>();
+            randomizer.light = light;
+            randomizer.camera = main;
+            Make("Sparks", background.transform, typeof(ParticleSystem), typeof(ParticleSystemTime), typeof(UnscaledTimeParticle));
         }
     }
 }

@@ -92,6 +92,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SceneEffectsRunAFewHundredFramesAndMoveTheirValues()
+        {
+            SaveTests.Restart(Path.Combine(Path.GetTempPath(), "debug-" + System.Guid.NewGuid().ToString("N")));
+            Program.Run("level Levels/World1/1-1");
+            Program.Run("seconds 9");
+            Transform rock = GameObject.Find("Background/Rock").transform, ring = GameObject.Find("Background/Ring").transform;
+            Transform sign = GameObject.Find("Background/Sign").transform, flag = GameObject.Find("Background/Flag").transform;
+            Material glow = GameObject.Find("Background/Glow").GetComponent<MeshRenderer>().material;
+            var state = new object[] { rock.position, rock.rotation, ring.rotation, glow.GetColor("_Color"), TimeOfDay.daytime, Object.FindObjectOfType<TimeOfDay>().sun.transform.rotation };
+            Program.Run("frames 300");
+            var after = new object[] { rock.position, rock.rotation, ring.rotation, glow.GetColor("_Color"), TimeOfDay.daytime, Object.FindObjectOfType<TimeOfDay>().sun.transform.rotation };
+            for (int i = 0; i < state.Length; i++)
+                Assert.NotEqual(state[i], after[i]);
+            Assert.Equal(Quaternion.LookRotation(-Camera.main.transform.forward, Vector3.up), sign.rotation);
+            Assert.True(Vector3.Dot(flag.forward, Camera.main.transform.position - flag.position) > 0);
+            Assert.True(GameObject.Find("Background/Clouds").GetComponent<SetCloudHightmap>().textureSet);
+            Assert.NotEqual(Color.white, GameObject.Find("Background/EffectLight").GetComponent<Light>().color);
+        }
+
+        [Fact]
         public void LevelCsvReadsAndWritesBackTheSameText()
         {
             string old = Engine.ResourcesFolder;
