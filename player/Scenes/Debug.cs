@@ -69,5 +69,31 @@ namespace Player
             randomizer.camera = main;
             Make("Sparks", background.transform, typeof(ParticleSystem), typeof(ParticleSystemTime), typeof(UnscaledTimeParticle));
         }
+
+        // "demos": the audio plug-in demo's scripts with a fly camera, a physics spawner and the back button.
+        static void Demos()
+        {
+            var cam = MainCamera();
+            cam.gameObject.AddComponent<AudioListener>();
+            cam.gameObject.AddComponent<FlyCam>();
+            cam.gameObject.AddComponent<DemoSelectorBackButton>();
+            var clip = AudioClip.Create("Drums", 44100 * 4, 1, 44100, false);
+            var music = Add<AudioSource>("Music");
+            music.clip = clip;
+            music.loop = true;
+            music.gameObject.AddComponent<SetStartTime>().startTime = 1.5f;
+            var sampler = Add<KeySampleTrigger>("Sampler");
+            sampler.clip = clip;
+            sampler.key = "space";
+            sampler.starttime = 1f;
+            sampler.endtime = 2f;
+            Add<Clicker>("Clicker");
+            Add<SilentAudioSource>("Silent");
+            Add<ConvolutionReverbUploadIR>("Reverb");
+            var spawner = Make("Spawner", null, typeof(SphereCollider));
+            var physics = spawner.AddComponent<PhysicsSpawner>();
+            physics.prototypes = new[] { Prefab("Ball", typeof(SphereCollider), typeof(MeshRenderer)) };
+            physics.maxobjects = 50;
+        }
     }
 }

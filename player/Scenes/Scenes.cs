@@ -23,6 +23,7 @@ namespace Player
             Engine.RegisterScene("World2", () => World(2));
             Engine.RegisterScene("World3", () => World(3));
             Engine.RegisterScene("LeaderboardTest", SavesLeaderboardTest);
+            Engine.RegisterScene("demos", Demos);
         }
 
         // ------ shared helpers ------

@@ -109,6 +109,18 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(flag.forward, Camera.main.transform.position - flag.position) > 0);
             Assert.True(GameObject.Find("Background/Clouds").GetComponent<SetCloudHightmap>().textureSet);
             Assert.NotEqual(Color.white, GameObject.Find("Background/EffectLight").GetComponent<Light>().color);
+
+            // The audio demo: the sampler key plays its clip, the fly camera moves and the spawner fills up.
+            Program.Run("scene demos");
+            Assert.InRange(GameObject.Find("Music").GetComponent<AudioSource>().time, 1.5f, 1.6f);
+            Program.Run("key Space");
+            Assert.True(GameObject.Find("Sampler").GetComponent<AudioSource>().isPlaying);
+            Vector3 at = Camera.main.transform.position;
+            Program.Run("axis Vertical 1");
+            Input.SetAxis("Vertical", 0);
+            Assert.NotEqual(at, Camera.main.transform.position);
+            Program.Run("frames 60");
+            Assert.Equal(50, Object.FindObjectsOfType(typeof(SphereCollider)).Length - 1);
         }
 
         [Fact]
