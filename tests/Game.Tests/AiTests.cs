@@ -26,13 +26,6 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            if (NetworkServer.active)
-                NetworkManager.singleton.StopHost();
-            if (LevelManager.main)
-                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
-            if (SinglePlayerNetworkManager.main)
-                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
-            Program.Frames(1);
             if (Directory.Exists(data))
                 Directory.Delete(data, true);
         }

@@ -27,13 +27,6 @@ namespace Game.Tests
         // Ends a level's host and its lasting objects, left by this test or an earlier one.
         public void Dispose()
         {
-            if (NetworkServer.active)
-                NetworkManager.singleton.StopHost();
-            if (LevelManager.main)
-                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
-            if (SinglePlayerNetworkManager.main)
-                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
-            Program.Frames(1);
             Time.timeScale = 1;
         }
 

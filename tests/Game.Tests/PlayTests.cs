@@ -21,20 +21,9 @@ namespace Game.Tests
     // Playing a level from the start program: LevelManager -> loading scene -> host -> play scene,
     // castle click, paths, fights and the end of the level (jobs 6 and 8), and the rules beneath.
     [Collection("Engine")]
-    public class PlayTests : IDisposable
+    public class PlayTests
     {
         readonly string data = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (NetworkServer.active)
-                NetworkManager.singleton.StopHost();
-            if (LevelManager.main)
-                UnityEngine.Object.Destroy(LevelManager.main.gameObject);
-            if (SinglePlayerNetworkManager.main)
-                UnityEngine.Object.Destroy(SinglePlayerNetworkManager.main.gameObject);
-            Program.Frames(1);
-        }
 
         // Starts level 1-1 through the game's flow (in a fresh start) and waits for the intro to end.
         static Field[,] StartLevel(string data)
