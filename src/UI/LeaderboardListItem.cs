@@ -24,8 +24,7 @@ namespace Brimerel.UI
             icon = leaderboardElement.Image;
             name = leaderboardElement.Name;
             time = (long)leaderboardElement.Value;
-            if (icon != null)
-                bgImage.sprite = Sprite.Create(icon, new Rect(0, 0, icon.width, icon.height), Vector2.one * 0.5f);
+            bgImage.sprite = Sprite.Create(icon, new Rect(0, 0, icon.width, icon.height), Vector2.one * 0.5f);
         }
         
         

@@ -128,7 +128,8 @@ namespace GooglePlayGames
             public UserProfile(string id, string name) { this.id = id; userName = name; }
             public string id { get; protected set; }
             public string userName { get; protected set; }
-            public Texture2D image => null;
+            // A blank placeholder avatar.
+            public Texture2D image { get; } = new Texture2D(64, 64);
         }
 
         private class LocalUser : UserProfile, ILocalUser
