@@ -622,7 +622,7 @@ namespace Brimerel.Singleplayer.OldTutorial
 		{
 			// Zoom animation using smoothing and the scrollwheel
 			Camera myCam;
-			myCam = playerController.GetComponent<Camera>();
+			myCam = Camera.main;
 
 			// Check if the scrollwheel was moved
 			if (Input.GetAxis("Mouse ScrollWheel") > 0 || Input.GetAxis("Mouse ScrollWheel") < 0)
