@@ -211,6 +211,7 @@ namespace Brimerel.AiScripts
         /// </summary>
         private void OnDestroy()
         {
+            CurrentAIList.Remove(this);
             if (FieldGeneration.main && FieldGeneration.main.running && WinScreenScript)
             {
                 WinScreenScript.CastleIsDestroyed(Player);
