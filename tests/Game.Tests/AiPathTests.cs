@@ -10,7 +10,7 @@ namespace Game.Tests
     // The AI's path finding on a field grid built by FieldGeneration.generateFields.
     public class AiPathTests
     {
-        static Field[,] Grid(int n, int m)
+        internal static Field[,] Grid(int n, int m)
         {
             FieldGeneration generation = new GameObject("Generation").AddComponent<FieldGeneration>();
             generation.enabled = false;

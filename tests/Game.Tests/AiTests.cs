@@ -42,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void AiAttacksDefendsAndFalls()
         {
-            Program.Start(data);
+            SaveTests.Restart(data);
             Program.Run("level Levels/World1/1-1");
             Program.Run("seconds 9");
             Field[,] f = FieldGeneration.main.GetFields();
@@ -70,17 +70,9 @@ namespace Game.Tests
 
         static Field[,] Grid(int n, int m)
         {
-            FieldGeneration generation = new GameObject("Generation").AddComponent<FieldGeneration>();
-            generation.enabled = false;
-            generation.Gamefield.Prefab_Field = Engine.Prefab(new GameObject("Field", typeof(Field)));
-            generation.FieldParent = new GameObject("Fields");
-            generation.n = n;
-            generation.m = m;
-            generation.generateFields(n, m);
-            foreach (Field field in generation.GetFields())
-                field.SetFieldTyp(FieldType.EMPTY);
+            Field[,] fields = AiPathTests.Grid(n, m);
             Program.Frames(1);
-            return generation.GetFields();
+            return fields;
         }
 
         // A castle as generation places it, never started: base field, spawn point with the
