@@ -11,7 +11,6 @@ namespace UnityEngine.Audio
         // Stand-in only, for the start program: the snapshot the mixer is in (the first one added, then
         // the last one transitioned to) and the time that transition was given.
         public AudioMixerSnapshot currentSnapshot { get; internal set; }
-        public float lastTransitionTime { get; internal set; }
 
         public AudioMixer(string name) { this.name = name; }
 
@@ -51,7 +50,6 @@ namespace UnityEngine.Audio
         public void TransitionTo(float timeToReach)
         {
             audioMixer.currentSnapshot = this;
-            audioMixer.lastTransitionTime = timeToReach;
         }
     }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public RenderMode renderMode { get { return mode; } set { mode = value; Drive(); } }
         public Camera worldCamera { get { return cam; } set { cam = value; Drive(); } }
-        public float scaleFactor { get { return scale; } set { scale = value > 0f ? value : 1f; Drive(); } }
         public int sortingOrder { get; set; }
         public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 

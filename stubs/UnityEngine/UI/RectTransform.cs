@@ -8,8 +8,6 @@ namespace UnityEngine
         internal Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f);
         internal Vector2 piv = new Vector2(0.5f, 0.5f), size = new Vector2(100f, 100f);
 
-        public Vector2 anchorMin { get { Drive(); return aMin; } set { aMin = value; } }
-        public Vector2 anchorMax { get { Drive(); return aMax; } set { aMax = value; } }
         public Vector2 pivot { get { Drive(); return piv; } set { piv = value; } }
         public Vector2 sizeDelta { get { Drive(); return size; } set { size = value; } }
 
