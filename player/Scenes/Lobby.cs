@@ -97,20 +97,7 @@ namespace Player
             generation.UnitParent = Make("Units");
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            var path = go.GetComponent<Brimerel.UI.Path>();
-            path.FieldGeneration = generation;
-            path.pathStraight = PathPiece("PathStraight");
-            path.pathCurve = PathPiece("PathCurve");
-            path.pathTCross = PathPiece("PathTCross");
-            path.pathCross = PathPiece("PathCross");
-            path.pathShort = PathPiece("PathShort");
-            path.PathPreviewMaterial = Material("PathPreview");
-            path.PathRemoveMaterial = Material("PathRemove");
-            var camera = MainCamera();
-            camera.transform.SetParent(go.transform, false);
-            camera.transform.localPosition = new Vector3(0, 0, -150);
-            camera.orthographic = true;
-            camera.orthographicSize = 30;
+            PathAndCamera(go, generation);
             win.FeldScript = generation;
             win.disableObjects = new[] { gui.gameObject, controls.gameObject };
         }

@@ -67,6 +67,20 @@ namespace Player
             generation.LoadingScreen = loading;
             generation.audioControllerPref = Asset("LevelAudio", LevelAudioPrefab);
             generation.bossAudioControllerPref = Asset("BossAudio", BossAudioPrefab);
+            var camera = PathAndCamera(go, generation);
+            camera.farClipPlane = 1000;
+            camera.gameObject.AddComponent<AudioListener>();
+            var blur = camera.gameObject.AddComponent<CustomBlur>();
+            blur.blurMaterial = Material("Blur");
+            blur.enabled = false;
+            win.pause = blur;
+            DebugCamera(go, camera);
+            return generation;
+        }
+
+        // The game controller's drawn path (pieces and materials) and the main camera under it.
+        static Camera PathAndCamera(GameObject go, Brimerel.GenerationScripts.FieldGeneration generation)
+        {
             var path = go.GetComponent<Brimerel.UI.Path>();
             path.FieldGeneration = generation;
             path.pathStraight = Asset("PathStraight", () => PathPiece("PathStraight"));
@@ -81,14 +95,7 @@ namespace Player
             camera.transform.localPosition = new Vector3(0, 0, -150);
             camera.orthographic = true;
             camera.orthographicSize = 30;
-            camera.farClipPlane = 1000;
-            camera.gameObject.AddComponent<AudioListener>();
-            var blur = camera.gameObject.AddComponent<CustomBlur>();
-            blur.blurMaterial = Material("Blur");
-            blur.enabled = false;
-            win.pause = blur;
-            DebugCamera(go, camera);
-            return generation;
+            return camera;
         }
 
         // A piece of the drawn path, faded in and out.
