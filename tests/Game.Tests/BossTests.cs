@@ -86,6 +86,22 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["2-Boss"].VictoryStar);
         }
 
+        [Fact]
+        public void World2MeteorHitOnTheSnakeForcesAJump()
+        {
+            Start("Levels/World2/2-Boss");
+            BossDamagePart head = UnityEngine.Object.FindObjectOfType<BossDamagePart>();
+            for (int i = 0; i < 40 && !Unit.UnitList.Any(u => u.Player == 1); i++)
+                Program.Run("frames 60");
+            Vector3 inHole = head.transform.position;
+            int health = head.Health;
+            head.AbilityHit(Brimerel.Enumerations.SkillType.Meteor, 5);
+            Assert.Equal(health - 5, head.Health);
+            Assert.False(head.IsInAttackRange(inHole));
+            Program.Run("frames 30");
+            Assert.NotEqual(inHole, head.transform.position);
+        }
+
         // Beats the first two stages by hand until the giant stands behind its crystals.
         static void Giant(BossWorld3 boss)
         {
