@@ -74,7 +74,10 @@ namespace Player
             var collection = canvas.gameObject.AddComponent<CanvasCollection>();
             collection.collectionGUI = gui;
             collection.collectionUI = controls;
-            collection.pauseMenu = PauseMenu(canvas.transform);
+            // The pause menu hides the tutorial object and shows it again; this scene has none running.
+            collection.tutorial = Make("Tutorial", canvas.transform);
+            collection.tutorial.SetActive(false);
+            PauseMenu(collection, canvas.transform);
             var win = WinScreenObject(canvas.transform);
             collection.victoryScreen = win.victoryScreen;
             collection.defeatScreen = win.defeatScreen;
@@ -97,7 +100,7 @@ namespace Player
             generation.UnitParent = Make("Units");
             generation.WinScreenObject = win.gameObject;
             generation.LoadingScreen = loading;
-            PathAndCamera(go, generation);
+            win.pause = PathAndCamera(go, generation).GetComponent<CustomBlur>();
             win.FeldScript = generation;
             win.disableObjects = new[] { gui.gameObject, controls.gameObject };
         }

@@ -32,7 +32,7 @@ namespace Player
 
         // The level's pause menu and options screen under the HUD canvas (beside CollectionUI, as the
         // tutorials look it up), set on CanvasCollection; the HUD's menu button opens it. Call after the
-        // main camera and the HUD are made.
+        // HUD is made.
         public static PauseMenu PauseMenu(CanvasCollection collection, Transform canvas)
         {
             var pause = Add<PauseMenu>("PauseMenu", canvas);
@@ -49,9 +49,6 @@ namespace Player
             collection.optionsScreen = options.gameObject;
             if (collection.collectionUI != null && collection.collectionUI.MenuButton != null)
                 collection.collectionUI.MenuButton.GetComponent<Button>().onClick.AddPersistentListener(pause.OpenPauseMenu);
-            var cam = Camera.main;
-            if (cam != null && cam.GetComponent<CustomBlur>() == null)
-                cam.gameObject.AddComponent<CustomBlur>().enabled = false;
             pause.gameObject.SetActive(false);
             return pause;
         }

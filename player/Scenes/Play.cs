@@ -70,15 +70,12 @@ namespace Player
             var camera = PathAndCamera(go, generation);
             camera.farClipPlane = 1000;
             camera.gameObject.AddComponent<AudioListener>();
-            var blur = camera.gameObject.AddComponent<CustomBlur>();
-            blur.blurMaterial = Material("Blur");
-            blur.enabled = false;
-            win.pause = blur;
+            win.pause = camera.GetComponent<CustomBlur>();
             DebugCamera(go, camera);
             return generation;
         }
 
-        // The game controller's drawn path (pieces and materials) and the main camera under it.
+        // The game controller's drawn path (pieces and materials) and the main camera under it, with its blur.
         static Camera PathAndCamera(GameObject go, Brimerel.GenerationScripts.FieldGeneration generation)
         {
             var path = go.GetComponent<Brimerel.UI.Path>();
@@ -95,6 +92,10 @@ namespace Player
             camera.transform.localPosition = new Vector3(0, 0, -150);
             camera.orthographic = true;
             camera.orthographicSize = 30;
+            // The blur the pause menu and the end screens lay over the game.
+            var blur = camera.gameObject.AddComponent<CustomBlur>();
+            blur.blurMaterial = Material("Blur");
+            blur.enabled = false;
             return camera;
         }
 
@@ -218,14 +219,6 @@ namespace Player
             element.materialW3 = Material("ManaWorld3");
             prefab.GetComponent<Button>().onClick.AddPersistentListener(element.FreeOrbs);
             return element;
-        }
-
-        static PauseMenu PauseMenu(Transform canvas)
-        {
-            var menu = Add<PauseMenu>("PauseMenu", canvas);
-            Button("Resume", menu.transform, menu.ClosePauseMenu, "Resume");
-            menu.gameObject.SetActive(false);
-            return menu;
         }
 
         // The end screens: victory (stars, time, next/restart/back) and defeat (restart/back/skip).
