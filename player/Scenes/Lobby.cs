@@ -66,22 +66,7 @@ namespace Player
             Make("Directional Light", null, typeof(Light));
             SettingsObject();
             EventSystem();
-            var ui = UIObject();
-            var canvas = Canvas("Canvas");
-            canvas.gameObject.layer = UILayer;
-            var gui = HudGUI(canvas.transform);
-            var controls = HudControls(canvas.transform, ui);
-            var collection = canvas.gameObject.AddComponent<CanvasCollection>();
-            collection.collectionGUI = gui;
-            collection.collectionUI = controls;
-            // The pause menu hides the tutorial object and shows it again; this scene has none running.
-            collection.tutorial = Make("Tutorial", canvas.transform);
-            collection.tutorial.SetActive(false);
-            PauseMenu(collection, canvas.transform);
-            var win = WinScreenObject(canvas.transform);
-            collection.victoryScreen = win.victoryScreen;
-            collection.defeatScreen = win.defeatScreen;
-            var loading = LoadingScreenObject(canvas.transform);
+            PlayCanvas(out var win, out var loading);
             loading.LoadingBar.sizeDelta = new Vector2(400, 20);
 
             var go = Make("GameController", null, typeof(Brimerel.PlayerController), typeof(FieldGeneration), typeof(Brimerel.UI.Path));
@@ -102,7 +87,6 @@ namespace Player
             generation.LoadingScreen = loading;
             win.pause = PathAndCamera(go, generation).GetComponent<CustomBlur>();
             win.FeldScript = generation;
-            win.disableObjects = new[] { gui.gameObject, controls.gameObject };
         }
 
         static NetworkLobbyPlayer LocalLobbyPlayer()

@@ -22,29 +22,37 @@ namespace Player
             var units = Make("Units");
             TimeOfDayObject();
             EventSystem();
+            var collection = PlayCanvas(out var win, out var loading);
+            var canvas = collection.transform;
+            ManaVisualsObject(canvas);
+            Tutorials(collection.tutorial, settings);
+            CloudFade(canvas);
+            win.FeldScript = GameController(fields, units, win, loading);
+            PlaySkills(collection.collectionUI);
+        }
+
+        // The HUD canvas of a play scene: the GUI, the controls, the end screens, the loading screen,
+        // the (closed) tutorial object the pause menu hides and shows, and the level's pause menu,
+        // set on its CanvasCollection.
+        static CanvasCollection PlayCanvas(out WinScreen win, out LoadingScreen loading)
+        {
             var ui = UIObject();
             var canvas = Canvas("Canvas");
             canvas.gameObject.layer = UILayer;
             var gui = HudGUI(canvas.transform);
             var controls = HudControls(canvas.transform, ui);
-            ManaVisualsObject(canvas.transform);
-            var win = WinScreenObject(canvas.transform);
-            var loading = LoadingScreenObject(canvas.transform);
-            var tutorial = Make("Tutorial", canvas.transform);
-            tutorial.SetActive(false);
+            win = WinScreenObject(canvas.transform);
+            loading = LoadingScreenObject(canvas.transform);
             var collection = canvas.gameObject.AddComponent<CanvasCollection>();
             collection.collectionGUI = gui;
             collection.collectionUI = controls;
             collection.victoryScreen = win.victoryScreen;
             collection.defeatScreen = win.defeatScreen;
-            collection.tutorial = tutorial;
-            Tutorials(tutorial, settings);
+            collection.tutorial = Make("Tutorial", canvas.transform);
+            collection.tutorial.SetActive(false);
             PauseMenu(collection, canvas.transform);
-            CloudFade(canvas.transform);
-            var generation = GameController(fields, units, win, loading);
-            win.FeldScript = generation;
             win.disableObjects = new[] { gui.gameObject, controls.gameObject };
-            PlaySkills(controls);
+            return collection;
         }
 
         // The object that holds the player's input, the field generation and the path display; the

@@ -222,18 +222,27 @@ namespace Player
             var go = Prefab("Knight", typeof(Animator), typeof(AudioSource), typeof(Unit), typeof(UnitAttack),
                 typeof(UnitCollision), typeof(UnitBlockAndCurrentField), typeof(BuffManager));
             go.tag = "Enemy";
-            var mesh = Make("KnightMesh", go.transform, typeof(SkinnedMeshRenderer));
-            var renderer = mesh.GetComponent<SkinnedMeshRenderer>();
-            renderer.sharedMesh = ColouredMesh("Knight", PlayerPlaceholder, ElementPlaceholder, new Color32(200, 200, 200, 255));
-            renderer.sharedMaterial = Material("Knight", "BrimeRel/VertexColor");
-            var unit = go.GetComponent<Unit>();
+            var unit = UnitParts<Unit>(go, "Knight", new Color32(200, 200, 200, 255), 4f, 40, 8, "Die");
+            var animator = go.GetComponent<Animator>();
+            animator.AddEvent("Death", unit.dieAnimationTime, "DestroyUnit");
+            return go;
+        }
+
+        // What the knight and the World 1 boss share: the coloured mesh (MESH), the audio source,
+        // the shadow, speed, health and damage, and the hit, buff and death sounds.
+        static T UnitParts<T>(GameObject go, string mesh, Color32 colour, float speed, int health, int damage, string die) where T : Unit
+        {
+            var renderer = Make(mesh + "Mesh", go.transform, typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+            renderer.sharedMesh = ColouredMesh(mesh, PlayerPlaceholder, ElementPlaceholder, colour);
+            renderer.sharedMaterial = Material(mesh, "BrimeRel/VertexColor");
+            var unit = go.GetComponent<T>();
             unit.ownMeshRenderer = renderer;
             unit.audiosource = go.GetComponent<AudioSource>();
             unit.shadow = Model("Shadow", go.transform, Material("Shadow"));
-            unit.Speed = 4f;
+            unit.Speed = speed;
             unit.AttackSpeed = 1f;
-            unit.Health = unit.MaxHealth = 40;
-            unit.Damage = 8;
+            unit.Health = unit.MaxHealth = health;
+            unit.Damage = damage;
             unit.HitSound = new[] { Clip("Hit") };
             unit.HitWaterSound = new[] { Clip("HitWater") };
             unit.HitFireSound = new[] { Clip("HitFire") };
@@ -241,10 +250,8 @@ namespace Player
             unit.BuffWaterSound = new[] { Clip("BuffWater") };
             unit.BuffFireSound = new[] { Clip("BuffFire") };
             unit.BuffForestSound = new[] { Clip("BuffForest") };
-            unit.DieSound = new[] { Clip("Die") };
-            var animator = go.GetComponent<Animator>();
-            animator.AddEvent("Death", unit.dieAnimationTime, "DestroyUnit");
-            return go;
+            unit.DieSound = new[] { Clip(die) };
+            return unit;
         }
 
         // ------ bases ------

@@ -72,13 +72,19 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["1-Boss"].VictoryStar);
         }
 
+        // Starts the World 2 boss level and waits until the snake has come up and spawns knights.
+        BossDamagePart Snake()
+        {
+            Start("Levels/World2/2-Boss");
+            for (int i = 0; i < 40 && !Unit.UnitList.Any(u => u.Player == 1); i++)
+                Program.Run("frames 60");
+            return UnityEngine.Object.FindObjectOfType<BossDamagePart>();
+        }
+
         [Fact]
         public void World2SnakeJumpsSpawnsKnightsAndDiesWithItsHud()
         {
-            Start("Levels/World2/2-Boss");
-            BossDamagePart head = UnityEngine.Object.FindObjectOfType<BossDamagePart>();
-            for (int i = 0; i < 40 && !Unit.UnitList.Any(u => u.Player == 1); i++)
-                Program.Run("frames 60");
+            BossDamagePart head = Snake();
             Assert.Contains(Unit.UnitList, u => u.Player == 1);
             Assert.True(Victory(() => head.GiveDamage(40, null)));
             Assert.False(Brimerel.UI.CollectionGUI.main.gameObject.activeSelf);
@@ -89,10 +95,7 @@ namespace Game.Tests
         [Fact]
         public void World2MeteorHitOnTheSnakeForcesAJump()
         {
-            Start("Levels/World2/2-Boss");
-            BossDamagePart head = UnityEngine.Object.FindObjectOfType<BossDamagePart>();
-            for (int i = 0; i < 40 && !Unit.UnitList.Any(u => u.Player == 1); i++)
-                Program.Run("frames 60");
+            BossDamagePart head = Snake();
             Vector3 inHole = head.transform.position;
             int health = head.Health;
             head.AbilityHit(Brimerel.Enumerations.SkillType.Meteor, 5);
