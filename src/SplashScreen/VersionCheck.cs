@@ -33,9 +33,9 @@ namespace Brimerel.SplashScreen
 
             Debug.Log(hs_post.text);
             string[] splitedWWW = hs_post.text.Split(new string[] { "." }, System.StringSplitOptions.RemoveEmptyEntries);
-            // The update button shows when any of the three remote parts is larger than the local
-            // part at the same position.
-            if(int.Parse(splitedVersion[0]) < int.Parse(splitedWWW[0]) || int.Parse(splitedVersion[1]) < int.Parse(splitedWWW[1]) || int.Parse(splitedVersion[2]) < int.Parse(splitedWWW[2]) )
+            // The update button shows when the remote version is newer: major, then minor, then
+            // patch.
+            if(new System.Version(int.Parse(splitedVersion[0]), int.Parse(splitedVersion[1]), int.Parse(splitedVersion[2])) < new System.Version(int.Parse(splitedWWW[0]), int.Parse(splitedWWW[1]), int.Parse(splitedWWW[2])) )
             {
                 VersionButton.enabled = true;
                 VersionCheckText.enabled = true;

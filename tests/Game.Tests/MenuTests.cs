@@ -122,11 +122,11 @@ namespace Game.Tests
             Assert.True(Find("UI/MainMenu").activeSelf);
         }
 
-        // The update notice shows for a higher served version only; its button opens the served address.
+        // The update notice shows for a newer served version only (0.9.5 is older); its button opens the served address.
         [Fact]
         public void VersionCheckShowsTheUpdateForAHigherVersionOnly()
         {
-            foreach (string served in new[] { "1.0.0", "1.0.1" })
+            foreach (string served in new[] { "1.0.0", "0.9.5", "1.0.1" })
             {
                 string versions = Path.Combine(Path.GetTempPath(), "menu-v-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(Path.Combine(versions, "download"));
