@@ -90,15 +90,14 @@ namespace Brimerel.AiScripts
                         }
                     }
                 }
-                // Only reached when the base was null after FindNextBase; a second null here makes
-                // CurrentBase.BaseField throw.
+                // Only reached with a null base; with no enemy base left there is nothing to attack.
                 if (CurrentBase == null)
                 {
                     AIHelpers.RemovePath(CurrentPath, Player);
                     InvertedPath p = new InvertedPath(CurrentPath, Player);
                     InvertedPaths.Add(p);
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
-                    CurrentPath = AIHelpers.CreatePath(AIHelpers.FindNewPath(CurrentBase.BaseField, StartField), Player);
+                    if (CurrentBase != null) CurrentPath = AIHelpers.CreatePath(AIHelpers.FindNewPath(CurrentBase.BaseField, StartField), Player);
                 }
             }
             else

@@ -140,6 +140,30 @@ namespace Game.Tests
             Clear(own, near, far, mate);
         }
 
+        // When the last enemy castle falls, an attacking AI of either strategy takes its path away
+        // and has nothing left to attack.
+        [Fact]
+        public void AttackWithNoEnemyLeftTakesThePathAway()
+        {
+            Field[,] f = Grid(5, 3);
+            Base own = Castle(f[0, 1], f[1, 1], 1, 1);
+            AI ai = Ai(own);
+            foreach (AIStrategy strategy in new AIStrategy[] { ai.Strategy, new AdvancedStrategy(new StrategyVariables(ai, 1, 1), own) })
+            {
+                Base enemy = Castle(f[4, 1], f[3, 1], 0, 0);
+                strategy.UpdateAIState(AI.AIState.Attacking);
+                strategy.Attack();
+                Assert.Contains(f.Cast<Field>(), x => x.nextFields[1].Count > 0);
+                UnityEngine.Object.DestroyImmediate(enemy.SpawnPoint);
+                UnityEngine.Object.DestroyImmediate(enemy.gameObject);
+                strategy.UpdateAIState(AI.AIState.Attacking);
+                strategy.Attack();
+                Assert.True(strategy.CurrentBase == null);
+                Assert.DoesNotContain(f.Cast<Field>(), x => x.nextFields[1].Count > 0);
+            }
+            Clear(own);
+        }
+
         // The defence watches the fields within the AI's radius of its castle, for other teams'
         // units only.
         [Fact]
