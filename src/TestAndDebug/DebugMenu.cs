@@ -34,9 +34,10 @@ namespace Brimerel.TestAndDebug {
         public void AddAllLevel() {
             foreach (WorldAsset world in Worlds) {
                 foreach (LevelScripts.Level level in world.Levels) {
-                    // Marks every level of every listed world as finished with an empty LevelSave.
-                    PlayerPrefSave.AddFinishedLevels(level.Name, new LevelSave(), false);
+                    // Marks every level of every listed world as finished with a fresh save of it.
+                    PlayerPrefSave.AddFinishedLevels(level.Name, new LevelSave(level), false);
                 }
+                world.GetMeta().worldAlreadyUnlocked = true;
                 PlayerPrefSave.AddWorldMeta(world.GetMeta());
             }
         }

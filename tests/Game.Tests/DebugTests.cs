@@ -42,8 +42,10 @@ namespace Game.Tests
             Assert.Contains("Label [Text: \"High\"]", Program.Dump());
             Program.Run("click UI/MainMenu/DebugMenu/AddAllLevels");
             Program.Run("click UI/MainMenu/DebugMenu/AddAllAchievements");
-            int levels = Enumerable.Range(1, 3).Sum(w => Resources.Load<WorldAsset>("Worlds/World" + w).Levels.Count);
-            Assert.Equal(levels, PlayerPrefSave.GetFinishedLevels().Count);
+            var worlds = Enumerable.Range(1, 3).Select(w => Resources.Load<WorldAsset>("Worlds/World" + w)).ToList();
+            Assert.Equal(worlds.Sum(w => w.Levels.Count), PlayerPrefSave.GetFinishedLevels().Count);
+            Assert.All(worlds, w => Assert.Equal(w.Levels.Count, PlayerPrefSave.GetUnlockLevelCountOfWorld(w)));
+            Assert.All(worlds, w => Assert.True(w.GetMeta().worldAlreadyUnlocked));
             Assert.All(TrophySystem.Main.Collection.Achievements, a => Assert.True(PlayerPrefSave.AchievmentAlreadyUnlocked(a.Trophy.achievmentID)));
 
             Program.Run("click UI/MainMenu/DebugMenu/ResetAchievements");
