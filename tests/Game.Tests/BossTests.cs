@@ -120,7 +120,10 @@ namespace Game.Tests
         {
             Start("Levels/World3/3-Boss");
             Program.Run("frames 60");
-            Giant(UnityEngine.Object.FindObjectOfType<BossWorld3>());
+            BossWorld3 first = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            // The stage-one bar starts full.
+            Assert.Equal(first.MaxHealth, first.Health);
+            Giant(first);
             Start("Levels/World3/3-Boss");
             BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
             Giant(boss);

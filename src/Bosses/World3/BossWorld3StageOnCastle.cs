@@ -14,7 +14,7 @@ namespace Brimerel.Bosses.World3
         private float _timer;
         public BossWorld3StageOnCastle(int player, int team, Field enemyBaseField, BossWorld3Attacks attacks, int maxHealth, BossWorld3 parentScript) : base(player, team, enemyBaseField, attacks, parentScript)
         {
-            Health = maxHealth;
+            Health = parentScript.MaxHealth = maxHealth;
             // Starts the spawner in castle mode with the stage-one settings.
             parentScript.Spawn.Activate(parentScript.CurrentField, parentScript.MaxUnitsStage1, parentScript.SpawnIntervallStage1, parentScript.SpawnPerIntervallStage1, true);
         }
