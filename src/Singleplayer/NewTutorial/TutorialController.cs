@@ -53,7 +53,6 @@ namespace Brimerel.Singleplayer.NewTutorial
         private bool StartTouch;
         private float startTouchDistance;
 
-        private Vector3 moveDownPosition;
         private bool touchIsZoom;
         private bool oneFingerMovement;
 
@@ -269,7 +268,7 @@ namespace Brimerel.Singleplayer.NewTutorial
 
                             if (!StartTouch) {
                                 startTouchDistance = Vector2.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position);
-                                moveDownPosition = Input.mousePosition;
+                                playerController.moveDownPosition = Input.mousePosition;
                                 StartTouch = true;
                             } else {
                                 if (CameraZoom) {
@@ -289,7 +288,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                             // Resets the gesture state once fewer than two touches remain, so the
                             // next two-finger touch measures a fresh start distance.
                             if (StartTouch) {
-                                moveDownPosition = Vector3.zero;
+                                playerController.moveDownPosition = Vector3.zero;
                                 StartTouch = false;
                                 touchIsZoom = false;
                                 startTouchDistance = 0;
@@ -297,12 +296,12 @@ namespace Brimerel.Singleplayer.NewTutorial
 
                             // Bewegen
                             if (Input.GetMouseButtonDown(1)) {
-                                moveDownPosition = Input.mousePosition;
+                                playerController.moveDownPosition = Input.mousePosition;
                             } else if (Input.GetMouseButton(1)) {
                                 playerController.MoveCamera(Input.mousePosition);
                             }
                             if (Input.GetMouseButtonUp(1)) {
-                                moveDownPosition = Vector2.zero;
+                                playerController.moveDownPosition = Vector2.zero;
                             }
 
                             // Zommen (Mausrad)
@@ -351,7 +350,7 @@ namespace Brimerel.Singleplayer.NewTutorial
             if (Input.GetMouseButtonUp(0)) {
                 #region Camera
                 if (CameraMovement) {
-                    moveDownPosition = Vector3.zero;
+                    playerController.moveDownPosition = Vector3.zero;
                     oneFingerMovement = false;
                 }
                 #endregion
@@ -515,7 +514,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                     }
                     // Dragging with one finger pans only when the press started on no field, which
                     // is what LeftMouseButtonDown records.
-                    if (oneFingerMovement && moveDownPosition != Vector3.zero) {
+                    if (oneFingerMovement && playerController.moveDownPosition != Vector3.zero) {
                         playerController.MoveCamera(Input.mousePosition);
                     }
                 }
@@ -557,7 +556,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                     // selected_Field is null here only if the press missed a valid field, because
                     // selections are cleared on every release.
                     if (selected_Field == null) {
-                        moveDownPosition = Input.mousePosition;
+                        playerController.moveDownPosition = Input.mousePosition;
                         oneFingerMovement = true;
                     }
                 }
