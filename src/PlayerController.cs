@@ -448,7 +448,10 @@ namespace Brimerel
                             {
                                 if (Mathf.Abs(_StartTouchDistance - Vector2.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position)) > 150)
                                     _TouchIsZoom = true;
+                                TouchZoom();
                             }
+                            else
+                                MoveCamera(Input.mousePosition);
                         }
                     }
                     // INPUT FOR KEYBOARD AND MOUSE
@@ -479,6 +482,8 @@ namespace Brimerel
                             {
                                 moveDownPosition = Vector2.zero;
                             }
+
+                            ScrollWheelZoom();
                         }
 
                         // These run in order each frame: press, then drag, then release. Each
@@ -785,8 +790,20 @@ namespace Brimerel
             return true;
         }
 
+        /// <summary>
+        /// Pans by the pointer's movement since moveDownPosition, so the ground under the pointer
+        /// follows it, and keeps the view's center within the bounds calculateCenterOfMap found.
+        /// </summary>
         public void MoveCamera(Vector3 position)
         {
+            Vector3 move = transform.position - (Camera.main.ScreenToWorldPoint(position) - Camera.main.ScreenToWorldPoint(moveDownPosition));
+            // Slides along the view direction back to the ground height.
+            move += transform.forward * ((transform.position.y - move.y) / transform.forward.y);
+            // The bounds are in the camera's ground axes, as in calculateCenterOfMap.
+            var QXZ = Quaternion.Euler(0, -transform.eulerAngles.y, 0);
+            move = QXZ * move;
+            transform.position = Quaternion.Inverse(QXZ) * new Vector3(Mathf.Clamp(move.x, minX, maxX), move.y, Mathf.Clamp(move.z, minY, maxY));
+            moveDownPosition = position;
         }
 
         /// <summary>
@@ -833,8 +850,16 @@ namespace Brimerel
 
         }
 
+        /// <summary>
+        /// The listener on the main camera's child "AudioListener" stays as far from the ground
+        /// point in the view's center as the zoom is wide, so a wider view hears the map from
+        /// farther away.
+        /// </summary>
         void moveAudioListener()
         {
+            if (AudioListener == null)
+                AudioListener = Camera.main.transform.FindChild("AudioListener").gameObject;
+            AudioListener.transform.position = transform.position - AudioListener.transform.forward * Camera.main.orthographicSize;
         }
 
         public void ScrollWheelZoom()

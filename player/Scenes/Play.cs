@@ -77,13 +77,13 @@ namespace Player
             generation.bossAudioControllerPref = Asset("BossAudio", BossAudioPrefab);
             var camera = PathAndCamera(go, generation);
             camera.farClipPlane = 1000;
-            camera.gameObject.AddComponent<AudioListener>();
             win.pause = camera.GetComponent<CustomBlur>();
             DebugCamera(go, camera);
             return generation;
         }
 
-        // The game controller's drawn path (pieces and materials) and the main camera under it, with its blur.
+        // The game controller's drawn path (pieces and materials) and the main camera under it, with its
+        // blur and, on a child the zoom moves, its audio listener.
         static Camera PathAndCamera(GameObject go, Brimerel.GenerationScripts.FieldGeneration generation)
         {
             var path = go.GetComponent<Brimerel.UI.Path>();
@@ -104,6 +104,7 @@ namespace Player
             var blur = camera.gameObject.AddComponent<CustomBlur>();
             blur.blurMaterial = Material("Blur");
             blur.enabled = false;
+            Make("AudioListener", camera.transform, typeof(AudioListener));
             return camera;
         }
 

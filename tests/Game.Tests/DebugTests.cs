@@ -79,7 +79,7 @@ namespace Game.Tests
             Program.Run("key C");
             var follow = GameObject.Find("FollowCamera(Clone)").GetComponent<Camera>();
             Assert.True(follow.enabled && follow.GetComponent<AudioListener>().enabled);
-            Assert.False(main.GetComponent<AudioListener>().enabled);
+            Assert.False(main.GetComponentInChildren<AudioListener>().enabled);
             // 10 ahead and 5 above the followed unit.
             Assert.Contains(Unit.UnitList, u => Mathf.Abs((follow.transform.position - u.transform.position).magnitude - Mathf.Sqrt(125)) < 0.5f);
 
