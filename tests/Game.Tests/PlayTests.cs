@@ -113,6 +113,39 @@ namespace Game.Tests
             Assert.DoesNotContain("VictoryScreen", screen);
         }
 
+        // A drag on empty ground pans the view, which stops at the map's bounds; a drag from the
+        // castle draws a path and does not pan. The wheel zooms within minZoom..maxZoom and the
+        // audio listener follows it.
+        [Fact]
+        public void DragPansWithinTheMapAndTheWheelZooms()
+        {
+            StartLevel(data);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 1");
+            Transform view = PlayerController.main.transform;
+            Vector3 center = view.position;
+            foreach (string step in new[] { "press field 1 5", "drag field 1 4", "release field 1 4" })
+                Program.Run(step);
+            Assert.Equal(center, view.position);
+            Assert.NotNull(FieldGeneration.main.GetFields()[1, 5].getNextField(0));
+
+            Program.Run("press 60 60");
+            Program.Run("drag 160 60");
+            Assert.Equal(100 * 2 * Camera.main.orthographicSize / 1080, (view.position - center).magnitude, 3);
+            Program.Run("drag 1900 1000");
+            Program.Run("release");
+            Vector3 bound = view.position;
+            foreach (string step in new[] { "press 60 60", "drag 1900 1000", "release" })
+                Program.Run(step);
+            Assert.Equal(bound, view.position);
+
+            Program.Run("scroll 1 60");
+            Assert.Equal(PlayerController.main.minZoom, Camera.main.orthographicSize);
+            Program.Run("scroll -1 60");
+            Assert.Equal(PlayerController.main.maxZoom, Camera.main.orthographicSize);
+            Assert.Equal(35, (Camera.main.transform.Find("AudioListener").position - view.position).magnitude, 3);
+        }
+
         // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
         [Theory]
         [InlineData(Unit.UnitType.Blue, Unit.UnitType.Red, 20)]
