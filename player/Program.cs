@@ -91,6 +91,7 @@ namespace Player
                 case "press": Press(Point(p)); Frames(1); break;
                 case "drag": Input.SetMousePosition(Point(p)); Frames(1); break;
                 case "release": if (p.Length > 0) Input.SetMousePosition(Point(p)); Release(); Frames(1); break;
+                case "finger": Input.SetSecondTouch(p.Length > 0 ? Point(p) : (Vector2?)null); Frames(1); break;
                 case "scroll": for (int i = 0; i < (p.Length > 1 ? int.Parse(p[1]) : 1); i++) { Input.SetScroll(float.Parse(p[0], Inv)); Frames(1); } break;
                 case "click": Click(Find(rest)); break;
                 case "type":

@@ -31,6 +31,8 @@ namespace UnityEngine
         static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Vector3 lastMouse;
+        static Vector2? finger; // a second touch, down while button 0 is held
+        static Vector2 lastFinger;
 
         public static Vector3 mousePosition { get; private set; }
         public static Vector2 mouseScrollDelta { get; private set; }
@@ -51,6 +53,7 @@ namespace UnityEngine
         }
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
         public static void SetScroll(float y) { mouseScrollDelta = new Vector2(0f, y); }
+        public static void SetSecondTouch(Vector2? position) { if (finger == null && position != null) lastFinger = position.Value; finger = position; }
 
         internal static void EndFrame()
         {
@@ -58,6 +61,7 @@ namespace UnityEngine
             for (int i = 0; i < 3; i++) buttonsDown[i] = buttonsUp[i] = false;
             mouseScrollDelta = Vector2.zero;
             lastMouse = mousePosition;
+            lastFinger = finger ?? lastFinger;
         }
 
         // ---- read (game) ----
@@ -88,11 +92,14 @@ namespace UnityEngine
             return 0f;
         }
 
-        // One touch follows the mouse while button 0 is held, and in the frame it is released.
-        public static int touchCount { get { return buttons[0] || buttonsUp[0] ? 1 : 0; } }
+        // One touch follows the mouse while button 0 is held, and in the frame it is released; a
+        // second one is where the feed puts it meanwhile.
+        public static int touchCount { get { return buttons[0] || buttonsUp[0] ? (finger != null ? 2 : 1) : 0; } }
         public static Touch GetTouch(int index)
         {
             if (index >= touchCount) throw new System.ArgumentException("Index out of bounds.");
+            if (index == 1)
+                return new Touch { position = finger.Value, deltaPosition = finger.Value - lastFinger, fingerId = 1, phase = finger.Value == lastFinger ? TouchPhase.Stationary : TouchPhase.Moved };
             Vector2 delta = new Vector2(mousePosition.x - lastMouse.x, mousePosition.y - lastMouse.y);
             TouchPhase phase = buttonsDown[0] ? TouchPhase.Began : buttonsUp[0] ? TouchPhase.Ended : delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
             return new Touch { position = new Vector2(mousePosition.x, mousePosition.y), deltaPosition = buttonsDown[0] ? Vector2.zero : delta, fingerId = 0, phase = phase };
