@@ -114,10 +114,10 @@ namespace Game.Tests
         }
 
         // A drag on empty ground pans the view, which stops at the map's bounds; a drag from the
-        // castle draws a path and does not pan. The wheel zooms within minZoom..maxZoom and the
-        // audio listener follows it.
+        // castle draws a path and does not pan. The wheel and a pinch zoom within minZoom..maxZoom
+        // and the audio listener follows.
         [Fact]
-        public void DragPansWithinTheMapAndTheWheelZooms()
+        public void DragPansWithinTheMapWheelAndPinchZoom()
         {
             StartLevel(data);
             Program.Run("tap field 1 5");
@@ -144,6 +144,9 @@ namespace Game.Tests
             Program.Run("scroll -1 60");
             Assert.Equal(PlayerController.main.maxZoom, Camera.main.orthographicSize);
             Assert.Equal(35, (Camera.main.transform.Find("AudioListener").position - view.position).magnitude, 3);
+            foreach (string step in new[] { "press 60 540", "finger 400 540", "finger 1900 540", "finger", "release" })
+                Program.Run(step);
+            Assert.Equal(PlayerController.main.minZoom, Camera.main.orthographicSize);
         }
 
         // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
