@@ -91,6 +91,7 @@ namespace Player
                 case "press": Press(Point(p)); Frames(1); break;
                 case "drag": Input.SetMousePosition(Point(p)); Frames(1); break;
                 case "release": if (p.Length > 0) Input.SetMousePosition(Point(p)); Release(); Frames(1); break;
+                case "finger": Input.SetSecondTouch(p.Length > 0 ? Point(p) : (Vector2?)null); Frames(1); break;
                 case "scroll": for (int i = 0; i < (p.Length > 1 ? int.Parse(p[1]) : 1); i++) { Input.SetScroll(float.Parse(p[0], Inv)); Frames(1); } break;
                 case "click": Click(Find(rest)); break;
                 case "type":
@@ -244,6 +245,7 @@ namespace Player
                 case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
                 case TextMesh x: return "\"" + x.text + "\"";
                 case Brimerel.GenerationScripts.Field x: return x.n + "," + x.m + string.Concat(x.nextFields.Select((to, p) => to == null ? "" : string.Concat(to.Cast<Brimerel.GenerationScripts.Field>().Select(f => " p" + p + ">" + f.n + "," + f.m)))) + string.Concat(x.UnitsOnField.Where(u => u).Select(u => " u" + u.Player));
+                case Camera x: return "at " + x.transform.position + " size " + x.orthographicSize.ToString("0.00", Inv);
                 case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing " : " stopped ") + x.volume.ToString("0.00", Inv);
                 case Transform _: return null;
                 case Behaviour b: return c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("Brimerel") ? (b.enabled ? "" : "off") : null;
