@@ -352,8 +352,13 @@ namespace UnityEngine
                 List<GameObject> tree = Subtree(go);
                 foreach (GameObject g in tree)
                     foreach (Component c in g.components.ToArray()) Disable(c);
+                // An object that an earlier OnDestroy moved out of the hierarchy gets none.
                 foreach (GameObject g in tree)
-                    foreach (Component c in g.components.ToArray()) SendDestroy(c);
+                {
+                    Transform t = g.transform;
+                    while (t != null && t != go.transform) t = t.parentT;
+                    if (t != null) foreach (Component c in g.components.ToArray()) SendDestroy(c);
+                }
                 // What OnDestroy moved out of the hierarchy stays.
                 tree = Subtree(go);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);

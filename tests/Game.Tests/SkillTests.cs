@@ -116,9 +116,11 @@ namespace Game.Tests
             Assert.Contains(Unit.UnitList, u => Has(u, BuffTypes.Slowed));
             Assert.True(Field(2, 3).IsFrozen && Field(2, 4).IsFrozen && Field(2, 5).IsFrozen);
             Assert.False(Field(2, 2).IsFrozen);
-            // Its OnDestroy hands the carried knights back to "Units".
-            UnityEngine.Object.Destroy(blizzard);
-            Run.Run("frames 1");
+            // At its end it hands the carried knights back: every live knight is in Unit.UnitList.
+            Assert.NotEmpty(blizzard.GetComponentsInChildren<Unit>());
+            Run.Run("seconds 12");
+            Assert.False(blizzard);
+            Assert.All(UnityEngine.Object.FindObjectsOfType(typeof(Unit)).Cast<Unit>().Where(u => u.Health > 0), u => Assert.Contains(u, Unit.UnitList));
         }
 
         [Fact]
