@@ -193,10 +193,12 @@ namespace Player
             return go;
         }
 
-        // A path arrow; removing it plays "WaypointDeactivate", whose end destroys the arrow.
+        // A path arrow (tag "Arrow": the camera's A key hides them); removing it plays
+        // "WaypointDeactivate", whose end destroys the arrow.
         public static GameObject ArrowPrefab()
         {
             var go = Prefab("Arrow");
+            go.tag = "Arrow";
             var waypoint = Make("Waypoint", go.transform, typeof(Animator), typeof(WaypointController));
             Model("ArrowModel", waypoint.transform, Material("Arrow"));
             waypoint.GetComponent<Animator>().AddEvent("WaypointDeactivate", 0.5f, "Destroy");
@@ -362,9 +364,18 @@ namespace Player
                 Hole = Models("Hole", Material("Hole"))[0],
                 Water = Models("WaterField", Material("Water"))[0],
             };
+            // UnitBlockAndCurrentField finds mountains by the tag "Mountain" (a field's square around
+            // the model) and blockers by "Block" (their box colliders: a big mountain's halves lie
+            // flat, x turned by 90 degrees, so each box covers its field).
+            f.Mountain[0].NormalPrefab.tag = "Mountain";
             var big = Models("Mountain2x1", Material("Mountain"));
             big[0].MountainPart1 = Prefab("Mountain2x1Part1");
             big[0].MountainPart2 = Prefab("Mountain2x1Part2");
+            foreach (var part in new[] { big[0].MountainPart1, big[0].MountainPart2 })
+            {
+                part.tag = "Block";
+                Box(part, new Vector3(10, 10, 1));
+            }
             f.Mountain2x1 = big;
             skin.Field_Objects = f;
             skin.IceOverlays = new List<GameObject> { Prefab("IceOverlay") };
