@@ -33,7 +33,7 @@ namespace Player
 
         // The HUD canvas of a play scene: the GUI, the controls, the end screens, the loading screen,
         // the (closed) tutorial object the pause menu hides and shows, and the level's pause menu,
-        // set on its CanvasCollection.
+        // set on its CanvasCollection, with the save conflict window its cloud switch may open.
         static CanvasCollection PlayCanvas(out WinScreen win, out LoadingScreen loading)
         {
             var ui = UIObject();
@@ -51,6 +51,7 @@ namespace Player
             collection.tutorial = Make("Tutorial", canvas.transform);
             collection.tutorial.SetActive(false);
             PauseMenu(collection, canvas.transform);
+            SavesConflictPanel(canvas.transform);
             win.disableObjects = new[] { gui.gameObject, controls.gameObject };
             return collection;
         }

@@ -8,8 +8,8 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    // Saves, trophies and leaderboards: the hooks the menu, world and loading scenes call to hold
-    // the conflict panel, the trophy menu, the trophy pop-up and the crystal count, and the
+    // Saves, trophies and leaderboards: the hooks the menu, world, play and loading scenes call to
+    // hold the conflict panel, the trophy menu, the trophy pop-up and the crystal count, and the
     // "LeaderboardTest" scene.
     public static partial class Scenes
     {
