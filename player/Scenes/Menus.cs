@@ -19,14 +19,15 @@ namespace Player
             return go.GetComponent<Text>();
         }
 
-        // A button with a language text label and the click sound.
-        static Button LanguageButton(string name, Transform parent, string key, UnityAction onClick)
+        // A button with a language text label and the click sound (unless its action plays it).
+        static Button LanguageButton(string name, Transform parent, string key, UnityAction onClick, bool sound = true)
         {
             var b = Make(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
             LanguageText("Text", b.transform, key);
             if (onClick != null)
                 b.onClick.AddPersistentListener(onClick);
-            ButtonSound(b);
+            if (sound)
+                ButtonSound(b);
             return b;
         }
 
@@ -38,7 +39,7 @@ namespace Player
             var pause = Add<PauseMenu>("PauseMenu", canvas);
             var t = pause.transform;
             LanguageText("Title", t, "Pause");
-            LanguageButton("Resume", t, "Resume", pause.ClosePauseMenu);
+            LanguageButton("Resume", t, "Resume", pause.ClosePauseMenu, false);
             var options = OptionsMenu(canvas, null);
             LanguageButton("Options", t, "Options", () => options.gameObject.SetActive(true));
             LanguageButton("Restart", t, "Restart", () => WinScreen.main.LevelRestart());
