@@ -114,6 +114,7 @@ namespace Player
                 case "axis": Input.SetAxis(p[0], float.Parse(p[1], Inv)); Frames(1); break;
                 case "scene": SceneManager.LoadScene(rest); Frames(2); break;
                 case "level": Scenes.StartLevels(p); Frames(1); break;
+                case "remote": new GameObject("RemotePlayer", typeof(RemoteMachine)); Frames(1); break;
                 case "dump": Console.Write(Dump()); break;
                 case "quit": Application.Quit(); Engine.Step(); break;
                 default: Console.WriteLine("unknown command: " + a[0]); break;
@@ -243,6 +244,7 @@ namespace Player
                 case Button x: return x.interactable ? "" : "off";
                 case Image x: return x.fillAmount < 1 ? "fill " + x.fillAmount.ToString("0.00", Inv) : null;
                 case TextMesh x: return "\"" + x.text + "\"";
+                case Brimerel.BaseScripts.Base x: return "player " + x.Player + " team " + x.Team + " health " + x.Health + " colour " + Brimerel.Settings.main.GetColor(x.Player, x.Team);
                 case Brimerel.GenerationScripts.Field x: return x.n + "," + x.m + string.Concat(x.nextFields.Select((to, p) => to == null ? "" : string.Concat(to.Cast<Brimerel.GenerationScripts.Field>().Select(f => " p" + p + ">" + f.n + "," + f.m)))) + string.Concat(x.UnitsOnField.Where(u => u).Select(u => " u" + u.Player));
                 case AudioSource x: return (x.clip != null ? x.clip.name : "-") + (x.isPlaying ? " playing " : " stopped ") + x.volume.ToString("0.00", Inv);
                 case Transform _: return null;

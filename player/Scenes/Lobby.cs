@@ -1,11 +1,13 @@
 using System.Linq;
 using Brimerel.BaseScripts;
+using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
 using Brimerel.LevelScripts;
 using Brimerel.NetworkScripts;
 using Brimerel.UI;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.Networking.NetworkSystem;
 using UnityEngine.UI;
 
 namespace Player
@@ -119,6 +121,50 @@ namespace Player
             transform.parent.Find("Settings").GetComponent<Text>().text = manager.PlayerInTeam == null ? "" :
                 "FieldSize " + manager.FieldSize + " Teams " + manager.Teams + " PlayerInTeam " + string.Join(",", manager.PlayerInTeam)
                 + " Colours " + (manager.PlayerColor == null ? 0 : manager.PlayerColor.Length) + " Seed " + manager.Seed;
+        }
+    }
+
+    // Another player's machine for the `remote` command: its connection (RemoteClient) joins the
+    // lobby once this process hosts it, and when the match starts it sends the host what the game's
+    // client code sends: its map is built (LoadingScreen.SendFinishBuilding, message 1002), its base
+    // (FieldGeneration.spawnBases: a SpawnBaseMessage, 48, at the base field that spawnBases finds
+    // for its player on the same map from the same seed) and its base has come (SendFinishAll, 1003).
+    public class RemoteMachine : MonoBehaviour
+    {
+        RemoteClient remote;
+        bool started;
+
+        void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        void Update()
+        {
+            if (remote == null)
+            {
+                if (NetworkServer.active && OwnLobbyManager.main != null && NetworkManager.singleton == OwnLobbyManager.main)
+                    remote = RemoteClient.Join();
+                return;
+            }
+            if (!NetworkServer.active)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            var own = remote.player == null ? null : remote.player.GetComponent<PlayerObject>();
+            var generation = FieldGeneration.main;
+            if (started || own == null || generation == null || generation.GetFields() == null)
+                return;
+            started = true;
+            remote.Send(1002, new IntegerMessage(1));
+            int i = 0;
+            foreach (Field f in generation.GetFields())
+            {
+                if (f.GetFieldType() == FieldType.BASE && i++ == own.Player)
+                    remote.Send(48, new FieldGeneration.SpawnBaseMessage { Player = own.Player, Team = OwnLobbyManager.main.PlayerInTeam[own.Player], n = f.n, m = f.m });
+            }
+            remote.Send(1003, new IntegerMessage(1));
         }
     }
 }
