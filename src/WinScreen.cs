@@ -169,6 +169,7 @@ namespace Brimerel
 							UI.VictoryScreen.main = victoryScreen.GetComponent<UI.VictoryScreen>();
 						}
 
+						LevelSaveModel = LevelSaveModel ?? new LevelSave(FeldScript.Level);
 						UI.VictoryScreen.main.levelSeconds = (float)LevelSaveModel.TotalTimeSeconds;
 
 						pause.SetBlur(true);
@@ -356,8 +357,7 @@ namespace Brimerel
 					}
 
 					// Cleared on every call, so on multiplayer ends it stays null. Update's
-					// Victory branch reads it without a check, so a victory there needs a
-					// single-player model.
+					// Victory branch then shows a fresh save of the level, without stars or time.
 					LevelSaveModel = null;
 					if (SPScript)
 					{

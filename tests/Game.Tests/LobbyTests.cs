@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Brimerel;
 using Brimerel.BaseScripts;
 using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
@@ -88,6 +89,40 @@ namespace Game.Tests
                 Assert.True(generation.running);
                 Assert.False(generation.LoadingScreen.LoadingScreenPanel.activeSelf);
                 Assert.Equal(0f, generation.LoadingScreen.LoadingBarContent.sizeDelta.x);
+            }
+            finally
+            {
+                manager.StopHost();
+                Object.Destroy(manager.gameObject);
+                OwnLobbyManager.main = null;
+                Program.Run("scene MainMenu");
+            }
+        }
+
+        // Another player's machine (`remote`) joins the hosted lobby and sends its base; the host's
+        // knights walk a path drawn to that castle (map of seed 0) and take it: the match ends in
+        // the victory screen.
+        [Fact]
+        public void HostedMatchAgainstARemotePlayerEndsInVictory()
+        {
+            Program.Start(Path.Combine(Path.GetTempPath(), "lobby-test-" + System.Guid.NewGuid()));
+            Program.Run("scene Lobby");
+            var manager = OwnLobbyManager.main;
+            UnityEngine.Random.InitState(0);
+            try
+            {
+                foreach (string step in new[] { "remote", "click Lobby/Host", "click Lobby/Slots/Slot0/PlayerListItem/PlayerReady", "seconds 6",
+                    "press field 3 1", "drag field 3 2", "drag field 2 2", "drag field 1 2", "drag field 0 2", "drag field 0 3",
+                    "drag field 0 4", "drag field 1 4", "drag field 2 4", "drag field 3 4", "drag field 3 5", "release field 3 5" })
+                    Program.Run(step);
+                Assert.Equal(2, manager.numPlayers);
+                Assert.Equal(new[] { "0 0 3,1", "1 1 3,5" }, Base.BaseList.Select(b => b.Player + " " + b.Team + " " + b.BaseField.n + "," + b.BaseField.m));
+                for (int i = 0; i < 60 && !WinScreen.main.victoryScreen.activeSelf; i++)
+                    Program.Run("seconds 10");
+                Assert.True(WinScreen.main.victoryScreen.activeSelf);
+                Assert.Equal(WinScreen.NextScreen.Victory, WinScreen.main.nextScreen);
+                Assert.Equal(1, WinScreen.main.currentText);
+                Assert.Equal(0, Assert.Single(Base.BaseList).Player);
             }
             finally
             {
