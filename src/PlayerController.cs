@@ -301,15 +301,16 @@ namespace Brimerel
             pathCreator = GetComponent<UI.Path>();
             animationSpeed = 1;
             CollectionUI.main.gameObject.SetActive(false);
-            CollectionGUI.main.LevelNameText.text = LevelManager.main.currentLevelFile.Name;
+            CollectionGUI.main.LevelNameText.text = LevelManager.main?.currentLevelFile?.Name;
         }
 
         public void Update()
         {
-            // On the first Update after FieldGeneration.main exists, the path creator is
-            // initialized and the camera bounds are computed once. calculateCenterOfMap runs only
-            // this once, because fieldGeneration stays set from then on.
-            if (fieldGeneration == null)
+            // On the first Update after FieldGeneration.main has built its fields (a multiplayer
+            // map comes a second after the scene), the path creator is initialized and the camera
+            // bounds are computed once. calculateCenterOfMap runs only this once, because
+            // fieldGeneration stays set from then on.
+            if (fieldGeneration == null && FieldGeneration.main.GetFields() != null)
             {
                 fieldGeneration = FieldGeneration.main;
                 pathCreator.Initialize();
