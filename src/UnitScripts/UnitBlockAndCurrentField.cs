@@ -142,9 +142,9 @@ namespace Brimerel.UnitScripts
             Field targetField;
             foreach (var mountain in GameObject.FindGameObjectsWithTag("Mountain"))
             {
-                // The width is negative, so the rect spans from x - 5 to x + 5 and from z - 5 to z
-                // + 5, a 10 by 10 square around the mountain.
-                Rect mountainRect = new Rect(mountain.transform.position.x + 5, mountain.transform.position.z - 5, -10, 10);
+                // The rect spans from x - 5 to x + 5 and from z - 5 to z + 5, a 10 by 10 square
+                // around the mountain.
+                Rect mountainRect = new Rect(mountain.transform.position.x - 5, mountain.transform.position.z - 5, 10, 10);
                 targetField = GetFieldToRect(mountainRect, fields);
                 // Add throws if two mountains produce an identical rectangle.
                 RectFieldLink.Add(mountainRect, targetField);

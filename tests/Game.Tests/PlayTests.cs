@@ -69,6 +69,19 @@ namespace Game.Tests
             Assert.Contains(Knights(0), u => u.Type == Unit.UnitType.Red);
         }
 
+        // Knights at the end of a path that leads into the mountain stop before it.
+        [Fact]
+        public void KnightsDoNotWalkOverAMountain()
+        {
+            Field[,] fields = StartLevel(data);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 2");
+            foreach (string step in new[] { "press field 1 4", "drag field 2 4", "drag field 2 3", "release field 2 3", "seconds 12" })
+                Program.Run(step);
+            Assert.Contains(fields[2, 3].UnitsOnField, u => u && u.Player == 0);
+            Assert.DoesNotContain(Knights(0), u => fields[2, 2].UnitsOnField.Contains(u) || fields[2, 1].UnitsOnField.Contains(u) || fields[2, 0].UnitsOnField.Contains(u));
+        }
+
         [Fact]
         public void VictorySavesStarsAndTime()
         {
