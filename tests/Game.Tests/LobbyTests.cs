@@ -56,18 +56,35 @@ namespace Game.Tests
             return map.Cast<FieldType>().Count(t => t == type);
         }
 
+        // Starts the lobby scene, plays the given steps against its manager, then stops the host
+        // and goes back to the main menu.
+        static void InLobby(System.Action<OwnLobbyManager> play)
+        {
+            Program.Start(Path.Combine(Path.GetTempPath(), "lobby-test-" + System.Guid.NewGuid()));
+            Program.Run("scene Lobby");
+            var manager = OwnLobbyManager.main;
+            try
+            {
+                play(manager);
+            }
+            finally
+            {
+                manager.StopHost();
+                Object.Destroy(manager.gameObject);
+                OwnLobbyManager.main = null;
+                Program.Run("scene MainMenu");
+            }
+        }
+
         // Host in the lobby: the settings reach the host's client as a message; ready loads the play
         // scene, whose map comes from the settings' seed and whose base appears once the loading
         // screen has counted the player.
         [Fact]
         public void HostedLobbyPlaysAMapFromTheSettingsSeed()
         {
-            Program.Start(Path.Combine(Path.GetTempPath(), "lobby-test-" + System.Guid.NewGuid()));
-            Program.Run("scene Lobby");
-            var manager = OwnLobbyManager.main;
-            var colours = manager.PlayerColor;
-            try
+            InLobby(manager =>
             {
+                var colours = manager.PlayerColor;
                 Program.Run("click Lobby/Host");
                 Assert.NotSame(colours, manager.PlayerColor);
                 Assert.Equal(colours, manager.PlayerColor);
@@ -89,14 +106,7 @@ namespace Game.Tests
                 Assert.True(generation.running);
                 Assert.False(generation.LoadingScreen.LoadingScreenPanel.activeSelf);
                 Assert.Equal(0f, generation.LoadingScreen.LoadingBarContent.sizeDelta.x);
-            }
-            finally
-            {
-                manager.StopHost();
-                Object.Destroy(manager.gameObject);
-                OwnLobbyManager.main = null;
-                Program.Run("scene MainMenu");
-            }
+            });
         }
 
         // Another player's machine (`remote`) joins the hosted lobby and sends its base; the host's
@@ -105,12 +115,9 @@ namespace Game.Tests
         [Fact]
         public void HostedMatchAgainstARemotePlayerEndsInVictory()
         {
-            Program.Start(Path.Combine(Path.GetTempPath(), "lobby-test-" + System.Guid.NewGuid()));
-            Program.Run("scene Lobby");
-            var manager = OwnLobbyManager.main;
-            UnityEngine.Random.InitState(0);
-            try
+            InLobby(manager =>
             {
+                UnityEngine.Random.InitState(0);
                 foreach (string step in new[] { "remote", "click Lobby/Host", "click Lobby/Slots/Slot0/PlayerListItem/PlayerReady", "seconds 6",
                     "press field 3 1", "drag field 3 2", "drag field 2 2", "drag field 1 2", "drag field 0 2", "drag field 0 3",
                     "drag field 0 4", "drag field 1 4", "drag field 2 4", "drag field 3 4", "drag field 3 5", "release field 3 5" })
@@ -123,14 +130,7 @@ namespace Game.Tests
                 Assert.Equal(WinScreen.NextScreen.Victory, WinScreen.main.nextScreen);
                 Assert.Equal(1, WinScreen.main.currentText);
                 Assert.Equal(0, Assert.Single(Base.BaseList).Player);
-            }
-            finally
-            {
-                manager.StopHost();
-                Object.Destroy(manager.gameObject);
-                OwnLobbyManager.main = null;
-                Program.Run("scene MainMenu");
-            }
+            });
         }
 
         [Fact]

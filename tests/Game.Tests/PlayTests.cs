@@ -79,7 +79,7 @@ namespace Game.Tests
             foreach (string step in new[] { "press field 1 4", "drag field 2 4", "drag field 2 3", "release field 2 3", "seconds 12" })
                 Program.Run(step);
             Assert.Contains(fields[2, 3].UnitsOnField, u => u && u.Player == 0);
-            Assert.DoesNotContain(Knights(0), u => fields[2, 2].UnitsOnField.Contains(u) || fields[2, 1].UnitsOnField.Contains(u) || fields[2, 0].UnitsOnField.Contains(u));
+            Assert.DoesNotContain(new[] { fields[2, 2], fields[2, 1], fields[2, 0] }.SelectMany(f => f.UnitsOnField), u => u && u.Player == 0);
         }
 
         [Fact]
