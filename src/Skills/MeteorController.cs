@@ -89,8 +89,8 @@ namespace Brimerel.Skills
 
                     // cout when the meteor hits the stone
                     meteorSystem.FallTimer += Time.deltaTime;
-                    // The meteor is pinned to the field's position every frame until the impact.
-                    meteorSystem.Meteor.transform.position = meteorSystem.SpawnField.transform.position;
+                    // The meteor falls from its start position onto the field until the impact.
+                    meteorSystem.Meteor.transform.position = Vector3.Lerp(meteorSystem.MeteorStartPosition, meteorSystem.SpawnField.transform.position, meteorSystem.FallTimer / meteorSystem.TimeToHit);
 
                     // Only the server triggers the impact. Without it, HasHitted never becomes
                     // true.

@@ -73,6 +73,8 @@ namespace Game.Tests
 
             Run.Run("seconds 4.5");
             Assert.DoesNotContain(Unit.UnitList, u => Has(u, BuffTypes.Burning));
+            // Nine tenths down its fall from 40 above the field.
+            Assert.InRange(GameObject.Find("MeteorRock(Clone)").transform.position.y - Field(2, 3).transform.position.y, 2f, 6f);
             Run.Run("seconds 0.6");
             var hit = Unit.UnitList.Where(u => u.currentField == Field(2, 3)).ToList();
             Assert.NotEmpty(hit);
