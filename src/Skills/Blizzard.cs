@@ -102,11 +102,10 @@ namespace Brimerel.Skills
 				}
 			}
 
-			// Iterates backwards so removing entries does not skip any.
+			// Iterates backwards so removing entries does not skip any. Bases and mountains stay
+			// in the list, so Update can stop the blizzard at their rectangles.
 			for (int i = AllEffectedFields.Count - 1; i >= 0; i--) {
-				if (AllEffectedFields [i].GetFieldType () == FieldType.BASE || 
-				    AllEffectedFields [i].GetFieldType () == FieldType.MOUNTAIN || 
-				    AllEffectedFields [i].GetFieldType () == FieldType.HOLE || 
+				if (AllEffectedFields [i].GetFieldType () == FieldType.HOLE || 
 				    AllEffectedFields [i].GetFieldType () == FieldType.WATER ) {
 					AllEffectedFields.Remove (AllEffectedFields [i]);
 				}
@@ -159,9 +158,11 @@ namespace Brimerel.Skills
 					if (!field.Bridge) {
 						// Cheap distance check first; the exact per-rectangle test only runs
 						// within radius + 5.
-						if (Vector3.Distance (field.transform.position, gameObject.transform.position) <= radius + 5f) {
+						// Only fields with blocking rectangles have an entry.
+						if (UnitBlockAndCurrentField.FieldRectLink.ContainsKey (field) && Vector3.Distance (field.transform.position, gameObject.transform.position) <= radius + 5f) {
 							foreach (Rect rect in UnitBlockAndCurrentField.FieldRectLink[field]) {
 								if (UnitCollision.DistancePointToRectangle (new Vector2 (transform.position.x, transform.position.z), rect) <= radius) {
+									GooglePlay.TrophySystem.Main.NotifyUsedAbilityFinished (gameObject.GetHashCode());
 									NetworkServer.Destroy (gameObject);
 								}
 							}

@@ -89,8 +89,6 @@ namespace Brimerel.Skills
             if(OnActivation)
             {
                 OnActivation = false;
-                // The minimum-swipe check below measures against this position, not against
-                // swypeStartPosition.
                 firstPosition = Input.mousePosition;
             }
 
@@ -104,6 +102,7 @@ namespace Brimerel.Skills
             if(Input.GetMouseButtonDown(0))
             {
                 // Clear fields from selecting
+                spawnField = null;
                 Field f;
                 for (int i = 0; i < PlayerController.main.GetComponent<FieldGeneration>().GetFields().GetLength(0); i++)
                 {
@@ -144,6 +143,11 @@ namespace Brimerel.Skills
             // Left mouse button up stop the animation and initial the mecanchism
             if(Input.GetMouseButtonUp(0))
             {
+                // A release without an origin field (the press missed the usable fields, or it
+                // was the tap that activated the skill) is ignored.
+                if (spawnField == null)
+                    return;
+
                 Vector3 swypePosition = Input.mousePosition;
                 // Calculate positions in front of camera to calculat real world directions
                 swypeStartPosition.z = 100f;
@@ -176,7 +180,7 @@ namespace Brimerel.Skills
 
 
                 // To small mouse movements not allowed
-                if ((firstPosition - Input.mousePosition).magnitude < 30)
+                if ((swypeStartPosition - swypePosition).magnitude < 30)
                     return;
 
                 // A hole, mountain or water field cannot be the direction. The skill is then

@@ -125,6 +125,26 @@ namespace Game.Tests
             Assert.All(UnityEngine.Object.FindObjectsOfType(typeof(Unit)).Cast<Unit>().Where(u => u.Health > 0), u => Assert.Contains(u, Unit.UnitList));
         }
 
+        // A tap, or a swipe from the mountain on (0, 2), casts no blizzard; a swipe from (1, 0)
+        // toward the enemy castle on (2, 0) stops at the castle instead of crossing it to (3, 0).
+        [Fact]
+        public void BlizzardNeedsASwipeFromAFreeFieldAndStopsAtACastle()
+        {
+            StartLevel();
+            Run.Run("seconds 7");
+            Run.Run("click Canvas/Controls/BlizzardButton");
+            foreach (string step in new[] { "press field 1 3", "release field 1 3", "press field 0 2", "drag field 0 3", "release field 0 3" })
+                Run.Run(step);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Blizzard>());
+
+            foreach (string step in new[] { "press field 1 0", "drag field 2 0", "release field 2 0" })
+                Run.Run(step);
+            var blizzard = UnityEngine.Object.FindObjectOfType<Blizzard>();
+            Assert.NotNull(blizzard);
+            Run.Run("seconds 0.5");
+            Assert.False(blizzard);
+        }
+
         [Fact]
         public void AManaOrbTapShortensTheCooldowns()
         {
