@@ -295,7 +295,7 @@ namespace Brimerel.Skills
             }
             if (Input.GetMouseButtonUp(0))
             {
-                // Marks and cross are cleared before both casting and cancelling.
+                // Marks, cross and hovered field are cleared before both casting and cancelling.
                 Field[,] fields = Brimerel.GenerationScripts.FieldGeneration.main.GetFields();
                 for (int i = 0; i < fields.GetLength(0); i++)
                 {
@@ -309,6 +309,7 @@ namespace Brimerel.Skills
                     }
                 }
                 removeCross();
+                currentSelectedField = null;
 
                 RaycastHit hit;
                 Ray rayOrigin = Camera.main.ScreenPointToRay(Input.mousePosition);

@@ -148,6 +148,8 @@ namespace Brimerel.UI {
         }
 
         public void ReduceCooldown(float amount) {
+            // A cut past zero is the crossing that Update would otherwise signal.
+            if (currentCooldown > 0 && currentCooldown - amount <= 0) SignalActivate();
             currentCooldown -= amount;
             // Asks for the small activation animation only when its timer has run down.
             if (timer <= 0) {

@@ -42,7 +42,7 @@ namespace Brimerel.UI
         {
             all_players = allPlayersInLobby;
 
-            LoadingBarContent.sizeDelta = new Vector2(-maxWidth, LoadingBar.sizeDelta.y);
+            LoadingBarContent.sizeDelta = new Vector2(-LoadingBar.rect.width, LoadingBar.sizeDelta.y);
             
             maxWidth = LoadingBar.rect.width;
             step = maxWidth / all_players;

@@ -285,9 +285,9 @@ namespace Brimerel.UI
                 }
                 
 
-                foreach (Transform child in trophyImage.transform)
+                for (int i = trophyImage.transform.childCount - 1; i >= 0; i--)
                 {
-                    DestroyImmediate(child.gameObject);
+                    DestroyImmediate(trophyImage.transform.GetChild(i).gameObject);
                 }
             }
              
