@@ -178,8 +178,6 @@ namespace Brimerel.UI
                     {
                         vh.AddTriangle(0, 1, 2);
                         vh.AddTriangle(2, 3, 0);
-                        vh.AddTriangle(0, 1, 3);
-                        vh.AddTriangle(2, 3, 1);
                     }
                     vh.FillMesh(toFill);
                 }
@@ -201,7 +199,7 @@ namespace Brimerel.UI
                     v4 = v3;
                 if (fillAmount <= 0.5f)
                     v5 = v4;
-                if (fillAmount <= 0.2f)
+                if (fillAmount <= 0.25f)
                     v6 = v5;
                 
                 var q = Quaternion.identity;
@@ -348,13 +346,14 @@ namespace Brimerel.UI
         {
             var w = rectTransform.rect.width / 2f;
             var h = rectTransform.rect.height / 2f;
+            Vector3 r = -Vector2.Scale(rectTransform.pivot - Vector2.one / 2, rectTransform.rect.size);
             
             using (var vh = new VertexHelper())
             {
-                vh.AddVert(new Vector3(w, 0, 0), color, Vector2.zero);
-                vh.AddVert(new Vector3(0, -h, 0), color, Vector2.zero);
-                vh.AddVert(new Vector3(-w, 0, 0), color, Vector2.zero);
-                vh.AddVert(new Vector3(0, h, 0), color, Vector2.zero);
+                vh.AddVert(new Vector3(w, 0, 0) + r, color, Vector2.zero);
+                vh.AddVert(new Vector3(0, -h, 0) + r, color, Vector2.zero);
+                vh.AddVert(new Vector3(-w, 0, 0) + r, color, Vector2.zero);
+                vh.AddVert(new Vector3(0, h, 0) + r, color, Vector2.zero);
                 
                 vh.AddTriangle(0, 1, 2);
                 vh.AddTriangle(2, 3, 0);
@@ -403,15 +402,17 @@ namespace Brimerel.UI
             {
             case Orientation.Uniform:
                 Vector2 point;
+                float size = Mathf.Min(rectTransform.rect.width, rectTransform.rect.height);
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, screenPoint, eventCamera, out point);
-                point += (rectTransform.pivot * 2 - Vector2.one) * (Mathf.Min(rectTransform.rect.width, rectTransform.rect.height) / 2);
-                if (((Mathf.Abs(point.x) / rectTransform.rect.width * 2) + (Mathf.Abs(point.y) / rectTransform.rect.height * 2)) <= 1)
+                point += (rectTransform.pivot * 2 - Vector2.one) * (size / 2);
+                if (((Mathf.Abs(point.x) / size * 2) + (Mathf.Abs(point.y) / size * 2)) <= 1)
                     return true;
                 return false;
             case Orientation.Horizontal:
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, screenPoint, eventCamera, out point);
                 return rectTransform.rect.Contains(point);
             case Orientation.Vertical:
+            case Orientation.Fill:
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, screenPoint, eventCamera, out point);
                 return rectTransform.rect.Contains(point);
             }
