@@ -66,7 +66,7 @@ namespace Brimerel.UI
 		    if (path == null || path.Count == 0 || (clearOnMouseUp && !Input.GetMouseButton(0)))
 		    {
 		        path = null;
-                if(generateMesh && meshFilter.mesh.vertexCount > 0) meshFilter.mesh.Clear();
+                if(generateMesh && mesh.vertexCount > 0) mesh.Clear();
 		        return;
 		    }
 

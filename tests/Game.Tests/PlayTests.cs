@@ -69,6 +69,25 @@ namespace Game.Tests
             Assert.Contains(Knights(0), u => u.Type == Unit.UnitType.Red);
         }
 
+        // The preview shows each path while it is drawn (the second one too) and clears at release.
+        [Fact]
+        public void ThePathPreviewShowsEachPathWhileItIsDrawn()
+        {
+            StartLevel(data);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 2");
+            MeshFilter preview = UnityEngine.Object.FindObjectOfType<Brimerel.UI.ShowPath>().GetComponent<MeshFilter>();
+            foreach (string target in new[] { "field 1 3", "field 2 4" })
+            {
+                Program.Run("press field 1 4");
+                Program.Run("drag " + target);
+                Assert.NotEqual(0, preview.sharedMesh.vertexCount);
+                Program.Run("release " + target);
+                Program.Run("frames 1");
+                Assert.Equal(0, preview.sharedMesh.vertexCount);
+            }
+        }
+
         // Knights at the end of a path that leads into the mountain stop before it.
         [Fact]
         public void KnightsDoNotWalkOverAMountain()
