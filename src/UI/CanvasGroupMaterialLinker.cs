@@ -23,7 +23,7 @@ namespace Brimerel.UI {
             foreach (MeshRenderer r in GetComponentsInChildren<MeshRenderer>()) materials.AddRange(r.sharedMaterials);
 
             VertexColor vertexColor = GetComponent<VertexColor>();
-            if (vertexColor != null) materials.AddRange(mesh.sharedMaterials);
+            if (vertexColor != null) vertexColors.Add(vertexColor);
 
             foreach (VertexColor v in GetComponentsInChildren<VertexColor>()) vertexColors.Add(v);
 

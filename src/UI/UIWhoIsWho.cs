@@ -55,6 +55,12 @@ namespace Brimerel.UI
         // Update is called once per frame
         void Update()
         {
+            // A label whose unit is gone goes with it.
+            if (Target == null)
+            {
+                Destroy(gameObject);
+                return;
+            }
             Vector2 ViewportPosition = RectTransformUtility.WorldToScreenPoint(Camera.main, Target.transform.position);
             ViewportPosition.y += GetComponent<RectTransform>().rect.height / 2f * 1.75f;
             GetComponent<RectTransform>().anchoredPosition = ViewportPosition - canvasRectT.sizeDelta / 2f;

@@ -15,6 +15,8 @@ namespace Brimerel.UI.WorldSelection
 	    void Start ()
 	    {
             startRotation = transform.rotation;
+            // Enabled before the start attitude is read, which a disabled gyroscope does not give.
+            Input.gyro.enabled = true;
             startGyro = Input.gyro.attitude;
 	    }
 	
