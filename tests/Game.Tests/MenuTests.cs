@@ -176,6 +176,11 @@ namespace Game.Tests
             Program.Run("key Escape");
             Assert.False(Find("UI/MainMenu/BuyPanel").activeSelf);
             Assert.True(Find("UI/MainMenu/MainScreen").activeSelf);
+            // A tap on a UI element drawn over the world does not open the world.
+            UnityEngine.EventSystems.EventSystem.PointerOverUI = true;
+            Program.Run("tap 960 540");
+            UnityEngine.EventSystems.EventSystem.PointerOverUI = false;
+            Assert.False(Find("UI/MainMenu/BuyPanel").activeSelf);
 
             Program.Run("tap object Worlds/World1");
             Program.Run("seconds 1");

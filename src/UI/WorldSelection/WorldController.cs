@@ -52,6 +52,7 @@ namespace Brimerel.UI.WorldSelection
         public float LoadingScreenWaitTime = 1f;
 
         bool moveMode;
+        bool pressOverUI;
         int worldTarget;
         bool kinematic;
 
@@ -180,6 +181,10 @@ namespace Brimerel.UI.WorldSelection
                 }
             }
          
+            // A press on a UI element is no tap on the world behind it.
+            if (Input.GetMouseButtonDown(0))
+                pressOverUI = !PlayerController.IsPointerNotOverGameObject();
+
             // Only when not over UI and the level select screen input is enabled
             if (PlayerController.IsPointerNotOverGameObject() && disableInput == false && kinematic == false)
             {
@@ -386,7 +391,7 @@ namespace Brimerel.UI.WorldSelection
 
             if (Input.GetMouseButtonUp(0) && disableInput == false)
             {
-                if (!moveMode)
+                if (!moveMode && !pressOverUI)
                 {
                     var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                     RaycastHit hit;
