@@ -133,11 +133,14 @@ namespace Brimerel.UI
             });
         }
         public void acceptFriendRequest(int request_id){
-            StartCoroutine(mysqlscript.sendacceptFriendRequest(request_id));
-            startLoadFriendList();
+            StartCoroutine(reloadAfter(mysqlscript.sendacceptFriendRequest(request_id)));
         }
         public void denyFriendRequest(int request_id){
-            StartCoroutine(mysqlscript.senddenyFriendRequest(request_id));
+            StartCoroutine(reloadAfter(mysqlscript.senddenyFriendRequest(request_id)));
+        }
+        // The list is reloaded once the request has finished, so it shows its result.
+        IEnumerator reloadAfter(IEnumerator request){
+            yield return StartCoroutine(request);
             startLoadFriendList();
         }
         
