@@ -131,10 +131,11 @@ namespace Brimerel.GooglePlay
             if (CurrentUsedAbilities.ContainsKey(hashCode))
             {
                 // Each unit counts once per ability use, and the death handler is subscribed only
-                // once per use.
+                // once per unit: one call counts the death for every use that reached it.
                 if (CurrentUsedAbilities[hashCode].InfluencedUnits.Contains(unit)) return;
 
                 CurrentUsedAbilities[hashCode].InfluencedUnits.Add(unit);
+                unit.DieNotification -= NotifyUnitDeath;
                 unit.DieNotification += NotifyUnitDeath;
 
                 foreach (var item in CurrentUsedAbilities[hashCode].Achievements.ToArray())

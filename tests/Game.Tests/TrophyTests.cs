@@ -176,5 +176,26 @@ namespace Game.Tests
             Assert.True(unlocked("trophy_crystalcollector"));
             Assert.True(unlocked("trophy_master"));
         }
+
+        // A unit reached by an earlier use, then by a second use that is still open, counts one
+        // kill when it dies: the third kill of the second use unlocks, not the second.
+        [Fact]
+        public void AKillCountsOncePerUseThatReachedTheUnit()
+        {
+            SaveTests.Restart(SaveTests.NewFolder());
+            var trophies = TrophySystem.Main;
+            var units = Enumerable.Range(0, 3).Select(i => new GameObject("Unit" + i).AddComponent<Unit>()).ToArray();
+            trophies.NotifyAbilityUsed(1, SkillType.Meteor);
+            trophies.NotifyAbilityInfluencedUnit(1, units[0]);
+            trophies.NotifyUsedAbilityFinished(1);
+            trophies.NotifyAbilityUsed(2, SkillType.Meteor);
+            foreach (var u in units)
+                trophies.NotifyAbilityInfluencedUnit(2, u);
+            units[0].DieNotification(units[0], DamageType.Ability);
+            units[1].DieNotification(units[1], DamageType.Ability);
+            Assert.False(PlayerPrefSave.AchievmentAlreadyUnlocked("trophy_meteorstrike"));
+            units[2].DieNotification(units[2], DamageType.Ability);
+            Assert.True(PlayerPrefSave.AchievmentAlreadyUnlocked("trophy_meteorstrike"));
+        }
     }
 }
