@@ -5,7 +5,6 @@ using Brimerel.LevelScripts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -78,7 +77,6 @@ namespace Brimerel.Leaderboards
 		{
 			Leaderboard Board = new Leaderboard();
 
-			Semaphore LoadUserSemaphore = new Semaphore(1, 1);
 			Debug.Log("Start loading Score");
 			// Loads at most the top 100 all-time scores.
 			PlayGamesPlatform.Instance.LoadScores(leaderboardId, LeaderboardStart.TopScores, 100, type, LeaderboardTimeSpan.AllTime, (data) =>
@@ -87,26 +85,28 @@ namespace Brimerel.Leaderboards
 				string[] ids = data.Scores.Select(x => x.userID).ToArray();
 				Debug.Log(string.Format("Start loading {0} User", ids.Length));
 				List<IUserProfile> users = null;
+				// The board is built once the profiles are in. The LoadUsers callback may run on
+				// this same (main) thread later, so waiting for it here would never end.
+				Action sendBack = () =>
+				{
+					Debug.Log("Generate Score file");
+					foreach (var score in data.Scores)
+						Board.List.Add(new LeaderBoardElement { Value = score.value, Name = (users.FirstOrDefault(x => x.id == score.userID)?.userName) ?? "**unk_" + score.userID + "**", Image = users.FirstOrDefault(x => x.id == score.userID)?.image });
+					Debug.Log("Send Back");
+					Board.Origin = data;
+					callbackAction(Board);
+				};
 				if (ids.Length > 0)
 				{
-					// The first wait takes the only slot; the second blocks until the LoadUsers
-					// callback releases it, making the profile load synchronous here.
-					LoadUserSemaphore.WaitOne();
 					PlayGamesPlatform.Instance.LoadUsers(ids, (profiles) =>
 					{
 						Debug.Log("Finished loading Score");
 						users = profiles.ToList();
-						LoadUserSemaphore.Release();
+						sendBack();
 					});
-					LoadUserSemaphore.WaitOne();
-					LoadUserSemaphore.Release();
 				}
-				Debug.Log("Generate Score file");
-				foreach (var score in data.Scores)
-					Board.List.Add(new LeaderBoardElement { Value = score.value, Name = (users.FirstOrDefault(x => x.id == score.userID)?.userName) ?? "**unk_" + score.userID + "**", Image = users.FirstOrDefault(x => x.id == score.userID)?.image });
-				Debug.Log("Send Back");
-				Board.Origin = data;
-				callbackAction(Board);
+				else
+					sendBack();
 			});
 		}
 	}
