@@ -53,8 +53,11 @@ namespace Brimerel.Singleplayer.NewTutorial
             // Initialize all conditions
             foreach (Trigger t in Conditions)
             {
-                // Conditions are not checked for null here, but checkTrigger skips null ones.
-                t.Initialize(controller);
+                // Empty entries are skipped, as in checkTrigger.
+                if (t != null)
+                {
+                    t.Initialize(controller);
+                }
             }
 
             // Reset index
