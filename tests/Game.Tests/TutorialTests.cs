@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Brimerel;
+using Brimerel.Enumerations;
 using Brimerel.GenerationScripts;
 using Brimerel.Singleplayer;
 using Brimerel.Singleplayer.NewTutorial;
@@ -90,6 +93,38 @@ namespace Game.Tests
             Assert.False(UnityEngine.Object.FindObjectOfType<TutorialController>().enabled);
             Assert.True(PlayerController.main.enabled);
             Assert.Equal("1", PlayerPrefSave.GetValueForCustomTutorialVariable("Tutorial_Start-1"));
+        }
+
+        // Data steps on a running level: a lookup by component type gives the objects, a time
+        // scale is read with a decimal point on any device, and an empty condition is skipped.
+        [Fact]
+        public void DataStepsFindObjectsByTypeReadPointNumbersAndSkipEmptyConditions()
+        {
+            Start();
+            Run("level Levels/Start/Start-1", "seconds 5");
+            var castle = UnityEngine.Object.FindObjectOfType<StartGameScript>().gameObject;
+            Assert.Equal(new[] { castle }, TutorialStep.GetTarget(TutorialActionTargetType.FindAllByType, "Brimerel.StartGameScript", null));
+            Assert.Same(castle, TutorialStep.GetTarget(TutorialActionTargetType.FindFirstByType, "Brimerel.StartGameScript", null)[0]);
+
+            var controller = UnityEngine.Object.FindObjectOfType<TutorialController>();
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                new TutorialStep { Actions = { new TutorialAction { Type = TutorialActionType.SetTimeScale, Value = "0.5" } } }.Initialize(controller);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(0.5f, Time.timeScale);
+
+            var next = new TutorialStep();
+            var condition = new ConditionTrigger { Conditions = new List<Trigger> { null, new TimeTrigger { NextStep = next } } };
+            condition.Initialize(controller);
+            Run("frames 1");
+            Assert.True(condition.checkTrigger());
+            Assert.Same(next, condition.GetNextStep());
         }
 
         // The exit trigger of a tutorial already done ends it at once: no panel, no errors, the

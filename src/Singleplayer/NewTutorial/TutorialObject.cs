@@ -113,10 +113,9 @@ namespace Brimerel.Singleplayer.NewTutorial
                     }
                     break;
                 case TutorialActionType.SetTimeScale: {
-                        // The value is parsed with the current culture, so the decimal separator
-                        // depends on the device. 0 freezes scaled time, while camera motion still
-                        // runs on unscaled time.
-                        Time.timeScale = float.Parse(action.Value);
+                        // The value is written with a decimal point, whatever the device's culture.
+                        // 0 freezes scaled time, while camera motion still runs on unscaled time.
+                        Time.timeScale = float.Parse(action.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     break;
                 case TutorialActionType.SetPlayerControllerActiv: {
@@ -220,7 +219,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                         foreach (var result in GetTarget(action.TargetType, action.Target, tutorial)) {
                             Animator anim = result.GetComponent<Animator>();
                             if (anim != null) {
-                                anim.SetFloat(action.AnimationEventName, float.Parse(action.AnimationEventValue));
+                                anim.SetFloat(action.AnimationEventName, float.Parse(action.AnimationEventValue, System.Globalization.CultureInfo.InvariantCulture));
                             } else {
                                 Debug.LogErrorFormat("TUTORIAL ERROR: {0} hat keinen Animator!!!", result.name);
                             }
@@ -313,12 +312,15 @@ namespace Brimerel.Singleplayer.NewTutorial
                     }
                     break;
                 case TutorialActionTargetType.FindAllByType: {
-                        // Target must be a type name that Type.GetType can resolve.
-                        targetList.AddRange((GameObject[])FindObjectsOfType(System.Type.GetType(Target)));
+                        // Target must be a component type name that Type.GetType can resolve; each
+                        // found component gives its object.
+                        foreach (Component component in FindObjectsOfType(System.Type.GetType(Target)))
+                            targetList.Add(component.gameObject);
                     }
                     break;
                 case TutorialActionTargetType.FindFirstByType: {
-                        targetList.Add((GameObject)FindObjectOfType(System.Type.GetType(Target)));
+                        Component component = (Component)FindObjectOfType(System.Type.GetType(Target));
+                        targetList.Add(component != null ? component.gameObject : null);
                     }
                     break;
                 case TutorialActionTargetType.CreatedFromMeByName: {
