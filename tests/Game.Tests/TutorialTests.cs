@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Brimerel;
 using Brimerel.Enumerations;
@@ -9,6 +10,7 @@ using Brimerel.GenerationScripts;
 using Brimerel.Singleplayer;
 using Brimerel.Singleplayer.NewTutorial;
 using Brimerel.Singleplayer.OldTutorial;
+using Brimerel.UnitScripts;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -185,6 +187,35 @@ namespace Game.Tests
             Run("tap 10 10");
             Assert.Null(DialogText());
             Assert.Equal(1f, Time.timeScale);
+
+            // Two knights at the enemy castle in one frame: one step on, the pan, then the hand-back.
+            var level = UnityEngine.Object.FindObjectOfType<Level1Tutorial>();
+            Assert.Equal(12, level.Step);
+            foreach (Unit u in Unit.UnitList.Take(2))
+                u.attack = u.attack_Base = true;
+            Run("frames 2");
+            Assert.Equal(13, level.Step);
+            Assert.Equal(LanguageSystem.GetString("Tut_L1_Attack"), DialogText());
+            Run("seconds 2.5");
+            Assert.False(Tutorial.main.ExternalNext);
+        }
+
+        // Level 1-5 after its camera and zoom lessons: three units attacking in one frame end the
+        // wait by one step, and the tutorial is stored as finished.
+        [Fact]
+        public void Level5AttackWaitEndsOnceForUnitsAttackingTogether()
+        {
+            Start();
+            Run("level Levels/World1/1-5", "seconds 8", "tap field 3 6", "seconds 3", "press 900 500", "finger 1000 500",
+                "frames 45", "finger", "release", "seconds 3", "scroll -1 45", "seconds 6");
+            var level = UnityEngine.Object.FindObjectOfType<Level5Tutorial>();
+            Assert.Equal(7, level.Step);
+            foreach (Unit u in Unit.UnitList.Take(3))
+                u.attack = true;
+            Run("frames 1");
+            Assert.Equal(8, level.Step);
+            Run("seconds 1.5");
+            Assert.True(PlayerPrefSave.GetTutorialFinished());
         }
 
         // Skip stores the tutorial as finished, frees the castle and gives the game its time back.

@@ -360,8 +360,8 @@ namespace Brimerel.Singleplayer.OldTutorial
 
             if (this.Step == 12)
             {
-                // Any unit that attacks the enemy base ends the wait, and the camera then pans
-                // toward that unit.
+                // The first unit that attacks the enemy base ends the wait, and the camera then
+                // pans toward that unit.
                 foreach (Unit u in Unit.UnitList)
                 {
                     if (u.attack == true && u.attack_Base == true)
@@ -374,6 +374,7 @@ namespace Brimerel.Singleplayer.OldTutorial
                         this.CameraMovementEndPosition = u.transform.position;
                         this.Timer = 2.0f;
                         this.nextTime = 2.0f;
+                        break;
                     }
                 }
             }

@@ -238,8 +238,8 @@ namespace Brimerel.Singleplayer.OldTutorial
 			// Wait until player moved a unit
 			if (Step == 7)
 			{
-				// Any unit with attack set counts, whoever owns it. The loop does not break, so
-				// Step can rise more than once in one frame, which may skip Step 8's wait.
+				// Any unit with attack set counts, whoever owns it. The first one found ends the
+				// wait, so Step rises once however many units attack in the same frame.
 				foreach (Unit u in Unit.UnitList)
 				{
 					if(u.attack == true)
@@ -252,6 +252,7 @@ namespace Brimerel.Singleplayer.OldTutorial
 						Tutorial.main.Trigger(false);
 
 						Timer = 1;
+						break;
 					}
 				}
 			}
