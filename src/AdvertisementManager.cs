@@ -29,8 +29,8 @@ public class AdvertisementManager : MonoBehaviour
     public delegate void VideoAdClosedCallback(bool videoPlayed);
 
     /// <summary>
-    /// Multicast: each Open call adds its callback and nothing removes it, so earlier callbacks
-    /// fire again on later closes.
+    /// The callback of the last Open call; each call replaces the one before, so a close or
+    /// refusal answers only the call that asked.
     /// </summary>
     protected VideoAdClosedCallback CallbackFunction;
     private BannerView BannerAd;
@@ -109,7 +109,7 @@ public class AdvertisementManager : MonoBehaviour
     public void OpenVideoAd(VideoAdClosedCallback callback, bool forceVideo = false)
     {
         Debug.Log("Show Video");
-        CallbackFunction += callback;
+        CallbackFunction = callback;
         // Cool-down of 300 seconds of scaled game time; e.g. a video at 100 s blocks the next
         // until after 400 s unless forceVideo is set.
         if (forceVideo || LastVideoTime + 300 < Time.time)
@@ -158,7 +158,7 @@ public class AdvertisementManager : MonoBehaviour
     public void OpenRewardedVideoAd(VideoAdClosedCallback callback, bool forceVideo = false)
     {
         Debug.Log("Show rewareded Video");
-        CallbackFunction += callback;
+        CallbackFunction = callback;
         // Shares LastVideoTime with OpenVideoAd, so either kind of video blocks the other for 300
         // seconds.
         if (forceVideo || LastVideoTime + 300 < Time.time)

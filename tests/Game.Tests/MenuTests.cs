@@ -251,7 +251,8 @@ namespace Game.Tests
         }
 
         // After a won level the banner shows; Back shows an interstitial and goes on to the map when
-        // it closes; a second level end within the cool-down goes on without one.
+        // it closes; a second level end within the cool-down goes on without one, and each refusal
+        // answers only its own call.
         [Fact]
         public void InterstitialAfterALevelThenNoneWithinTheCooldown()
         {
@@ -284,6 +285,8 @@ namespace Game.Tests
             AdvertisementManager.Main.OpenVideoAd(played => closed.Add(played));
             Assert.False(closed[closed.Count - 1]);
             Assert.Contains("Show Video Failed (Time)", log);
+            AdvertisementManager.Main.OpenVideoAd(played => { });
+            Assert.Single(closed);
         }
 
         [Fact]
