@@ -125,6 +125,9 @@ namespace Brimerel.Singleplayer
 
         public static void SaveLocalGame()
         {
+            // Loads the stored settings first if nothing has read them yet, so they are written
+            // back as they are.
+            CheckForLocalSave();
             PlayerPrefs.SetString(LocalSaveKey, JsonSerialization.Serialize<LocalSaveModel>(LocalSave));
         }
 
