@@ -259,9 +259,10 @@ namespace Brimerel.Singleplayer.OldTutorial {
 							// A single field is not a path; nothing is created and no sound plays.
 							if(path.Count >=2) {
 								// Steps up to 5 accept the two lesson paths in either order; each
-								// attempt is checked against both targets, so a path matching one
-								// target still plays the error sound for the other.
+								// attempt is checked against both open targets, and the error
+								// sound plays only for a path that matches neither.
 								if(Step <=5) {
+									bool firstWasCreated = FirstPathIsCreated;
 									if(FirstPathIsCreated == false) {
 										// Path start and end are matched by grid indices n and m
 										// against the inspector Vector2 values, x being n and y
@@ -270,7 +271,7 @@ namespace Brimerel.Singleplayer.OldTutorial {
 											playerController.createPath(path,true);
 											FirstPathIsCreated = true;
 										}
-										else {
+										else if(SecoundPathIsCreated) {
 											if(ownSfxAudioController.main != null)
 												ownSfxAudioController.main.PlaySound(ownSfxAudioController.SfxSoundTypes.WrongInteraction);
 										}
@@ -280,7 +281,7 @@ namespace Brimerel.Singleplayer.OldTutorial {
 											playerController.createPath(path,true);
 											SecoundPathIsCreated = true;
 										}
-										else {
+										else if(FirstPathIsCreated == firstWasCreated) {
 											if(ownSfxAudioController.main != null)
 												ownSfxAudioController.main.PlaySound(ownSfxAudioController.SfxSoundTypes.WrongInteraction);
 										}
