@@ -543,10 +543,11 @@ namespace Brimerel
                                 if (selected_Field != hit.collider.gameObject.GetComponent<Field>())
                                 {
                                     var tempField = hit.collider.gameObject.GetComponent<Field>();
-                                    // This reads path's last element and depends on the press
-                                    // handler having put the selected field into path. tempField
-                                    // is tested for null only after it has been used.
-                                    if (path[path.Count - 1].HasNeighbor(tempField)
+                                    // This reads path's last element, which the press handler
+                                    // put into path; a two-finger gesture may have cleared it
+                                    // since. tempField is tested for null only after it has been
+                                    // used.
+                                    if (path.Count > 0 && path[path.Count - 1].HasNeighbor(tempField)
                                         && path[path.Count - 1] != tempField
                                         && tempField != null
                                     )
@@ -649,7 +650,7 @@ namespace Brimerel
                                     path.RemoveAt(path.Count - 1);
                                     pathChanged = true;
                                 }
-                                else if (selected_Field != null && tempField3 != null && path[path.Count - 1] != tempField3 && path[path.Count - 1].HasNeighbor(tempField3))
+                                else if (selected_Field != null && tempField3 != null && path.Count > 0 && path[path.Count - 1] != tempField3 && path[path.Count - 1].HasNeighbor(tempField3))
                                 {
                                     if (BaseField.BaseField == path[path.Count - 1]
                                         && tempField3 != ownSpawnScript.ForwardField)
