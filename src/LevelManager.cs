@@ -106,6 +106,8 @@ namespace Brimerel
             this.loadNextLevel = true;
             this.NextLevelFile = level;
             this.currentLevelFile = level;
+            // Levels left queued by an abandoned list must not follow this single level.
+            levelQueue.Clear();
             StartCoroutine(ToLoadingScreenAnimation());
         }
 

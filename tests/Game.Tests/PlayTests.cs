@@ -107,6 +107,26 @@ namespace Game.Tests
             Assert.EndsWith("\t" + (long)(save.TotalTimeSeconds * 1000), board.Trim());
         }
 
+        // A level list left for the map midway, then a single level won: Next goes back to the map,
+        // not on to the rest of the old list.
+        [Fact]
+        public void NextAfterASingleLevelSkipsAnAbandonedList()
+        {
+            SaveTests.Restart(data);
+            foreach (string step in new[] { "level Levels/World1/1-2 Levels/World1/1-3", "seconds 9", "key Escape", "click Canvas/PauseMenu/Map", "seconds 8" })
+                Program.Run(step);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Program.Run("level Levels/World1/1-1");
+            Program.Run("seconds 9");
+            Program.Run("tap field 1 5");
+            Base enemy = Base.BaseList.Single(b => b.Player == 1);
+            enemy.GiveDamage(enemy.MaxHealth, 0);
+            Program.Run("seconds 8");
+            Program.Run("click Canvas/WinScreen/VictoryScreen/Buttons/Next");
+            Program.Run("seconds 1");
+            Assert.True(LevelManager.main.BackToMap);
+        }
+
         // A lost level counts a try; after more than three tries the defeat screen offers the skip.
         [Fact]
         public void DefeatCountsTriesAndOffersTheSkip()
