@@ -328,7 +328,7 @@ namespace Brimerel.GenerationScripts
 							sF--;
 						}
 					}else if (Fields[n - 1 - rndM, rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
-							 && Fields[n - 1 - rndN, m - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
+							 && Fields[n - 1 - rndN, m - 1 - rndM].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
 							 && Fields[rndM, n - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY)
 					{
 						int fieldtyp;
@@ -445,7 +445,7 @@ namespace Brimerel.GenerationScripts
 							mountainChance--;
 						}
 					}else if (Fields[n - 1 - rndM, rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
-							 && Fields[n - 1 - rndN, m - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
+							 && Fields[n - 1 - rndN, m - 1 - rndM].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
 							 && Fields[rndM, n - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY)
 					{
 						Fields[rndN, rndM].GetComponent<Field>().changeFieldType((FieldType)type, false);
@@ -563,7 +563,7 @@ namespace Brimerel.GenerationScripts
 								mountainChance--;
 							}
 						}else if (Fields[n - 1 - rndM, rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
-							 && Fields[n - 1 - rndN, m - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
+							 && Fields[n - 1 - rndN, m - 1 - rndM].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
 							 && Fields[rndM, n - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY)
 						{
 
