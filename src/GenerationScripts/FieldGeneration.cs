@@ -659,13 +659,13 @@ namespace Brimerel.GenerationScripts
 						Field field = f;
 						if (isServer)
 						{
-							spawnBase(player, teams[player], field.n, field.m, true);
+							spawnBase(i, teams[i], field.n, field.m, true);
 						}
 						else
 						{
 							SpawnBaseMessage msg = new SpawnBaseMessage();
-							msg.Player = player;
-							msg.Team = teams[player];
+							msg.Player = i;
+							msg.Team = teams[i];
 							msg.n = field.n;
 							msg.m = field.m;
 							msg.isKI = true;
