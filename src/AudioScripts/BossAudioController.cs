@@ -95,8 +95,8 @@ namespace Brimerel.AudioScripts
                     }
 
                     // The pre-game track is stopped only after the active variant has faded all
-                    // the way up, so there is no gap between the two.
-                    if(currentVariant != -1 && musicVariants[currentVariant].volume >= 1f)
+                    // the way up to musicVolume, so there is no gap between the two.
+                    if(currentVariant != -1 && musicVariants[currentVariant].volume >= musicVolume)
                     {
                         preGame.Stop();
                     }

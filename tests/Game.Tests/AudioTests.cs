@@ -123,6 +123,23 @@ namespace Game.Tests
             Assert.InRange(music.musicVariants[1].volume, 0.4f, 0.6f);
         }
 
+        // With the music below full volume, the pre-game track still stops once the first variant
+        // is up, and stays off after the intro.
+        [Fact]
+        public void BossPreGameStopsAtAMusicVolumeBelowOne()
+        {
+            GameObject prefab = null;
+            Load("BossAudioTest", () => prefab = Scenes.BossAudioPrefab());
+            var music = Spawn<BossAudioController>(prefab);
+            music.musicVolume = 0.5f;
+            Program.Run("seconds 1");
+            music.StartGame();
+            Program.Run("seconds 16");
+            Assert.False(music.intro.isPlaying);
+            Assert.Equal(0.5f, music.musicVariants[0].volume);
+            Assert.False(music.preGame.isPlaying);
+        }
+
         [Fact]
         public void ButtonSoundPlaysOncePerDebounce()
         {
