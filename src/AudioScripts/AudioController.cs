@@ -268,9 +268,7 @@ namespace Brimerel.AudioScripts {
 						for (int i = 0; i < musicVariants.Length; i++) {
 							musicVariants[i].volume -= Time.unscaledDeltaTime / endingFadeoutTime;
 						}
-						// Once the game has ended, variants are not faded back in and cutscene
-						// handling is skipped.
-						return;
+						// Once the game has ended, variants are not faded back in.
 					} else {
 						for (int i = 0; i < musicVariants.Length; i++) {
 							// This is the crossfade. The current variant rises and the others fall
@@ -338,7 +336,7 @@ namespace Brimerel.AudioScripts {
 				}
 			}
 			// The cutscene fade is independent of musicVolumeTarget, but it is skipped on frames
-			// that returned earlier.
+			// that returned earlier (an assault or a push).
 			if (cutsceneMusic != null) {
 				if (Audio.cutsceneVolumeTarget) {
 					if (Audio.cutsceneVolumeTime > 0) {

@@ -149,15 +149,13 @@ namespace Brimerel.AudioScripts
                     outro = true;
                 }
 
-                // The early return skips the crossfade below.
+                // The crossfade below skips the variants while the ending fades them out.
                 if (victory || defeat)
                 {
                     foreach (AudioSource source in musicVariants)
                     {
                         source.volume -= Time.unscaledDeltaTime / endingFadeoutTime * musicVolume;
                     }
-
-                    return;
                 }
 
                 if(currentVariant >= 0 && currentVariant < musicVariants.Length && !victory && !defeat)

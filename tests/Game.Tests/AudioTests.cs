@@ -140,6 +140,35 @@ namespace Game.Tests
             Assert.False(music.preGame.isPlaying);
         }
 
+        // Once the match is won, the level and boss music still fade the cutscene track, and the
+        // boss music still clears its one-frame start flags.
+        [Fact]
+        public void CutsceneMusicFadesAfterVictory()
+        {
+            GameObject level = null, boss = null;
+            Load("EndingAudioTest", () => { Fields(); level = Scenes.LevelAudioPrefab(); boss = Scenes.BossAudioPrefab(); });
+            var levelMusic = Spawn<AudioController>(level);
+            var bossMusic = Spawn<BossAudioController>(boss);
+            Program.Run("seconds 1");
+            levelMusic.victory = bossMusic.victory = true;
+            Brimerel.Audio.cutsceneVolumeTarget = true;
+            Brimerel.Audio.cutsceneVolumeTime = 1;
+            try
+            {
+                Program.Run("seconds 0.5");
+                bossMusic.StartInterlude();
+                Program.Frames(1);
+                Assert.InRange(levelMusic.cutsceneMusic.volume, 0.4f, 0.6f);
+                Assert.InRange(bossMusic.cutsceneMusic.volume, 0.4f, 0.6f);
+                Assert.False(bossMusic.interludeStarts);
+            }
+            finally
+            {
+                Brimerel.Audio.cutsceneVolumeTarget = false;
+                Brimerel.Audio.cutsceneVolumeTime = 0;
+            }
+        }
+
         [Fact]
         public void ButtonSoundPlaysOncePerDebounce()
         {
