@@ -139,26 +139,26 @@ namespace Brimerel {
 
 		/// <summary>
 		/// Searches in this order: overworld controller, controller, boss controller, then any
-		/// Audio. The call that finds a controller mixer returns before the snapshots load, so the
-		/// snapshots are loaded on a later call. The Audio fallback returns false. The controller
-		/// lookups need musicVariants[0] or intro to be assigned.
+		/// Audio. The call that finds a controller mixer goes on to load the snapshots. The Audio
+		/// fallback returns false. The controller lookups need musicVariants[0] or intro to be
+		/// assigned.
 		/// </summary>
 		private static bool checkMixer() {
 			if (Audio.mixer == null) {
 				var controllerOverworld = FindObjectOfType<OverworldAudioController>();
 				if (controllerOverworld != null) {
 					Audio.mixer = controllerOverworld.musicVariants[0].outputAudioMixerGroup.audioMixer;
-					return true;
+					return checkMixer();
 				}
 				var controller = FindObjectOfType<AudioController>();
 				if (controller != null) {
 					Audio.mixer = controller.musicVariants[0].outputAudioMixerGroup.audioMixer;
-					return true;
+					return checkMixer();
 				}
 				var controllerB = FindObjectOfType<BossAudioController>();
 				if (controllerB != null) {
 					Audio.mixer = controllerB.intro.outputAudioMixerGroup.audioMixer;
-					return true;
+					return checkMixer();
 				}
 				if (Audio.mixer == null) {
 					var a = FindObjectOfType<Audio>();
