@@ -169,6 +169,19 @@ namespace Game.Tests
             }
         }
 
+        // The pause snapshot setter is the first to look for the mixer (as in a new process).
+        [Fact]
+        public void PauseThatFindsTheMixerFirstTransitions()
+        {
+            Load("BossAudioTest", () => Spawn<BossAudioController>(Scenes.BossAudioPrefab()));
+            typeof(Brimerel.Audio).GetField("mixer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            Brimerel.Audio.snapshotPause = Brimerel.Audio.snapshotDefault = null;
+            Brimerel.Audio.PauseSnapshot = true;
+            Assert.Equal("Pause", Scenes.Mixer().currentSnapshot.name);
+            Brimerel.Audio.PauseSnapshot = false;
+            Assert.Equal("Default", Scenes.Mixer().currentSnapshot.name);
+        }
+
         [Fact]
         public void ButtonSoundPlaysOncePerDebounce()
         {
