@@ -183,7 +183,7 @@ public class OverworldController : MonoBehaviour
     public float CameraHalfWidth {
         get
         {
-            return Camera.main.orthographicSize / Camera.main.aspect;
+            return Camera.main.orthographicSize * Camera.main.aspect;
         }
     }
 

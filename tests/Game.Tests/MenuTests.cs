@@ -207,6 +207,24 @@ namespace Game.Tests
             Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
         }
 
+        // A slow drag to the map's left end leaves the view there with its half width (size times
+        // aspect) inside minX.
+        [Fact]
+        public void MapDragStopsWithTheViewInsideTheLeftEnd()
+        {
+            Start(NewApp(splash: false), () => { });
+            SceneManager.LoadScene("World1");
+            Program.Run("seconds 2.5");
+            Program.Run("press 300 700");
+            for (int x = 400; x <= 1500; x += 100)
+                Program.Run("drag " + x + " 700");
+            Program.Run("seconds 0.5");
+            Program.Run("release 1500 700");
+            Program.Run("seconds 3");
+            OverworldController map = OverworldController.main;
+            Assert.Equal(map.minX + Camera.main.orthographicSize * Camera.main.aspect, map.transform.position.x, 1);
+        }
+
         // A level that needs more crystals than the save holds shows its lock and does not start.
         [Fact]
         public void ALockedLevelShowsItsLockAndBackReturnsToTheMainMenu()
