@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Brimerel;
 using Brimerel.Enumerations;
 using Brimerel.Log;
@@ -36,7 +37,7 @@ namespace Brimerel.Utility
                 Type = (SkillActivation.SkillTypes) int.Parse(skillParts[0]);
 
                 if (skillParts.Length >= 2)
-                    Duration = float.Parse(skillParts[1]);
+                    Duration = float.Parse(skillParts[1], CultureInfo.InvariantCulture);
             }
         }
         /// <summary>
@@ -322,7 +323,7 @@ namespace Brimerel.Utility
                 if (skill.Duration != -1)
                 {
                     skills.Append("|");
-                    skills.Append(skill.Duration);
+                    skills.Append(skill.Duration.ToString(CultureInfo.InvariantCulture));
                 }
 
                 if (i < Skills.Length - 1)

@@ -152,5 +152,30 @@ namespace Game.Tests
                 Engine.ResourcesFolder = old;
             }
         }
+
+        // A fractional skill duration is written and read with a point on a machine whose culture
+        // writes a comma.
+        [Fact]
+        public void LevelCsvKeepsAFractionalSkillDurationUnderACommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            string old = Engine.ResourcesFolder;
+            Engine.ResourcesFolder = Path.Combine(Path.GetTempPath(), "levelcsv" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Engine.ResourcesFolder, "LevelData"));
+            string text = Level.Replace("\"0|5,3\"", "\"0|2.5,1\"");
+            File.WriteAllText(Path.Combine(Engine.ResourcesFolder, "LevelData", "Example.csv"), text);
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var level = new LevelCsv("Example");
+                Assert.Equal(2.5f, level.Skills[0].Duration);
+                Assert.Equal(text, level.ToString());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                Engine.ResourcesFolder = old;
+            }
+        }
     }
 }
