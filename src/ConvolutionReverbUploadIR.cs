@@ -27,7 +27,7 @@ namespace Brimerel
                     return;
                 }
 
-                float[] samples = new float[clip.samples];
+                float[] samples = new float[clip.samples * clip.channels];
                 clip.GetData(samples, 0);
                 ConvolutionReverb_UploadSample(j, samples, samples.Length / clip.channels, clip.channels, clip.frequency, clip.name);
                 j++;
