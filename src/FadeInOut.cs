@@ -51,7 +51,7 @@ namespace Brimerel
 
                 if (accumulator <= FadeOutTime)
                 {
-                    MeshRenderer.material.color = new Color(MeshRenderer.material.color.r, MeshRenderer.material.color.g, MeshRenderer.material.color.b, Mathf.Lerp(alphastart, 0f, Mathf.SmoothStep(0f, 1f, FadeOutTime / accumulator)));
+                    MeshRenderer.material.color = new Color(MeshRenderer.material.color.r, MeshRenderer.material.color.g, MeshRenderer.material.color.b, Mathf.Lerp(alphastart, 0f, Mathf.SmoothStep(0f, 1f, accumulator / FadeOutTime)));
                 }
                 else
                 {

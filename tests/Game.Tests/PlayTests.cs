@@ -242,6 +242,21 @@ namespace Game.Tests
             Program.Frames(1);
         }
 
+        // A path piece fades out over FadeOutTime (halfway at half its alpha), then is gone.
+        [Fact]
+        public void PathPieceFadesOutOverItsTime()
+        {
+            var piece = new GameObject("Piece", typeof(MeshRenderer), typeof(FadeInOut)).GetComponent<FadeInOut>();
+            piece.MeshRenderer = piece.GetComponent<MeshRenderer>();
+            piece.MeshRenderer.sharedMaterial = new Material(Shader.Find("Path")) { color = new Color(1, 1, 1, 0.8f) };
+            Program.Frames(1);
+            piece.Despawn();
+            Program.Run("seconds 0.1");
+            Assert.Equal(0.4f, piece.MeshRenderer.material.color.a, 2);
+            Program.Run("seconds 0.2");
+            Assert.True(piece == null);
+        }
+
         // One star for the win, one for an unhurt own castle, one for the hidden star; none on a loss.
         [Fact]
         public void StarsFollowTheLevelRules()
