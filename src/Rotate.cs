@@ -17,6 +17,10 @@ public class Rotate : MonoBehaviour {
 		// starts 45 degrees about Y.
 		startRotation= transform.rotation* Quaternion.Euler(Vector3.Scale(randomStartRotation,new Vector3(Random.value,Random.value,Random.value)));
 		transform.rotation=startRotation;
+		// With world off, total-time mode turns the local rotation, so it starts from the local one.
+		if(!world){
+			startRotation=transform.localRotation;
+		}
 	}
 	
 	// Update is called once per frame

@@ -125,6 +125,22 @@ namespace Game.Tests
             Assert.Equal(50, Object.FindObjectsOfType(typeof(SphereCollider)).Length - 1);
         }
 
+        // A still ring in total-time mode with world off, under a turned parent, keeps its place in
+        // the parent.
+        [Fact]
+        public void RotateByTotalTimeInLocalSpaceKeepsItsStartInTheParent()
+        {
+            var parent = new GameObject("Parent");
+            parent.transform.rotation = Quaternion.Euler(0, 90, 0);
+            var ring = new GameObject("Ring").AddComponent<Rotate>();
+            ring.transform.SetParent(parent.transform, false);
+            ring.totalTime = true;
+            ring.world = ring.lockPosition = false;
+            Program.Frames(2);
+            Assert.True(parent.transform.rotation == ring.transform.rotation);
+            Object.Destroy(parent);
+        }
+
         [Fact]
         public void LevelCsvReadsAndWritesBackTheSameText()
         {
