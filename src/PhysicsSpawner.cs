@@ -52,7 +52,8 @@ namespace Brimerel
                 {
                     Destroy(spawned[i]);
                 }
-                counter = 0;
+                // The increment below starts the next cycle at slot 0.
+                counter = -1;
             }
             counter++;
         }
