@@ -95,8 +95,8 @@ namespace Brimerel.AudioScripts
                     }
 
                     // The pre-game track is stopped only after the active variant has faded all
-                    // the way up, so there is no gap between the two.
-                    if(currentVariant != -1 && musicVariants[currentVariant].volume >= 1f)
+                    // the way up to musicVolume, so there is no gap between the two.
+                    if(currentVariant != -1 && musicVariants[currentVariant].volume >= musicVolume)
                     {
                         preGame.Stop();
                     }
@@ -149,15 +149,13 @@ namespace Brimerel.AudioScripts
                     outro = true;
                 }
 
-                // The early return skips the crossfade below.
+                // The crossfade below skips the variants while the ending fades them out.
                 if (victory || defeat)
                 {
                     foreach (AudioSource source in musicVariants)
                     {
                         source.volume -= Time.unscaledDeltaTime / endingFadeoutTime * musicVolume;
                     }
-
-                    return;
                 }
 
                 if(currentVariant >= 0 && currentVariant < musicVariants.Length && !victory && !defeat)

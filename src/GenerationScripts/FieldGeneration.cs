@@ -328,7 +328,7 @@ namespace Brimerel.GenerationScripts
 							sF--;
 						}
 					}else if (Fields[n - 1 - rndM, rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
-							 && Fields[n - 1 - rndN, m - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
+							 && Fields[n - 1 - rndN, m - 1 - rndM].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
 							 && Fields[rndM, n - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY)
 					{
 						int fieldtyp;
@@ -445,7 +445,7 @@ namespace Brimerel.GenerationScripts
 							mountainChance--;
 						}
 					}else if (Fields[n - 1 - rndM, rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
-							 && Fields[n - 1 - rndN, m - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
+							 && Fields[n - 1 - rndN, m - 1 - rndM].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
 							 && Fields[rndM, n - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY)
 					{
 						Fields[rndN, rndM].GetComponent<Field>().changeFieldType((FieldType)type, false);
@@ -563,7 +563,7 @@ namespace Brimerel.GenerationScripts
 								mountainChance--;
 							}
 						}else if (Fields[n - 1 - rndM, rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
-							 && Fields[n - 1 - rndN, m - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
+							 && Fields[n - 1 - rndN, m - 1 - rndM].GetComponent<Field>().GetFieldType() == FieldType.EMPTY
 							 && Fields[rndM, n - 1 - rndN].GetComponent<Field>().GetFieldType() == FieldType.EMPTY)
 						{
 
@@ -659,13 +659,13 @@ namespace Brimerel.GenerationScripts
 						Field field = f;
 						if (isServer)
 						{
-							spawnBase(player, teams[player], field.n, field.m, true);
+							spawnBase(i, teams[i], field.n, field.m, true);
 						}
 						else
 						{
 							SpawnBaseMessage msg = new SpawnBaseMessage();
-							msg.Player = player;
-							msg.Team = teams[player];
+							msg.Player = i;
+							msg.Team = teams[i];
 							msg.n = field.n;
 							msg.m = field.m;
 							msg.isKI = true;

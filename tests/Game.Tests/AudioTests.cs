@@ -123,6 +123,65 @@ namespace Game.Tests
             Assert.InRange(music.musicVariants[1].volume, 0.4f, 0.6f);
         }
 
+        // With the music below full volume, the pre-game track still stops once the first variant
+        // is up, and stays off after the intro.
+        [Fact]
+        public void BossPreGameStopsAtAMusicVolumeBelowOne()
+        {
+            GameObject prefab = null;
+            Load("BossAudioTest", () => prefab = Scenes.BossAudioPrefab());
+            var music = Spawn<BossAudioController>(prefab);
+            music.musicVolume = 0.5f;
+            Program.Run("seconds 1");
+            music.StartGame();
+            Program.Run("seconds 16");
+            Assert.False(music.intro.isPlaying);
+            Assert.Equal(0.5f, music.musicVariants[0].volume);
+            Assert.False(music.preGame.isPlaying);
+        }
+
+        // Once the match is won, the level and boss music still fade the cutscene track, and the
+        // boss music still clears its one-frame start flags.
+        [Fact]
+        public void CutsceneMusicFadesAfterVictory()
+        {
+            GameObject level = null, boss = null;
+            Load("EndingAudioTest", () => { Fields(); level = Scenes.LevelAudioPrefab(); boss = Scenes.BossAudioPrefab(); });
+            var levelMusic = Spawn<AudioController>(level);
+            var bossMusic = Spawn<BossAudioController>(boss);
+            Program.Run("seconds 1");
+            levelMusic.victory = bossMusic.victory = true;
+            Brimerel.Audio.cutsceneVolumeTarget = true;
+            Brimerel.Audio.cutsceneVolumeTime = 1;
+            try
+            {
+                Program.Run("seconds 0.5");
+                bossMusic.StartInterlude();
+                Program.Frames(1);
+                Assert.InRange(levelMusic.cutsceneMusic.volume, 0.4f, 0.6f);
+                Assert.InRange(bossMusic.cutsceneMusic.volume, 0.4f, 0.6f);
+                Assert.False(bossMusic.interludeStarts);
+            }
+            finally
+            {
+                Brimerel.Audio.cutsceneVolumeTarget = false;
+                Brimerel.Audio.cutsceneVolumeTime = 0;
+            }
+        }
+
+        // The pause snapshot setter is the first to look for the mixer (as in a new process).
+        [Fact]
+        public void PauseThatFindsTheMixerFirstTransitions()
+        {
+            Load("BossAudioTest", () => Spawn<BossAudioController>(Scenes.BossAudioPrefab()));
+            typeof(Brimerel.Audio).GetField("mixer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            Brimerel.Audio.snapshotPause = Brimerel.Audio.snapshotDefault = null;
+            Brimerel.Audio.PauseSnapshot = true;
+            Assert.Equal("Pause", Scenes.Mixer().currentSnapshot.name);
+            Brimerel.Audio.PauseSnapshot = false;
+            Assert.Equal("Default", Scenes.Mixer().currentSnapshot.name);
+        }
+
         [Fact]
         public void ButtonSoundPlaysOncePerDebounce()
         {

@@ -125,6 +125,22 @@ namespace Game.Tests
             Assert.Equal(50, Object.FindObjectsOfType(typeof(SphereCollider)).Length - 1);
         }
 
+        // A still ring in total-time mode with world off, under a turned parent, keeps its place in
+        // the parent.
+        [Fact]
+        public void RotateByTotalTimeInLocalSpaceKeepsItsStartInTheParent()
+        {
+            var parent = new GameObject("Parent");
+            parent.transform.rotation = Quaternion.Euler(0, 90, 0);
+            var ring = new GameObject("Ring").AddComponent<Rotate>();
+            ring.transform.SetParent(parent.transform, false);
+            ring.totalTime = true;
+            ring.world = ring.lockPosition = false;
+            Program.Frames(2);
+            Assert.True(parent.transform.rotation == ring.transform.rotation);
+            Object.Destroy(parent);
+        }
+
         [Fact]
         public void LevelCsvReadsAndWritesBackTheSameText()
         {
@@ -149,6 +165,31 @@ namespace Game.Tests
             }
             finally
             {
+                Engine.ResourcesFolder = old;
+            }
+        }
+
+        // A fractional skill duration is written and read with a point on a machine whose culture
+        // writes a comma.
+        [Fact]
+        public void LevelCsvKeepsAFractionalSkillDurationUnderACommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            string old = Engine.ResourcesFolder;
+            Engine.ResourcesFolder = Path.Combine(Path.GetTempPath(), "levelcsv" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Engine.ResourcesFolder, "LevelData"));
+            string text = Level.Replace("\"0|5,3\"", "\"0|2.5,1\"");
+            File.WriteAllText(Path.Combine(Engine.ResourcesFolder, "LevelData", "Example.csv"), text);
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var level = new LevelCsv("Example");
+                Assert.Equal(2.5f, level.Skills[0].Duration);
+                Assert.Equal(text, level.ToString());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
                 Engine.ResourcesFolder = old;
             }
         }

@@ -126,6 +126,26 @@ namespace Game.Tests
             Assert.EndsWith("\t" + (long)(save.TotalTimeSeconds * 1000), board.Trim());
         }
 
+        // A level list left for the map midway, then a single level won: Next goes back to the map,
+        // not on to the rest of the old list.
+        [Fact]
+        public void NextAfterASingleLevelSkipsAnAbandonedList()
+        {
+            SaveTests.Restart(data);
+            foreach (string step in new[] { "level Levels/World1/1-2 Levels/World1/1-3", "seconds 9", "key Escape", "click Canvas/PauseMenu/Map", "seconds 8" })
+                Program.Run(step);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Program.Run("level Levels/World1/1-1");
+            Program.Run("seconds 9");
+            Program.Run("tap field 1 5");
+            Base enemy = Base.BaseList.Single(b => b.Player == 1);
+            enemy.GiveDamage(enemy.MaxHealth, 0);
+            Program.Run("seconds 8");
+            Program.Run("click Canvas/WinScreen/VictoryScreen/Buttons/Next");
+            Program.Run("seconds 1");
+            Assert.True(LevelManager.main.BackToMap);
+        }
+
         // A lost level counts a try; after more than three tries the defeat screen offers the skip.
         [Fact]
         public void DefeatCountsTriesAndOffersTheSkip()
@@ -181,6 +201,26 @@ namespace Game.Tests
             Assert.Equal(PlayerController.main.minZoom, Camera.main.orthographicSize);
         }
 
+        // A second finger during a path drag throws the half-drawn path away; the finger left on the
+        // screen then draws nothing, and the next press draws again.
+        [Fact]
+        public void PinchDuringAPathDragDropsThePath()
+        {
+            Field[,] fields = StartLevel(data);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 1");
+            var errors = new List<string>();
+            Application.LogCallback log = (m, s, t) => { if (t == LogType.Exception) errors.Add(m); };
+            Application.logMessageReceived += log;
+            foreach (string step in new[] { "press field 1 4", "drag field 1 3", "finger 400 540", "finger", "drag field 0 3", "release field 0 3",
+                "press field 1 4", "drag field 1 3", "release field 1 3" })
+                Program.Run(step);
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
+            Assert.Null(fields[1, 3].getNextField(0));
+            Assert.Same(fields[1, 3], fields[1, 4].getNextField(0));
+        }
+
         // Rock, paper, scissors: blue beats red beats green beats blue; an element beats none.
         [Theory]
         [InlineData(Unit.UnitType.Blue, Unit.UnitType.Red, 20)]
@@ -219,6 +259,21 @@ namespace Game.Tests
             UnityEngine.Object.Destroy(generation.gameObject);
             UnityEngine.Object.Destroy(generation.FieldParent);
             Program.Frames(1);
+        }
+
+        // A path piece fades out over FadeOutTime (halfway at half its alpha), then is gone.
+        [Fact]
+        public void PathPieceFadesOutOverItsTime()
+        {
+            var piece = new GameObject("Piece", typeof(MeshRenderer), typeof(FadeInOut)).GetComponent<FadeInOut>();
+            piece.MeshRenderer = piece.GetComponent<MeshRenderer>();
+            piece.MeshRenderer.sharedMaterial = new Material(Shader.Find("Path")) { color = new Color(1, 1, 1, 0.8f) };
+            Program.Frames(1);
+            piece.Despawn();
+            Program.Run("seconds 0.1");
+            Assert.Equal(0.4f, piece.MeshRenderer.material.color.a, 2);
+            Program.Run("seconds 0.2");
+            Assert.True(piece == null);
         }
 
         // One star for the win, one for an unhurt own castle, one for the hidden star; none on a loss.
