@@ -70,7 +70,7 @@ namespace Brimerel.AiScripts
             // redrawn; any other move discards the path.
             if (CurrentPath.Count != 0 && StartField != CurrentPath[0])
             {
-                if(CurrentPath[1] == StartField)
+                if(CurrentPath.Count > 1 && CurrentPath[1] == StartField)
                 {
                     AIHelpers.RemovePath(CurrentPath, Player);
                     CurrentPath.Remove(CurrentPath[0]);
@@ -89,8 +89,8 @@ namespace Brimerel.AiScripts
                 AIHelpers.RemovePath(CurrentPath, Player);
                 CurrentPath = AIHelpers.CreatePath(bestPath, Player);
             }
-            //Activate Bossinterlude
-            if (CurrentPath.Count <= PathsPerUpdate && BossAudioController.main != null) BossAudioController.main.StartInterlude();
+            //Activate Bossinterlude (not on an empty path: with every route blocked the boss is not near)
+            if (CurrentPath.Count > 0 && CurrentPath.Count <= PathsPerUpdate && BossAudioController.main != null) BossAudioController.main.StartInterlude();
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace Brimerel.AiScripts
             List<Field> deadEnds = new List<Field>();
             List<Field> nextField = new List<Field>();
             //As long the end is not reached, search for neighbors and check if they are pathable
-            while (target != path.Last())
+            while (path.Count > 0 && target != path.Last())
             {
                 Field currentField = path.Last();
                 nextField.Clear();
@@ -168,7 +168,7 @@ namespace Brimerel.AiScripts
                 {
                     
                     // A field with no way on is stepped back from; if start itself becomes a dead
-                    // end, the path empties and Last throws.
+                    // end, the target is unreachable and the path comes back empty.
                     deadEnds.Add(currentField);
                     path.Remove(currentField);
                 }

@@ -72,6 +72,35 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["1-Boss"].VictoryStar);
         }
 
+        // A kept path of one field the boss has left is replanned from where it stands; with every
+        // field frozen no route is left and the boss draws none, without errors.
+        [Fact]
+        public void World1BossReplansAOneFieldPathAndDrawsNoneWhenEveryRouteIsBlocked()
+        {
+            Start("Levels/World1/1-Boss");
+            Program.Run("frames 300");
+            BossUnit boss = UnityEngine.Object.FindObjectOfType<BossUnit>();
+            var ai = boss.GetComponent<Brimerel.AiScripts.BossAI>();
+            string errors = null;
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
+            Application.logMessageReceived += log;
+            try
+            {
+                ai.CurrentPath = new System.Collections.Generic.List<Brimerel.GenerationScripts.Field> { boss.currentField.GetNeighbors().First(f => f) };
+                Program.Run("frames 2");
+                Assert.Same(boss.currentField, ai.CurrentPath[0]);
+                foreach (var field in Brimerel.GenerationScripts.FieldGeneration.main.GetFields())
+                    field.FreezeField(60);
+                Program.Run("frames 60");
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Empty(ai.CurrentPath);
+            Assert.Null(errors);
+        }
+
         // Starts the World 2 boss level and waits until the snake has come up and spawns knights.
         BossDamagePart Snake()
         {
