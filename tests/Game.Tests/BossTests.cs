@@ -164,6 +164,20 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["3-Boss"].VictoryStar);
         }
 
+        // Right after the castle click no knight of the player stands on the map yet: the rock
+        // meant for one is not thrown.
+        [Fact]
+        public void World3RockAtAnEnemyKnightWithNoneOnTheMapIsNotThrown()
+        {
+            Start("Levels/World3/3-Boss");
+            Program.Run("frames 2");
+            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            Assert.DoesNotContain(Unit.UnitList, u => u.Team != boss.Team);
+            var attacks = (BossWorld3Attacks)typeof(BossWorld3).GetField("_attackScript", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(boss);
+            attacks.ThrowRockToRandomEnemyUnit();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Rock>());
+        }
+
         [Fact]
         public void TheCastleFallingOnABossLevelIsADefeat()
         {

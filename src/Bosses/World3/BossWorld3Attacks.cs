@@ -120,8 +120,12 @@ namespace Brimerel.Bosses.World3
             // A new System.Random per call is seeded from the clock, so calls in quick succession
             // can pick the same unit.
             System.Random rand = new System.Random();
-            // Throws when the unit list is empty, and the loop below never ends if every unit is
-            // on the boss's team.
+            // With no unit of another team on the map there is no one to aim at, and the draw
+            // below would never end (or, with no units at all, throw).
+            if (!Unit.UnitList.Exists(u => u.Team != ParentScript.Team))
+            {
+                return;
+            }
             Unit unit = Unit.UnitList[rand.Next(Unit.UnitList.Count)];
             while (unit.Team == ParentScript.Team)
             {
