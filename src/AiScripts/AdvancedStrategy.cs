@@ -17,7 +17,7 @@ namespace Brimerel.AiScripts
 
         /// <summary>
         /// Fields handed over by JoinRepath; while IsJoiningRepath is set they are added as
-        /// waypoints to every newly planned attack path.
+        /// waypoints to the next planned attack path.
         /// </summary>
         public List<Field> RepathFields;
 
@@ -28,9 +28,10 @@ namespace Brimerel.AiScripts
 
         public override void Attack()
         {
-            // Coming from any other state, every defense path and the current path are taken off
-            // the board and queued as inverted paths, so planning restarts from an empty path.
-            if (PreviousAiState != AI.AIState.BaseAttack)
+            // Coming from any other state than attacking, or than helping the attack it still
+            // joins, every defense path and the current path are taken off the board and queued as
+            // inverted paths, so planning restarts from an empty path.
+            if (PreviousAiState != AI.AIState.BaseAttack && !(IsJoiningAttack && PreviousAiState == AI.AIState.IsHelpingOther))
             {
                 if (CurrentDefensePaths.Count > 0)
                 {
@@ -55,6 +56,14 @@ namespace Brimerel.AiScripts
                     // FindNextBase may return null; planning is then skipped for this call.
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     if(CurrentBase == null) return;
+                    // A rerouted path replaces the drawn one, which leaves the board as in the
+                    // teardown above.
+                    if (CurrentPath.Count > 0)
+                    {
+                        AIHelpers.RemovePath(CurrentPath, Player);
+                        InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
+                        CurrentPath.Clear();
+                    }
                     KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
                     SpecialField sf = AIHelpers.FindSpecialField(var);
                     if (sf != null)
@@ -83,12 +92,14 @@ namespace Brimerel.AiScripts
                     else
                     {
                         List<Field> newPath = IsJoiningRepath ? AIHelpers.FindNewPath(CurrentBase.BaseField, RepathFields, StartField) : AIHelpers.FindNewPath(CurrentBase.BaseField, StartField);
-                        // With no route found the old path stays as it is.
+                        // With no route found no path is drawn; the next call plans again.
                         if (newPath != null)
                         {
                             CurrentPath = AIHelpers.CreatePath(newPath, Player);
                         }
                     }
+                    // The reroute is done; later calls keep this path.
+                    IsJoiningRepath = false;
                 }
                 // Only reached with a null base; with no enemy base left there is nothing to attack.
                 if (CurrentBase == null)
@@ -109,13 +120,12 @@ namespace Brimerel.AiScripts
                     PreviousAiState = AI.AIState.BaseAttack;
                 }
                 CurrentAiState = AI.AIState.IsHelpingOther;
-                if (PreviousAiState == AI.AIState.BaseAttack)
+                if (PreviousAiState == AI.AIState.BaseAttack || PreviousAiState == AI.AIState.IsHelpingOther)
                 {
                     // The base set by JoinAttack is kept; a path is planned only when none exists
-                    // yet.
-                    if (CurrentPath.Count == 0)
+                    // yet. With no base left, the joining ends below.
+                    if (CurrentPath.Count == 0 && CurrentBase != null)
                     {
-                        if(CurrentBase == null) return;
                         KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
                         SpecialField sf = AIHelpers.FindSpecialField(var);
                         if (sf != null)
@@ -150,8 +160,8 @@ namespace Brimerel.AiScripts
                     IsJoiningAttack = false;
                     CurrentAiState = IsDefenseNeeded() ? AI.AIState.Defense : AI.AIState.None;
                 }
-                // Set last so the next call sees this state and not BaseAttack, which makes the
-                // first block tear the paths down.
+                // Set last so the next call sees this state, which keeps the joined path (and plans
+                // one if it is still empty).
                 PreviousAiState = AI.AIState.IsHelpingOther;
             }
         }

@@ -167,12 +167,12 @@ namespace Brimerel.AiScripts
         }
 
         /// <summary>
-        /// The given base is not stored; Attack picks its own target.
+        /// The given base is not stored; Attack picks its own target, which FindNextBase makes the
+        /// base an ally attacks. No joining flag is kept, since Attack plans nothing while one is.
         /// </summary>
         public override void JoinAttack(Base enemyBase)
         {
-            IsJoiningDefense = IsJoiningRepath = false;
-            IsJoiningAttack = true;
+            IsJoiningAttack = IsJoiningDefense = IsJoiningRepath = false;
             Attack();
         }
         

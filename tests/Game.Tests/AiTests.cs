@@ -164,6 +164,50 @@ namespace Game.Tests
             Clear(own);
         }
 
+        static int Arrows(Field[,] f, int player)
+        {
+            return f.Cast<Field>().Sum(x => x.nextFields[player].Count);
+        }
+
+        // An AI of either strategy asked to join an attack keeps one path to that base on the
+        // physics steps that follow, and after a defence; a reroute replaces the advanced AI's
+        // path by one through the given fields, once.
+        [Fact]
+        public void JoinedAttacksAndReroutesKeepOnePathToTheBase()
+        {
+            Field[,] f = Grid(5, 3);
+            Base own = Castle(f[0, 1], f[1, 1], 1, 1);
+            Base enemy = Castle(f[4, 1], f[3, 1], 0, 0);
+            AI ai = Ai(own);
+            var advanced = new AdvancedStrategy(new StrategyVariables(ai, 1, 1), own);
+            Action<AIStrategy> steps = strategy => { for (int i = 0; i < 2; i++) { strategy.UpdateAIState(AI.AIState.Attacking); strategy.Attack(); } };
+            foreach (AIStrategy strategy in new AIStrategy[] { ai.Strategy, advanced })
+            {
+                strategy.JoinAttack(enemy);
+                steps(strategy);
+                Assert.Equal(new[] { f[1, 1], f[2, 1], f[3, 1], f[4, 1] }, Follow(f[1, 1], 1));
+                strategy.UpdateAIState(AI.AIState.Defending);
+                strategy.Defend();
+                steps(strategy);
+                Assert.Equal(new[] { f[1, 1], f[2, 1], f[3, 1], f[4, 1] }, Follow(f[1, 1], 1));
+                Assert.Equal(3, Arrows(f, 1));
+                strategy.OnDestroy();
+            }
+
+            var rerouting = new AdvancedStrategy(new StrategyVariables(ai, 1, 1), own);
+            steps(rerouting);
+            rerouting.JoinRepath(new List<Field> { f[2, 2] });
+            for (int i = 0; i < 2; i++)
+            {
+                rerouting.UpdateAIState(AI.AIState.Attacking);
+                rerouting.Attack();
+                Assert.Contains(f[2, 2], Follow(f[1, 1], 1));
+                Assert.Same(f[4, 1], Follow(f[1, 1], 1).Last());
+                Assert.Equal(Follow(f[1, 1], 1).Count - 1, Arrows(f, 1));
+            }
+            Clear(own, enemy);
+        }
+
         // The defence watches the fields within the AI's radius of its castle, for other teams'
         // units only.
         [Fact]
