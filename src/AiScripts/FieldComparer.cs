@@ -26,12 +26,12 @@ namespace Brimerel.AiScripts
         }
 
         /// <summary>
-        /// The hash is per object, so two different objects with the same coordinates can hash
-        /// apart.
+        /// The hash is taken from the coordinates, as Equals is, so two objects at the same
+        /// coordinates hash alike.
         /// </summary>
         public int GetHashCode(Field obj)
         {
-            return obj.GetInstanceID();
+            return obj.n * 397 ^ obj.m;
         }
     }
 }
