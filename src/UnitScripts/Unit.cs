@@ -259,9 +259,10 @@ namespace Brimerel.UnitScripts
                     // Der Server hat die Kontrolle und will die verwaltung des Units da beenden. dafür wird die Zeit gemessen bist zum löschen
                     if (isServer)
                     {
-                        // FrameUpdateTimer is not reset while dying, so this sum grows faster than
-                        // the real time that passes.
+                        // FrameUpdateTimer holds the time since the last main update, so it is
+                        // reset once added.
                         dieAnimationTimer += FrameUpdateTimer;
+                        FrameUpdateTimer = 0;
 
                         // Set only through DestroyUnit. The server destroys the networked object,
                         // and NetworkServer.Destroy removes it on clients too.
@@ -386,7 +387,7 @@ namespace Brimerel.UnitScripts
                     else // es stehen Feinde auf unserem dorf
                     {
                         // aggroObject dynamisch aktualisieren wenn entweder aggroobject nicht belegt is oder 
-                        if (aggroObject == null || Time.time - _LastAggroSelectionTime < _AggroUpdateInterval)
+                        if (aggroObject == null || Time.time - _LastAggroSelectionTime >= _AggroUpdateInterval)
                         {
                             _LastAggroSelectionTime = Time.time;
 

@@ -82,6 +82,37 @@ namespace Game.Tests
             Assert.DoesNotContain(new[] { fields[2, 2], fields[2, 1], fields[2, 0] }.SelectMany(f => f.UnitsOnField), u => u && u.Player == 0);
         }
 
+        // A knight picks the nearest of its targets once a second: a nearer enemy that turns up is
+        // taken at the next choice, not before.
+        [Fact]
+        public void KnightsChooseTheirTargetOnceASecond()
+        {
+            Field[,] fields = StartLevel(data);
+            Program.Run("tap field 1 5");
+            Program.Run("seconds 1");
+            Unit knight = Knights(0).Single();
+            Func<Vector3, GameObject> enemy = at =>
+            {
+                var unit = new GameObject("Enemy", typeof(NetworkIdentity)).AddComponent<Unit>();
+                unit.enabled = false;
+                unit.Team = 1;
+                unit.Health = 10;
+                unit.transform.position = at;
+                knight.AddTargetToTargetList(unit.gameObject);
+                return unit.gameObject;
+            };
+            GameObject far = enemy(fields[1, 0].transform.position);
+            Program.Run("frames 2");
+            Assert.Same(far, knight.aggroObject);
+            GameObject near = enemy(knight.transform.position + (fields[1, 5].transform.position - knight.transform.position).normalized * 3);
+            Program.Run("seconds 0.5");
+            Assert.Same(far, knight.aggroObject);
+            Program.Run("seconds 0.6");
+            Assert.Same(near, knight.aggroObject);
+            UnityEngine.Object.Destroy(far);
+            UnityEngine.Object.Destroy(near);
+        }
+
         [Fact]
         public void VictorySavesStarsAndTime()
         {

@@ -182,6 +182,7 @@ namespace Brimerel.Bosses.World1
                     // The death timer advances only on the server, but the animation state is set
                     // on every client.
                     dieAnimationTimer += FrameUpdateTimer;
+                    FrameUpdateTimer = 0;
                 }
 
             }
@@ -221,7 +222,7 @@ namespace Brimerel.Bosses.World1
                     moveDestination = nextField.transform.position;
                 else
                 {
-                    if (aggroObject == null || Time.time - _LastAggroSelectionTime < _AggroUpdateInterval)
+                    if (aggroObject == null || Time.time - _LastAggroSelectionTime >= _AggroUpdateInterval)
                     {
                         // Updating those time variables
                         _LastAggroSelectionTime = Time.time;
