@@ -145,6 +145,17 @@ namespace Brimerel.UnitScripts
             if (DistancePointToRectangle(unitPosition, rect) <= CollisionRadius)
             {
                 Vector2 point = GetClosestPointInRect(unitPosition, rect);
+                // Inside the rectangle the closest point is the unit's own position, which gives no
+                // direction: the nearest edge is taken instead, and the correction points out.
+                if (rect.Contains(unitPosition))
+                {
+                    float[] edges = { unitPosition.x - rect.xMin, rect.xMax - unitPosition.x, unitPosition.y - rect.yMin, rect.yMax - unitPosition.y };
+                    float nearest = Mathf.Min(edges);
+                    if (nearest == edges[0]) point.x = rect.xMin;
+                    else if (nearest == edges[1]) point.x = rect.xMax;
+                    else if (nearest == edges[2]) point.y = rect.yMin;
+                    else point.y = rect.yMax;
+                }
                 Vector3 correctionVector = transform.position - new Vector3(point.x, 0, point.y);
 
                 if (rect.Contains(unitPosition)) //maybe seems odd, but without it units in Rectangles can stuck
