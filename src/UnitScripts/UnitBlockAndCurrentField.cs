@@ -27,14 +27,15 @@ namespace Brimerel.UnitScripts
 
         Unit unitScript;
         /// <summary>
-        /// Empty at first, so the first Update always fails the containment test and assigns the
-        /// field.
+        /// The rectangle of the unit's current field, taken in Start from the field its spawner
+        /// gave it, so a unit still on that field keeps it.
         /// </summary>
         Rect FieldRect = new Rect(0, 0, 0, 0);
         // Use this for initialization
         void Start()
         {
             unitScript = this.GetComponent<Unit>(); 
+            FieldRect = unitScript.currentField.GetRect();
             if (RectDirty)
                 generateRects();
         }
@@ -104,7 +105,7 @@ namespace Brimerel.UnitScripts
                 {
                     unitScript.nextField = unitScript.currentField;
                 }
-                else if ((unitScript.previousField.n == f.n && unitScript.previousField.n == unitScript.lastArrowField.n) || (unitScript.previousField.m == f.m && unitScript.previousField.n == unitScript.lastArrowField.n))
+                else if ((unitScript.previousField.n == f.n && unitScript.previousField.n == unitScript.lastArrowField.n) || (unitScript.previousField.m == f.m && unitScript.previousField.m == unitScript.lastArrowField.m))
                 {
                     unitScript.nextField = unitScript.previousField;
                 }
@@ -163,17 +164,16 @@ namespace Brimerel.UnitScripts
                         targetField = GetFieldToRect((Rect)rect, fields);
                         RectFieldLink.Add((Rect)rect, targetField);
                         if (!FieldRectLink.ContainsKey(targetField))
-                        {
                             FieldRectLink.Add(targetField, new List<Rect>() { (Rect)rect });
-                            // A big mountain spans two fields, so its rectangle is also filed
-                            // under the second field.
-                            if (targetField.IsBigMountain)
-                                FieldRectLink.Add(targetField.BigMountainFieldTwo, new List<Rect>() { (Rect)rect });
-                        }
                         else
-                        {
                             FieldRectLink[targetField].Add((Rect)rect);
-                            if (targetField.IsBigMountain)
+                        // A big mountain spans two fields, so its rectangle is also filed under
+                        // the second field, whether that one has rectangles yet or not.
+                        if (targetField.IsBigMountain)
+                        {
+                            if (!FieldRectLink.ContainsKey(targetField.BigMountainFieldTwo))
+                                FieldRectLink.Add(targetField.BigMountainFieldTwo, new List<Rect>() { (Rect)rect });
+                            else
                                 FieldRectLink[targetField.BigMountainFieldTwo].Add((Rect)rect);
                         }
                     }

@@ -80,6 +80,29 @@ namespace Game.Tests
                 Program.Run(step);
             Assert.Contains(fields[2, 3].UnitsOnField, u => u && u.Player == 0);
             Assert.DoesNotContain(new[] { fields[2, 2], fields[2, 1], fields[2, 0] }.SelectMany(f => f.UnitsOnField), u => u && u.Player == 0);
+
+            // A knight pushed a little into the mountain is put back out.
+            Unit knight = fields[2, 3].UnitsOnField.First(u => u && u.Player == 0);
+            Vector3 mountain = fields[2, 2].transform.position;
+            knight.transform.position = mountain + (fields[2, 3].transform.position - mountain).normalized * 4;
+            Program.Run("frames 4");
+            Assert.False(UnitBlockAndCurrentField.FieldRectLink[fields[2, 2]][0].Contains(new Vector2(knight.transform.position.x, knight.transform.position.z)));
+        }
+
+        // A new knight of the AI castle, which stands on the castle's field, is listed there from
+        // its first frame on.
+        [Fact]
+        public void NewKnightsStayOnTheFieldTheyStandOn()
+        {
+            Field[,] fields = StartLevel(data);
+            Program.Run("tap field 1 5");
+            while (Knights(1).Count == 0)
+                Program.Run("frames 1");
+            Unit knight = Knights(1).Single();
+            Assert.True(fields[1, 0].GetRect().Contains(new Vector2(knight.transform.position.x, knight.transform.position.z), true));
+            Assert.Same(fields[1, 0], knight.currentField);
+            Assert.Contains(knight, fields[1, 0].UnitsOnField);
+            Assert.DoesNotContain(knight, fields[1, 1].UnitsOnField);
         }
 
         // A knight picks the nearest of its targets once a second: a nearer enemy that turns up is
