@@ -15,8 +15,8 @@ namespace Brimerel.UnitScripts
         private float Timer;
         private int currentStep; //0 = fadein. 1 wait. 2 fadeout.
 
-        // Unity's function to initialize at start
-        private void Start()
+        // Unity's function to initialize on load, before the first OnEnable
+        private void Awake()
         {
             startPosition = transform.localPosition;
         }
@@ -26,8 +26,7 @@ namespace Brimerel.UnitScripts
         {
             // Set the sprite renderer to enabled
             spriteRenderer.enabled = true;
-            // OnEnable runs before Start, so on the first enable startPosition is still zero.
-            // Later enables reset to the position captured in Start.
+            // Every enable, the first too, resets to the position captured in Awake.
             transform.localPosition = startPosition;
             // The world position is captured here and reapplied every frame, so the sprite stays
             // put while its parent moves.
