@@ -164,6 +164,37 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["3-Boss"].VictoryStar);
         }
 
+        // On the ground each spawn of an interval goes toward another free neighbour of the
+        // alchemist's field; more spawns than free neighbours end the interval there.
+        [Fact]
+        public void World3GroundSpawnsOfAnIntervalGoTowardDifferentNeighbours()
+        {
+            Start("Levels/World3/3-Boss");
+            Program.Run("frames 60");
+            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            boss.SpawnPerIntervallStage2 = 5;
+            for (int i = 0; i < 10 && boss.CurrentStage != Boss3Stage.OnGround; i++)
+            {
+                boss.GiveDamage(30, null);
+                Program.Run("frames 1");
+            }
+            var before = Unit.UnitList.ToList();
+            var towards = new System.Collections.Generic.Dictionary<Unit, Brimerel.GenerationScripts.Field>();
+            string errors = null;
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
+            Application.logMessageReceived += log;
+            for (int i = 0; i < 300; i++)
+            {
+                Program.Run("frames 1");
+                foreach (Unit unit in Unit.UnitList.Where(u => u.Team == boss.Team && !before.Contains(u) && !towards.ContainsKey(u)))
+                    towards[unit] = unit.nextField;
+            }
+            Application.logMessageReceived -= log;
+            Assert.Null(errors);
+            Assert.InRange(towards.Count, 2, 4);
+            Assert.Equal(towards.Count, towards.Values.Distinct().Count());
+        }
+
         // Right after the castle click no knight of the player stands on the map yet: the rock
         // meant for one is not thrown.
         [Fact]

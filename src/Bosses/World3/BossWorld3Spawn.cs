@@ -34,6 +34,7 @@ namespace Brimerel.Bosses.World3
         private bool IsCastle;
         private Field SpawnField;
         private bool PathsDeployed;
+        private readonly List<Field> _spellcastFields = new List<Field>();
 
         private void Awake()
         {
@@ -73,13 +74,12 @@ namespace Brimerel.Bosses.World3
                 timer += Time.deltaTime;
                 if (timer >= spawnIntervall)
                 {
-                    // Only pathable non-null neighbours are candidates. If none qualify, the
-                    // castle branch throws from Min on an empty list and the ground branch fails
-                    // on Range(0, 0).
+                    // Only pathable non-null neighbours are candidates; when none is left, the
+                    // interval spawns no more.
                     var neighbors = CurrentField.GetNeighbors().Where(f => f != null && CurrentField.isPathable(f, f)).ToList();
                     for (int i = 0; i < SpawnsPerInterval; i++)
                     {
-                        if (MaxUnitsPerActivation <= 0)
+                        if (MaxUnitsPerActivation <= 0 || neighbors.Count == 0)
                         {
                             break;
                         }
@@ -101,7 +101,7 @@ namespace Brimerel.Bosses.World3
                         {
                             // Ground mode removes each chosen field from the candidates, so one
                             // interval spreads units over different neighbours; more spawns than
-                            // candidates exhausts the list.
+                            // candidates exhaust the list, which ends the interval above.
                             SpawnField = neighbors[UnityEngine.Random.Range(0, neighbors.Count)];
                             neighbors.Remove(SpawnField);
                             spawnTargetVector = (SpawnField.transform.position - CurrentField.transform.position).normalized;
@@ -118,9 +118,12 @@ namespace Brimerel.Bosses.World3
                         // neighbour, facing it.
                         spawnPosition = CurrentField.transform.position + spawnTargetVector * 6;
                         // On the ground the unit is created later by the animation's spellcast
-                        // event; the budget is still decremented now, when the trigger is set.
+                        // event; the budget is still decremented now, when the trigger is set. A
+                        // trigger set again in the same frame fires once, so each chosen field
+                        // waits for that event, which spawns toward all of them.
                         if (Boss.CurrentStage == Boss3Stage.OnGround)
                         {
+                            _spellcastFields.Add(SpawnField);
                             Boss.Animator.SetTrigger("Spellcast");
                         }
                         else
@@ -226,6 +229,22 @@ namespace Brimerel.Bosses.World3
             }
             _deployedPaths.Clear();
             PathsDeployed = false;
+        }
+
+        /// <summary>
+        /// The ground stage's spellcast event: a unit toward each field chosen since the last one.
+        /// </summary>
+        public void SpawnSpellcastUnits()
+        {
+            foreach (Field field in _spellcastFields)
+            {
+                SpawnField = field;
+                var spawnTargetVector = (SpawnField.transform.position - CurrentField.transform.position).normalized;
+                spawnRotation = Quaternion.LookRotation(spawnTargetVector);
+                spawnPosition = CurrentField.transform.position + spawnTargetVector * 6;
+                SpawnUnit();
+            }
+            _spellcastFields.Clear();
         }
 
         public void SpawnUnit()

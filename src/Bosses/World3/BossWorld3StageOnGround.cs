@@ -145,7 +145,7 @@ namespace Brimerel.Bosses.World3
                     AttackScript.CastMeleeAttack(ParentScript.CurrentField, CurrentElement);
                     break;
                 case "spellcast":
-                    ParentScript.Spawn.SpawnUnit();
+                    ParentScript.Spawn.SpawnSpellcastUnits();
                     break;
             }
             ParentScript.Animator.SetTrigger("Idle");
