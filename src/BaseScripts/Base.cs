@@ -232,9 +232,8 @@ namespace Brimerel.BaseScripts
 			if (unitPlayer == FieldGeneration.main.player && AudioController.main != null)
 				AudioController.main.SetPlayerAssault ();
 
-			changeSmokeEffect ();
-
 			Health = health;
+			changeSmokeEffect ();
 			if (health <= 0)
 			{				
 				// Clients run destroyBase too, for the local effects; the Dead flag stops it from

@@ -86,7 +86,11 @@ namespace Brimerel.UnitScripts
         void RpcSendStopBuff(BuffTypes buffTyp)
         {
             Buff b = BuffAlreadyExists(buffTyp);
-            // Throws if no buff of this type exists on the client.
+            // A client without a buff of this type (or one stopped already) has nothing to stop.
+            if (b == null)
+            {
+                return;
+            }
             b.Stop();
             BuffList.Remove(b);
         }

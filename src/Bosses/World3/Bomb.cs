@@ -59,6 +59,7 @@ namespace Brimerel.Bosses.World3
                 if (IsDefused)
                 {
                     Despawn();
+                    return;
                 }
 
                 // Detonation waits a fixed 6 seconds; TimeToDetonation is not read.
