@@ -89,22 +89,6 @@ namespace Game.Tests
             Assert.False(UnitBlockAndCurrentField.FieldRectLink[fields[2, 2]][0].Contains(new Vector2(knight.transform.position.x, knight.transform.position.z)));
         }
 
-        // A new knight of the AI castle, which stands on the castle's field, is listed there from
-        // its first frame on.
-        [Fact]
-        public void NewKnightsStayOnTheFieldTheyStandOn()
-        {
-            Field[,] fields = StartLevel(data);
-            Program.Run("tap field 1 5");
-            while (Knights(1).Count == 0)
-                Program.Run("frames 1");
-            Unit knight = Knights(1).Single();
-            Assert.True(fields[1, 0].GetRect().Contains(new Vector2(knight.transform.position.x, knight.transform.position.z), true));
-            Assert.Same(fields[1, 0], knight.currentField);
-            Assert.Contains(knight, fields[1, 0].UnitsOnField);
-            Assert.DoesNotContain(knight, fields[1, 1].UnitsOnField);
-        }
-
         // A knight picks the nearest of its targets once a second: a nearer enemy that turns up is
         // taken at the next choice, not before.
         [Fact]

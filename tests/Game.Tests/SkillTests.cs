@@ -73,7 +73,10 @@ namespace Game.Tests
 
             Run.Run("seconds 4.5");
             Assert.DoesNotContain(Unit.UnitList, u => Has(u, BuffTypes.Burning));
-            Run.Run("seconds 0.6");
+            // The knights on the field in the frame of the impact (within 0.6 s); one that steps on
+            // later burns from the next tick on.
+            for (int i = 0; i < 36 && !Unit.UnitList.Any(u => Has(u, BuffTypes.Burning)); i++)
+                Run.Run("frames 1");
             var hit = Unit.UnitList.Where(u => u.currentField == Field(2, 3)).ToList();
             Assert.NotEmpty(hit);
             Assert.All(hit, u => Assert.True(Has(u, BuffTypes.Burning)));
