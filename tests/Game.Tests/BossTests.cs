@@ -72,6 +72,35 @@ namespace Game.Tests
             Assert.True(PlayerPrefSave.GetFinishedLevels()["1-Boss"].VictoryStar);
         }
 
+        // A kept path of one field the boss has left is replanned from where it stands; with every
+        // field frozen no route is left and the boss draws none, without errors.
+        [Fact]
+        public void World1BossReplansAOneFieldPathAndDrawsNoneWhenEveryRouteIsBlocked()
+        {
+            Start("Levels/World1/1-Boss");
+            Program.Run("frames 300");
+            BossUnit boss = UnityEngine.Object.FindObjectOfType<BossUnit>();
+            var ai = boss.GetComponent<Brimerel.AiScripts.BossAI>();
+            string errors = null;
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
+            Application.logMessageReceived += log;
+            try
+            {
+                ai.CurrentPath = new System.Collections.Generic.List<Brimerel.GenerationScripts.Field> { boss.currentField.GetNeighbors().First(f => f) };
+                Program.Run("frames 2");
+                Assert.Same(boss.currentField, ai.CurrentPath[0]);
+                foreach (var field in Brimerel.GenerationScripts.FieldGeneration.main.GetFields())
+                    field.FreezeField(60);
+                Program.Run("frames 60");
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Empty(ai.CurrentPath);
+            Assert.Null(errors);
+        }
+
         // Starts the World 2 boss level and waits until the snake has come up and spawns knights.
         BossDamagePart Snake()
         {
@@ -133,6 +162,51 @@ namespace Game.Tests
             Assert.True(Victory(() => Array.ForEach(crystals, c => { if (c) c.GiveDamage(30, null); })));
             Assert.True(boss.Defeated);
             Assert.True(PlayerPrefSave.GetFinishedLevels()["3-Boss"].VictoryStar);
+        }
+
+        // On the ground each spawn of an interval goes toward another free neighbour of the
+        // alchemist's field; more spawns than free neighbours end the interval there.
+        [Fact]
+        public void World3GroundSpawnsOfAnIntervalGoTowardDifferentNeighbours()
+        {
+            Start("Levels/World3/3-Boss");
+            Program.Run("frames 60");
+            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            boss.SpawnPerIntervallStage2 = 5;
+            for (int i = 0; i < 10 && boss.CurrentStage != Boss3Stage.OnGround; i++)
+            {
+                boss.GiveDamage(30, null);
+                Program.Run("frames 1");
+            }
+            var before = Unit.UnitList.ToList();
+            var towards = new System.Collections.Generic.Dictionary<Unit, Brimerel.GenerationScripts.Field>();
+            string errors = null;
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
+            Application.logMessageReceived += log;
+            for (int i = 0; i < 300; i++)
+            {
+                Program.Run("frames 1");
+                foreach (Unit unit in Unit.UnitList.Where(u => u.Team == boss.Team && !before.Contains(u) && !towards.ContainsKey(u)))
+                    towards[unit] = unit.nextField;
+            }
+            Application.logMessageReceived -= log;
+            Assert.Null(errors);
+            Assert.InRange(towards.Count, 2, 4);
+            Assert.Equal(towards.Count, towards.Values.Distinct().Count());
+        }
+
+        // Right after the castle click no knight of the player stands on the map yet: the rock
+        // meant for one is not thrown.
+        [Fact]
+        public void World3RockAtAnEnemyKnightWithNoneOnTheMapIsNotThrown()
+        {
+            Start("Levels/World3/3-Boss");
+            Program.Run("frames 2");
+            BossWorld3 boss = UnityEngine.Object.FindObjectOfType<BossWorld3>();
+            Assert.DoesNotContain(Unit.UnitList, u => u.Team != boss.Team);
+            var attacks = (BossWorld3Attacks)typeof(BossWorld3).GetField("_attackScript", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(boss);
+            attacks.ThrowRockToRandomEnemyUnit();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Rock>());
         }
 
         [Fact]

@@ -75,7 +75,10 @@ namespace Game.Tests
             Assert.DoesNotContain(Unit.UnitList, u => Has(u, BuffTypes.Burning));
             // Nine tenths down its fall from 40 above the field.
             Assert.InRange(GameObject.Find("MeteorRock(Clone)").transform.position.y - Field(2, 3).transform.position.y, 2f, 6f);
-            Run.Run("seconds 0.6");
+            // The knights on the field in the frame of the impact (within 0.6 s); one that steps on
+            // later burns from the next tick on.
+            for (int i = 0; i < 36 && !Unit.UnitList.Any(u => Has(u, BuffTypes.Burning)); i++)
+                Run.Run("frames 1");
             var hit = Unit.UnitList.Where(u => u.currentField == Field(2, 3)).ToList();
             Assert.NotEmpty(hit);
             Assert.All(hit, u => Assert.True(Has(u, BuffTypes.Burning)));
