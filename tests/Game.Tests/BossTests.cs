@@ -81,10 +81,7 @@ namespace Game.Tests
             Program.Run("frames 300");
             BossUnit boss = UnityEngine.Object.FindObjectOfType<BossUnit>();
             var ai = boss.GetComponent<Brimerel.AiScripts.BossAI>();
-            string errors = null;
-            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
-            Application.logMessageReceived += log;
-            try
+            string errors = PlayTests.Exceptions(() =>
             {
                 ai.CurrentPath = new System.Collections.Generic.List<Brimerel.GenerationScripts.Field> { boss.currentField.GetNeighbors().First(f => f) };
                 Program.Run("frames 2");
@@ -92,11 +89,7 @@ namespace Game.Tests
                 foreach (var field in Brimerel.GenerationScripts.FieldGeneration.main.GetFields())
                     field.FreezeField(60);
                 Program.Run("frames 60");
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            });
             Assert.Empty(ai.CurrentPath);
             Assert.Null(errors);
         }
@@ -180,17 +173,15 @@ namespace Game.Tests
             }
             var before = Unit.UnitList.ToList();
             var towards = new System.Collections.Generic.Dictionary<Unit, Brimerel.GenerationScripts.Field>();
-            string errors = null;
-            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
-            Application.logMessageReceived += log;
-            for (int i = 0; i < 300; i++)
+            Assert.Null(PlayTests.Exceptions(() =>
             {
-                Program.Run("frames 1");
-                foreach (Unit unit in Unit.UnitList.Where(u => u.Team == boss.Team && !before.Contains(u) && !towards.ContainsKey(u)))
-                    towards[unit] = unit.nextField;
-            }
-            Application.logMessageReceived -= log;
-            Assert.Null(errors);
+                for (int i = 0; i < 300; i++)
+                {
+                    Program.Run("frames 1");
+                    foreach (Unit unit in Unit.UnitList.Where(u => u.Team == boss.Team && !before.Contains(u) && !towards.ContainsKey(u)))
+                        towards[unit] = unit.nextField;
+                }
+            }));
             Assert.InRange(towards.Count, 2, 4);
             Assert.Equal(towards.Count, towards.Values.Distinct().Count());
         }

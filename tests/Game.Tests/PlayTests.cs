@@ -239,6 +239,23 @@ namespace Game.Tests
             Assert.Equal(PlayerController.main.minZoom, Camera.main.orthographicSize);
         }
 
+        // Runs the steps and gives the text of the exceptions they logged (null: none).
+        internal static string Exceptions(Action steps)
+        {
+            string errors = null;
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors += text; };
+            Application.logMessageReceived += log;
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return errors;
+        }
+
         // A second finger during a path drag throws the half-drawn path away; the finger left on the
         // screen then draws nothing, and the next press draws again.
         [Fact]
@@ -247,14 +264,12 @@ namespace Game.Tests
             Field[,] fields = StartLevel(data);
             Program.Run("tap field 1 5");
             Program.Run("seconds 1");
-            var errors = new List<string>();
-            Application.LogCallback log = (m, s, t) => { if (t == LogType.Exception) errors.Add(m); };
-            Application.logMessageReceived += log;
-            foreach (string step in new[] { "press field 1 4", "drag field 1 3", "finger 400 540", "finger", "drag field 0 3", "release field 0 3",
-                "press field 1 4", "drag field 1 3", "release field 1 3" })
-                Program.Run(step);
-            Application.logMessageReceived -= log;
-            Assert.Empty(errors);
+            Assert.Null(Exceptions(() =>
+            {
+                foreach (string step in new[] { "press field 1 4", "drag field 1 3", "finger 400 540", "finger", "drag field 0 3", "release field 0 3",
+                    "press field 1 4", "drag field 1 3", "release field 1 3" })
+                    Program.Run(step);
+            }));
             Assert.Null(fields[1, 3].getNextField(0));
             Assert.Same(fields[1, 3], fields[1, 4].getNextField(0));
         }
