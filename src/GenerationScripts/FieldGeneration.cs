@@ -130,21 +130,21 @@ namespace Brimerel.GenerationScripts
         {
 			Dictionary<string, ArrayList> fields = new Dictionary<string, ArrayList>();
 			Dictionary<string, int> count = new Dictionary<string, int>();
-			ArrayList keine_Ahnung = new ArrayList();
-			keine_Ahnung.AddRange(FieldParent.GetComponentsInChildren<MeshRenderer>());
-			keine_Ahnung.Remove(FieldParent.GetComponent<MeshRenderer>());
-			foreach (MeshRenderer od in keine_Ahnung)
+			ArrayList renderers = new ArrayList();
+			renderers.AddRange(FieldParent.GetComponentsInChildren<MeshRenderer>());
+			renderers.Remove(FieldParent.GetComponent<MeshRenderer>());
+			foreach (MeshRenderer meshRenderer in renderers)
 			{
-				if (od.enabled && od.gameObject.isStatic)
+				if (meshRenderer.enabled && meshRenderer.gameObject.isStatic)
 				{
-					string name = od.sharedMaterial.name;
+					string name = meshRenderer.sharedMaterial.name;
 					if (count.ContainsKey(name))
 					{
                         int c = count[name];
                         int a = 1;
                         while (count.ContainsKey(name) && c>maxVerteciesCount)
                         {
-                            name = od.sharedMaterial.name + a;
+                            name = meshRenderer.sharedMaterial.name + a;
 							if (count.ContainsKey(name))
 							{
 								c = count[name];
@@ -157,8 +157,8 @@ namespace Brimerel.GenerationScripts
 						fields.Add(name, new ArrayList());
 						count.Add(name, 0);
 					}
-					od.enabled = false;
-					MeshFilter meshFilter = od.GetComponent<MeshFilter>();
+					meshRenderer.enabled = false;
+					MeshFilter meshFilter = meshRenderer.GetComponent<MeshFilter>();
 					count[name] += meshFilter.mesh.vertexCount;
 					fields[name].Add(meshFilter);
 				}
