@@ -99,10 +99,10 @@ namespace Brimerel.GenerationScripts
 			generateDirt();
 			batchStaticField();
 
-			NetworkServer.RegisterHandler((short)51, OnFieldUpdated);
-			NetworkServer.RegisterHandler((short)50, OnFieldUpdated);
+			NetworkServer.RegisterHandler(Field.FieldMessageDeletedMsgTyp, OnFieldUpdated);
+			NetworkServer.RegisterHandler(Field.FieldMessageCreatedMsgTyp, OnFieldUpdated);
 			//client das field einfriert
-			manager.client.RegisterHandler((short)52, OnFreezeUpdated);
+			manager.client.RegisterHandler(Field.FieldMessageUpdateFreeze, OnFreezeUpdated);
 			LoadingScreen.SendFinishBuilding(1);
 		}
 
@@ -213,10 +213,10 @@ namespace Brimerel.GenerationScripts
 			{
 				return;
 			}
-			if(netMsg.msgType == 50)
+			if(netMsg.msgType == Field.FieldMessageCreatedMsgTyp)
 			{
 				field.nextFields[msg.Player].Add(Fields[msg.NNext, msg.MNext].GetComponent<Field>());
-			} else if(netMsg.msgType == 51)
+			} else if(netMsg.msgType == Field.FieldMessageDeletedMsgTyp)
 			{
 				field.nextFields[msg.Player].Remove(Fields[msg.NNext, msg.MNext].GetComponent<Field>());
 			}
