@@ -173,7 +173,7 @@ namespace Brimerel.GenerationScripts
                 // field, with its X angle forced to 90 degrees.
                 Quaternion iceRotation = _FieldRotation;
                 iceRotation.eulerAngles = new Vector3(90f, iceRotation.eulerAngles.y, iceRotation.eulerAngles.z);
-                iceOverlay = Instantiate(FieldGeneration.main.GetSkin().IceOverlays[UnityEngine.Random.Range(0, FieldGeneration.main.GetSkin().IceOverlays.Count)], currentFieldObject.transform.position, iceRotation) as GameObject;
+                iceOverlay = Instantiate(FieldGeneration.main.GetSkin().IceOverlays[UnityEngine.Random.Range(0, FieldGeneration.main.GetSkin().IceOverlays.Count)], currentFieldObject.transform.position, iceRotation);
             }
         }
         public void UnFreezeField()
@@ -314,7 +314,7 @@ namespace Brimerel.GenerationScripts
                         // Base, ground and mountain models get a random yaw in steps of 90 degrees
                         // (0, 90, 180 or 270). The other types keep the prefab's own rotation.
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4) * 90, quaternion.eulerAngles.z);
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.EMPTY:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Ground);
@@ -323,7 +323,7 @@ namespace Brimerel.GenerationScripts
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4)*90, quaternion.eulerAngles.z);
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.RED:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Red);
@@ -331,7 +331,7 @@ namespace Brimerel.GenerationScripts
                         _FieldModel = weightedList[(int)random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.GREEN:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Green);
@@ -339,7 +339,7 @@ namespace Brimerel.GenerationScripts
                         _FieldModel = weightedList[(int)random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.BLUE:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Blue);
@@ -347,7 +347,7 @@ namespace Brimerel.GenerationScripts
                         _FieldModel = weightedList[(int)random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.MOUNTAIN:
                         
@@ -357,20 +357,20 @@ namespace Brimerel.GenerationScripts
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4) * 90, quaternion.eulerAngles.z);
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
 
                         break;
                     case FieldType.HOLE:
                         _FieldModel = skin.Field_Objects.Hole;
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
                         break;
                     case FieldType.WATER:
                         _FieldModel = skin.Field_Objects.Water;
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
                         break;
                     case FieldType.WALL:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Wall);
@@ -378,7 +378,7 @@ namespace Brimerel.GenerationScripts
                         _FieldModel = weightedList[(int)random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
                         break;
                 }
                 if (new_field != null)
@@ -595,7 +595,7 @@ namespace Brimerel.GenerationScripts
             // arrow spawns at the midpoint between the two field centres.
             SpawnRotation.eulerAngles -= new Vector3(0f, -90f, 0f);
             
-            GameObject arrow = (GameObject)Instantiate(
+            GameObject arrow = Instantiate(
                     fieldscriptObject.Gamefield.Prefab_ARROW,
                     (this.transform.position + differenz * 0.5f),
                     SpawnRotation
@@ -758,7 +758,7 @@ namespace Brimerel.GenerationScripts
         {
             var weightedList = LevelSkin.generateWeightRandomList(FieldGeneration.main.GetSkin().Field_Objects.Mountain2x1);
             var random = UnityEngine.Random.Range(0, weightedList.Length);
-            _FieldModel = weightedList[(int)random];
+            _FieldModel = weightedList[random];
             // Both halves share the model chosen here. The field passed in becomes part two and
             // faces back toward this field.
             this.SetSecondMountainField(_FieldModel, f, false);
@@ -785,11 +785,11 @@ namespace Brimerel.GenerationScripts
             if (second)
             {
 
-                new_field = Instantiate(_FieldModel.MountainPart2, position, quaternion) as GameObject;
+                new_field = Instantiate(_FieldModel.MountainPart2, position, quaternion);
             }
             else
             {
-                new_field = Instantiate(_FieldModel.MountainPart1, position, quaternion) as GameObject;
+                new_field = Instantiate(_FieldModel.MountainPart1, position, quaternion);
             }
             new_field.transform.SetParent(transform);
             this.currentFieldObject = new_field;

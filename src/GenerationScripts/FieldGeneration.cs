@@ -251,7 +251,7 @@ namespace Brimerel.GenerationScripts
 		//erstellt bzw inizialisiert jedes einzelne Feld
 		public void createField(int i, int j, float x, float y, Quaternion rotation)
 		{
-			GameObject field = Instantiate(Gamefield.Prefab_Field, new Vector3(x, 0.01f, y), rotation) as GameObject;
+			GameObject field = Instantiate(Gamefield.Prefab_Field, new Vector3(x, 0.01f, y), rotation);
 			Field feldScript = field.GetComponent<Field>();
 			Fields[j, i] = feldScript;
 			if (calculateBaseField(x, y))
@@ -721,7 +721,7 @@ namespace Brimerel.GenerationScripts
 			Quaternion rotation = Quaternion.LookRotation(-(field.transform.position - Fields[n / 2, m / 2].transform.position).normalized);
 
 			GameObject baseObject = Instantiate(Gamefield.Prefab_Base, new Vector3
-				(field.transform.position.x, 0, field.transform.position.z), rotation) as GameObject;
+				(field.transform.position.x, 0, field.transform.position.z), rotation);
 			NetworkServer.Spawn(baseObject);
 			Settings.main.GenerateUnitMeshesForPlayer(p, t, Knight.GetComponent<Unit>().ownMeshRenderer.sharedMesh);
 			baseObject.GetComponent<Base>().ChangePlayerAndTeam(p, t);
@@ -752,7 +752,7 @@ namespace Brimerel.GenerationScripts
 				spawnField = Fields[field.n, field.m - 1].GetComponent<Field>();
 			}
 
-			GameObject spawnObject = Instantiate(Gamefield.Prefab_Spawn, spwVector, rotation) as GameObject;
+			GameObject spawnObject = Instantiate(Gamefield.Prefab_Spawn, spwVector, rotation);
 			NetworkServer.Spawn(spawnObject);
 			baseObject.GetComponent<Base>().SpawnPoint = spawnObject;
 			spawnObject.GetComponent<SpawnScript>().BaseScript = baseObject.GetComponent<Base>();
@@ -960,13 +960,13 @@ namespace Brimerel.GenerationScripts
 			{
 				s = DirtLast[UnityEngine.Random.Range(0,DirtLast.Length)]; 
 			}
-			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 			t.transform.parent = DirtParent.transform;
 			createVerticalUV(t,DirtGradientStart,DirtGradientEnd);
 			if (h == 0)
 			{
 				GameObject s2 = DirtFirst[UnityEngine.Random.Range(0,DirtFirst.Length)];
-				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 				t2.transform.parent = DirtParent.transform;
 				createVerticalUV(t2,DirtGradientStart,DirtGradientEnd);
 			}
@@ -984,7 +984,7 @@ namespace Brimerel.GenerationScripts
 			{
 				s = DirtInnerLast[UnityEngine.Random.Range(0,DirtInnerLast.Length)]; 
 			}
-			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 			t.transform.parent = DirtParent.transform;
 			if (flip)
 			{
@@ -994,7 +994,7 @@ namespace Brimerel.GenerationScripts
 			if (h == 0)
 			{
 				GameObject s2 = DirtInnerFirst[UnityEngine.Random.Range(0,DirtInnerFirst.Length)];
-				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 				t2.transform.parent = DirtParent.transform;
 				createVerticalUV(t2,DirtGradientStart,DirtGradientEnd);
 				if (flip)
@@ -1027,7 +1027,7 @@ namespace Brimerel.GenerationScripts
 			{
 				s = DirtOuterLast[UnityEngine.Random.Range(0,DirtOuterLast.Length)]; 
 			}
-			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 			t.transform.parent = DirtParent.transform;
 			if (flip)
 			{
@@ -1037,7 +1037,7 @@ namespace Brimerel.GenerationScripts
 			if (h == 0)
 			{
 				GameObject s2 = DirtOuterFirst[UnityEngine.Random.Range(0,DirtOuterFirst.Length)];
-				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 				t2.transform.parent = DirtParent.transform;
 				createVerticalUV(t2,DirtGradientStart,DirtGradientEnd);
 				if (flip)
@@ -1417,7 +1417,7 @@ namespace Brimerel.GenerationScripts
 					Color32[] newColors = new Color32[9];
 					for (int i = 0; i < 9; i++)
 					{
-						newColors[i] = (Color)new Color(1, 1, 0, 1);
+						newColors[i] = new Color(1, 1, 0, 1);
 					}
 					newColors[0] = Color.black;
 					if (hasWaterfall)
@@ -1522,7 +1522,7 @@ namespace Brimerel.GenerationScripts
 					uvs.AddRange(newUv);
 					colors.AddRange(newColors);
 					triangles.AddRange(newTriangles);
-					GameObject waterParticles = Instantiate(GetSkin().WaterParticles, new Vector3(field.transform.position.x, container.transform.position.y + 0.1f, field.transform.position.z), Quaternion.Euler(90, 0, 0)) as GameObject;
+					GameObject waterParticles = Instantiate(GetSkin().WaterParticles, new Vector3(field.transform.position.x, container.transform.position.y + 0.1f, field.transform.position.z), Quaternion.Euler(90, 0, 0));
 					waterParticles.transform.SetParent(container.transform, true);
 					currentloop++;
 				}
@@ -1839,7 +1839,7 @@ namespace Brimerel.GenerationScripts
 						{
 							rotation = Quaternion.LookRotation(neighbours[0].transform.position - field.transform.position);
 						}
-						GameObject intersection = Instantiate(o, field.transform.position, rotation) as GameObject;
+						GameObject intersection = Instantiate(o, field.transform.position, rotation);
 						intersection.transform.SetParent(field.transform);
 					}
 					else
@@ -1885,7 +1885,7 @@ namespace Brimerel.GenerationScripts
 									rotation = Quaternion.LookRotation(field.transform.position - neighbours[0].transform.position);
 								}
 							}
-							GameObject part = Instantiate(o, connected[i].transform.position, rotation) as GameObject;
+							GameObject part = Instantiate(o, connected[i].transform.position, rotation);
 							part.transform.SetParent(field.transform);
 						}
 					}

@@ -14,7 +14,7 @@ public class MeshUtilityInstant : MonoBehaviour {
         if (skinnedMeshRenderer) {
             // A copy is made so recolouring leaves the shared asset used by other renderers
             // untouched.
-            mesh = (Mesh) Instantiate(skinnedMeshRenderer.sharedMesh);
+            mesh = Instantiate(skinnedMeshRenderer.sharedMesh);
             skinnedMeshRenderer.sharedMesh = mesh;
         }
 
