@@ -209,7 +209,7 @@ namespace Brimerel.GenerationScripts
 				return;
 			}
 			Field field = Fields[msg.N, msg.M].GetComponent<Field>();
-			if (msg.Player < 0 || msg.Player >= ((ICollection)field.nextFields).Count)
+			if (msg.Player < 0 || msg.Player >= field.nextFields.Length)
 			{
 				return;
 			}
