@@ -725,12 +725,12 @@ namespace Brimerel.GenerationScripts
         public void batchField()
         {
             Dictionary<string, GameObject> batches = new Dictionary<string, GameObject>();
-            var objectList = currentFieldObject;
+            var fieldObject = currentFieldObject;
             ArrayList tmpList = new ArrayList();
-            tmpList.AddRange(objectList.GetComponentsInChildren<MeshRenderer>());
+            tmpList.AddRange(fieldObject.GetComponentsInChildren<MeshRenderer>());
             // The root renderer is removed from the list so that only child meshes are grouped.
             // Renderers that are disabled or animated stay where they are and are not batched.
-            tmpList.Remove(objectList.GetComponent<MeshRenderer>());
+            tmpList.Remove(fieldObject.GetComponent<MeshRenderer>());
             foreach (MeshRenderer mr in tmpList)
             {
                 if (mr.enabled && mr.GetComponent<Animator>() == null)
