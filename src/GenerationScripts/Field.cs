@@ -686,8 +686,7 @@ namespace Brimerel.GenerationScripts
 
         public bool HasNeighbor(Field field)
         {
-            Field[] fs = GetNeighbors();
-            foreach (Field f in fs)
+            foreach (Field f in GetNeighbors())
             {
                 if (field == f)
                     return true;

@@ -1309,8 +1309,7 @@ namespace Brimerel.GenerationScripts
 				if (!placedfields.Contains(field) && field.GetFieldType() == FieldType.MOUNTAIN)
 				{
 					bool placed = false;
-					Field[] nbs = field.GetNeighbors();
-					foreach (Field neighbor in nbs)
+					foreach (Field neighbor in field.GetNeighbors())
 					{
 						if (UnityEngine.Random.Range(0, 4) == 0 && neighbor != null && neighbor.GetFieldType() == FieldType.MOUNTAIN && !placedfields.Contains(neighbor) && GetSkin().Field_Objects.Mountain2x1.Length > 0)
 						{
