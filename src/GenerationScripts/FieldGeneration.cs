@@ -1540,7 +1540,7 @@ namespace Brimerel.GenerationScripts
 
 						foreach (Vector3 startPoint in startPoints)
 						{
-							int b = direction[0];
+							int currentdir = direction[0];
 							direction.RemoveAt(0);
 							bool hasWaterFall = false;
 							bool goesRight = false;
@@ -1552,17 +1552,17 @@ namespace Brimerel.GenerationScripts
 									List<Vector3> neighborStartPoints = new List<Vector3>();
 									List<int> neighborDirections = new List<int>();
 									GetWaterfallStartPointsAndDirections(neighbor, out neighborStartPoints, out neighborDirections);
-									if (neighborDirections.Contains(b))
+									if (neighborDirections.Contains(currentdir))
 									{
 										hasWaterFall = true;
 										Vector3 dir = startPoint - field.transform.position;
-										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
-											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
+										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
+											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
 										{
 											goesLeft = true;
 										}
-										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
-											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
+										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
+											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
 										{ }
 										else
 										{
