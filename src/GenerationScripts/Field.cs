@@ -483,9 +483,8 @@ namespace Brimerel.GenerationScripts
                 // The sample points run from the ratio 0.1 up to 1.0, so this field's own centre
                 // is never tested. With _CheckInterval at 10, the points for a neighbour 10 units
                 // away fall 1, 2, ... 10 units along the line, and the last one is the target's
-                // centre. The divisor is the literal 10 and not _CheckInterval, so changing the
-                // constant alone changes how many points are tested but not their spacing.
-                p = Vector2.Lerp(point2, point1, i * 1f / 10f);
+                // centre.
+                p = Vector2.Lerp(point2, point1, i * 1f / _CheckInterval);
 
                 // Both fields' rectangle lists are checked at every sample point, so an obstacle
                 // registered on either end blocks the line between them.
