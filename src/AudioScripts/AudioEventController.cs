@@ -27,10 +27,10 @@ namespace Brimerel.AudioScripts {
 			Field field;
 			var fArray = fieldGeneration.GetFields();
 			// The field list is captured once, so the grid must exist before this Start runs.
-			var endl = fArray.GetLength(0);
-			var endr = fArray.GetLength(1);
-			for (var i = 0; i < endl; i++) {
-				for (var j = 0; j < endr; j++) {
+			var width = fArray.GetLength(0);
+			var height = fArray.GetLength(1);
+			for (var i = 0; i < width; i++) {
+				for (var j = 0; j < height; j++) {
 					field = fArray[i, j];
 					fields.Add(field);
 				}
