@@ -41,9 +41,9 @@ namespace Brimerel.AudioScripts
         /// Picks one random clip from the array for the type; Random.Range with ints excludes the
         /// upper bound, so every index is valid, but an empty array throws.
         /// </summary>
-        public void PlaySound(SfxSoundTypes soundString)
+        public void PlaySound(SfxSoundTypes soundType)
         {
-            switch (soundString)
+            switch (soundType)
             {
                 case SfxSoundTypes.Button:
                     buttonClickSounds[Random.Range(0, buttonClickSounds.Length)].Play();
