@@ -92,8 +92,7 @@ namespace Brimerel.Log
             if (is_readonly)
             {
                 Line++;
-                string i = rw.ReadLine();
-                return i.Split(FieldSeparator);
+                return rw.ReadLine().Split(FieldSeparator);
                 
             }
             return new String[1];
