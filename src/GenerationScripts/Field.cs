@@ -293,7 +293,7 @@ namespace Brimerel.GenerationScripts
                 }
 
                 Quaternion quaternion = new Quaternion();
-                float random = 0;
+                int random = 0;
                 GameObject new_field=null;
 
                 LevelSkin.FieldObjectModel[] weightedList = new LevelSkin.FieldObjectModel[0];
@@ -308,7 +308,7 @@ namespace Brimerel.GenerationScripts
                         // index stays below weightedList.Length. An empty weighted list would
                         // throw here.
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         // Base, ground and mountain models get a random yaw in steps of 90 degrees
@@ -319,7 +319,7 @@ namespace Brimerel.GenerationScripts
                     case FieldType.EMPTY:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Ground);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4)*90, quaternion.eulerAngles.z);
@@ -328,7 +328,7 @@ namespace Brimerel.GenerationScripts
                     case FieldType.RED:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Red);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
@@ -336,7 +336,7 @@ namespace Brimerel.GenerationScripts
                     case FieldType.GREEN:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Green);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
@@ -344,7 +344,7 @@ namespace Brimerel.GenerationScripts
                     case FieldType.BLUE:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Blue);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
@@ -353,7 +353,7 @@ namespace Brimerel.GenerationScripts
                         
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Mountain);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4) * 90, quaternion.eulerAngles.z);
@@ -375,7 +375,7 @@ namespace Brimerel.GenerationScripts
                     case FieldType.WALL:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Wall);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
