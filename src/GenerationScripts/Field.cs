@@ -173,7 +173,7 @@ namespace Brimerel.GenerationScripts
                 // field, with its X angle forced to 90 degrees.
                 Quaternion iceRotation = _FieldRotation;
                 iceRotation.eulerAngles = new Vector3(90f, iceRotation.eulerAngles.y, iceRotation.eulerAngles.z);
-                iceOverlay = Instantiate(FieldGeneration.main.GetSkin().IceOverlays[UnityEngine.Random.Range(0, FieldGeneration.main.GetSkin().IceOverlays.Count)], currentFieldObject.transform.position, iceRotation) as GameObject;
+                iceOverlay = Instantiate(FieldGeneration.main.GetSkin().IceOverlays[UnityEngine.Random.Range(0, FieldGeneration.main.GetSkin().IceOverlays.Count)], currentFieldObject.transform.position, iceRotation);
             }
         }
         public void UnFreezeField()
@@ -293,7 +293,7 @@ namespace Brimerel.GenerationScripts
                 }
 
                 Quaternion quaternion = new Quaternion();
-                float random = 0;
+                int random = 0;
                 GameObject new_field=null;
 
                 LevelSkin.FieldObjectModel[] weightedList = new LevelSkin.FieldObjectModel[0];
@@ -308,77 +308,77 @@ namespace Brimerel.GenerationScripts
                         // index stays below weightedList.Length. An empty weighted list would
                         // throw here.
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         // Base, ground and mountain models get a random yaw in steps of 90 degrees
                         // (0, 90, 180 or 270). The other types keep the prefab's own rotation.
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4) * 90, quaternion.eulerAngles.z);
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.EMPTY:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Ground);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4)*90, quaternion.eulerAngles.z);
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.RED:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Red);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.GREEN:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Green);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.BLUE:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Blue);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
                         break;
                     case FieldType.MOUNTAIN:
                         
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Mountain);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
                         quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, UnityEngine.Random.Range(0, 4) * 90, quaternion.eulerAngles.z);
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, quaternion);
 
                         break;
                     case FieldType.HOLE:
                         _FieldModel = skin.Field_Objects.Hole;
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
                         break;
                     case FieldType.WATER:
                         _FieldModel = skin.Field_Objects.Water;
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
                         break;
                     case FieldType.WALL:
                         weightedList = LevelSkin.generateWeightRandomList(skin.Field_Objects.Wall);
                         random = UnityEngine.Random.Range(0, weightedList.Length);
-                        _FieldModel = weightedList[(int)random];
+                        _FieldModel = weightedList[random];
 
                         quaternion = _FieldModel.NormalPrefab.transform.rotation;
-                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation) as GameObject;
+                        new_field = Instantiate(_FieldModel.NormalPrefab, position, _FieldModel.NormalPrefab.transform.rotation);
                         break;
                 }
                 if (new_field != null)
@@ -483,9 +483,8 @@ namespace Brimerel.GenerationScripts
                 // The sample points run from the ratio 0.1 up to 1.0, so this field's own centre
                 // is never tested. With _CheckInterval at 10, the points for a neighbour 10 units
                 // away fall 1, 2, ... 10 units along the line, and the last one is the target's
-                // centre. The divisor is the literal 10 and not _CheckInterval, so changing the
-                // constant alone changes how many points are tested but not their spacing.
-                p = Vector2.Lerp(point2, point1, i * 1f / 10f);
+                // centre.
+                p = Vector2.Lerp(point2, point1, i * 1f / _CheckInterval);
 
                 // Both fields' rectangle lists are checked at every sample point, so an obstacle
                 // registered on either end blocks the line between them.
@@ -595,7 +594,7 @@ namespace Brimerel.GenerationScripts
             // arrow spawns at the midpoint between the two field centres.
             SpawnRotation.eulerAngles -= new Vector3(0f, -90f, 0f);
             
-            GameObject arrow = (GameObject)Instantiate(
+            GameObject arrow = Instantiate(
                     fieldscriptObject.Gamefield.Prefab_ARROW,
                     (this.transform.position + differenz * 0.5f),
                     SpawnRotation
@@ -686,8 +685,7 @@ namespace Brimerel.GenerationScripts
 
         public bool HasNeighbor(Field field)
         {
-            Field[] fs = GetNeighbors();
-            foreach (Field f in fs)
+            foreach (Field f in GetNeighbors())
             {
                 if (field == f)
                     return true;
@@ -725,12 +723,12 @@ namespace Brimerel.GenerationScripts
         public void batchField()
         {
             Dictionary<string, GameObject> batches = new Dictionary<string, GameObject>();
-            var objectList = currentFieldObject;
+            var fieldObject = currentFieldObject;
             ArrayList tmpList = new ArrayList();
-            tmpList.AddRange(objectList.GetComponentsInChildren<MeshRenderer>());
+            tmpList.AddRange(fieldObject.GetComponentsInChildren<MeshRenderer>());
             // The root renderer is removed from the list so that only child meshes are grouped.
             // Renderers that are disabled or animated stay where they are and are not batched.
-            tmpList.Remove(objectList.GetComponent<MeshRenderer>());
+            tmpList.Remove(fieldObject.GetComponent<MeshRenderer>());
             foreach (MeshRenderer mr in tmpList)
             {
                 if (mr.enabled && mr.GetComponent<Animator>() == null)
@@ -758,7 +756,7 @@ namespace Brimerel.GenerationScripts
         {
             var weightedList = LevelSkin.generateWeightRandomList(FieldGeneration.main.GetSkin().Field_Objects.Mountain2x1);
             var random = UnityEngine.Random.Range(0, weightedList.Length);
-            _FieldModel = weightedList[(int)random];
+            _FieldModel = weightedList[random];
             // Both halves share the model chosen here. The field passed in becomes part two and
             // faces back toward this field.
             this.SetSecondMountainField(_FieldModel, f, false);
@@ -785,11 +783,11 @@ namespace Brimerel.GenerationScripts
             if (second)
             {
 
-                new_field = Instantiate(_FieldModel.MountainPart2, position, quaternion) as GameObject;
+                new_field = Instantiate(_FieldModel.MountainPart2, position, quaternion);
             }
             else
             {
-                new_field = Instantiate(_FieldModel.MountainPart1, position, quaternion) as GameObject;
+                new_field = Instantiate(_FieldModel.MountainPart1, position, quaternion);
             }
             new_field.transform.SetParent(transform);
             this.currentFieldObject = new_field;

@@ -99,10 +99,10 @@ namespace Brimerel.GenerationScripts
 			generateDirt();
 			batchStaticField();
 
-			NetworkServer.RegisterHandler((short)51, OnFieldUpdated);
-			NetworkServer.RegisterHandler((short)50, OnFieldUpdated);
+			NetworkServer.RegisterHandler(Field.FieldMessageDeletedMsgTyp, OnFieldUpdated);
+			NetworkServer.RegisterHandler(Field.FieldMessageCreatedMsgTyp, OnFieldUpdated);
 			//client das field einfriert
-			manager.client.RegisterHandler((short)52, OnFreezeUpdated);
+			manager.client.RegisterHandler(Field.FieldMessageUpdateFreeze, OnFreezeUpdated);
 			LoadingScreen.SendFinishBuilding(1);
 		}
 
@@ -130,21 +130,21 @@ namespace Brimerel.GenerationScripts
         {
 			Dictionary<string, ArrayList> fields = new Dictionary<string, ArrayList>();
 			Dictionary<string, int> count = new Dictionary<string, int>();
-			ArrayList keine_Ahnung = new ArrayList();
-			keine_Ahnung.AddRange(FieldParent.GetComponentsInChildren<MeshRenderer>());
-			keine_Ahnung.Remove(FieldParent.GetComponent<MeshRenderer>());
-			foreach (MeshRenderer od in keine_Ahnung)
+			ArrayList renderers = new ArrayList();
+			renderers.AddRange(FieldParent.GetComponentsInChildren<MeshRenderer>());
+			renderers.Remove(FieldParent.GetComponent<MeshRenderer>());
+			foreach (MeshRenderer meshRenderer in renderers)
 			{
-				if (od.enabled && od.gameObject.isStatic)
+				if (meshRenderer.enabled && meshRenderer.gameObject.isStatic)
 				{
-					string name = od.sharedMaterial.name;
+					string name = meshRenderer.sharedMaterial.name;
 					if (count.ContainsKey(name))
 					{
                         int c = count[name];
                         int a = 1;
                         while (count.ContainsKey(name) && c>maxVerteciesCount)
                         {
-                            name = od.sharedMaterial.name + a;
+                            name = meshRenderer.sharedMaterial.name + a;
 							if (count.ContainsKey(name))
 							{
 								c = count[name];
@@ -157,8 +157,8 @@ namespace Brimerel.GenerationScripts
 						fields.Add(name, new ArrayList());
 						count.Add(name, 0);
 					}
-					od.enabled = false;
-					MeshFilter meshFilter = od.GetComponent<MeshFilter>();
+					meshRenderer.enabled = false;
+					MeshFilter meshFilter = meshRenderer.GetComponent<MeshFilter>();
 					count[name] += meshFilter.mesh.vertexCount;
 					fields[name].Add(meshFilter);
 				}
@@ -209,14 +209,14 @@ namespace Brimerel.GenerationScripts
 				return;
 			}
 			Field field = Fields[msg.N, msg.M].GetComponent<Field>();
-			if (msg.Player < 0 || msg.Player >= ((ICollection)field.nextFields).Count)
+			if (msg.Player < 0 || msg.Player >= field.nextFields.Length)
 			{
 				return;
 			}
-			if(netMsg.msgType == 50)
+			if(netMsg.msgType == Field.FieldMessageCreatedMsgTyp)
 			{
 				field.nextFields[msg.Player].Add(Fields[msg.NNext, msg.MNext].GetComponent<Field>());
-			} else if(netMsg.msgType == 51)
+			} else if(netMsg.msgType == Field.FieldMessageDeletedMsgTyp)
 			{
 				field.nextFields[msg.Player].Remove(Fields[msg.NNext, msg.MNext].GetComponent<Field>());
 			}
@@ -251,7 +251,7 @@ namespace Brimerel.GenerationScripts
 		//erstellt bzw inizialisiert jedes einzelne Feld
 		public void createField(int i, int j, float x, float y, Quaternion rotation)
 		{
-			GameObject field = Instantiate(Gamefield.Prefab_Field, new Vector3(x, 0.01f, y), rotation) as GameObject;
+			GameObject field = Instantiate(Gamefield.Prefab_Field, new Vector3(x, 0.01f, y), rotation);
 			Field feldScript = field.GetComponent<Field>();
 			Fields[j, i] = feldScript;
 			if (calculateBaseField(x, y))
@@ -721,7 +721,7 @@ namespace Brimerel.GenerationScripts
 			Quaternion rotation = Quaternion.LookRotation(-(field.transform.position - Fields[n / 2, m / 2].transform.position).normalized);
 
 			GameObject baseObject = Instantiate(Gamefield.Prefab_Base, new Vector3
-				(field.transform.position.x, 0, field.transform.position.z), rotation) as GameObject;
+				(field.transform.position.x, 0, field.transform.position.z), rotation);
 			NetworkServer.Spawn(baseObject);
 			Settings.main.GenerateUnitMeshesForPlayer(p, t, Knight.GetComponent<Unit>().ownMeshRenderer.sharedMesh);
 			baseObject.GetComponent<Base>().ChangePlayerAndTeam(p, t);
@@ -752,7 +752,7 @@ namespace Brimerel.GenerationScripts
 				spawnField = Fields[field.n, field.m - 1].GetComponent<Field>();
 			}
 
-			GameObject spawnObject = Instantiate(Gamefield.Prefab_Spawn, spwVector, rotation) as GameObject;
+			GameObject spawnObject = Instantiate(Gamefield.Prefab_Spawn, spwVector, rotation);
 			NetworkServer.Spawn(spawnObject);
 			baseObject.GetComponent<Base>().SpawnPoint = spawnObject;
 			spawnObject.GetComponent<SpawnScript>().BaseScript = baseObject.GetComponent<Base>();
@@ -960,13 +960,13 @@ namespace Brimerel.GenerationScripts
 			{
 				s = DirtLast[UnityEngine.Random.Range(0,DirtLast.Length)]; 
 			}
-			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 			t.transform.parent = DirtParent.transform;
 			createVerticalUV(t,DirtGradientStart,DirtGradientEnd);
 			if (h == 0)
 			{
 				GameObject s2 = DirtFirst[UnityEngine.Random.Range(0,DirtFirst.Length)];
-				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 				t2.transform.parent = DirtParent.transform;
 				createVerticalUV(t2,DirtGradientStart,DirtGradientEnd);
 			}
@@ -984,7 +984,7 @@ namespace Brimerel.GenerationScripts
 			{
 				s = DirtInnerLast[UnityEngine.Random.Range(0,DirtInnerLast.Length)]; 
 			}
-			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 			t.transform.parent = DirtParent.transform;
 			if (flip)
 			{
@@ -994,7 +994,7 @@ namespace Brimerel.GenerationScripts
 			if (h == 0)
 			{
 				GameObject s2 = DirtInnerFirst[UnityEngine.Random.Range(0,DirtInnerFirst.Length)];
-				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 				t2.transform.parent = DirtParent.transform;
 				createVerticalUV(t2,DirtGradientStart,DirtGradientEnd);
 				if (flip)
@@ -1027,7 +1027,7 @@ namespace Brimerel.GenerationScripts
 			{
 				s = DirtOuterLast[UnityEngine.Random.Range(0,DirtOuterLast.Length)]; 
 			}
-			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+			GameObject t = Instantiate(s,new Vector3((j-n/2)*10,-4,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 			t.transform.parent = DirtParent.transform;
 			if (flip)
 			{
@@ -1037,7 +1037,7 @@ namespace Brimerel.GenerationScripts
 			if (h == 0)
 			{
 				GameObject s2 = DirtOuterFirst[UnityEngine.Random.Range(0,DirtOuterFirst.Length)];
-				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation)) as GameObject;
+				GameObject t2 = Instantiate(s2,new Vector3((j-n/2)*10,0,(i-m/2)*10)+offset, Quaternion.Euler(rotation));
 				t2.transform.parent = DirtParent.transform;
 				createVerticalUV(t2,DirtGradientStart,DirtGradientEnd);
 				if (flip)
@@ -1309,8 +1309,7 @@ namespace Brimerel.GenerationScripts
 				if (!placedfields.Contains(field) && field.GetFieldType() == FieldType.MOUNTAIN)
 				{
 					bool placed = false;
-					Field[] nbs = field.GetNeighbors();
-					foreach (Field neighbor in nbs)
+					foreach (Field neighbor in field.GetNeighbors())
 					{
 						if (UnityEngine.Random.Range(0, 4) == 0 && neighbor != null && neighbor.GetFieldType() == FieldType.MOUNTAIN && !placedfields.Contains(neighbor) && GetSkin().Field_Objects.Mountain2x1.Length > 0)
 						{
@@ -1417,7 +1416,7 @@ namespace Brimerel.GenerationScripts
 					Color32[] newColors = new Color32[9];
 					for (int i = 0; i < 9; i++)
 					{
-						newColors[i] = (Color)new Color(1, 1, 0, 1);
+						newColors[i] = new Color(1, 1, 0, 1);
 					}
 					newColors[0] = Color.black;
 					if (hasWaterfall)
@@ -1522,7 +1521,7 @@ namespace Brimerel.GenerationScripts
 					uvs.AddRange(newUv);
 					colors.AddRange(newColors);
 					triangles.AddRange(newTriangles);
-					GameObject waterParticles = Instantiate(GetSkin().WaterParticles, new Vector3(field.transform.position.x, container.transform.position.y + 0.1f, field.transform.position.z), Quaternion.Euler(90, 0, 0)) as GameObject;
+					GameObject waterParticles = Instantiate(GetSkin().WaterParticles, new Vector3(field.transform.position.x, container.transform.position.y + 0.1f, field.transform.position.z), Quaternion.Euler(90, 0, 0));
 					waterParticles.transform.SetParent(container.transform, true);
 					currentloop++;
 				}
@@ -1541,7 +1540,7 @@ namespace Brimerel.GenerationScripts
 
 						foreach (Vector3 startPoint in startPoints)
 						{
-							int b = direction[0];
+							int currentdir = direction[0];
 							direction.RemoveAt(0);
 							bool hasWaterFall = false;
 							bool goesRight = false;
@@ -1553,17 +1552,17 @@ namespace Brimerel.GenerationScripts
 									List<Vector3> neighborStartPoints = new List<Vector3>();
 									List<int> neighborDirections = new List<int>();
 									GetWaterfallStartPointsAndDirections(neighbor, out neighborStartPoints, out neighborDirections);
-									if (neighborDirections.Contains(b))
+									if (neighborDirections.Contains(currentdir))
 									{
 										hasWaterFall = true;
 										Vector3 dir = startPoint - field.transform.position;
-										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
-											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
+										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
+											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
 										{
 											goesLeft = true;
 										}
-										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
-											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(b)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
+										if (Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(90f, Vector3.up) * dir).normalized * 5f))
+											< Vector3.Distance(neighborStartPoints[neighborDirections.IndexOf(currentdir)], (startPoint + (Quaternion.AngleAxis(-90f, Vector3.up) * dir).normalized * 5f)))
 										{ }
 										else
 										{
@@ -1839,7 +1838,7 @@ namespace Brimerel.GenerationScripts
 						{
 							rotation = Quaternion.LookRotation(neighbours[0].transform.position - field.transform.position);
 						}
-						GameObject intersection = Instantiate(o, field.transform.position, rotation) as GameObject;
+						GameObject intersection = Instantiate(o, field.transform.position, rotation);
 						intersection.transform.SetParent(field.transform);
 					}
 					else
@@ -1885,7 +1884,7 @@ namespace Brimerel.GenerationScripts
 									rotation = Quaternion.LookRotation(field.transform.position - neighbours[0].transform.position);
 								}
 							}
-							GameObject part = Instantiate(o, connected[i].transform.position, rotation) as GameObject;
+							GameObject part = Instantiate(o, connected[i].transform.position, rotation);
 							part.transform.SetParent(field.transform);
 						}
 					}
