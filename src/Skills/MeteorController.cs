@@ -128,7 +128,7 @@ namespace Brimerel.Skills
         /// <param name="meteorSystem">holds all meteor information</param>
         private void meteorHit(MeteorSystem meteorSystem)
         {
-            meteorSystem.Fire = (GameObject)Instantiate(meteorSystem.FieldFirePrefab, meteorSystem.SpawnField.transform.position, meteorSystem.FieldFirePrefab.transform.rotation);
+            meteorSystem.Fire = Instantiate(meteorSystem.FieldFirePrefab, meteorSystem.SpawnField.transform.position, meteorSystem.FieldFirePrefab.transform.rotation);
             NetworkServer.Spawn(meteorSystem.Fire);
 
             // Impact damage uses the plain base damage. HasHitted then stops the fall timer.
@@ -229,7 +229,7 @@ namespace Brimerel.Skills
                 MeteorStartPosition = spawnField.transform.position + meteorAbility.Position;
 
                 // The meteor gets a random yaw of 0, 90, 180 or 270 degrees.
-                Meteor = (GameObject)Instantiate(meteorPrefab, MeteorStartPosition, Quaternion.AngleAxis(Random.Range(0, 4) * 90, Vector3.up));
+                Meteor = Instantiate(meteorPrefab, MeteorStartPosition, Quaternion.AngleAxis(Random.Range(0, 4) * 90, Vector3.up));
                 NetworkServer.Spawn(Meteor);
 
                 TrophySystem.Main.NotifyAbilityUsed(GetHashCode(), meteorAbility.GetSkillType());
