@@ -64,8 +64,7 @@ namespace Brimerel.Skills
 
             // isServer is passed so that only the server instance applies damage and spawns the
             // fire.
-            MeteorController.MeteorSystem m = new MeteorController.MeteorSystem(this, spawnField, MeteorPrefab, isServer);
-            MeteorController.AddToHandler(m);
+            MeteorController.AddToHandler(new MeteorController.MeteorSystem(this, spawnField, MeteorPrefab, isServer));
         }
         #endregion
 

@@ -35,8 +35,7 @@ namespace Brimerel.Skills
             PlayerController.main.ActiveSkill = null;
 
             // The thorn gets this skill's Inspector values for damage and factors.
-            GameObject tmpThorn = Instantiate(ThornPrefab, spawnField.transform.position, spawnField.transform.rotation);
-            tmpThorn.GetComponent<ThornScript>().Inital(Damage, goodDamageFactor, badDamageFactor, spawnField, this);
+            Instantiate(ThornPrefab, spawnField.transform.position, spawnField.transform.rotation).GetComponent<ThornScript>().Inital(Damage, goodDamageFactor, badDamageFactor, spawnField, this);
         }
     }
 
