@@ -70,13 +70,13 @@ namespace Brimerel.Skills
                 button.Released();
                 button.ResetCooldown();
                 
-                GameObject pro = Instantiate(_BlizzardPrefab, spawnField.transform.position, spawnField.transform.rotation);
+                GameObject blizzard = Instantiate(_BlizzardPrefab, spawnField.transform.position, spawnField.transform.rotation);
 
-                TrophySystem.Main.NotifyAbilityUsed(pro.GetHashCode(), GetSkillType());
+                TrophySystem.Main.NotifyAbilityUsed(blizzard.GetHashCode(), GetSkillType());
                 // The blizzard is initialised before NetworkServer.Spawn, so its values are
                 // already set when it is spawned.
-                pro.GetComponent<Blizzard>().Inital(Damage, goodDamageFactor, badDamageFactor, spawnField, directionField, _TravelTime, _FreezeDuration);
-                NetworkServer.Spawn(pro);
+                blizzard.GetComponent<Blizzard>().Inital(Damage, goodDamageFactor, badDamageFactor, spawnField, directionField, _TravelTime, _FreezeDuration);
+                NetworkServer.Spawn(blizzard);
             }
 
             deaktivateSkill();
