@@ -37,8 +37,8 @@ namespace Brimerel.Skills
         public static void SpawnCircleControllerHandler()
         {
             GameObject g = new GameObject(GameObjectName);
-            MeteorController s = g.AddComponent<MeteorController>();
-            s.Initial();
+            MeteorController controller = g.AddComponent<MeteorController>();
+            controller.Initial();
         }
 
         /// <summary>
