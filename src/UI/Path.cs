@@ -587,91 +587,91 @@ namespace Brimerel.UI
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left &&
                         (directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity) as GameObject;
+                        path = Instantiate(pathCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity);
                     }
                     //test t-cross right
                     else if ((directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down &&
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left &&
                         (directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity) as GameObject;
+                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity);
                     }
                     //test t-cross left
                     else if ((directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up &&
                         (directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down &&
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left)
                     {
-                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 270, 0)) as GameObject;
+                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 270, 0));
                     }
                     //test t-cross down
                     else if ((directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up &&
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left &&
                         (directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 180, 0)) as GameObject;
+                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 180, 0));
                     }
                     //test t-cross up
                     else if ((directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up &&
                         (directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down &&
                         (directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0)) as GameObject;
+                        path = Instantiate(pathTCross, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0));
                     }
                     //test straight vertical
                     else if ((directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down &&
                         (directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up)
                     {
-                        path = Instantiate(pathStraight, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity) as GameObject;
+                        path = Instantiate(pathStraight, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity);
                     }
                     //test straight horizontal
                     else if ((directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right &&
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left)
                     {
-                        path = Instantiate(pathStraight, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0)) as GameObject;
+                        path = Instantiate(pathStraight, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0));
                     }
                     //test curve down right
                     else if ((directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down &&
                         (directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity) as GameObject;
+                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity);
                     }
                     //test curve down left
                     else if ((directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down &&
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left)
                     {
-                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 270, 0)) as GameObject;
+                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 270, 0));
                     }
                     //test curve left up
                     else if ((directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up &&
                         (directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left)
                     {
-                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 180, 0)) as GameObject;
+                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 180, 0));
                     }
                     //test curve up right
                     else if ((directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up &&
                         (directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0)) as GameObject;
+                        path = Instantiate(pathCurve, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0));
                     }
                     //test short black down
                     else if ((directionArray[n, m] & FieldDirections.Down) == FieldDirections.Down)
                     {
-                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity) as GameObject;
+                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.identity);
                     }
                     //test short black left
                     else if ((directionArray[n, m] & FieldDirections.Left) == FieldDirections.Left)
                     {
-                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 270, 0)) as GameObject;
+                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 270, 0));
                     }
                     //test short black up
                     else if ((directionArray[n, m] & FieldDirections.Up) == FieldDirections.Up)
                     {
-                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 180, 0)) as GameObject;
+                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 180, 0));
                     }
                     //test short black right
                     else if ((directionArray[n, m] & FieldDirections.Right) == FieldDirections.Right)
                     {
-                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0)) as GameObject;
+                        path = Instantiate(pathShort, FieldGeneration.Fields[n, m].transform.position, Quaternion.Euler(0, 90, 0));
                     }
 
                     if (path != null)
