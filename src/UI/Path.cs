@@ -681,15 +681,12 @@ namespace Brimerel.UI
                         // here.
                         path.transform.SetParent(parent.transform);
 
-                        Renderer Mesh;
-                        Renderer[] Meshs = path.GetComponentsInChildren<Renderer>();
-                        foreach (Renderer r in Meshs)
+                        foreach (Renderer r in path.GetComponentsInChildren<Renderer>())
                         {
-                            Mesh = r;
                             // Setting .material gives each renderer its own material instance.
                             // Later edits to the shared PathMaterial asset are therefore not seen
                             // by pieces already spawned.
-                            Mesh.material = material;
+                            r.material = material;
                         }
 
                         // New is cleared from the array that was passed in. This matters because
