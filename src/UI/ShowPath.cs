@@ -58,7 +58,7 @@ namespace Brimerel.UI
 				meshFilter.sharedMesh = mesh;
 			}
 			meshRenderer = GetComponent<MeshRenderer>();
-			meshRenderer.sharedMaterial = (Instantiate(meshRenderer.sharedMaterial) as Material);
+			meshRenderer.sharedMaterial = Instantiate(meshRenderer.sharedMaterial);
 		}
 	
 		// Update is called once per frame
