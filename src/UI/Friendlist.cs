@@ -92,7 +92,7 @@ namespace Brimerel.UI
             for (int i = 0; i < requests.Length;i++){
                 Debug.Log(requests[i]);
                 string[] r_data = requests[i].Split(char.Parse("|"));
-                GameObject newFriendPanel = (GameObject)Instantiate(requestUIPanel_Prefab, new Vector2(0, (-height+-(prefabheight/2))+(i*-prefabheight)), Quaternion.identity);
+                GameObject newFriendPanel = Instantiate(requestUIPanel_Prefab, new Vector2(0, (-height+-(prefabheight/2))+(i*-prefabheight)), Quaternion.identity);
                 newFriendPanel.transform.SetParent(friendlistContent.transform, false);
                 newFriendPanel.transform.FindChild("Text").GetComponent<Text>().text = r_data[2] + " wants to become your friend.";
                 newFriendPanel.transform.FindChild("AcceptButton").GetComponent<Button>().onClick.AddListener(() => {
@@ -111,7 +111,7 @@ namespace Brimerel.UI
             
             for (int i = 0; i < friends.Length;i++){
                 string[] f_data = friends[i].Split(char.Parse("|"));
-                GameObject newFriendPanel = (GameObject)Instantiate(PlayerUIPanel_Prefab, new Vector2(0, (-height+-(prefabheight/2))+(i*-prefabheight)), Quaternion.identity);
+                GameObject newFriendPanel = Instantiate(PlayerUIPanel_Prefab, new Vector2(0, (-height+-(prefabheight/2))+(i*-prefabheight)), Quaternion.identity);
                 newFriendPanel.transform.SetParent(friendlistContent.transform, false);
                 newFriendPanel.transform.FindChild("Username").GetComponent<Text>().text = f_data[0];
                 mysqlscript.StatusToText(f_data[2], newFriendPanel.transform.FindChild("Status").GetComponent<Text>());
