@@ -144,7 +144,7 @@ namespace Brimerel.UI {
         public void ActivateAbility() {
             // SendMessage calls the method named functionName on functionObject with this button
             // as argument.
-            functionObject.SendMessage(functionName, (AbilityButton)this);
+            functionObject.SendMessage(functionName, this);
         }
 
         public void ReduceCooldown(float amount) {
