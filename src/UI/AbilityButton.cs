@@ -71,15 +71,15 @@ namespace Brimerel.UI {
             // At most one small animation every smallActivationTime seconds.
             if (cooldownActivation && timer <= 0) {
 
-                Graphic obj = Instantiate(smallActivationAnimation);
+                Graphic activationAnimation = Instantiate(smallActivationAnimation);
                 // Offsets are set while parented to this button, then it moves to the parent and
                 // goes first so it draws behind the buttons.
-                obj.transform.SetParent(transform);
-                obj.GetComponent<RectTransform>().offsetMin = Vector2.one * 0.1f;
-                obj.GetComponent<RectTransform>().offsetMax = Vector2.one * 0.9f;
-                obj.transform.SetParent(transform.parent);
-                obj.transform.SetAsFirstSibling();
-                obj.color = this.color;
+                activationAnimation.transform.SetParent(transform);
+                activationAnimation.GetComponent<RectTransform>().offsetMin = Vector2.one * 0.1f;
+                activationAnimation.GetComponent<RectTransform>().offsetMax = Vector2.one * 0.9f;
+                activationAnimation.transform.SetParent(transform.parent);
+                activationAnimation.transform.SetAsFirstSibling();
+                activationAnimation.color = this.color;
                 timer = smallActivationTime;
                 cooldownActivation = false;
                 print("Animation");
@@ -171,8 +171,8 @@ namespace Brimerel.UI {
         }
 
         private void SetImages() {
-            foreach (Graphic obj in colorObjects) {
-                obj.color = new Color(color.r, color.g, color.b, obj.color.a);
+            foreach (Graphic colorObject in colorObjects) {
+                colorObject.color = new Color(color.r, color.g, color.b, colorObject.color.a);
             }
             // Each image fills by value or by 1 - value, depending on its fill direction.
             bg.fillAmount = bg.fillClockwise ? value : 1 - value;
