@@ -127,9 +127,9 @@ namespace Brimerel.UI
             }
             friendlistScrollBar.value = 1;
         }
-        void AddListenerToRemoveButton(Button a, int b){
-            a.onClick.AddListener(() => {
-                startremoveFriend(b);
+        void AddListenerToRemoveButton(Button removeButton, int friend_UserID){
+            removeButton.onClick.AddListener(() => {
+                startremoveFriend(friend_UserID);
             });
         }
         public void acceptFriendRequest(int request_id){
@@ -153,8 +153,8 @@ namespace Brimerel.UI
         }
         public bool hasFriendwithUserID(int id){
             if (id == UserID) return true;
-            foreach(Friend g in Friends){
-                if (g.UserID == id){
+            foreach(Friend friend in Friends){
+                if (friend.UserID == id){
                     return true;
                 }
             }
