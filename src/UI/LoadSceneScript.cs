@@ -5,9 +5,9 @@ namespace Brimerel.UI
 {
     public class LoadSceneScript : MonoBehaviour
     {
-        public void loadScene(string i)
+        public void loadScene(string sceneName)
         {
-            SceneManager.LoadScene(i);
+            SceneManager.LoadScene(sceneName);
         }
 
         public void exitGame()
