@@ -31,9 +31,8 @@ namespace Brimerel.UI
                     if (UIObject.anchoredPosition.y <=
                         Vector2.zero.y)
                     {
-                        var newPos = UIObject.anchoredPosition + ((Vector2.zero -
+                        UIObject.anchoredPosition = UIObject.anchoredPosition + ((Vector2.zero -
                                            UIObject.anchoredPosition).normalized * speed * Time.deltaTime);
-                        UIObject.anchoredPosition = newPos;
                     }
                     else
                     {
@@ -49,9 +48,8 @@ namespace Brimerel.UI
                     if (UIObject.anchoredPosition.y >=
                        orignalPosition.y)
                     {
-                        var newPos = UIObject.anchoredPosition + ((orignalPosition -
+                        UIObject.anchoredPosition = UIObject.anchoredPosition + ((orignalPosition -
                                            UIObject.anchoredPosition).normalized * speed * Time.deltaTime);
-                        UIObject.anchoredPosition = newPos;
                     }
                     else
                     {
