@@ -134,8 +134,7 @@ namespace Brimerel.UI
         {
             LoadingScreenPanel.SetActive(false);
             var pbase = Base.BaseList.FirstOrDefault(x => x.Player == 0);
-            var o = Instantiate(StartGameObject, pbase.transform.position, pbase.transform.rotation);
-            o.GetComponent<StartGameScript>().Init(pbase);
+            Instantiate(StartGameObject, pbase.transform.position, pbase.transform.rotation).GetComponent<StartGameScript>().Init(pbase);
         }
     }
 }
