@@ -20,7 +20,7 @@ namespace Brimerel.UI
         private float maxWidth;
         private float step;
         [SyncVar]
-        private int all_players = 2147483647; //max Int
+        private int all_players = int.MaxValue; //max Int
         [SyncVar]
         private int finishedFieldPlayers = 0;
         [SyncVar]
