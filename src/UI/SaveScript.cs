@@ -44,12 +44,12 @@ namespace Brimerel.UI
             yield return StartCoroutine(mysql.loadAvatarAndName(UserID, value =>
             {
                 PlayerPrefs.SetString("Player_Name", value);
-            }, value2 =>
+            }, avatar =>
             {
-                PlayerPrefs.SetInt("Player_Avatar", value2);
-            }, value3 =>
+                PlayerPrefs.SetInt("Player_Avatar", avatar);
+            }, unlockedAvatarIds =>
             {
-                unlockedAvatars = value3;
+                unlockedAvatars = unlockedAvatarIds;
             }));
 
             if (NameInput && PlayerPrefs.HasKey("Player_Name")) NameInput.text = PlayerPrefs.GetString("Player_Name");
