@@ -41,9 +41,9 @@ namespace Brimerel.UI
             yield return StartCoroutine(mysqlscript.searchEMail(PlayerPrefs.GetInt("UserID"), input_email.text, value =>
             {
                 result = value;
-            }, value2 =>
+            }, searchError =>
             {
-                error = value2;
+                error = searchError;
             }));
 
             error = (result.StartsWith("A ") || result.StartsWith("Hash"));
