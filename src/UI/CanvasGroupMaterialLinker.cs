@@ -17,8 +17,8 @@ namespace Brimerel.UI {
 
             // Collects materials from this object and all children; GetComponentsInChildren
             // includes this object, so its own materials can appear twice.
-            MeshRenderer mesh = GetComponent<MeshRenderer>(); ;
-            if (mesh != null) materials.AddRange(mesh.sharedMaterials);
+            MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+            if (meshRenderer != null) materials.AddRange(meshRenderer.sharedMaterials);
 
             foreach (MeshRenderer r in GetComponentsInChildren<MeshRenderer>()) materials.AddRange(r.sharedMaterials);
 
