@@ -20,7 +20,7 @@ namespace Brimerel.UI
         private float maxWidth;
         private float step;
         [SyncVar]
-        private int all_players = 2147483647; //max Int
+        private int all_players = int.MaxValue; //max Int
         [SyncVar]
         private int finishedFieldPlayers = 0;
         [SyncVar]
@@ -134,8 +134,7 @@ namespace Brimerel.UI
         {
             LoadingScreenPanel.SetActive(false);
             var pbase = Base.BaseList.FirstOrDefault(x => x.Player == 0);
-            var o = Instantiate(StartGameObject, pbase.transform.position, pbase.transform.rotation);
-            o.GetComponent<StartGameScript>().Init(pbase);
+            Instantiate(StartGameObject, pbase.transform.position, pbase.transform.rotation).GetComponent<StartGameScript>().Init(pbase);
         }
     }
 }
