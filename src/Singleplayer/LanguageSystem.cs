@@ -68,7 +68,7 @@ namespace Brimerel.Singleplayer
             foreach (TextAsset item in languageFiles)
             {
                 // A file whose name is not a SystemLanguage name makes Enum.Parse throw.
-                Dictionary<string, string> tr = GetTranslationDictionary(languageFiles, (SystemLanguage)(int)System.Enum.Parse(typeof(SystemLanguage), item.name, true));
+                Dictionary<string, string> tr = GetTranslationDictionary(languageFiles, (SystemLanguage)System.Enum.Parse(typeof(SystemLanguage), item.name, true));
 
                 foreach (string s in tr.Keys.ToArray<string>())
                 {

@@ -43,7 +43,7 @@ namespace Brimerel.SplashScreen
             TimeOfDay tod = FindObjectOfType<TimeOfDay>();
             tod.colorTop = skin.Skin.BackgroundColor;
             tod.colorBottom = skin.Skin.BackgroundColorTwo;
-            GameObject background = (GameObject)Instantiate(skin.Skin.Background, BackgroundObject.transform.position, BackgroundObject.transform.rotation);
+            GameObject background = Instantiate(skin.Skin.Background, BackgroundObject.transform.position, BackgroundObject.transform.rotation);
             background.transform.SetParent(transform.parent);
             
             // Removed only after its position and rotation were copied to the new background.

@@ -623,7 +623,7 @@ namespace Brimerel.Singleplayer.NewTutorial
         }
         
         public GameObject InitialiseGameobject(GameObject gameobject, Vector3 position, Quaternion rotation) {
-            InitialisedObjects.Add((GameObject) Instantiate(gameobject, position, rotation));
+            InitialisedObjects.Add(Instantiate(gameobject, position, rotation));
             return InitialisedObjects[InitialisedObjects.Count-1];
         }
 

@@ -279,7 +279,7 @@ namespace Brimerel.Singleplayer.OldTutorial
 
                     if (this.ShowPathAnimationPanel != null)
                     {
-                        InstanceOfShowPathPanel = Instantiate(ShowPathAnimationPanel) as GameObject;
+                        InstanceOfShowPathPanel = Instantiate(ShowPathAnimationPanel);
                         Canvas canvas = FindObjectOfType<Canvas>();
 
                         InstanceOfShowPathPanel.transform.SetParent(CollectionGUI.main.transform, true);

@@ -158,7 +158,7 @@ namespace Brimerel.Singleplayer.OldTutorial
 					// Start the animation
 					if (MovementAnimationObject != null)
 					{
-						MovementAnimationObjectInstance = (GameObject)Instantiate(MovementAnimationObject);
+						MovementAnimationObjectInstance = Instantiate(MovementAnimationObject);
 
 						// Set transform
 						MovementAnimationObjectInstance.transform.SetParent(CollectionGUI.main.transform,true);
@@ -202,7 +202,7 @@ namespace Brimerel.Singleplayer.OldTutorial
 					// Start the animation
 					if (ZoomAnimationObject != null)
 					{
-						ZoomAnimationObjectInstance = (GameObject)Instantiate(ZoomAnimationObject);
+						ZoomAnimationObjectInstance = Instantiate(ZoomAnimationObject);
 
 						// Set transform
 						ZoomAnimationObjectInstance.transform.SetParent(CollectionGUI.main.transform, true);
