@@ -373,12 +373,12 @@ namespace Brimerel.Singleplayer
         private static void calculateCurrentStars()
         {
             CheckForSaveGame();
-            int num = 0;
+            int stars = 0;
             foreach (LevelSave save in currentSaveGame.FinishedLevels.Values)
             {
-                num += save.Stars;
+                stars += save.Stars;
             }
-            currentSaveGame.CurrentStars = num;
+            currentSaveGame.CurrentStars = stars;
         }
 
         /// <summary>
@@ -388,15 +388,15 @@ namespace Brimerel.Singleplayer
         public static int calculateCurrentStarsOfWorld(string world)
         {
             CheckForSaveGame();
-            int num = 0;
+            int stars = 0;
             foreach (LevelSave save in currentSaveGame.FinishedLevels.Values)
             {
                 if (save.Name.StartsWith(world))
                 {
-                    num += save.Stars;
+                    stars += save.Stars;
                 }
             }
-            return num;
+            return stars;
         }
 
         /// <summary>
@@ -406,35 +406,35 @@ namespace Brimerel.Singleplayer
         public static int calculateCurrentStarsOfWorld(WorldAsset world)
         {
             CheckForSaveGame();
-            int num = 0;
+            int stars = 0;
             foreach (LevelSave save in currentSaveGame.FinishedLevels.Values)
             {
                 foreach (Level level in world.Levels)
                 {
                     if (save.Name == level.Name)
                     {
-                        num += save.Stars;
+                        stars += save.Stars;
                     }
                 }
             }
-            return num;
+            return stars;
         }
 
         public static int GetUnlockLevelCountOfWorld(WorldAsset world)
         {
             CheckForSaveGame();
-            int num = 0;
+            int count = 0;
             foreach (LevelSave save in currentSaveGame.FinishedLevels.Values)
             {
                 foreach (Level level in world.Levels)
                 {
                     if (save.Name == level.Name)
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public static int GetCurrentStars()
@@ -680,16 +680,16 @@ namespace Brimerel.Singleplayer
             if (bytes.Length != 0)
             {
                 SaveModel model = ByteArrayToSaveModel(bytes);
-                bool flag = false;
+                bool cloudIsAhead = false;
                 if (model.UniqueID == currentSaveGame.UniqueID)
                 {
                     if (model.FinishedLevels.Count > currentSaveGame.FinishedLevels.Count)
                     {
-                        flag = true;
+                        cloudIsAhead = true;
                     }
                     else if ((model.FinishedLevels.Count == currentSaveGame.FinishedLevels.Count) && (model.CurrentStars > currentSaveGame.CurrentStars))
                     {
-                        flag = true;
+                        cloudIsAhead = true;
                     }
                 }
                 else
@@ -697,7 +697,7 @@ namespace Brimerel.Singleplayer
                     Debug.Log("Conflict!");
                     ShowConflictWindow(model);
                 }
-                if (flag)
+                if (cloudIsAhead)
                 {
                     ReplaceSaveGame(model);
                 }
@@ -711,8 +711,7 @@ namespace Brimerel.Singleplayer
 
         private static SaveModel ByteArrayToSaveModel(byte[] bytes)
         {
-            string str = Encoding.UTF8.GetString(bytes);
-            return JsonSerialization.Deserialize<SaveModel>(str);
+            return JsonSerialization.Deserialize<SaveModel>(Encoding.UTF8.GetString(bytes));
         }
 
         /// <summary>
