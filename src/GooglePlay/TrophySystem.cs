@@ -121,8 +121,7 @@ namespace Brimerel.GooglePlay
 
             if (list.Count > 0)
             {
-                SkillCheck test = new SkillCheck(list);
-                CurrentUsedAbilities.Add(hashCode, test);
+                CurrentUsedAbilities.Add(hashCode, new SkillCheck(list));
             }
         }
 
