@@ -12,7 +12,7 @@ namespace Brimerel.GooglePlay
 		public ConflictPanelPart CurrentSavePanel;
 		public ConflictPanelPart CloudSavePanel;
 
-		private SplashScreenController ssc;
+		private SplashScreenController splashScreenController;
 		private SaveModel newCloudSave;
 
 		public void Init(SaveModel cloudSave, SaveModel currentSave)
