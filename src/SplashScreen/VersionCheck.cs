@@ -24,15 +24,14 @@ namespace Brimerel.SplashScreen
         private IEnumerator versionCheckFunction()
         {
             TextAsset file = Resources.Load<TextAsset>("Version");
-            string _VersionString = file.text;
-            string[] splitedVersion = _VersionString.Split(new string[] { "."},System.StringSplitOptions.RemoveEmptyEntries);
-            WWW hs_post = new WWW(versionUrl);
+            string[] splitedVersion = file.text.Split(new string[] { "."},System.StringSplitOptions.RemoveEmptyEntries);
+            WWW versionRequest = new WWW(versionUrl);
 
             // Wait for download to complete
-            yield return hs_post;
+            yield return versionRequest;
 
-            Debug.Log(hs_post.text);
-            string[] splitedWWW = hs_post.text.Split(new string[] { "." }, System.StringSplitOptions.RemoveEmptyEntries);
+            Debug.Log(versionRequest.text);
+            string[] splitedWWW = versionRequest.text.Split(new string[] { "." }, System.StringSplitOptions.RemoveEmptyEntries);
             // The update button shows when the remote version is newer: major, then minor, then
             // patch.
             if(new System.Version(int.Parse(splitedVersion[0]), int.Parse(splitedVersion[1]), int.Parse(splitedVersion[2])) < new System.Version(int.Parse(splitedWWW[0]), int.Parse(splitedWWW[1]), int.Parse(splitedWWW[2])) )
