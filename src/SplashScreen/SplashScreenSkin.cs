@@ -61,10 +61,10 @@ namespace Brimerel.SplashScreen
                 }
             }
 
-            Vector3 botSize = cloudsTrans.position;
+            Vector3 cloudsPosition = cloudsTrans.position;
             // Only the height changes; x and z keep the cloud object's position.
-            botSize.y = -65.3f;
-            cloudsTrans.position = botSize;
+            cloudsPosition.y = -65.3f;
+            cloudsTrans.position = cloudsPosition;
         }
 
         private WorldSplashSkin GetSkin()
