@@ -20,9 +20,8 @@ namespace Brimerel.Singleplayer.NewTutorial
         {
             base.Initialize(controller);
 
-            StartGameScript o = FindObjectOfType<StartGameScript>();
             // The handler is never removed; clicks that come later will set finished again.
-            o.StartNotification += OnCastleClick;
+            FindObjectOfType<StartGameScript>().StartNotification += OnCastleClick;
         }
 
         /// <summary>
