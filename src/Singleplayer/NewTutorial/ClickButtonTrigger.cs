@@ -28,11 +28,11 @@ namespace Brimerel.Singleplayer.NewTutorial
         {
             base.Initialize(controller);
 
-            GameObject t = TutorialStep.GetTarget(TargetType, Target, controller)[0];
+            GameObject buttonObject = TutorialStep.GetTarget(TargetType, Target, controller)[0];
 
             // The listener is never removed, so a later click can set finished again after a new
             // Initialize.
-            t.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+            buttonObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
             {
                 OnButtonClick();
             });
