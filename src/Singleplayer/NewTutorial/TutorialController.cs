@@ -330,7 +330,6 @@ namespace Brimerel.Singleplayer.NewTutorial
         /// from it.
         /// </summary>
         public void OnPathChanged() {
-            var path = this.path;
             CollectionGUI.main.showPath.path = path;
 
 
