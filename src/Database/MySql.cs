@@ -23,14 +23,14 @@ namespace Brimerel.Database
 
         MySqlConnection Open()
         {
-            MySqlConnectionStringBuilder b = new MySqlConnectionStringBuilder();
-            b.Server = Host;
-            b.Port = (uint)Port;
-            b.UserID = User;
-            b.Password = Password;
-            b.Database = Database;
-            b.ConnectionTimeout = 5;
-            MySqlConnection connection = new MySqlConnection(b.ConnectionString);
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder();
+            builder.Server = Host;
+            builder.Port = (uint)Port;
+            builder.UserID = User;
+            builder.Password = Password;
+            builder.Database = Database;
+            builder.ConnectionTimeout = 5;
+            MySqlConnection connection = new MySqlConnection(builder.ConnectionString);
             connection.Open();
             return connection;
         }
