@@ -591,12 +591,12 @@ namespace Brimerel.Singleplayer.OldTutorial
 
 			// Zoom animation http://unity3d.com/learn/tutorials/modules/beginner/2d/2dtools-cameramovement
 			// Find where the touches are moving.
-			Vector2 TouchADirection = TouchA.position - TouchA.deltaPosition;
+			Vector2 TouchAPreviousPosition = TouchA.position - TouchA.deltaPosition;
 			// This is the position each touch had in the previous frame.
-			Vector2 TouchBDirection = TouchB.position - TouchB.deltaPosition;
+			Vector2 TouchBPreviousPosition = TouchB.position - TouchB.deltaPosition;
 
 			// Find the magnitude of the vector (the distance) between the touches in each frame.
-			float distanceBetweenTouches = (TouchADirection - TouchBDirection).magnitude;
+			float distanceBetweenTouches = (TouchAPreviousPosition - TouchBPreviousPosition).magnitude;
 			// Find the magnitude between the touches in the current frame.
 			float currentDistance = (TouchA.position - TouchB.position).magnitude;
 
