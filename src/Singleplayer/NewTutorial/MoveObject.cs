@@ -121,10 +121,10 @@ namespace Brimerel.Singleplayer.NewTutorial
                     if (SetMovementMultipliere)
                     {
                         // Move by walkspeed (2 by default)
-                        float d = Vector3.Distance(startPosition, TargetPosition) / TimeToFinish / 2f;
+                        float walkMultiplier = Vector3.Distance(startPosition, TargetPosition) / TimeToFinish / 2f;
 
                         // Save values to animator
-                        this.GetComponent<Animator>().SetFloat(MultipliereName, d);
+                        this.GetComponent<Animator>().SetFloat(MultipliereName, walkMultiplier);
                     }
                 }
 
