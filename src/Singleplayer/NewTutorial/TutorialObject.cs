@@ -128,8 +128,7 @@ namespace Brimerel.Singleplayer.NewTutorial
                     break;
                 case TutorialActionType.SetLockCastleClick:
                 {
-                    StartGameScript castle = FindObjectOfType<StartGameScript>();
-                    castle.isLocked = action.Flag;
+                    FindObjectOfType<StartGameScript>().isLocked = action.Flag;
                     break;
                 }
                 case TutorialActionType.SendDebugMessage: {
