@@ -29,10 +29,10 @@ namespace Brimerel.GooglePlay
             public List<Achievement> Achievements;
             public Dictionary<Achievement, int> Values = new Dictionary<Achievement, int>();
 
-            public SkillCheck(List<Achievement> achievement)
+            public SkillCheck(List<Achievement> achievements)
             {
                 InfluencedUnits = new List<Unit>();
-                this.Achievements = achievement;
+                this.Achievements = achievements;
                 foreach (var data in Achievements)
                 {
                     Values.Add(data, 0);
