@@ -38,12 +38,12 @@ namespace Brimerel.Leaderboards
 		public static string GetIDByLevelName(Level level)
 		{
 			// Stays empty when not signed in, so every check below also fails while signed out.
-			string name = string.Empty;
+			string id = string.Empty;
 			if (Social.localUser.authenticated)
 			{
-				name = level.LeaderboardID;
+				id = level.LeaderboardID;
 			}
-			return name;
+			return id;
 		}
 
 		public static void OpenLeaderBoardByLevelName(Level level)
