@@ -43,7 +43,7 @@ namespace Brimerel.SplashScreen
             TimeOfDay tod = FindObjectOfType<TimeOfDay>();
             tod.colorTop = skin.Skin.BackgroundColor;
             tod.colorBottom = skin.Skin.BackgroundColorTwo;
-            GameObject background = (GameObject)Instantiate(skin.Skin.Background, BackgroundObject.transform.position, BackgroundObject.transform.rotation);
+            GameObject background = Instantiate(skin.Skin.Background, BackgroundObject.transform.position, BackgroundObject.transform.rotation);
             background.transform.SetParent(transform.parent);
             
             // Removed only after its position and rotation were copied to the new background.
@@ -61,10 +61,10 @@ namespace Brimerel.SplashScreen
                 }
             }
 
-            Vector3 botSize = cloudsTrans.position;
+            Vector3 cloudsPosition = cloudsTrans.position;
             // Only the height changes; x and z keep the cloud object's position.
-            botSize.y = -65.3f;
-            cloudsTrans.position = botSize;
+            cloudsPosition.y = -65.3f;
+            cloudsTrans.position = cloudsPosition;
         }
 
         private WorldSplashSkin GetSkin()

@@ -330,7 +330,6 @@ namespace Brimerel.Singleplayer.NewTutorial
         /// from it.
         /// </summary>
         public void OnPathChanged() {
-            var path = this.path;
             CollectionGUI.main.showPath.path = path;
 
 
@@ -623,7 +622,7 @@ namespace Brimerel.Singleplayer.NewTutorial
         }
         
         public GameObject InitialiseGameobject(GameObject gameobject, Vector3 position, Quaternion rotation) {
-            InitialisedObjects.Add((GameObject) Instantiate(gameobject, position, rotation));
+            InitialisedObjects.Add(Instantiate(gameobject, position, rotation));
             return InitialisedObjects[InitialisedObjects.Count-1];
         }
 
