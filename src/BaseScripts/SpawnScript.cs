@@ -55,7 +55,7 @@ namespace Brimerel.BaseScripts
 					if (accumulator >= WAITTIME) {
 						// A random offset of 0 to 1 on x and z stops knights from being placed on
 						// top of each other.
-						GameObject knight = (GameObject)Instantiate (this.Prefab_Knight, position + new Vector3(UnityEngine.Random.Range(0,1f),0,UnityEngine.Random.Range(0,1f)), rotation);
+						GameObject knight = Instantiate (this.Prefab_Knight, position + new Vector3(UnityEngine.Random.Range(0,1f),0,UnityEngine.Random.Range(0,1f)), rotation);
 
 						NetworkServer.Spawn (knight);
 

@@ -123,7 +123,7 @@ namespace Brimerel.BaseScripts {
 
                                         // The projectile is rotated to face the target from the
                                         // turret's position.
-                                        GameObject bullet = (GameObject)Instantiate(Projectile_Prefab, transform.position, lookRotation);
+                                        GameObject bullet = Instantiate(Projectile_Prefab, transform.position, lookRotation);
                                         // Spawn comes before setting Target and attack, so those
                                         // values are set on the server instance.
                                         NetworkServer.Spawn(bullet);
