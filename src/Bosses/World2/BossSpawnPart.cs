@@ -87,7 +87,7 @@ namespace Brimerel.Bosses.World2
                             // neighbour, plus up to 1 unit of random offset on x and z.
                             spawnPosition = CurrentField.transform.position + dir * 6.0f;
 
-                            GameObject go = Instantiate(Prefab_Knight, spawnPosition + new Vector3(Random.Range(0.0f, 1.0f), 0, Random.Range(0.0f, 1.0f)), spawnRotation) as GameObject;
+                            GameObject go = Instantiate(Prefab_Knight, spawnPosition + new Vector3(Random.Range(0.0f, 1.0f), 0, Random.Range(0.0f, 1.0f)), spawnRotation);
                             // Spawned on the network first, then parented and initialised.
                             NetworkServer.Spawn(go);
                             go.transform.SetParent(FieldGeneration.main.UnitParent.transform);

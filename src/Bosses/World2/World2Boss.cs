@@ -281,7 +281,7 @@ namespace Brimerel.Bosses.World2
 
         private void SpawnDeathAnimation()
         {
-            GameObject go = Instantiate(DeathAnimationPrefab, DeathAnimationPosition, DeathAnimationRotation) as GameObject;
+            GameObject go = Instantiate(DeathAnimationPrefab, DeathAnimationPosition, DeathAnimationRotation);
             go.GetComponent<Boss2DeathAnimation>().Player = Player;
             // The boss object is destroyed through the network server once the death prefab is in
             // place.
@@ -357,7 +357,7 @@ namespace Brimerel.Bosses.World2
 
             if(SpawnHoleAnimation != null)
             {
-                SpawnHoleAnimationInstance = Instantiate(SpawnHoleAnimation, PreviousField.transform.position, SpawnHoleAnimation.transform.rotation) as GameObject;
+                SpawnHoleAnimationInstance = Instantiate(SpawnHoleAnimation, PreviousField.transform.position, SpawnHoleAnimation.transform.rotation);
             }
         }
 
