@@ -257,7 +257,7 @@ namespace Brimerel.Bosses.World3
         
             // Adds a random 0..1 offset on x and z so units spawned together do not overlap
             // exactly.
-            GameObject newUnit = (GameObject) Instantiate(UnitPrefab,
+            GameObject newUnit = Instantiate(UnitPrefab,
                 spawnPosition + new Vector3(UnityEngine.Random.Range(0.0f, 1.0f), 0,
                     UnityEngine.Random.Range(0.0f, 1.0f)),
                 spawnRotation);

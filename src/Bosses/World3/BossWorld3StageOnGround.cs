@@ -47,7 +47,7 @@ namespace Brimerel.Bosses.World3
             // Reactivating resets the unit budget, so every teleport grants a fresh stage-two
             // allowance.
             ParentScript.Spawn.Activate(ParentScript.CurrentField, ParentScript.MaxUnitsStage2, ParentScript.SpawnIntervallStage2, ParentScript.SpawnPerIntervallStage2, false);
-            SpawnedSummonEffect = (GameObject) UnityEngine.Object.Instantiate(ParentScript.SummonEffect, ParentScript.CurrentField.transform.position, ParentScript.SummonEffect.transform.rotation);
+            SpawnedSummonEffect = UnityEngine.Object.Instantiate(ParentScript.SummonEffect, ParentScript.CurrentField.transform.position, ParentScript.SummonEffect.transform.rotation);
         }
 
         public override void DoBehavior()

@@ -74,7 +74,7 @@ namespace Brimerel.Bosses.World3
                     unit.GiveDamage(40, 0, Enumerations.DamageType.Melee);
                 }
             }
-		    var smoke = (GameObject) Instantiate(RockExplosionGameObject, transform.position, RockExplosionGameObject.transform.rotation);
+		    var smoke = Instantiate(RockExplosionGameObject, transform.position, RockExplosionGameObject.transform.rotation);
 		    smoke.transform.localScale = new Vector3(1.7f, 1.7f, 1.7f);
 		    Destroy();
 		}
