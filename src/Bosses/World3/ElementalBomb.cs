@@ -176,18 +176,18 @@ namespace Brimerel.Bosses.World3
             switch (Type)
             {
                 case Brimerel.Bosses.World3.ElementType.Fire:
-                    var obj = (GameObject)Instantiate(FireExplosionGameObject, transform.position, Quaternion.identity);
-                    obj.GetComponent<Despawn>().enabled = true;
+                    var explosion = Instantiate(FireExplosionGameObject, transform.position, Quaternion.identity);
+                    explosion.GetComponent<Despawn>().enabled = true;
                     Instantiate(FireFogGameObject, transform.position, Quaternion.identity);
                     break;
                 case Brimerel.Bosses.World3.ElementType.Water:
-                    obj = (GameObject)Instantiate(WaterExplosionGameObject, transform.position, Quaternion.identity);
-                    obj.GetComponent<Despawn>().enabled = true;
+                    explosion = Instantiate(WaterExplosionGameObject, transform.position, Quaternion.identity);
+                    explosion.GetComponent<Despawn>().enabled = true;
                     Instantiate(WaterFogGameObject, transform.position, Quaternion.identity);
                     break;
                 case Brimerel.Bosses.World3.ElementType.Nature:
-                    obj = (GameObject)Instantiate(NatureExplosionGameObject, transform.position, Quaternion.identity);
-                    obj.GetComponent<Despawn>().enabled = true;
+                    explosion = Instantiate(NatureExplosionGameObject, transform.position, Quaternion.identity);
+                    explosion.GetComponent<Despawn>().enabled = true;
                     Instantiate(NatureFogGameObject, transform.position, Quaternion.identity);
                     break;
             }
