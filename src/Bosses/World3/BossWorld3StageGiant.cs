@@ -109,8 +109,8 @@ namespace Brimerel.Bosses.World3
                     _crystaFieldsWithNeighbors.AddRange(field.GetNeighbors());
                 }
 
-                var obj = (GameObject) UnityEngine.Object.Instantiate(CrystalGameObject, randomField.gameObject.transform.position, Quaternion.Euler(270, 0, 0));
-                var script = obj.GetComponent<BossWorld3Crystal>();
+                var crystalObject = UnityEngine.Object.Instantiate(CrystalGameObject, randomField.gameObject.transform.position, Quaternion.Euler(270, 0, 0));
+                var script = crystalObject.GetComponent<BossWorld3Crystal>();
                 script.MaxHealth = CrystalHealth;
                 script.Health = CrystalHealth;
                 Crystals.Add(script);
