@@ -38,8 +38,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
 
                     CurrentDefensePaths.Clear();
@@ -105,8 +104,7 @@ namespace Brimerel.AiScripts
                 if (CurrentBase == null)
                 {
                     AIHelpers.RemovePath(CurrentPath, Player);
-                    InvertedPath p = new InvertedPath(CurrentPath, Player);
-                    InvertedPaths.Add(p);
+                    InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     if (CurrentBase != null) CurrentPath = AIHelpers.CreatePath(AIHelpers.FindNewPath(CurrentBase.BaseField, StartField), Player);
                 }
@@ -194,8 +192,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
                     CurrentDefensePaths.Clear();
                 }
@@ -270,8 +267,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
                     CurrentDefensePaths.Clear();
                 }

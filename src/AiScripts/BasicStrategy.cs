@@ -30,8 +30,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
 
                     CurrentDefensePaths.Clear();
@@ -78,8 +77,7 @@ namespace Brimerel.AiScripts
                 if (CurrentBase == null)
                 {
                     AIHelpers.RemovePath(CurrentPath, Player);
-                    InvertedPath p = new InvertedPath(CurrentPath, Player);
-                    InvertedPaths.Add(p);
+                    InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     if (CurrentBase != null) CurrentPath = AIHelpers.CreatePath(AIHelpers.FindNewPath(CurrentBase.BaseField, StartField), Player);
                 }
@@ -108,8 +106,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
                     CurrentDefensePaths.Clear();
                 }
