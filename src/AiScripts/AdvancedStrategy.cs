@@ -63,8 +63,7 @@ namespace Brimerel.AiScripts
                         InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
                         CurrentPath.Clear();
                     }
-                    KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                    SpecialField sf = AIHelpers.FindSpecialField(var);
+                    SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields));
                     if (sf != null)
                     {
                         List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() { sf.Field }, StartField);
@@ -124,8 +123,7 @@ namespace Brimerel.AiScripts
                     // yet. With no base left, the joining ends below.
                     if (CurrentPath.Count == 0 && CurrentBase != null)
                     {
-                        KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                        SpecialField sf = AIHelpers.FindSpecialField(var);
+                        SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields));
                         if (sf != null)
                         {
                             List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() {sf.Field}, StartField);
@@ -196,8 +194,7 @@ namespace Brimerel.AiScripts
                     }
                     CurrentDefensePaths.Clear();
                 }
-                KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                SpecialField sf = AIHelpers.FindSpecialField(var, true);
+                SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields), true);
                 // Dequeue is called before checking Count, so Targets must hold at least one
                 // entry; IsDefenseNeeded fills it.
                 Unit target = Targets.Dequeue();
@@ -271,8 +268,7 @@ namespace Brimerel.AiScripts
                     }
                     CurrentDefensePaths.Clear();
                 }
-                KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                SpecialField sf = AIHelpers.FindSpecialField(var, true);
+                SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields), true);
                 Unit target = Targets.Dequeue();
                 while (target == null && Targets.Count > 0)
                 {

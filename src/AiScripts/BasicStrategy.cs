@@ -46,8 +46,7 @@ namespace Brimerel.AiScripts
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     // FindNextBase may return null; planning is then skipped for this call.
                     if(CurrentBase == null) return;
-                    KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                    SpecialField sf = AIHelpers.FindSpecialField(var);
+                    SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields));
                     if (sf != null)
                     {
                         List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() { sf.Field }, StartField);
@@ -110,8 +109,7 @@ namespace Brimerel.AiScripts
                     }
                     CurrentDefensePaths.Clear();
                 }
-                KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                SpecialField sf = AIHelpers.FindSpecialField(var, true);
+                SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields), true);
                 // Targets must hold at least one entry, since Dequeue runs before Count is
                 // checked.
                 Unit target = Targets.Dequeue();
