@@ -204,9 +204,7 @@ namespace Brimerel.UnitScripts
             var closestPoint = Vector2.zero;
             for (var i = 1; i <= _CheckInterval; i++)
             {
-                // The divisor is written as 10, not _CheckInterval, so both must stay equal for
-                // the samples to reach the target exactly.
-                closestPoint = Vector2.Lerp(endPoint, startPoint, i * 1f / 10);
+                closestPoint = Vector2.Lerp(endPoint, startPoint, i * 1f / _CheckInterval);
 
                 // The field list does not depend on i. It is rebuilt every iteration with the same
                 // result.
