@@ -90,7 +90,7 @@ namespace Brimerel.UnitScripts
                     if (ua && !ignoreDictionary.ContainsKey(ua.gameObject.GetHashCode()))
                     {
                         // Skips itself, allies and dead units.
-                        if ((ua != (UnityEngine.Object)this) && ua.Team != unitScript.Team && ua.Health > 0)
+                        if ((ua != this) && ua.Team != unitScript.Team && ua.Health > 0)
                         {
                             if (inAttackRange(ua.GetComponent<Unit>()))
                             {
