@@ -51,9 +51,9 @@ namespace Brimerel.UnitScripts
             }
 
             HandleRectIntersection(transform.position);
-            Vector3 vv = transform.position;
-            vv.y = 0;
-            transform.position = vv;
+            Vector3 position = transform.position;
+            position.y = 0;
+            transform.position = position;
 
             // LookRotation needs a non-zero direction, so an unmoved unit keeps its rotation.
             if (transform.position != origin) 
@@ -180,11 +180,11 @@ namespace Brimerel.UnitScripts
             return false;
         }
 
-        public bool intersect(Unit cc, Vector3 position)
+        public bool intersect(Unit other, Vector3 position)
         {
-            if (cc.unitCollision == null)
-                cc.unitCollision = cc.GetComponent<UnitCollision>();
-            if (Vector2.Distance(new Vector2(position.x, position.z), new Vector2(cc.transform.position.x, cc.transform.position.z)) < (this.CollisionRadius + cc.unitCollision.CollisionRadius))
+            if (other.unitCollision == null)
+                other.unitCollision = other.GetComponent<UnitCollision>();
+            if (Vector2.Distance(new Vector2(position.x, position.z), new Vector2(other.transform.position.x, other.transform.position.z)) < (this.CollisionRadius + other.unitCollision.CollisionRadius))
             {
                 return true;
             }
@@ -233,24 +233,24 @@ namespace Brimerel.UnitScripts
 
         public static Vector2 GetClosestPointInRect(Vector2 point, Rect rect)
         {
-            Vector2 vector;
-            vector = new Vector2();
+            Vector2 closestPoint;
+            closestPoint = new Vector2();
 
             if (point.x < rect.xMin)
-                vector.x = rect.xMin;
+                closestPoint.x = rect.xMin;
             else if (point.x > rect.xMax)
-                vector.x = rect.xMax;
+                closestPoint.x = rect.xMax;
             else
-                vector.x = point.x;
+                closestPoint.x = point.x;
 
             if (point.y < rect.yMin)
-                vector.y = rect.yMin;
+                closestPoint.y = rect.yMin;
             else if (point.y > rect.yMax)
-                vector.y = rect.yMax;
+                closestPoint.y = rect.yMax;
             else
-                vector.y = point.y;
+                closestPoint.y = point.y;
 
-            return vector;
+            return closestPoint;
         }
 
     }
