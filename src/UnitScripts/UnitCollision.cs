@@ -124,11 +124,11 @@ namespace Brimerel.UnitScripts
                     // The attackable is linked to the nearest grid field, so that bumping into it
                     // can trigger a reroute. Vector4.Distance on Vector3 values gives the same
                     // result as a 3D distance.
-                    Field attackableField = ((Field)FieldGeneration.main.Fields.Cast<Field>().OrderBy(
+                    Field attackableField = FieldGeneration.main.Fields.Cast<Field>().OrderBy(
                         (Field field) => Vector4.Distance(
                             attackable.transform.position, 
                             field.transform.position)
-                        ).First());
+                        ).First();
                     attackable.GetCollisionRects().ForEach(rect => RectCollisionProgress(rect, attackableField, attackable));
                 }
                 else
