@@ -882,19 +882,19 @@ namespace Brimerel.UnitScripts
                 MeshUtility.ReplaceVectorColor(WaterWeaponmesh, Settings.main.PlayerReplacementColor, color);
                 // The element colors are indexed like UnitType: 1 Red (fire), 2 Green (nature), 3
                 // Blue (water).
-                MeshUtility.ReplaceVectorColor(WaterWeaponmesh, Settings.main.ElementReplacmentColor, Settings.main.ElementColor[3]);
+                MeshUtility.ReplaceVectorColor(WaterWeaponmesh, Settings.main.ElementReplacmentColor, Settings.main.ElementColor[(int)UnitType.Blue]);
             }
             if (NatureWeapon)
             {
                 Mesh NatureWeaponmesh = NatureWeapon.GetComponent<MeshFilter>().mesh;
                 MeshUtility.ReplaceVectorColor(NatureWeaponmesh, Settings.main.PlayerReplacementColor, color);
-                MeshUtility.ReplaceVectorColor(NatureWeaponmesh, Settings.main.ElementReplacmentColor, Settings.main.ElementColor[2]);
+                MeshUtility.ReplaceVectorColor(NatureWeaponmesh, Settings.main.ElementReplacmentColor, Settings.main.ElementColor[(int)UnitType.Green]);
             }
             if (FireWeapon)
             {
                 Mesh FireWeaponmesh = FireWeapon.GetComponent<MeshFilter>().mesh;
                 MeshUtility.ReplaceVectorColor(FireWeaponmesh, Settings.main.PlayerReplacementColor, color);
-                MeshUtility.ReplaceVectorColor(FireWeaponmesh, Settings.main.ElementReplacmentColor, Settings.main.ElementColor[1]);
+                MeshUtility.ReplaceVectorColor(FireWeaponmesh, Settings.main.ElementReplacmentColor, Settings.main.ElementColor[(int)UnitType.Red]);
             }
         }
         #endregion
