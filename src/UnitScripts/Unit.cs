@@ -823,8 +823,8 @@ namespace Brimerel.UnitScripts
          */
         public void UpdateMaterialColor(Color color, float saturation)
         {
-            Renderer[] Rend = transform.GetComponentsInChildren<Renderer>();
-            foreach (Renderer rend in Rend)
+            Renderer[] renderers = transform.GetComponentsInChildren<Renderer>();
+            foreach (Renderer rend in renderers)
             {
                 foreach (Material material in rend.materials)
                 {
