@@ -28,9 +28,9 @@ namespace Brimerel.UnitScripts
         // A function to quickly spawn a circle controller handler
         public static void SpawnCircleControllerHandler()
         {
-            GameObject temp = new GameObject(GameObjectName);
-            CircleControllerHandler hand = temp.AddComponent<CircleControllerHandler>();
-            hand.Initial();
+            GameObject handlerObject = new GameObject(GameObjectName);
+            CircleControllerHandler handler = handlerObject.AddComponent<CircleControllerHandler>();
+            handler.Initial();
         }
 
         // Called to update the circle controllers
