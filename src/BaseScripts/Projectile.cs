@@ -72,9 +72,7 @@ namespace Brimerel.BaseScripts
 
 		[ClientRpc]
 		private void RpcUpdateTarget(NetworkInstanceId viewID, Vector3 targetPosition) {
-			GameObject localObject = ClientScene.FindLocalObject (viewID);
-
-			Target = localObject;
+			Target = ClientScene.FindLocalObject (viewID);
 
 			generateLightning (targetPosition);
 		}
