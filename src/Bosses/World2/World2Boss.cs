@@ -424,7 +424,7 @@ namespace Brimerel.Bosses.World2
                 path.Add(newPoint);
             }
 
-            int n1 = 0;
+            int indexFromLast = 0;
             for (int i = path.Count-1; i >= 0; i--)
             {
                 BossMovementPoints pointDetails = path[i];
@@ -432,11 +432,11 @@ namespace Brimerel.Bosses.World2
                 // Heights alternate in sign starting from the last point, which always gets a
                 // negative height (a dive); the others alternate between diving and arcing from
                 // there.
-                pointDetails.Height = ((n1 % 2 == 0) ? -1 : 1) * UnityEngine.Random.Range(MinHeight, MaxHeight);
+                pointDetails.Height = ((indexFromLast % 2 == 0) ? -1 : 1) * UnityEngine.Random.Range(MinHeight, MaxHeight);
 
                 path[i] = pointDetails;
 
-                n1 += 1;
+                indexFromLast += 1;
             }
 
             // The first generated point is thrown away, so an even number of jumps remain.
