@@ -149,22 +149,22 @@ namespace Brimerel.AiScripts
                 start
             };
             List<Field> deadEnds = new List<Field>();
-            List<Field> nextField = new List<Field>();
+            List<Field> nextFields = new List<Field>();
             //As long the end is not reached, search for neighbors and check if they are pathable
             while (path.Count > 0 && target != path.Last())
             {
                 Field currentField = path.Last();
-                nextField.Clear();
+                nextFields.Clear();
                 foreach (Field neighbor in currentField.GetNeighbors())
                 {
                     // Fields already on the path or found to be dead ends are never retried, so
                     // the walk never loops.
                     if (neighbor == null || deadEnds.Contains(neighbor) || path.Contains(neighbor) ||
                         !AIHelpers.IsPathable(neighbor, target, currentField)) continue;
-                    nextField.Add(neighbor);
+                    nextFields.Add(neighbor);
                 }
 
-                if (nextField.Count == 0)
+                if (nextFields.Count == 0)
                 {
                     
                     // A field with no way on is stepped back from; if start itself becomes a dead
@@ -175,8 +175,8 @@ namespace Brimerel.AiScripts
                 else
                 {
                     // The next field is chosen at random, so each call can give a different route.
-                    nextField.Shuffle();
-                    path.Add(nextField[0]);
+                    nextFields.Shuffle();
+                    path.Add(nextFields[0]);
                 }
             }
             return new List<Field>(path);
