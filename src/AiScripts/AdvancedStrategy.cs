@@ -38,8 +38,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
 
                     CurrentDefensePaths.Clear();
@@ -64,8 +63,7 @@ namespace Brimerel.AiScripts
                         InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
                         CurrentPath.Clear();
                     }
-                    KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                    SpecialField sf = AIHelpers.FindSpecialField(var);
+                    SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields));
                     if (sf != null)
                     {
                         List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() { sf.Field }, StartField);
@@ -105,8 +103,7 @@ namespace Brimerel.AiScripts
                 if (CurrentBase == null)
                 {
                     AIHelpers.RemovePath(CurrentPath, Player);
-                    InvertedPath p = new InvertedPath(CurrentPath, Player);
-                    InvertedPaths.Add(p);
+                    InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     if (CurrentBase != null) CurrentPath = AIHelpers.CreatePath(AIHelpers.FindNewPath(CurrentBase.BaseField, StartField), Player);
                 }
@@ -126,8 +123,7 @@ namespace Brimerel.AiScripts
                     // yet. With no base left, the joining ends below.
                     if (CurrentPath.Count == 0 && CurrentBase != null)
                     {
-                        KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                        SpecialField sf = AIHelpers.FindSpecialField(var);
+                        SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields));
                         if (sf != null)
                         {
                             List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() {sf.Field}, StartField);
@@ -194,13 +190,11 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
                     CurrentDefensePaths.Clear();
                 }
-                KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                SpecialField sf = AIHelpers.FindSpecialField(var, true);
+                SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields), true);
                 // Dequeue is called before checking Count, so Targets must hold at least one
                 // entry; IsDefenseNeeded fills it.
                 Unit target = Targets.Dequeue();
@@ -270,13 +264,11 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
                     CurrentDefensePaths.Clear();
                 }
-                KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                SpecialField sf = AIHelpers.FindSpecialField(var, true);
+                SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields), true);
                 Unit target = Targets.Dequeue();
                 while (target == null && Targets.Count > 0)
                 {

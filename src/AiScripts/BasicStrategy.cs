@@ -30,8 +30,7 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
 
                     CurrentDefensePaths.Clear();
@@ -47,8 +46,7 @@ namespace Brimerel.AiScripts
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     // FindNextBase may return null; planning is then skipped for this call.
                     if(CurrentBase == null) return;
-                    KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                    SpecialField sf = AIHelpers.FindSpecialField(var);
+                    SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields));
                     if (sf != null)
                     {
                         List<Field> newPath = AIHelpers.FindNewPath(CurrentBase.BaseField, new List<Field>() { sf.Field }, StartField);
@@ -78,8 +76,7 @@ namespace Brimerel.AiScripts
                 if (CurrentBase == null)
                 {
                     AIHelpers.RemovePath(CurrentPath, Player);
-                    InvertedPath p = new InvertedPath(CurrentPath, Player);
-                    InvertedPaths.Add(p);
+                    InvertedPaths.Add(new InvertedPath(CurrentPath, Player));
                     CurrentBase = AIHelpers.FindNextBase(OwnBase, Team, AIScript);
                     if (CurrentBase != null) CurrentPath = AIHelpers.CreatePath(AIHelpers.FindNewPath(CurrentBase.BaseField, StartField), Player);
                 }
@@ -108,13 +105,11 @@ namespace Brimerel.AiScripts
                     foreach (List<Field> path in CurrentDefensePaths)
                     {
                         AIHelpers.RemovePath(path, Player);
-                        InvertedPath p = new InvertedPath(path, Player);
-                        InvertedPaths.Add(p);
+                        InvertedPaths.Add(new InvertedPath(path, Player));
                     }
                     CurrentDefensePaths.Clear();
                 }
-                KIVariables var = new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields);
-                SpecialField sf = AIHelpers.FindSpecialField(var, true);
+                SpecialField sf = AIHelpers.FindSpecialField(new KIVariables(Team, Player, StartField, CurrentBase, SpecialFieldsList, DefenseFields), true);
                 // Targets must hold at least one entry, since Dequeue runs before Count is
                 // checked.
                 Unit target = Targets.Dequeue();
