@@ -242,38 +242,38 @@ namespace Brimerel
                         Quaternion Rotation = Quaternion.LookRotation(-(field.transform.position - forward.transform.position).normalized);
 
                         // Bases sit at height 0 whatever the field's own height.
-                        GameObject Basy = (GameObject)Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
+                        GameObject baseObject = (GameObject)Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
                             new Vector3(field.transform.position.x, 0, field.transform.position.z), Rotation);
-                        NetworkServer.Spawn(Basy);
+                        NetworkServer.Spawn(baseObject);
 
-                        Basy.GetComponent<Base>().ChangePlayerAndTeam(player, team);
-                        Basy.GetComponent<Base>().Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
-                        Basy.GetComponent<Base>().GiveField(field.n, field.m);
-                        Basy.GetComponent<Base>().WinScreenScript = WinScreenObject.GetComponent<WinScreen>();
-                        ownPlayerBase = Basy.GetComponent<Base>();
+                        baseObject.GetComponent<Base>().ChangePlayerAndTeam(player, team);
+                        baseObject.GetComponent<Base>().Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
+                        baseObject.GetComponent<Base>().GiveField(field.n, field.m);
+                        baseObject.GetComponent<Base>().WinScreenScript = WinScreenObject.GetComponent<WinScreen>();
+                        ownPlayerBase = baseObject.GetComponent<Base>();
 
                         // The spawn point is placed 4 units from the base toward the forward
                         // field.
-                        Vector3 targetPosition = Basy.transform.position + (forward.transform.position - Basy.transform.position).normalized * 4;
+                        Vector3 targetPosition = baseObject.transform.position + (forward.transform.position - baseObject.transform.position).normalized * 4;
                         GameObject spawn = (GameObject)Instantiate(Gamefield.Prefab_Spawn, targetPosition, Rotation);
                         NetworkServer.Spawn(spawn);
-                        Basy.GetComponent<Base>().SpawnPoint = spawn;
+                        baseObject.GetComponent<Base>().SpawnPoint = spawn;
 
-                        SpawnScript spscopt = spawn.GetComponent<SpawnScript>();
-                        spscopt.BaseScript = Basy.GetComponent<Base>();
-                        spscopt.Player = player;
-                        spscopt.Team = team;
-                        spscopt.Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
-                        spscopt.FeldScript = this;
-                        spscopt.StayField = field;
-                        spscopt.ForwardField = forward;
+                        SpawnScript spawnScript = spawn.GetComponent<SpawnScript>();
+                        spawnScript.BaseScript = baseObject.GetComponent<Base>();
+                        spawnScript.Player = player;
+                        spawnScript.Team = team;
+                        spawnScript.Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
+                        spawnScript.FeldScript = this;
+                        spawnScript.StayField = field;
+                        spawnScript.ForwardField = forward;
                         var maxCount = f[field.n, field.m].MaxUnitCount;
                         // -1 in the level file means use the default maximum unit count.
                         if (maxCount == -1)
-                            spscopt.max_enemy = Settings.main.DefaultMaxUnitCount;
+                            spawnScript.max_enemy = Settings.main.DefaultMaxUnitCount;
                         else
-                            spscopt.max_enemy = f[field.n, field.m].MaxUnitCount;
-                        ownPlayerSpawnPoint = spscopt;
+                            spawnScript.max_enemy = f[field.n, field.m].MaxUnitCount;
+                        ownPlayerSpawnPoint = spawnScript;
                         
                         
                         gameObject.GetComponent<PlayerController>().Player = player;
@@ -344,41 +344,41 @@ namespace Brimerel
                         }
                         else
                         {
-                            GameObject Basy = (GameObject) Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
+                            GameObject baseObject = (GameObject) Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
                                 new Vector3(field.transform.position.x, 0, field.transform.position.z), Rotation);
-                            NetworkServer.Spawn(Basy);
+                            NetworkServer.Spawn(baseObject);
 
-                            Basy.GetComponent<Base>().ChangePlayerAndTeam(player, team);
-                            Basy.GetComponent<Base>().Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
-                            Basy.GetComponent<Base>().GiveField(field.n, field.m);
-                            Basy.GetComponent<Base>().WinScreenScript = WinScreenObject.GetComponent<WinScreen>();
+                            baseObject.GetComponent<Base>().ChangePlayerAndTeam(player, team);
+                            baseObject.GetComponent<Base>().Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
+                            baseObject.GetComponent<Base>().GiveField(field.n, field.m);
+                            baseObject.GetComponent<Base>().WinScreenScript = WinScreenObject.GetComponent<WinScreen>();
 
-                            Vector3 targetPosition = Basy.transform.position +
-                                                     (forward.transform.position - Basy.transform.position).normalized * 4;
+                            Vector3 targetPosition = baseObject.transform.position +
+                                                     (forward.transform.position - baseObject.transform.position).normalized * 4;
                             GameObject spawn = (GameObject) Instantiate(Gamefield.Prefab_Spawn, targetPosition, Rotation);
                             NetworkServer.Spawn(spawn);
 
 
-                            SpawnScript spscopt = spawn.GetComponent<SpawnScript>();
-                            spscopt.BaseScript = Basy.GetComponent<Base>();
-                            spscopt.Player = player;
-                            spscopt.Team = team;
-                            spscopt.Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
-                            spscopt.FeldScript = this;
-                            spscopt.StayField = field;
-                            spscopt.ForwardField = forward;
+                            SpawnScript spawnScript = spawn.GetComponent<SpawnScript>();
+                            spawnScript.BaseScript = baseObject.GetComponent<Base>();
+                            spawnScript.Player = player;
+                            spawnScript.Team = team;
+                            spawnScript.Prefab_Knight = Settings.main.UnitPrefabs[f[field.n, field.m].UnitType];
+                            spawnScript.FeldScript = this;
+                            spawnScript.StayField = field;
+                            spawnScript.ForwardField = forward;
                             var maxCount = f[field.n, field.m].MaxUnitCount;
                             if (maxCount == -1)
-                                spscopt.max_enemy = Settings.main.DefaultMaxUnitCount;
+                                spawnScript.max_enemy = Settings.main.DefaultMaxUnitCount;
                             else
-                                spscopt.max_enemy = f[field.n, field.m].MaxUnitCount;
+                                spawnScript.max_enemy = f[field.n, field.m].MaxUnitCount;
 
-                            Basy.GetComponent<Base>().SpawnPoint = spawn;
+                            baseObject.GetComponent<Base>().SpawnPoint = spawn;
 
-                            Basy.GetComponent<AiScripts.AI>().enabled = true;
-                            Basy.GetComponent<AiScripts.AI>().Player = player;
-                            Basy.GetComponent<AiScripts.AI>().Team = team;
-                            Basy.GetComponent<AiScripts.AI>().OwnBase = Basy.GetComponent<Base>();
+                            baseObject.GetComponent<AiScripts.AI>().enabled = true;
+                            baseObject.GetComponent<AiScripts.AI>().Player = player;
+                            baseObject.GetComponent<AiScripts.AI>().Team = team;
+                            baseObject.GetComponent<AiScripts.AI>().OwnBase = baseObject.GetComponent<Base>();
                         }
                     }
 
