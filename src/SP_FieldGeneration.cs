@@ -235,8 +235,8 @@ namespace Brimerel
                         Field forward;
                         // Direction indexes getNeighbors: 0 is n+1, 1 is n-1, 2 is m+1, 3 is m-1.
                         // An edge neighbour is null, so the direction must point inside the grid.
-                        var temp = f[field.n, field.m].Direction;
-                        forward = (getNeighbors(field))[temp];
+                        var direction = f[field.n, field.m].Direction;
+                        forward = (getNeighbors(field))[direction];
 
                         // Faces the base from its field toward the forward field.
                         Quaternion Rotation = Quaternion.LookRotation(-(field.transform.position - forward.transform.position).normalized);
@@ -284,8 +284,8 @@ namespace Brimerel
                     if (generateKI && KIList.Contains(player))
                     {
                         Field forward;
-                        var temp = f[field.n, field.m].Direction;
-                        forward = (getNeighbors(field))[temp];
+                        var direction = f[field.n, field.m].Direction;
+                        forward = (getNeighbors(field))[direction];
 
                         //start boss
                         Quaternion Rotation =
