@@ -173,7 +173,7 @@ namespace Brimerel
 
         public void SP_SpawnStar(Field f)
         {
-            var starObj = (GameObject)Instantiate(Settings.main.CollectAbleStarPrefab, f.transform.position, f.transform.rotation);
+            var starObj = Instantiate(Settings.main.CollectAbleStarPrefab, f.transform.position, f.transform.rotation);
             starObj.GetComponent<CollectAbleStar>().myField = f;
         }
 
@@ -242,7 +242,7 @@ namespace Brimerel
                         Quaternion Rotation = Quaternion.LookRotation(-(field.transform.position - forward.transform.position).normalized);
 
                         // Bases sit at height 0 whatever the field's own height.
-                        GameObject baseObject = (GameObject)Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
+                        GameObject baseObject = Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
                             new Vector3(field.transform.position.x, 0, field.transform.position.z), Rotation);
                         NetworkServer.Spawn(baseObject);
 
@@ -255,7 +255,7 @@ namespace Brimerel
                         // The spawn point is placed 4 units from the base toward the forward
                         // field.
                         Vector3 targetPosition = baseObject.transform.position + (forward.transform.position - baseObject.transform.position).normalized * 4;
-                        GameObject spawn = (GameObject)Instantiate(Gamefield.Prefab_Spawn, targetPosition, Rotation);
+                        GameObject spawn = Instantiate(Gamefield.Prefab_Spawn, targetPosition, Rotation);
                         NetworkServer.Spawn(spawn);
                         baseObject.GetComponent<Base>().SpawnPoint = spawn;
 
@@ -294,7 +294,7 @@ namespace Brimerel
                         if (LevelModel.IsBossLevel)
                         {
                             GameObject boss;
-                            boss = (GameObject) Instantiate(Settings.main.BossPrefabs[LevelModel.BossType],
+                            boss = Instantiate(Settings.main.BossPrefabs[LevelModel.BossType],
                                 new Vector3(field.transform.position.x, 0, field.transform.position.z), Rotation);
 
 
@@ -344,7 +344,7 @@ namespace Brimerel
                         }
                         else
                         {
-                            GameObject baseObject = (GameObject) Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
+                            GameObject baseObject = Instantiate(Settings.main.BasePrefabs[f[field.n, field.m].BaseType],
                                 new Vector3(field.transform.position.x, 0, field.transform.position.z), Rotation);
                             NetworkServer.Spawn(baseObject);
 
@@ -355,7 +355,7 @@ namespace Brimerel
 
                             Vector3 targetPosition = baseObject.transform.position +
                                                      (forward.transform.position - baseObject.transform.position).normalized * 4;
-                            GameObject spawn = (GameObject) Instantiate(Gamefield.Prefab_Spawn, targetPosition, Rotation);
+                            GameObject spawn = Instantiate(Gamefield.Prefab_Spawn, targetPosition, Rotation);
                             NetworkServer.Spawn(spawn);
 
 
