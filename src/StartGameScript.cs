@@ -63,22 +63,22 @@ namespace Brimerel
             {
                 canBeStarted = b;
                 canvas = FindObjectOfType<Canvas>();
-                foreach (Base base2 in Base.BaseList)
+                foreach (Base castle in Base.BaseList)
                 {
-                    if (base2.Player == FieldGeneration.main.player)
+                    if (castle.Player == FieldGeneration.main.player)
                     {
-                        changeBaseMaterial(base2);
-                        if (base2.outline != null)
+                        changeBaseMaterial(castle);
+                        if (castle.outline != null)
                         {
-                            base2.outline.SetActive(true);
+                            castle.outline.SetActive(true);
                         }
-                        RectTransform item = Instantiate<GameObject>(ArrowPanelRect.gameObject).GetComponent<RectTransform>();
-                        item.SetParent(CollectionGUI.main.transform, true);
-                        ArrowRects.Add(item);
-                        GameObject obj3 = Instantiate<GameObject>(ClickTriggerGameObject);
-                        obj3.transform.position = base2.transform.position;
-                        obj3.transform.rotation = base2.transform.rotation;
-                        obj3.transform.SetParent(base.transform);
+                        RectTransform arrowRect = Instantiate<GameObject>(ArrowPanelRect.gameObject).GetComponent<RectTransform>();
+                        arrowRect.SetParent(CollectionGUI.main.transform, true);
+                        ArrowRects.Add(arrowRect);
+                        GameObject clickTrigger = Instantiate<GameObject>(ClickTriggerGameObject);
+                        clickTrigger.transform.position = castle.transform.position;
+                        clickTrigger.transform.rotation = castle.transform.rotation;
+                        clickTrigger.transform.SetParent(base.transform);
                     }
                 }
                 Destroy(ClickTriggerGameObject);
@@ -100,9 +100,9 @@ namespace Brimerel
                     {
                         BossAudioController.main.StartGame();
                     }
-                    foreach (Base base2 in Base.BaseList)
+                    foreach (Base castle in Base.BaseList)
                     {
-                        base2.SpawnPoint.GetComponent<BaseScripts.SpawnScript>().enabled = true;
+                        castle.SpawnPoint.GetComponent<BaseScripts.SpawnScript>().enabled = true;
                     }
                     Destroy(base.gameObject);
                 }
@@ -124,22 +124,22 @@ namespace Brimerel
                         if (Physics.Raycast(ray, out hitInfo, 500f, layerMask))
                         {
                             startSinglePlayerGame();
-                            foreach (RectTransform transform in ArrowRects)
+                            foreach (RectTransform arrowRect in ArrowRects)
                             {
-                                Destroy(transform.gameObject);
+                                Destroy(arrowRect.gameObject);
                             }
                         }
                     }
                     // Arrows were created in the same base order and with the same player filter,
                     // so index matches base to arrow.
                     int index = 0;
-                    foreach (Base base2 in Base.BaseList)
+                    foreach (Base castle in Base.BaseList)
                     {
-                        if (base2.Player == FieldGeneration.main.player)
+                        if (castle.Player == FieldGeneration.main.player)
                         {
-                            Vector2 vector;
-                            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.GetComponent<RectTransform>(), (Vector2)Camera.main.WorldToScreenPoint(base2.transform.position + (base2.transform.up * 4f)), canvas.worldCamera, out vector);
-                            ArrowRects[index].localPosition = new Vector3(vector.x, vector.y, 0f);
+                            Vector2 localPoint;
+                            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.GetComponent<RectTransform>(), (Vector2)Camera.main.WorldToScreenPoint(castle.transform.position + (castle.transform.up * 4f)), canvas.worldCamera, out localPoint);
+                            ArrowRects[index].localPosition = new Vector3(localPoint.x, localPoint.y, 0f);
                             // Divides by the orthographic size so the arrow keeps its on-screen
                             // size as the camera zooms.
                             ArrowRects[index].localScale = (Vector3.one / Camera.main.orthographicSize) * ArrowPanelScale;
@@ -165,17 +165,17 @@ namespace Brimerel
 
         private void startSinglePlayerGame()
         {
-            foreach (Base base2 in Base.BaseList)
+            foreach (Base castle in Base.BaseList)
             {
-                if (base2.Player == FieldGeneration.main.player)
+                if (castle.Player == FieldGeneration.main.player)
                 {
                     // changeBaseMaterial swaps both ways, so calling it again here undoes the
                     // highlight set in SetCanBeStarted.
-                    changeBaseMaterial(base2);
+                    changeBaseMaterial(castle);
                 }
-                if (base2.outline != null)
+                if (castle.outline != null)
                 {
-                    base2.outline.SetActive(false);
+                    castle.outline.SetActive(false);
                 }
             }
             // Runs the controller update at once so the start path is handled this frame before
