@@ -138,7 +138,7 @@ namespace Brimerel
                         if (castle.Player == FieldGeneration.main.player)
                         {
                             Vector2 localPoint;
-                            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.GetComponent<RectTransform>(), (Vector2)Camera.main.WorldToScreenPoint(castle.transform.position + (castle.transform.up * 4f)), canvas.worldCamera, out localPoint);
+                            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.GetComponent<RectTransform>(), Camera.main.WorldToScreenPoint(castle.transform.position + (castle.transform.up * 4f)), canvas.worldCamera, out localPoint);
                             ArrowRects[index].localPosition = new Vector3(localPoint.x, localPoint.y, 0f);
                             // Divides by the orthographic size so the arrow keeps its on-screen
                             // size as the camera zooms.
