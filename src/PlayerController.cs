@@ -542,21 +542,21 @@ namespace Brimerel
                             {
                                 if (selected_Field != hit.collider.gameObject.GetComponent<Field>())
                                 {
-                                    var tempField = hit.collider.gameObject.GetComponent<Field>();
+                                    var hitField = hit.collider.gameObject.GetComponent<Field>();
                                     // This reads path's last element, which the press handler
                                     // put into path; a two-finger gesture may have cleared it
-                                    // since. tempField is tested for null only after it has been
+                                    // since. hitField is tested for null only after it has been
                                     // used.
-                                    if (path.Count > 0 && path[path.Count - 1].HasNeighbor(tempField)
-                                        && path[path.Count - 1] != tempField
-                                        && tempField != null
+                                    if (path.Count > 0 && path[path.Count - 1].HasNeighbor(hitField)
+                                        && path[path.Count - 1] != hitField
+                                        && hitField != null
                                     )
                                     {
                                         // From the own base, a path may only step onto the spawn
                                         // point's forward field. Any other step plays the
                                         // wrong-interaction sound.
                                         if (BaseField.BaseField == path[path.Count - 1]
-                                            && tempField != ownSpawnScript.ForwardField)
+                                            && hitField != ownSpawnScript.ForwardField)
                                         {
                                             if (AudioScripts.ownSfxAudioController.main != null)
                                                 AudioScripts.ownSfxAudioController.main.PlaySound(AudioScripts.ownSfxAudioController.SfxSoundTypes.WrongInteraction);
@@ -566,10 +566,10 @@ namespace Brimerel
                                         {
                                             if (
                                                 hit.collider.gameObject.GetComponent<Field>() != BaseField.BaseField
-                                                && tempField.isPathable(tempField, path[path.Count - 1])
+                                                && hitField.isPathable(hitField, path[path.Count - 1])
                                             )
                                             {
-                                                path.Add(tempField);
+                                                path.Add(hitField);
                                                 pathChanged = true;
                                             }
                                         }
@@ -594,7 +594,7 @@ namespace Brimerel
                             }
                         }
 
-                        Field tempField2;
+                        Field field;
                         Field[,] fields = fieldGeneration.GetFields();
 
                         int fieldLengthX = fields.GetLength(0);
@@ -608,10 +608,10 @@ namespace Brimerel
                         {
                             for (m = 0; m < fieldLengthY; m++)
                             {
-                                tempField2 = fields[n, m];
-                                if (tempField2.isSelected)
+                                field = fields[n, m];
+                                if (field.isSelected)
                                 {
-                                    tempField2.toggleSelect();
+                                    field.toggleSelect();
                                 }
                             }
                         }
@@ -642,18 +642,18 @@ namespace Brimerel
                             int layerMask = LayerMask.GetMask("Field");
                             if (Physics.Raycast(hitRay, out hit, 500f, layerMask) && hit.collider.gameObject.tag == "Field")
                             {
-                                Field tempField3 = hit.collider.gameObject.GetComponent<Field>();
+                                Field hitField = hit.collider.gameObject.GetComponent<Field>();
                                 // Dragging back onto the second-to-last tile takes the last step
                                 // off the path, so a drag can be retraced.
-                                if (selected_Field != null && tempField3 != null && path.Count > 0 && path.Count > 1 && path[path.Count - 2] == tempField3)
+                                if (selected_Field != null && hitField != null && path.Count > 0 && path.Count > 1 && path[path.Count - 2] == hitField)
                                 {
                                     path.RemoveAt(path.Count - 1);
                                     pathChanged = true;
                                 }
-                                else if (selected_Field != null && tempField3 != null && path.Count > 0 && path[path.Count - 1] != tempField3 && path[path.Count - 1].HasNeighbor(tempField3))
+                                else if (selected_Field != null && hitField != null && path.Count > 0 && path[path.Count - 1] != hitField && path[path.Count - 1].HasNeighbor(hitField))
                                 {
                                     if (BaseField.BaseField == path[path.Count - 1]
-                                        && tempField3 != ownSpawnScript.ForwardField)
+                                        && hitField != ownSpawnScript.ForwardField)
                                     {
                                         if (AudioScripts.ownSfxAudioController.main != null)
                                             AudioScripts.ownSfxAudioController.main.PlaySound(AudioScripts.ownSfxAudioController.SfxSoundTypes.WrongInteraction);
@@ -663,10 +663,10 @@ namespace Brimerel
                                     {
                                         if (
                                             hit.collider.gameObject.GetComponent<Field>() != BaseField.BaseField
-                                                && tempField3.isPathable(tempField3, path[path.Count - 1])
+                                                && hitField.isPathable(hitField, path[path.Count - 1])
                                         )
                                         {
-                                            path.Add(tempField3);
+                                            path.Add(hitField);
                                             pathChanged = true;
                                         }
                                     }
