@@ -453,16 +453,16 @@ namespace Brimerel
 
 		public bool OnlyOneTeam()
 		{
-			ArrayList helper = new ArrayList();
+			ArrayList distinctTeams = new ArrayList();
 
 			foreach (int teamid in FeldScript.teams)
 			{
-				if (!helper.Contains(teamid))
+				if (!distinctTeams.Contains(teamid))
 				{
-					helper.Add(teamid);
+					distinctTeams.Add(teamid);
 				}
 			}
-			int[] teams = new int[helper.Count];
+			int[] teams = new int[distinctTeams.Count];
 
 			// Counts surviving players per team; a player is dropped once their number is in
 			// Losers. The team id is used directly as an index, so team ids must run from 0 to one
@@ -480,15 +480,15 @@ namespace Brimerel
 			// Counts the teams that still have a surviving player. The result is true only when
 			// exactly one remains. It is false when none remain, for example if every player is in
 			// Losers.
-			int helper2 = teams.Length;
+			int teamsLeft = teams.Length;
 			foreach (var v in teams)
 			{
 				if (v == 0)
 				{
-					helper2 -= 1;
+					teamsLeft -= 1;
 				}
 			}
-			if (helper2 == 1)
+			if (teamsLeft == 1)
 			{
 				return (true);
 			}
@@ -497,16 +497,16 @@ namespace Brimerel
 
 		public bool OnlyOneTeam(int newLoser)
 		{
-			ArrayList helper = new ArrayList();
+			ArrayList distinctTeams = new ArrayList();
 
 			foreach (int teamid in FeldScript.teams)
 			{
-				if (!helper.Contains(teamid))
+				if (!distinctTeams.Contains(teamid))
 				{
-					helper.Add(teamid);
+					distinctTeams.Add(teamid);
 				}
 			}
-			int[] teams = new int[helper.Count];
+			int[] teams = new int[distinctTeams.Count];
 
 			for (int i = 0; i < FeldScript.player_count; i++)
 			{
@@ -523,16 +523,16 @@ namespace Brimerel
 			}
 
 
-			int helper2 = teams.Length;
+			int teamsLeft = teams.Length;
 			foreach (var v in teams)
 			{
 				if (v == 0)
 				{
-					helper2 -= 1;
+					teamsLeft -= 1;
 				}
 			}
 
-			if (helper2 == 1)
+			if (teamsLeft == 1)
 			{
 				return (true);
 			}
