@@ -35,8 +35,8 @@ public class LeaderboardTest : MonoBehaviour {
     private void Update() {
     }
 
-    private void OnProcessAuthentication(bool obj) {
-        if (obj) {
+    private void OnProcessAuthentication(bool success) {
+        if (success) {
             // Cleared here so the text only changes once the scoreboard request returns.
             Text.text = string.Empty;
 
