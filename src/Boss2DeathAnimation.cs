@@ -6,7 +6,7 @@ public class Boss2DeathAnimation : MonoBehaviour
     public int Player;
     public Transform[] Segments;
     public bool Activ;
-    private float X;
+    private float ShakeTime;
 
     [SerializeField] private float ShakeTotalSpeed = 5f;
     [SerializeField] private float ShakeSpeed = 30f;
@@ -37,7 +37,7 @@ public class Boss2DeathAnimation : MonoBehaviour
     {
         if (Activ)
         {
-            X += Time.unscaledDeltaTime;
+            ShakeTime += Time.unscaledDeltaTime;
             UpdateShakeIntensity();
 
             // Segment 0 is skipped as the anchor; offsets are multiplied in each frame, so the
@@ -64,7 +64,7 @@ public class Boss2DeathAnimation : MonoBehaviour
 
         for (int i = 0; i < SegmentShakeIntensity.Count; i++)
         {
-            SegmentShakeIntensity[i] = Mathf.Sin(X);
+            SegmentShakeIntensity[i] = Mathf.Sin(ShakeTime);
         }
 
         for (int i = 0; i < SegmentShakeIntensity.Count; i++)
