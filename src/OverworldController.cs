@@ -172,7 +172,7 @@ public class OverworldController : MonoBehaviour
 
         }
 
-        GameObject sfx = Instantiate(SfxAudioControllerPrefab);
+        Instantiate(SfxAudioControllerPrefab);
     }
 
     void CenterCameraToLevel(OverworldLevelButton currentLevelFile)
