@@ -175,9 +175,9 @@ public class OverworldController : MonoBehaviour
         Instantiate(SfxAudioControllerPrefab);
     }
 
-    void CenterCameraToLevel(OverworldLevelButton currentLevelFile)
+    void CenterCameraToLevel(OverworldLevelButton level)
     {
-        transform.position = Vector3.ProjectOnPlane(currentLevelFile.transform.position, new Vector3(1, 0, 1));
+        transform.position = Vector3.ProjectOnPlane(level.transform.position, new Vector3(1, 0, 1));
     }
 
     public float CameraHalfWidth {
