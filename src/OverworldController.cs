@@ -334,21 +334,21 @@ public class OverworldController : MonoBehaviour
                     {
                         introCurrentLevel.animator.SetTrigger("Transition");
 
-                        foreach (OverworldLevelButton levelB in introCurrentLevel.nextLevels)
+                        foreach (OverworldLevelButton nextLevel in introCurrentLevel.nextLevels)
                         {
 
                             // Successors that need crystals appear locked, while others are
                             // spawned and unlocked at once.
-                            if (levelB.crystalCount > 0)
+                            if (nextLevel.crystalCount > 0)
                             {
-                                levelB.animator.SetTrigger("SpawnLocked");
-                                levelB.Meta.levelSpawned = true;
+                                nextLevel.animator.SetTrigger("SpawnLocked");
+                                nextLevel.Meta.levelSpawned = true;
                             }
                             else
                             {
-                                levelB.animator.SetTrigger("Spawn");
-                                levelB.Meta.levelSpawned = true;
-                                levelB.Meta.levelUnlocked = true;
+                                nextLevel.animator.SetTrigger("Spawn");
+                                nextLevel.Meta.levelSpawned = true;
+                                nextLevel.Meta.levelUnlocked = true;
                             }
                         }
                     }
