@@ -952,7 +952,7 @@ namespace Brimerel
 
         public static List<Field> PathList2ListOfArrowFields(List<Field> path, int player)
         {
-            Field nextField = null;
+            Field lastStart = null;
             List<Field> paths = new List<Field>();
             for (int i = 1; i < path.Count; i += 1)
             {
@@ -961,11 +961,11 @@ namespace Brimerel
                 // coordinates compared with the last start, or when the tile already has arrows.
                 // Because && binds tighter than ||, the two coordinate tests form one condition.
                 // Paths with fewer than two fields return an empty list.
-                if (nextField == null || nextField.n != next.n && nextField.m != next.m || first.HasArrows(player))
+                if (lastStart == null || lastStart.n != next.n && lastStart.m != next.m || first.HasArrows(player))
                 {
                     paths.Add(first);
                     paths.Add(next);
-                    nextField = first;
+                    lastStart = first;
                 }
             }
             return paths;
