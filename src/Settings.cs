@@ -149,7 +149,7 @@ namespace Brimerel
             if (field)
             {
 
-                int pl = 0;
+                int slot = 0;
                 if (field.team == team)
                 {
                     // Counts allied players with a lower index, e.g. teams {1,0,1} and player 2 on
@@ -158,11 +158,11 @@ namespace Brimerel
                     {
                         if (field.teams[i] == field.team)
                         {
-                            pl++;
+                            slot++;
                         }
                     }
 
-                    return PlayerTeamColor[pl];
+                    return PlayerTeamColor[slot];
                 }
                 else
                 {
@@ -172,10 +172,10 @@ namespace Brimerel
                     {
                         if (field.teams[i] != field.team)
                         {
-                            pl++;
+                            slot++;
                         }
                     }
-                    return PlayerEnemyColor[pl];
+                    return PlayerEnemyColor[slot];
                 }
             }
             else
